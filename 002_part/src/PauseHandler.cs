@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class PauseHandler
+{
+	public static  bool IsPaused()
+	{
+		return JALVANEXTime.IsPaused();
+	}
+
+	public static void PauseGame()
+	{
+		// Audio is paused only if time already reported paused before this call.
+		if ( JALVANEXTime.IsPaused() )
+		{
+			AudioManager.Instance.PauseType( AudioSourceExtras.eType.SFX );
+			AudioManager.Instance.PauseType( AudioSourceExtras.eType.MUSIC );
+		}	
+
+		JALVANEXTime.Pause();
+	}
+
+	public static void UnpauseGame()
+	{
+		if ( JALVANEXTime.IsPaused() )
+		{
+			JALVANEXTime.UnPause();
+
+			// Audio resumes only if time reports unpaused after UnPause.
+			if ( !JALVANEXTime.IsPaused() )
+			{
+				AudioManager.Instance.ResumeType( AudioSourceExtras.eType.SFX );
+				AudioManager.Instance.ResumeType( AudioSourceExtras.eType.MUSIC );
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PlayerItem : MonoBehaviour 
+{
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+	
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class StoreItem_RefreshStamina : MonoBehaviour, IRRGStoreItemResponder
+{
+    public void JALVANEXBuySuccess()
+    {
+        AutoCreatedSingleton<StaminaManager>.Instance.RefreshStamina();
+        MonoSingleton<PopupManager>.Instance.DismissProcessingPanel();
+    }
+}
