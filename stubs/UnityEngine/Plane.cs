@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Plane (Unity 4 API): the points p with Dot(normal, p) + distance == 0.
+using System;
+
+namespace UnityEngine
+{
+	public struct Plane
+	{
+		Vector3 m_Normal;
+		float m_Distance;
+
+		public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
+		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
+		public Plane(Vector3 a, Vector3 b, Vector3 c) { m_Normal = Vector3.Cross(b - a, c - a).normalized; m_Distance = -Vector3.Dot(m_Normal, a); }
+
+		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+
+		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
+		public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
+		public float GetDistanceToPoint(Vector3 inPt) { return Vector3.Dot(m_Normal, inPt) + m_Distance; }
+		public bool GetSide(Vector3 inPt) { return GetDistanceToPoint(inPt) > 0f; }
+		public bool SameSide(Vector3 inPt0, Vector3 inPt1) { return GetSide(inPt0) == GetSide(inPt1); }
+
+		// True when the ray meets the plane in front of its origin; enter is the distance along the ray.
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float vdot = Vector3.Dot(ray.direction, m_Normal);
+			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
+			enter = ndot / vdot;
+			return enter > 0f;
+		}
+	}
+}
