@@ -12,7 +12,7 @@ public static class CSVParser
 	public static List<EvvolorNode> LoadCSV(string text)
 	{
 		List<EvvolorNode> rows = new List<EvvolorNode>();
-		List<List<string>> records = ReadRecords(text ?? string.Empty);
+		List<List<string>> records = ReadRecords(text);
 		if (records.Count == 0)
 		{
 			return rows;
