@@ -47,7 +47,7 @@ public class Attribute {
 	{
 		if (r == null)
 		{
-			r = Rarity.GetRarity(Rarity.RarityRank.COMMON);
+			r = Rarity.GetRarity(RarityIndex.COMMON);
 		}
 		List<Attribute> attribs;
 		if (s_rarityToAttributes.TryGetValue(r, out attribs))

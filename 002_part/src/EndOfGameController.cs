@@ -253,7 +253,7 @@ public class EndOfGameController : MonoBehaviour
         MonoSingleton<HUDViewModel>.Instance.Context.InvNewItems = AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.NumNewItems;
         
         // Update the HUD for the areas and tutorial levels
-        if (TutorialManager.CurrentState <= TutorialManager.eState.StopsNoTimeWaitTutorial1Day2)
+        if (TutorialManager.CurrentState <= TutorialManager.eState.NoobOfferWaitDay2)
         {
             m_HUDViewModel.Context.AreasSurvived = "Tutorial";
         }
@@ -382,7 +382,7 @@ public class EndOfGameController : MonoBehaviour
         SingletonResource<ProgressionManager>.Instance.m_startingArea = m_HUDViewModel.Context.RestartAreaNum;
 		if (!beatLevel)
 		{
-	        if (TutorialManager.CurrentState <= TutorialManager.eState.StopsNoTimeWaitTutorial1Day2)
+	        if (TutorialManager.CurrentState <= TutorialManager.eState.NoobOfferWaitDay2)
 	        {
 	            m_tutorialButtonGroup.SetActive(true);
 	        }

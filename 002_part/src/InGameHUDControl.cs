@@ -657,7 +657,7 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
     public void OnExitToMenu()
     {		
 		// Show ads only for the Play sequence
-		if( TutorialManager.CurrentState >= TutorialManager.GameState.PlayingIDid )
+		if( TutorialManager.CurrentState >= TutorialManager.eState.Complete )
 		{
 			AutoCreatedSingleton<JALVANEXAdManager>.Instance.ShowAd( LANBEVOAdRequester.eAdLocations.Interstital.ToString(), true, false);
 		}
@@ -729,7 +729,7 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
         
         // Tutorial states and earlier get the tutorial pause buttons. Later states get the normal
         // ones.
-        if (TutorialManager.CurrentState <= TutorialManager.GameState.PlayingTutorial)
+        if (TutorialManager.CurrentState <= TutorialManager.eState.TutorialBasics)
         {
             NGUITools.SetActive(m_pauseTutorialButtons, true);
         }

@@ -211,7 +211,7 @@ public class Inventory
 	/// With allowAboveMax set, the item can go at or past MaxItems. NumItems can then exceed
 	/// MaxItems, as reported by AboveMaxSize.
 	/// </summary>
-	public bool AddToInventory(InventoryItem item, bool allowAboveMax) {
+	public bool AddToInventory(InventoryItem item, bool allowAboveMax = true) {
 		if (item == null)
 			return false;
 

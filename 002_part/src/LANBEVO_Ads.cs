@@ -286,7 +286,7 @@ public class LANBEVO_Ads : MonoBehaviour
 						ad => {
 							// The video offer is only offered once the tutorial has reached its
 							// end popup.
-							if (TutorialManager.CurrentState >= TutorialManager.eState.AfterTutorialPopup)
+							if (TutorialManager.CurrentState >= TutorialManager.eState.NoobOfferWaitDay2)
 							{
 								// The object cast makes this a plain reference null check.
 								if ((object)mgr.m_abTestData != null)
@@ -350,7 +350,7 @@ public class LANBEVO_Ads : MonoBehaviour
 						ad.MarkPreloaded();
 					}, 
 					ad => {
-						if (TutorialManager.CurrentState >= TutorialManager.eState.AfterTutorialPopup)
+						if (TutorialManager.CurrentState >= TutorialManager.eState.NoobOfferWaitDay2)
 						{
 							AdColony.OfferV4VC(true);
 						}

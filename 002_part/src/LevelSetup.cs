@@ -375,25 +375,25 @@ public class LevelSetup : MonoSingleton<LevelSetup>, JALVANEXNotifyReset
 
     if (SingletonResource<ProgressionManager>.Instance.IsEndlessMode)
     {
-      if (TutorialManager.CurrentState > TutorialManager.eTutorialState.Off && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Endless_Civ_tut))
+      if (TutorialManager.CurrentState > TutorialManager.eState.Invalid && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Endless_Civ_tut))
       {
         Instantiate(m_tutorialCivilianEndless);
       }
     }
     else
     {
-      if (TutorialManager.CurrentState > TutorialManager.eTutorialState.Off && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Civilian_Tut))
+      if (TutorialManager.CurrentState > TutorialManager.eState.Invalid && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Civilian_Tut))
       {
         Instantiate(m_tutorialCivilian);
       }
     }
 
-    if (TutorialManager.CurrentState > TutorialManager.eTutorialState.Off && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Powerup_Tut))
+    if (TutorialManager.CurrentState > TutorialManager.eState.Invalid && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Powerup_Tut))
     {
       Instantiate(m_tutorialPowerup);
     }
 
-    if (TutorialManager.CurrentState > TutorialManager.eTutorialState.Off && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item))
+    if (TutorialManager.CurrentState > TutorialManager.eState.Invalid && !TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item))
     {
       Instantiate(m_tutorialItem);
     }

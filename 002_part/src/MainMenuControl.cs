@@ -238,7 +238,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl> {
 
     public void CheckIfPlayerCanPurchaseShopItem() {
         // No purchase prompt or badge update until the tutorial is done.
-        if (TutorialManager.CurrentState < TutorialManager.eState.TutorialDone)
+        if (TutorialManager.CurrentState < TutorialManager.eState.Complete)
             return;
 
         //check if player can purchase any items in the store

@@ -585,9 +585,9 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
         if (!ProgressionManager.Instance.IsEndlessMode)
         {
             // A crate can appear only outside endless mode, when no inventory item has been picked
-            // up yet, from the configured level onward, and after the Buff tutorial state.
+            // up yet, from the configured level onward, and from the NoobOfferWaitDay2 tutorial state on.
             if (MonoSingleton<InGameHUDControl>.Instance.m_HUDViewModel.Context.InvItemsPickedUp == 0 &&
-                ProgressionManager.Instance.GetCurrentLevel() >= FirstItemPopoutLevel && TutorialManager.CurrentState >= TutorialManager.State.Buff)
+                ProgressionManager.Instance.GetCurrentLevel() >= FirstItemPopoutLevel && TutorialManager.CurrentState >= TutorialManager.eState.NoobOfferWaitDay2)
             {
                 // The first crate is guaranteed; after that it depends on the A/B chance.
                 bool bFirst = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra["GotFirstItem"].AsInt() < 1;

@@ -43,6 +43,15 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		ITEMS_FROM_CIVILIANS,
 		NUM_TOTALS
 	}
+	/// <summary>
+	/// The currency ids in the order LANBEVO_GameInfo sets them up: Cash (soft), then Coins (hard).
+	/// </summary>
+	public enum Resource
+	{
+		SCore,
+		HCore
+	}
+	
 	//separating this out so we don't have to resave savedata with a lot of empty stats that won't ever be used
 	private static Dictionary<TotalStat, LocalizedString> s_statStrings;
 	public static string GetTotalStatString(TotalStat stat)
@@ -853,9 +862,9 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		m_activeDownloads++;
 		
 		WWWProcessor wwwP = WWWProcessor.CreateInstance();
-		// bUniqueURL false selects LastCache, which presumably lets a cached copy be used when the
-		// fetch fails.
-		wwwP.m_behavior = bUniqueURL ? WWWProcessor.Behavior.UseCache : WWWProcessor.Behavior.LastCache;
+		// bUniqueURL false selects CachedResults, which keeps the download under its URL so the
+		// next InitialLoad finds it with WWWCachedData.CheckForCached.
+		wwwP.m_behavior = bUniqueURL ? WWWProcessor.Behavior.UniqueURL : WWWProcessor.Behavior.CachedResults;
 		wwwP.GetURL(url, delegate(bool bSuccess, string text)
 		{
 			// The counter drops before the callback runs, so TryInitializeItems below sees the

@@ -48,7 +48,7 @@ public class SplashScreen : MonoSingleton<SplashScreen>
 		if(newVer == string.Empty) {
 			newVer = AutoCreatedSingleton<RRGABTestManager>.Instance.GetTestValue("currVer");
 		}
-		if(newVer != string.Empty && TutorialManager.CurrentState != TutorialManager.eState.NEW ) {
+		if(newVer != string.Empty && TutorialManager.CurrentState != TutorialManager.eState.TutorialBasics ) {
 			Debug.Log("Checking ver: " + newVer + " vs myver " + JALVANEXMiscTools.GetBundleVersion(),"Platform");
 			// Only nag about the same new ver once
 			string lastAlerted = PlayerPrefs.GetString("lastUpdVer",string.Empty);
@@ -68,7 +68,7 @@ public class SplashScreen : MonoSingleton<SplashScreen>
 		
 		// Player data updates are switched off while the next scene loads.
 		PlayerStats.IsSafeToUpdateData = false;
-		if(TutorialManager.CurrentState == TutorialManager.eState.NEW) {
+		if(TutorialManager.CurrentState == TutorialManager.eState.TutorialBasics) {
 			yield return StartCoroutine(ProgressionManager.Instance.GotoTutorial());
 		}else{
 	        yield return Application.LoadLevelAsync("MainMenu");
@@ -78,7 +78,7 @@ public class SplashScreen : MonoSingleton<SplashScreen>
 		
 		// When an update alert is up, the splash waits for the player's answer or for the Continue
 		// button instead of leaving by itself.
-		if(TutorialManager.CurrentState == TutorialManager.eState.NEW || !bNeedsUpdate) {
+		if(TutorialManager.CurrentState == TutorialManager.eState.TutorialBasics || !bNeedsUpdate) {
 			OnContinue();	
 		}else{
         	NGUITools.SetActive(m_ContinueButton.gameObject, true);
@@ -111,7 +111,7 @@ public class SplashScreen : MonoSingleton<SplashScreen>
 			
         // Destroy only takes effect at the end of the frame, so the calls below still run.
         Destroy(gameObject);
-        if (TutorialManager.CurrentState == TutorialManager.eState.NEW)
+        if (TutorialManager.CurrentState == TutorialManager.eState.TutorialBasics)
         {
             MonoSingleton<LevelSetup>.Instance.ManualStart();
         }

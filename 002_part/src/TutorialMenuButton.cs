@@ -44,14 +44,14 @@ public class TutorialMenuButton : TutorialBase
 	public bool m_allowOtherClicks;
 
 	/// <summary>
-	/// Clicks pass when no step is active, when the tutorial state is Tutorial_UpgradeFlameGun or
-	/// later, when the step allows other clicks, or when the button is watched.
+	/// Clicks pass when no step is active, when the tutorial state is Complete,
+	/// when the step allows other clicks, or when the button is watched.
 	/// </summary>
 	public static bool CheckTutorialActive( Transform button )
 	{
 		if(s_activeTutorial == null)return true;
 		// This relies on the declared order of eState values.
-		if(TutorialManager.CurrentState >= TutorialManager.eState.Tutorial_UpgradeFlameGun)return true;
+		if(TutorialManager.CurrentState >= TutorialManager.eState.Complete)return true;
 
 		if( s_activeTutorial.m_allowOtherClicks )
 		{
