@@ -402,7 +402,7 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 
 		// The per-key scan runs only when the global KapiNode dirty flag is set, so an idle frame
 		// skips it.
-		if( !dataDirty && KapiNode.bIsKapiDirty ) { // optimize, if any kapinode value is dirty
+		if( !dataDirty && KapiNode.bIsEvvolorDirty ) { // optimize, if any kapinode value is dirty
 			foreach (KeyValuePair<string, KapiNode> kv in PlayerData.AsDictionary()) {
 				if ("extra" != kv.Key && kv.Value.Dirty) {
 					dataDirty = true;
@@ -417,9 +417,9 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 
 		// Local saving happens whenever any node changed. Server updates are throttled separately
 		// by the frame countdown below.
-		if( KapiNode.bIsKapiDirty ) {
+		if( KapiNode.bIsEvvolorDirty ) {
 			SaveData();
-			KapiNode.bIsKapiDirty = false;
+			KapiNode.bIsEvvolorDirty = false;
 		}
 		if (dataDirty && !m_bUpdateInProgress)
 		{
