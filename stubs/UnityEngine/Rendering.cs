@@ -1,0 +1,129 @@
+// Stand-in for UnityEngine's renderers (Unity 4 API): Renderer, MeshRenderer, SkinnedMeshRenderer,
+// LineRenderer, TrailRenderer and Projector. State only, nothing draws. Reading material/materials
+// gives the renderer its own copies of the shared materials on first access, as Unity does.
+using System;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material[] m_materials = new Material[0];
+		bool m_enabled = true;
+		public bool castShadows = true;
+		public bool receiveShadows = true;
+		public int lightmapIndex = -1;
+
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		/// <summary>Stand-in: visible while enabled on an active object (no culling is done).</summary>
+		public bool isVisible { get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; } }
+
+		public Material sharedMaterial
+		{
+			get { return m_materials.Length > 0 ? m_materials[0] : null; }
+			set { Material[] m = m_materials.Length > 0 ? (Material[])m_materials.Clone() : new Material[1]; m[0] = value; m_materials = m; }
+		}
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])m_materials.Clone(); }
+			set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+		}
+		public Material material
+		{
+			get { return m_materials.Length > 0 ? Instance(0) : null; }
+			set { sharedMaterial = value; }
+		}
+		public Material[] materials
+		{
+			get
+			{
+				for (int i = 0; i < m_materials.Length; i++) Instance(i);
+				return (Material[])m_materials.Clone();
+			}
+			set { sharedMaterials = value; }
+		}
+
+		/// <summary>The material in slot i, copied for this renderer first if it is still shared.</summary>
+		Material Instance(int i)
+		{
+			Material m = m_materials[i];
+			if (m == null || m.m_owner == this) return m;
+			Material copy = new Material(m) { name = m.name + " (Instance)" };
+			copy.m_owner = this;
+			Material[] arr = (Material[])m_materials.Clone();
+			arr[i] = copy;
+			m_materials = arr;
+			return copy;
+		}
+
+		/// <summary>World-space box around the mesh (MeshFilter or skinned), or a point at the position.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				Mesh mesh = LocalMesh();
+				if (mesh == null) return new Bounds(transform.position, Vector3.zero);
+				Bounds local = mesh.bounds;
+				Matrix4x4 m = transform.localToWorldMatrix;
+				Vector3 min = local.min, max = local.max;
+				Bounds world = new Bounds(m.MultiplyPoint3x4(min), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+					world.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
+				return world;
+			}
+		}
+
+		internal virtual Mesh LocalMesh()
+		{
+			MeshFilter mf = GetComponent<MeshFilter>();
+			return mf != null ? mf.sharedMesh : null;
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+		public Transform[] bones = new Transform[0];
+		public Transform rootBone;
+		public bool updateWhenOffscreen;
+		internal override Mesh LocalMesh() { return sharedMesh; }
+	}
+
+	public class LineRenderer : Renderer
+	{
+		Vector3[] m_positions = new Vector3[2];
+		public bool useWorldSpace = true;
+		public float startWidth = 1f, endWidth = 1f;
+		public Color startColor = Color.white, endColor = Color.white;
+
+		public void SetVertexCount(int count) { Array.Resize(ref m_positions, Mathf.Max(0, count)); }
+		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		/// <summary>Stand-in only: the points set so far.</summary>
+		public Vector3 GetPosition(int index) { return m_positions[index]; }
+		public int vertexCount { get { return m_positions.Length; } }
+	}
+
+	public class TrailRenderer : Renderer
+	{
+		public float time = 5f;
+		public float startWidth = 1f, endWidth = 1f;
+		public bool autodestruct;
+	}
+
+	public class Projector : Behaviour
+	{
+		public float nearClipPlane = 0.1f;
+		public float farClipPlane = 100f;
+		public float fieldOfView = 60f;
+		public float aspectRatio = 1f;
+		public bool isOrthoGraphic;
+		public float orthoGraphicSize = 10f;
+		public int ignoreLayers;
+		public Material material;
+		public bool orthographic { get { return isOrthoGraphic; } set { isOrthoGraphic = value; } }
+		public float orthographicSize { get { return orthoGraphicSize; } set { orthoGraphicSize = value; } }
+	}
+}
