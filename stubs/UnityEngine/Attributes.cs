@@ -5,13 +5,13 @@ using System;
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
+	public sealed class SerializeField : System.Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-	public sealed class HideInInspector : Attribute { }
+	public sealed class HideInInspector : System.Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
+	public sealed class RequireComponent : System.Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
@@ -20,10 +20,10 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class ExecuteInEditMode : System.Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
+	public sealed class AddComponentMenu : System.Attribute
 	{
 		public AddComponentMenu(string menuName) { }
 	}

@@ -55,6 +55,9 @@ namespace UnityEngine
 			return copy;
 		}
 
+		public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
+		public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
+
 		/// <summary>World-space box around the mesh (MeshFilter or skinned), or a point at the position.</summary>
 		public Bounds bounds
 		{
