@@ -66,6 +66,8 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
+		/// <summary>Unity 4's half size.</summary>
+		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 		internal override Bounds LocalBounds() { return new Bounds(center, size); }
 		internal override bool OverlapsSphere(Vector3 c, float r)
 		{
