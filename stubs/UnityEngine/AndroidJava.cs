@@ -40,7 +40,7 @@ namespace UnityEngine
 	{
 		public const string PackageName = "com.quameren.lanbevo";
 		public static readonly Dictionary<string, object> Settings = new Dictionary<string, object>();
-		/// <summary>Every call made, as "java.class.Name.member(arg, ...)".</summary>
+		/// <summary>Every call made, as "java.class.Name.method(arg, ...)", and field read, as "java.class.Name.field".</summary>
 		public static readonly List<string> Calls = new List<string>();
 
 		static AndroidDevice() { Restore(); Engine.OnReset += Restore; }
@@ -68,7 +68,7 @@ namespace UnityEngine
 
 		internal static object Answer(string className, string member, object[] args)
 		{
-			Calls.Add(className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")");
+			Calls.Add(className + "." + member + (args == null ? string.Empty : "(" + string.Join(", ", args.Select(a => a == null ? "null" : a.ToString())) + ")"));
 			object v;
 			if (!Settings.TryGetValue(className + "." + member, out v)) return null;
 			Func<object[], object> f = v as Func<object[], object>;

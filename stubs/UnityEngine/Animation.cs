@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's legacy animation (Unity 4 API): Animation, AnimationState, AnimationClip,
-// AnimationEvent, PlayMode, QueueMode, AnimationBlendMode. State only, nothing moves: a state's time
+// AnimationEvent, PlayMode and QueueMode. State only, nothing moves: a state's time
 // runs with Time.time times its speed; a state that does not loop stops at its clip's end.
 using System;
 using System.Collections;
@@ -10,12 +10,10 @@ namespace UnityEngine
 {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	public sealed class AnimationClip : Object
 	{
 		float m_length;
-		public float frameRate = 60f;
 		public WrapMode wrapMode = WrapMode.Default;
 
 		public float length { get { return m_length; } }
@@ -24,18 +22,15 @@ namespace UnityEngine
 		{
 			if (curve != null && curve.length > 0) m_length = Mathf.Max(m_length, curve[curve.length - 1].time);
 		}
-		public void ClearCurves() { m_length = 0f; }
 	}
 
 	public sealed class AnimationEvent
 	{
 		public string stringParameter = string.Empty;
 		public float floatParameter;
-		public int intParameter;
 		public Object objectReferenceParameter;
 		public string functionName = string.Empty;
 		public float time;
-		public SendMessageOptions messageOptions;
 	}
 
 	public sealed class AnimationState
@@ -48,7 +43,6 @@ namespace UnityEngine
 		WrapMode m_wrapMode = WrapMode.Default;
 		public float weight;
 		public int layer;
-		public AnimationBlendMode blendMode;
 
 		internal AnimationState(Animation animation, AnimationClip clip, string name) { m_animation = animation; m_clip = clip; m_name = name; }
 
@@ -92,7 +86,6 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool animatePhysics;
 		AnimationClip[] m_clips = new AnimationClip[0];
 		string[] m_names = new string[0];
 		[NonSerialized] List<AnimationState> m_states;

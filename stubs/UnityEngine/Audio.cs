@@ -55,15 +55,9 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public float pan;
-		public float panLevel = 1f;
-		public float minDistance = 1f;
-		public float maxDistance = 500f;
-		public float dopplerLevel = 1f;
-		public int priority = 128;
 		public bool loop;
 		public bool mute;
 		public bool playOnAwake = true;
-		public bool ignoreListenerVolume;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 
 		[NonSerialized] bool m_playing, m_paused;

@@ -26,12 +26,8 @@ namespace UnityEngine
 		/// <summary>Only set while a camera renders, which never happens in the stand-in.</summary>
 		public static Camera current { get { return null; } }
 		public static Camera[] allCameras { get { return ((Camera[])FindObjectsOfType(typeof(Camera))).Where(c => c.enabled).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
-		public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
-		public float far { get { return farClipPlane; } set { farClipPlane = value; } }
-		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		/// <summary>Width over height of the pixel rectangle unless set.</summary>
 		public float aspect
 		{

@@ -52,10 +52,8 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
 
-		public static bool anyKey { get { return s_keys.Keys.Any(GetKey); } }
 		public static bool anyKeyDown { get { return s_keys.Keys.Any(GetKeyDown); } }
 		/// <summary>No virtual buttons or axes are set up in the stand-in.</summary>
 		public static bool GetButtonDown(string buttonName) { return false; }
@@ -64,7 +62,6 @@ namespace UnityEngine
 		public static Touch[] touches { get { return s_touchFrame == Time.frameCount ? (Touch[])s_touches.Clone() : new Touch[0]; } }
 		public static int touchCount { get { return s_touchFrame == Time.frameCount ? s_touches.Length : 0; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
 	}
 }

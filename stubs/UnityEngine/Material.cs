@@ -43,7 +43,6 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public int renderQueue { get { return m_renderQueue >= 0 ? m_renderQueue : 2000; } set { m_renderQueue = value; } }
-		public int passCount { get { return 1; } }
 
 		/// <summary>Stand-in: the properties set on the material, _MainTex, and the tint colour of the
 		/// shader (_TintColor for the "Particles/" shaders, _Color for the others).</summary>
@@ -62,8 +61,6 @@ namespace UnityEngine
 			return Color.clear;
 		}
 		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
-		public Vector4 GetVector(string propertyName) { return GetColor(propertyName); }
-		public void SetVector(string propertyName, Vector4 vector) { SetColor(propertyName, vector); }
 		public float GetFloat(string propertyName) { float f; return m_floats.TryGetValue(propertyName, out f) ? f : 0f; }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
@@ -73,11 +70,6 @@ namespace UnityEngine
 		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scales.TryGetValue(propertyName, out v) ? v : Vector2.one; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
 		public bool SetPass(int pass) { return true; }
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			Material c = new Material(mat);
-			m_colors = c.m_colors; m_floats = c.m_floats; m_textures = c.m_textures; m_offsets = c.m_offsets; m_scales = c.m_scales;
-		}
 	}
 
 	public sealed class Shader : Object
@@ -87,8 +79,6 @@ namespace UnityEngine
 
 		static Shader() { Engine.OnReset += () => s_globals.Clear(); }
 		Shader() { }
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get { return 2000; } }
 
 		/// <summary>Stand-in: every shader the game names is in the build; one object per name.</summary>
 		public static Shader Find(string name)
@@ -98,7 +88,6 @@ namespace UnityEngine
 			return s;
 		}
 		public static void SetGlobalColor(string propertyName, Color color) { s_globals[propertyName] = color; }
-		public static void SetGlobalVector(string propertyName, Vector4 vec) { s_globals[propertyName] = (Color)vec; }
 		public static void SetGlobalFloat(string propertyName, float value) { s_globals[propertyName] = value; }
 		public static void SetGlobalTexture(string propertyName, Texture tex) { s_globals[propertyName] = tex; }
 		/// <summary>Stand-in only: a value given to one of the SetGlobal calls, or null.</summary>

@@ -30,9 +30,6 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float startDelay;
 		public float startLifetime = 5f;
-		public float startSpeed = 5f;
-		public float startSize = 1f;
-		public Color startColor = Color.white;
 		public float emissionRate = 10f;
 		public int maxParticles = 1000;
 		public bool enableEmission = true;
@@ -46,7 +43,8 @@ namespace UnityEngine
 		float Now { get { return m_paused ? m_pausedAt : Time.time; } }
 		float EmitEnd { get { return Mathf.Min(m_stopped, loop ? float.MaxValue : m_start + startDelay + duration); } }
 
-		public bool isPlaying { get { return m_playing && !m_paused && (Now < EmitEnd || particleCount > 0); } }
+		/// <summary>From Play until Stop, or until a system that does not loop has no particles left.</summary>
+		public bool isPlaying { get { return m_playing && !m_paused && m_stopped == float.MaxValue && (Now < EmitEnd || particleCount > 0); } }
 		public bool isPaused { get { return m_paused; } }
 		public bool isStopped { get { return !isPlaying && !m_paused; } }
 
@@ -55,7 +53,7 @@ namespace UnityEngine
 			get
 			{
 				m_count.from = m_start + startDelay;
-				m_count.until = enableEmission ? EmitEnd : m_count.from;
+				m_count.until = enableEmission && m_playing ? EmitEnd : m_count.from;
 				return Mathf.Min(maxParticles, m_count.Alive(emissionRate, startLifetime, m_cleared));
 			}
 		}
@@ -110,20 +108,13 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		bool m_emit = true;
-		public float minSize = 0.1f, maxSize = 0.1f;
 		public float minEnergy = 3f, maxEnergy = 3f;
 		public float minEmission = 50f, maxEmission = 50f;
-		public float emitterVelocityScale = 0.05f;
-		public Vector3 worldVelocity, localVelocity, rndVelocity;
-		public bool useWorldSpace = true;
-		bool m_enabled = true;
 
-		[NonSerialized] float m_cleared = float.MinValue;
 		[NonSerialized] ParticleCount m_count;
 
 		internal override void EngineAwake() { if (m_emit) { m_count.from = Time.time; m_count.until = float.MaxValue; } }
 
-		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		/// <summary>Emission on or off; the particles already out live for maxEnergy seconds.</summary>
 		public bool emit
 		{
@@ -136,31 +127,14 @@ namespace UnityEngine
 				else m_count.until = Time.time;
 			}
 		}
-		public int particleCount { get { return m_count.Alive((minEmission + maxEmission) * 0.5f, maxEnergy, m_cleared); } }
-
-		public void Emit() { Emit(Mathf.RoundToInt((minEmission + maxEmission) * 0.5f)); }
-		public void Emit(int count)
-		{
-			if (m_count.bursts == null) m_count.bursts = new List<KeyValuePair<float, int>>();
-			m_count.bursts.Add(new KeyValuePair<float, int>(Time.time, count));
-		}
-		public void ClearParticles() { m_cleared = Time.time; }
+		public int particleCount { get { return m_count.Alive((minEmission + maxEmission) * 0.5f, maxEnergy, float.MinValue); } }
 	}
 
 	public sealed class ParticleAnimator : Component
 	{
-		public bool doesAnimateColor = true;
-		public Vector3 worldRotationAxis, localRotationAxis, rndForce, force;
-		public float sizeGrow;
-		public float damping = 1f;
+		/// <summary>Kept only: the stand-in has no per-frame hook to destroy the object.</summary>
 		public bool autodestruct;
-		public Color[] colorAnimation = new Color[5];
 	}
 
-	public sealed class ParticleRenderer : Renderer
-	{
-		public float lengthScale = 2f;
-		public float velocityScale;
-		public float maxParticleSize = 0.25f;
-	}
+	public sealed class ParticleRenderer : Renderer { }
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 	{
 		Material[] m_materials = new Material[0];
 		bool m_enabled = true;
-		public bool castShadows = true;
-		public bool receiveShadows = true;
-		public int lightmapIndex = -1;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		/// <summary>Stand-in: visible while enabled on an active object (no culling is done).</summary>
@@ -88,45 +85,31 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
-		public bool updateWhenOffscreen;
 		internal override Mesh LocalMesh() { return sharedMesh; }
 	}
 
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_positions = new Vector3[2];
-		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
-		public Color startColor = Color.white, endColor = Color.white;
 
 		public void SetVertexCount(int count) { Array.Resize(ref m_positions, Mathf.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		/// <summary>Stand-in only: the points set so far.</summary>
 		public Vector3 GetPosition(int index) { return m_positions[index]; }
-		public int vertexCount { get { return m_positions.Length; } }
 	}
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f;
-		public float startWidth = 1f, endWidth = 1f;
+		/// <summary>Kept only: the stand-in has no per-frame hook to destroy the object.</summary>
 		public bool autodestruct;
 	}
 
 	public class Projector : Behaviour
 	{
-		public float nearClipPlane = 0.1f;
-		public float farClipPlane = 100f;
-		public float fieldOfView = 60f;
-		public float aspectRatio = 1f;
 		public bool isOrthoGraphic;
 		public float orthoGraphicSize = 10f;
-		public int ignoreLayers;
 		public Material material;
-		public bool orthographic { get { return isOrthoGraphic; } set { isOrthoGraphic = value; } }
-		public float orthographicSize { get { return orthoGraphicSize; } set { orthoGraphicSize = value; } }
 	}
 }

@@ -22,13 +22,11 @@ namespace UnityEngine
 			s_width = 800; s_height = 480; s_orientation = ScreenOrientation.LandscapeLeft;
 			sleepTimeout = SleepTimeout.SystemSetting;
 			autorotateToPortrait = autorotateToPortraitUpsideDown = autorotateToLandscapeLeft = autorotateToLandscapeRight = true;
-			fullScreen = true;
 		}
 
 		public static int width { get { return s_width; } }
 		public static int height { get { return s_height; } }
 		public static float dpi { get { return 240f; } }
-		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; }
 		public static bool autorotateToPortrait { get; set; }
 		public static bool autorotateToPortraitUpsideDown { get; set; }
@@ -47,7 +45,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SetResolution(int width, int height, bool fullscreen) { s_width = width; s_height = height; fullScreen = fullscreen; }
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
+		public static void SetResolution(int width, int height, bool fullscreen) { s_width = width; s_height = height; }
 	}
 }

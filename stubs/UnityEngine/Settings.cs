@@ -11,7 +11,7 @@ namespace UnityEngine
 		static void Restore()
 		{
 			fog = false; fogMode = FogMode.ExponentialSquared; fogColor = Color.gray; fogDensity = 0.01f;
-			fogStartDistance = 0f; fogEndDistance = 300f; ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
+			fogStartDistance = 0f; fogEndDistance = 300f;
 		}
 		public static bool fog { get; set; }
 		public static FogMode fogMode { get; set; }
@@ -19,8 +19,6 @@ namespace UnityEngine
 		public static float fogDensity { get; set; }
 		public static float fogStartDistance { get; set; }
 		public static float fogEndDistance { get; set; }
-		public static Color ambientLight { get; set; }
-		public static Material skybox { get; set; }
 	}
 
 	/// <summary>Six levels named as QualityLevel; the stand-in starts at "Good".</summary>

@@ -1,9 +1,7 @@
-// Stand-in for UnityEngine.SystemInfo, DeviceType and SystemLanguage (Unity 4 API): the phone's
+// Stand-in for UnityEngine.SystemInfo and SystemLanguage (Unity 4 API): the phone's
 // description. The model comes from the Android device stand-in (AndroidDevice.Settings).
 namespace UnityEngine
 {
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-
 	public enum SystemLanguage
 	{
 		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
@@ -19,11 +17,7 @@ namespace UnityEngine
 		/// <summary>Stable across runs, as a phone's is: a fixed 32-digit hex id.</summary>
 		public static string deviceUniqueIdentifier { get { return "0f3a9c5e27b14d6880c1e4f2a7d93b51"; } }
 		public static string deviceModel { get { return AndroidDevice.Settings["android.os.Build.MANUFACTURER"] + " " + AndroidDevice.Settings["android.os.Build.MODEL"]; } }
-		public static string deviceName { get { return "<unknown>"; } }
-		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 		public static int systemMemorySize { get { return 1024; } }
-		public static int graphicsMemorySize { get { return 256; } }
-		public static int processorCount { get { return 4; } }
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 		public virtual int height { get { return m_height; } set { m_height = value; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 	}
 
 	public class Texture2D : Texture

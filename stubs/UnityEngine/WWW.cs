@@ -81,11 +81,9 @@ namespace UnityEngine
 		public string url { get { return m_url; } }
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 		/// <summary>Null on success; else the reason the request failed.</summary>
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
-		public int size { get { return bytes.Length; } }
 		public string text
 		{
 			get
@@ -109,7 +107,6 @@ namespace UnityEngine
 		public void Dispose() { }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
 	}
 
 	public sealed class WWWForm
@@ -133,7 +130,6 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		public Object mainAsset { get { return null; } }
-		public Object Load(string name) { return null; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }
