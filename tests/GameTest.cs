@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -41,21 +44,41 @@ public abstract class GameTest : IDisposable
 		ResetStatics();
 	}
 
+	static Dictionary<FieldInfo, object> s_initial;
+
+	/// <summary>Puts every static field of the project and its plug-ins back to the value it had
+	/// when its class was first initialised (collections as fresh copies).</summary>
 	static void ResetStatics()
 	{
-		Assembly game = typeof(Engine).Assembly;
-		var types = game.GetTypes().Where(t => t.Namespace != "UnityEngine" && !t.IsGenericTypeDefinition).ToList();
-		var closedBases = types.SelectMany(t => Bases(t)).Where(b => b.IsGenericType && b.Assembly == game).Distinct();
-		foreach (Type t in types.Concat(closedBases).Distinct())
+		if (s_initial == null)
 		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.IsLiteral && !f.IsInitOnly)
-					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			try { t.TypeInitializer?.Invoke(null, null); } catch (TargetInvocationException) { }
+			s_initial = new Dictionary<FieldInfo, object>();
+			Assembly game = typeof(Engine).Assembly;
+			var types = game.GetTypes().Where(t => t.Namespace != "UnityEngine" && !t.ContainsGenericParameters).ToList();
+			var closedBases = types.SelectMany(t => Bases(t)).Where(b => b.IsGenericType && b.Assembly == game);
+			foreach (Type t in types.Concat(closedBases).Distinct())
+			{
+				try { RuntimeHelpers.RunClassConstructor(t.TypeHandle); } catch (TypeInitializationException) { }
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral) s_initial[f] = Copy(f.GetValue(null));
+			}
+		}
+		foreach (var p in s_initial)
+		{
+			if (!p.Key.IsInitOnly) p.Key.SetValue(null, Copy(p.Value));
+			else if (p.Key.GetValue(null) is IList list && !(list is Array) && p.Value is IList first) { list.Clear(); foreach (object o in first) list.Add(o); }
+			else if (p.Key.GetValue(null) is IDictionary dict && p.Value is IDictionary d0) { dict.Clear(); foreach (DictionaryEntry e in d0) dict.Add(e.Key, e.Value); }
 		}
 	}
 
-	static System.Collections.Generic.IEnumerable<Type> Bases(Type t)
+	static object Copy(object v)
+	{
+		if (v is Array a) return a.Clone();
+		if (v == null || !(v is ICollection) || !v.GetType().IsGenericType) return v;
+		return Activator.CreateInstance(v.GetType(), v);
+	}
+
+	static IEnumerable<Type> Bases(Type t)
 	{
 		for (Type b = t.BaseType; b != null; b = b.BaseType) yield return b;
 	}
