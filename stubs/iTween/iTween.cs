@@ -19,8 +19,6 @@ public class iTween : MonoBehaviour
 
 	static readonly List<iTween> s_tweens = new List<iTween>();
 
-	static iTween() { Engine.OnReset += () => s_tweens.Clear(); }
-
 	Kind m_kind;
 	Hashtable m_args;
 	string m_name;
@@ -81,8 +79,9 @@ public class iTween : MonoBehaviour
 	/// <summary>Stops every running tween with that "name".</summary>
 	public static void StopByName(string name)
 	{
+		s_tweens.RemoveAll(t => t == null);
 		foreach (iTween t in s_tweens.ToArray())
-			if (t != null && t.m_name == name) t.Dispose();
+			if (t.m_name == name) t.Dispose();
 	}
 
 	public static void Pause(GameObject target)
@@ -248,6 +247,7 @@ public class iTween : MonoBehaviour
 	void Dispose()
 	{
 		s_tweens.Remove(this);
+		enabled = false;
 		Destroy(this);
 	}
 
