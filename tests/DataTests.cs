@@ -5,6 +5,14 @@ using Xunit;
 /// <summary>The game's data: the sheets of SpreadSheetRepository and what is built from them.</summary>
 public class DataTests : GameTest
 {
+	/// <summary>The start-up's part for the data: the currencies, the local profile, the store kit.</summary>
+	static void StartGame()
+	{
+		JALVANEXCurrency.SetupCurrencies(new string[] { "Cash", "Coins" });
+		AutoCreatedSingleton<JALVANEXPlayer>.Instance.SetLocalPlayer();
+		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.Init("public-key");
+	}
+
 	[Fact]
 	public void SheetsPassTheirHashCheckAndASheetChangedByHandFailsIt()
 	{
@@ -40,5 +48,20 @@ public class DataTests : GameTest
 			Engine.ResourcesPath = original;
 			Application.RegisterLogCallback(null);
 		}
+	}
+
+	[Fact]
+	public void AnOwnedTierItemRaisesTheCoinMultiplierAlsoAfterARestart()
+	{
+		StartGame();
+		BillingService.SimulateNextPurchasePaid();
+		Assert.True(SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("Tier_Gold").Buy());
+		Run(0.1f);
+		Assert.Equal(4f, PlayerTier.CoinsMultiplier);
+
+		Restart();
+		StartGame();
+		Assert.Equal(4f, PlayerTier.CoinsMultiplier);
+		Assert.Equal(0.2f, PlayerTier.ItemModifier);
 	}
 }
