@@ -1,0 +1,6 @@
+/// <summary>
+/// The XML reader of JALVANEXConfigXML. Its one caller builds it and reads nothing from it.
+/// </summary>
+public class XMLParser
+{
+}
