@@ -100,9 +100,9 @@ public class LANBEVO_Ads : MonoBehaviour
 							// Screens 1024 pixels wide or wider get the leaderboard banner;
 							// narrower ones get the phone banner.
 							if (Screen.width >= 1024) {
-								AmazonAds.showBanner(AmazonAds.eAdSize.AD_SIZE_728x90);
+								AmazonAds.showBanner(AmazonAds.eAdSize.Ad_728x90);
 							} else {
-								AmazonAds.showBanner(AmazonAds.eAdSize.AD_SIZE_320x50);
+								AmazonAds.showBanner(AmazonAds.eAdSize.Ad_320x50);
 							}
 						}, 
 						ad => {
@@ -123,9 +123,9 @@ public class LANBEVO_Ads : MonoBehaviour
 								return;
 							}
 							if (Screen.width >= 1024) {
-								AmazonAds.showBanner(AmazonAds.eAdSize.AD_SIZE_728x90);
+								AmazonAds.showBanner(AmazonAds.eAdSize.Ad_728x90);
 							} else {
-								AmazonAds.showBanner(AmazonAds.eAdSize.AD_SIZE_320x50);
+								AmazonAds.showBanner(AmazonAds.eAdSize.Ad_320x50);
 							}
 						}, 
 						ad => {
@@ -445,7 +445,7 @@ public class LANBEVO_Ads : MonoBehaviour
 					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					parameters["from"] = "vungle";
 					parameters["howmuch"] = m_vunghowmany.ToString();
-					JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters);
+					JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters, false);
 					
 					// Pays the whole part of m_vunghowmany, the same number shown in the prompt.
 					// Example: base 3 plus 0.5 gives 3.5, floored to 3 coins.
@@ -470,7 +470,7 @@ public class LANBEVO_Ads : MonoBehaviour
 				Dictionary<string, string> parameters = new Dictionary<string, string>();
 				parameters["from"] = "AdColony";
 				parameters["howmuch"] = amount.ToString();
-				JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters);
+				JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters, false);
 				
 				Singleton<JALVANEXCurrency>.Instance.AddCurrency((int)JALVANEXCurrency.eType.TrackBall, amount);
 			}
@@ -533,7 +533,7 @@ public class LANBEVO_Ads : MonoBehaviour
 		parameters["provider"] = provider;
 		parameters["amount"] = coins.ToString();
 		parameters["type"] = m_tapjoyCurrencyType.ToString();
-		JALVANEXAnalytics.LogEventWithParameters("Offerwall_redeem", parameters);
+		JALVANEXAnalytics.LogEventWithParameters("Offerwall_redeem", parameters, false);
 	}
 
 	static void HandleNativeXAndroidManageronRedeemEvent(List<NativeXBalance> balances)
@@ -585,7 +585,7 @@ public class LANBEVO_Ads : MonoBehaviour
 			Debug.Log("tapjoy currency: " + howmany, "IAP");
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			parameters["amount"] = howmany.ToString();
-			JALVANEXAnalytics.LogEventWithParameters("GetFreeCoins", parameters);
+			JALVANEXAnalytics.LogEventWithParameters("GetFreeCoins", parameters, false);
 
 			// Points are held until Tapjoy confirms the spend; coins are only added in
 			// TapjoySpentCurrency, so a failed spend grants nothing.
