@@ -96,6 +96,33 @@ public class FrameworkTests : GameTest
 	}
 
 	[Fact]
+	public void LeaderboardsMergeTheOnlineScoresInOrderWithThePlayersBestAndGiveTheRecordsAroundHim()
+	{
+		Engine.Online = true;
+		new GameObject("GameCircle").AddComponent<GameCircleManager>();
+		JALVANEXLeaderboards boards = Singleton<JALVANEXLeaderboards>.Instance;
+		boards.SubmitHighScore("EndlessLB", 600);
+		AGSLeaderboard online = new AGSLeaderboard { id = "EndlessLB" };
+		foreach (string player in new[] { "ann", "me", "bob", "cat" })
+		{
+			online.scores.Add(new AGSScore { playerAlias = player, scoreValue = 900 - 200 * online.scores.Count, rank = online.scores.Count + 1 });
+		}
+		AGSLeaderboardsClient.SimulatedLeaderboards = new List<AGSLeaderboard> { online };
+		AGSClient.SimulateSignIn("me");
+		Run(0.1f);
+
+		bool updated = false;
+		boards.m_UpdatesDone += () => updated = true;
+		boards.CombineLeaderboards("EndlessLB", true);
+		Run(0.1f);
+
+		Assert.True(updated);
+		Assert.Equal(700, boards.GetMyHighscore("EndlessLB"));
+		Assert.Equal(new[] { 700, 600 }, boards.GetHighScoresHistory("EndlessLB").Take(2));
+		Assert.Equal(new[] { "ann", "me", "bob" }, boards.GetNAroundMe("EndlessLB", 3).Select(r => r.displayName));
+	}
+
+	[Fact]
 	public void ASubmittedScoreEntersTheLocalTopFive()
 	{
 		JALVANEXLeaderboards boards = Singleton<JALVANEXLeaderboards>.Instance;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application (Unity 4 API) as the shipped Android player: scene loads go
-// through Engine.SceneLoader; the data folder comes from GAME_DATA_DIR; the phone is offline.
+// through Engine.SceneLoader; the data folder comes from GAME_DATA_DIR; the phone is offline unless Engine.Online.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		public static NetworkReachability internetReachability { get { return Engine.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 		public static string unityVersion { get { return "4.3.4f1"; } }

@@ -32,6 +32,9 @@ namespace UnityEngine
 		/// <summary>URLs given to Application.OpenURL, and whether Application.Quit was called.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static bool QuitRequested;
+		/// <summary>Whether Application.internetReachability reports a network (a test's switch; off
+		/// after Reset). The services still answer only through their stand-ins.</summary>
+		public static bool Online;
 
 		static Engine() { ReadDataPath(); }
 
@@ -55,7 +58,7 @@ namespace UnityEngine
 			Time.ResetClock();
 			Random.seed = 0;
 			SceneLoader = null;
-			OpenedURLs.Clear(); QuitRequested = false;
+			OpenedURLs.Clear(); QuitRequested = false; Online = false;
 			Application.s_loadedLevelName = string.Empty; Application.s_loadedLevel = 0;
 			ReadDataPath();
 			PlayerPrefs.Reload();
