@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The start: plays the engine's part. It sets the data folder (GAME_DATA_DIR, or a folder under the
+/// system temp folder, so a second start finds the profile of the first), builds the splash scene's
+/// objects, tells the engine which scenes it can build and runs the frame loop until the boot is
+/// over. The log goes to standard output as it is written.
+/// </summary>
+public static class Program
+{
+	public static int Main()
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_DIR")))
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-start"));
+		}
+		Engine.Reset();
+		Console.WriteLine("Data folder: " + Application.persistentDataPath);
+
+		// Only the empty scene the levels are switched through is known, and it holds nothing.
+		Engine.SceneLoader = scene => scene == "empty" ? () => { } : (Action)null;
+
+		// The splash scene: the splash screen with its Continue button and loading indicator.
+		Engine.BuildScene(() =>
+		{
+			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
+			splash.m_loading = new GameObject("Loading");
+		});
+
+		for (float t = 0f; t < 60f && (SplashScreen.s_isUp || t < 1f); t += 1f / 30f)
+		{
+			Engine.Step(1f / 30f);
+		}
+		Engine.Run(1f);
+		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+		return 0;
+	}
+}
