@@ -56,12 +56,14 @@ public abstract class GameTest : IDisposable
 			Assembly game = typeof(Engine).Assembly;
 			var types = game.GetTypes().Where(t => t.Namespace != "UnityEngine" && !t.ContainsGenericParameters).ToList();
 			var closedBases = types.SelectMany(t => Bases(t)).Where(b => b.IsGenericType && b.Assembly == game);
-			foreach (Type t in types.Concat(closedBases).Distinct())
-			{
+			List<Type> all = types.Concat(closedBases).Distinct().ToList();
+			// Every class constructor runs before any value is kept, as one may set another class's
+			// statics (LANBEVO_GameInfo registers the currencies).
+			foreach (Type t in all)
 				try { RuntimeHelpers.RunClassConstructor(t.TypeHandle); } catch (TypeInitializationException) { }
+			foreach (Type t in all)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsLiteral) s_initial[f] = Copy(f.GetValue(null));
-			}
 		}
 		foreach (var p in s_initial)
 		{
