@@ -169,4 +169,27 @@ public class BootTests : GameTest
 		Run(1f);
 		Assert.True(PM.CheckRespawnUpsell());
 	}
+
+	[Fact]
+	public void NextDayStartsOnlyOnceTheTransitionScreenIsGone()
+	{
+		StartServices();
+		PM.m_startingArea = 2;
+		PM.Reset();
+		Run(1f);
+		bool finished = false;
+		ProgressionManager.s_onTransitionLevelEvent += () => PM.m_waitForTransitionScreen = true;
+		ProgressionManager.s_onFinishedTransitionEvent += () => finished = true;
+
+		PM.LevelTransition();
+		PM.m_startingArea = 3;
+		Run(1f);
+		Assert.Equal(2, PM.GetCurrentLevel());
+		Assert.False(finished);
+
+		PM.m_waitForTransitionScreen = false;
+		Run(1f);
+		Assert.Equal(3, PM.GetCurrentLevel());
+		Assert.True(finished);
+	}
 }
