@@ -264,7 +264,7 @@ public class InventoryControlUI : MonoBehaviour
 		}
 		
 		// Check for a proper empty slot
-		for (int i = (int)Inventory.Slot.HEAD; i <= (int)Inventory.Slot.PET; i++)
+		for (int i = (int)Inventory.Slot.HEAD; i <= (int)Inventory.Slot.MISC3; i++)
 		{
 			var slot = (Inventory.Slot)i;
 			UIPlayerInventoryEquipSlots t = m_menuUI.PlayerInventorySlots.GetItem(i);
@@ -286,7 +286,7 @@ public class InventoryControlUI : MonoBehaviour
 		//Hmmm, No Empty Slot, better Replace an Equipped Item in an Unlocked Valid slot
 		if (hasEquipped && selectedItemData.AllowedSlots.Count == 1)
 		{
-			for (int i = (int)Inventory.Slot.HEAD; i <= (int)Inventory.Slot.PET; i++)
+			for (int i = (int)Inventory.Slot.HEAD; i <= (int)Inventory.Slot.MISC3; i++)
 			{
 				var slot = (Inventory.Slot)i;
 				UIPlayerInventoryEquipSlots t = m_menuUI.PlayerInventorySlots.GetItem(i);
@@ -1101,7 +1101,7 @@ public class InventoryControlUI : MonoBehaviour
 		m_combineButtonOverlay.SetActive(selectedItemData.Level == selectedItemData.LevelMax);
 		
 		bool canEquip = false;
-		for (int j = (int)Inventory.Slot.HEAD; j <= (int)Inventory.Slot.PET; j++)
+		for (int j = (int)Inventory.Slot.HEAD; j <= (int)Inventory.Slot.MISC3; j++)
 		{
 			var slot = (Inventory.Slot)j;
 			if (i.CanEquip(m_itemSelected, slot))
