@@ -9,8 +9,8 @@ public class PauseHandler
 
 	public static void PauseGame()
 	{
-		// Audio is paused only if time already reported paused before this call.
-		if ( JALVANEXTime.IsPaused() )
+		// Audio is paused only by the first pause; nested pauses find it paused already.
+		if ( !JALVANEXTime.IsPaused() )
 		{
 			AudioManager.Instance.PauseType( AudioSourceExtras.eType.SFX );
 			AudioManager.Instance.PauseType( AudioSourceExtras.eType.MUSIC );

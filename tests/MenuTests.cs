@@ -1,0 +1,83 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The menus' jobs: tabs and Back, play, store, inventory, options, bindings, offers, pause,
+/// the news ticker and the exit alert.</summary>
+public class MenuTests : GameTest
+{
+	/// <summary>A text asset read by Resources.Load from a file of this test's data folder.</summary>
+	TextAsset Text(string name, string text)
+	{
+		string original = Engine.ResourcesPath;
+		Engine.ResourcesPath = Path.Combine(DataDir, "Resources");
+		Directory.CreateDirectory(Engine.ResourcesPath);
+		File.WriteAllText(Path.Combine(Engine.ResourcesPath, name + ".txt"), text);
+		try { return (TextAsset)Resources.Load(name, typeof(TextAsset)); }
+		finally { Engine.ResourcesPath = original; }
+	}
+
+	[Fact]
+	public void PauseStopsTheGameClockAndTheAudio()
+	{
+		AudioSource music = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Music");
+			music = go.AddComponent<AudioSource>();
+			music.clip = AudioClip.Create("Theme", 44100 * 60, 1, 44100, false, false);
+			music.loop = true;
+			go.AddComponent<AudioSourceExtras>().m_SoundType = AudioSourceExtras.eType.MUSIC;
+		});
+		Run(0.5f);
+		Assert.True(music.isPlaying);
+
+		PauseHandler.PauseGame();
+		float paused = Time.time;
+		Run(1f);
+		Assert.Equal(paused, Time.time);
+		Assert.False(music.isPlaying);
+
+		PauseHandler.UnpauseGame();
+		Run(0.5f);
+		Assert.True(Time.time > paused);
+		Assert.True(music.isPlaying);
+	}
+
+	[Fact]
+	public void NewsTickerScrollsItsMessagesInTurn()
+	{
+		UILabel label = null;
+		TextAsset bulletins = Text("Bulletins", "First news\n\"Second news\"");
+		Engine.BuildScene(() =>
+		{
+			Transform track = new GameObject("Ticker").transform;
+			Transform left = new GameObject("Left").transform;
+			left.parent = track;
+			left.localPosition = new Vector3(-100f, 0f, 0f);
+			Transform right = new GameObject("Right").transform;
+			right.parent = track;
+			right.localPosition = new Vector3(100f, 0f, 0f);
+			GameObject news = new GameObject("News");
+			news.transform.parent = track;
+			label = news.AddComponent<UILabel>();
+			BulletinLabel ticker = news.AddComponent<BulletinLabel>();
+			ticker.m_bulletins = bulletins;
+			ticker.m_leftmost = left;
+			ticker.m_rightmost = right;
+			ticker.m_scrollRate = 420f;
+			ticker.m_xPerCharacter = 0f;
+		});
+		Run(0.1f);
+		// The ticker starts when its panel is opened.
+		label.gameObject.SetActive(false);
+		label.gameObject.SetActive(true);
+		Assert.Equal("First news", label.text);
+		Run(0.5f);
+		Assert.InRange(label.transform.localPosition.x, -10f, 10f);
+		Run(0.6f);
+		Assert.Equal("Second news", label.text);
+		Run(1f);
+		Assert.Equal("First news", label.text);
+	}
+}
