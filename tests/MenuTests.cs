@@ -17,6 +17,51 @@ public class MenuTests : GameTest
 		finally { Engine.ResourcesPath = original; }
 	}
 
+	/// <summary>A tappable button under parent that sends function to target; a toggle button
+	/// flips its checkbox first.</summary>
+	static GameObject Button(string name, GameObject parent, GameObject target, string function, bool toggle = false)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.AddComponent<BoxCollider>();
+		if (toggle) go.AddComponent<UICheckbox>();
+		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
+		return go;
+	}
+
+	[Fact]
+	public void OptionsButtonsToggleMusicAndSound()
+	{
+		GameObject music = null, sound = null;
+		Engine.BuildScene(() =>
+		{
+			OptionsControlUI options = new GameObject("Options").AddComponent<OptionsControlUI>();
+			music = Button("Music", options.gameObject, options.gameObject, "MusicButtonToggle", true);
+			sound = Button("Sound", options.gameObject, options.gameObject, "SoundButtonToggle", true);
+			options.m_musicButton = music;
+			options.m_soundButton = sound;
+		});
+		Run(0.1f);
+		Assert.True(music.GetComponent<UICheckbox>().isChecked);
+
+		UICamera.Click(music);
+		Assert.False(OptionsHandler.IsMusicOn);
+		Assert.False(music.GetComponent<UICheckbox>().isChecked);
+		Assert.True(OptionsHandler.IsSFXOn);
+
+		UICamera.Click(sound);
+		Assert.False(OptionsHandler.IsSFXOn);
+		Assert.False(sound.GetComponent<UICheckbox>().isChecked);
+
+		UICamera.Click(music);
+		Assert.True(OptionsHandler.IsMusicOn);
+		Assert.True(music.GetComponent<UICheckbox>().isChecked);
+		Assert.Equal(1, PlayerPrefs.GetInt("music", -1));
+		Assert.Equal(0, PlayerPrefs.GetInt("sfx", -1));
+	}
+
 	[Fact]
 	public void PauseStopsTheGameClockAndTheAudio()
 	{
