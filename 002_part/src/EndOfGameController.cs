@@ -583,9 +583,9 @@ public class EndOfGameController : MonoBehaviour
         bool bHasValidScoreInfo = false;
         System.Collections.Generic.List<JALVANEXLeaderboards.PlayerRec> nearbyRecords;
         if (LANBEVO_GameInfo.IsAmazon)
-            nearbyRecords = Singleton<JALVANEXLeaderboards>.Instance.GetNAroundScore("DoDEndless", totalNewScore, 3);
+            nearbyRecords = Singleton<JALVANEXLeaderboards>.Instance.GetNAroundScore("DoDEndless", 3, totalNewScore);
         else
-            nearbyRecords = Singleton<JALVANEXLeaderboards>.Instance.GetNAroundScore("EndlessLB", totalNewScore, 3);
+            nearbyRecords = Singleton<JALVANEXLeaderboards>.Instance.GetNAroundScore("EndlessLB", 3, totalNewScore);
 
         if(nearbyRecords != null && nearbyRecords.Count > 0)
         {
