@@ -481,7 +481,7 @@ public class HumanVIP : HumanBase
 
         if(m_iconSprite != null)
         {
-            ((m_iconSprite as AutoSpriteBase).PlayAnim("HumanIcons", 1));
+            (m_iconSprite as AutoSpriteBase).PlayAnim("HumanIcons", 1);
         }
     }
 

@@ -50,7 +50,7 @@ public class Shotgun : PowerupBase
     protected override void OnApply()
     {
         m_timer = 0;
-		GetComponent<RandomizeCategorySound>().Play("Shoot");
+		GetComponent<RandomizeCategorySound>().Play("Shoot", false);
         m_muzzleFlash.SetActive(true);
         Vector3 newScale = m_ogMuzzleScale;
         // Half the time x is negative, which mirrors the flash sideways.
@@ -86,7 +86,7 @@ public class Shotgun : PowerupBase
         // MaxValue sits above any shot time, so the first LateUpdate goes straight to the idle
         // branch that looks for targets.
         m_timer = float.MaxValue;
-		GetComponent<RandomizeCategorySound>().Play("Equip");
+		GetComponent<RandomizeCategorySound>().Play("Equip", false);
 
 		m_ogMuzzleScale = m_muzzleFlash.transform.localScale;
 		MonoSingleton<LevelSetup>.Instance.GetPlayer().m_overrideRun = "shotgun";
