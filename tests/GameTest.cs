@@ -51,8 +51,19 @@ public abstract class GameTest : IDisposable
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral && !f.IsInitOnly)
 					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			try { t.TypeInitializer?.Invoke(null, null); } catch (TargetInvocationException) { }
+			if (t.TypeInitializer != null)
+				try { Rerun(t.TypeInitializer); } catch (TargetInvocationException) { }
 		}
+	}
+
+	/// <summary>Runs a static constructor again (ConstructorInfo.Invoke does nothing once it has run).</summary>
+	static void Rerun(ConstructorInfo cctor)
+	{
+		var dm = new System.Reflection.Emit.DynamicMethod("rerun", null, Type.EmptyTypes, cctor.Module, true);
+		var il = dm.GetILGenerator();
+		il.Emit(System.Reflection.Emit.OpCodes.Call, cctor);
+		il.Emit(System.Reflection.Emit.OpCodes.Ret);
+		dm.Invoke(null, null);
 	}
 
 	static System.Collections.Generic.IEnumerable<Type> Bases(Type t)
