@@ -284,7 +284,7 @@ public partial class NavBlocker : MonoBehaviour
         }
         Vector2 pos2;
         pos2.x = pos.x;
-        pos2.y = pos.y;
+        pos2.y = pos.z;
         IndexedDictionary<BlockerShape, BlockerShape> overlaps = m_blockerToken.Overlaps;
         // Keeps planes the agent is behind, or those within about the move length along the
         // normal. The factor 1.1 adds 10% on the squared distance.

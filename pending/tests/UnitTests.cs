@@ -52,4 +52,73 @@ public class UnitTests : GameTest
 		Assert.True(nm.LosIntersect(new Vector3(5, 0, 8), new Vector3(15, 0, 18)));
 		Assert.False(nm.LosIntersect(new Vector3(5, 0, 2), new Vector3(15, 0, 15)));
 	}
+
+	/// <summary>A follower; with a radius it also blocks others as a circle.</summary>
+	static NavFollower MakeFollower(string name, Vector3 pos, float speed, float blockRadius = 0f)
+	{
+		NavFollower f = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject(name);
+			go.transform.position = pos;
+			f = go.AddComponent<NavFollower>();
+			f.m_speed = speed;
+			f.m_averageDirFactor = 1f;
+			f.m_completionDistance = 0.5f;
+			f.m_maxFacingDelta = 720f;
+			if (blockRadius > 0f)
+			{
+				NavBlocker b = go.AddComponent<NavBlocker>();
+				b.m_blockerType = NavBlocker.BlockerType.CIRCLE;
+				b.m_blocking = 1;
+				b.m_override = true;
+				b.m_overrideMin = new Vector3(-blockRadius, 0, -blockRadius);
+				b.m_overrideMax = new Vector3(blockRadius, 0, blockRadius);
+			}
+		});
+		return f;
+	}
+
+	static GameObject MakeMarker(Vector3 pos)
+	{
+		GameObject go = new GameObject("Marker");
+		go.transform.position = pos;
+		return go;
+	}
+
+	[Fact]
+	public void FollowerWalksRoundTheCornerToItsDestination()
+	{
+		NavMesh nm = MakeNavMesh();
+		NavFollower f = MakeFollower("Follower", new Vector3(5, 0, 5), 4f);
+		f.PrepNav(nm);
+		f.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 18)) });
+
+		bool crossedSquare1 = false;
+		for (int i = 0; i < 30 * 8; i++)
+		{
+			Engine.Step(1f / 30f);
+			Vector3 p = f.transform.position;
+			crossedSquare1 |= p.x > 10f && p.z < 10f;
+			Assert.False(p.x < 10f && p.z > 10f, "through the wall at " + p);
+		}
+		Assert.True(crossedSquare1);
+		Assert.True((f.transform.position - new Vector3(15, 0, 18)).magnitude < 0.6f, "at " + f.transform.position);
+	}
+
+	[Fact]
+	public void TwoBlockersKeepApart()
+	{
+		NavMesh nm = MakeNavMesh();
+		NavFollower walker = MakeFollower("Walker", new Vector3(2, 0, 5), 4f, 0.5f);
+		NavFollower standing = MakeFollower("Standing", new Vector3(8, 0, 5), 4f, 0.5f);
+		standing.m_bPause = true;
+		walker.PrepNav(nm);
+		walker.Seek(new NavTargetQuery { Target = MakeMarker(standing.transform.position) });
+		Run(3f);
+
+		// The two circles of radius 0.5 touch and stop there.
+		float gap = (walker.transform.position - standing.transform.position).magnitude;
+		Assert.True(gap > 0.9f && gap < 1.3f, "gap " + gap);
+	}
 }
