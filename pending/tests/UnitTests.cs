@@ -121,4 +121,138 @@ public class UnitTests : GameTest
 		float gap = (walker.transform.position - standing.transform.position).magnitude;
 		Assert.True(gap > 0.9f && gap < 1.3f, "gap " + gap);
 	}
+
+	GameObject m_prefabs;
+
+	/// <summary>A prefab: a template kept under an inactive holder, so it never wakes but its copies do.</summary>
+	GameObject Prefab(string name)
+	{
+		if (m_prefabs == null)
+		{
+			m_prefabs = new GameObject("Prefabs");
+			m_prefabs.SetActive(false);
+		}
+		GameObject go = new GameObject(name);
+		go.transform.parent = m_prefabs.transform;
+		return go;
+	}
+
+	/// <summary>The level as a scene holds it: its controller (no player system), the unit mesh
+	/// registry with one sprite for every unit, the zombie manager with its emitter, and the navmesh.
+	/// In the layer matrix, as in the project's settings, attack spots meet only the level's walls:
+	/// not the infected, the units' areas (default layer) or each other.</summary>
+	NavMesh MakeLevel()
+	{
+		foreach (int layer in new[] { 0, 10, NavTargetAttackSpot.LAYER_IDX })
+			Physics.IgnoreLayerCollision(layer, NavTargetAttackSpot.LAYER_IDX);
+		PackedSprite sprite = Prefab("UnitSprite").AddComponent<PackedSprite>();
+		sprite.animations = System.Array.ConvertAll(new[] { "idle", "walk", "run", "rise", "explode", "die", "fire_i", "melee", "flip" },
+			a => new UVAnimation { name = a, frameCount = 4, framerate = 8f });
+		Engine.BuildScene(() =>
+		{
+			new GameObject("LevelSetup").AddComponent<LevelSetup>().m_bDoNotLoadPlayerSystem = true;
+			new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = sprite.gameObject;
+			LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();
+			zm.m_emitter = new GameObject("Emitter").AddComponent<EmitCreeps>();
+			zm.m_creepPrefabs = new LANBEVOZombieManager.CreepRec[0];
+		});
+		// As LevelSetup does on a level's load.
+		UnitAssetRegistry.Instance.SetupExisting();
+		return MakeNavMesh();
+	}
+
+	/// <summary>A unit's common parts: its mesh from the registry, a trigger body and a follower.</summary>
+	static T AddUnit<T>(GameObject go, Vector3 pos, float speed) where T : UnitBase
+	{
+		go.transform.position = pos;
+		go.AddComponent<SphereCollider>().isTrigger = true;
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		NavFollower f = go.AddComponent<NavFollower>();
+		f.m_speed = speed;
+		f.m_averageDirFactor = 1f;
+		f.m_maxFacingDelta = 720f;
+		T unit = go.AddComponent<T>();
+		unit.m_assetRegistryID = "UnitSprite";
+		return unit;
+	}
+
+	/// <summary>A zombie as its prefab has it: on the infected layer, with a detector.</summary>
+	GameObject ZombiePrefab()
+	{
+		GameObject go = Prefab("Zombie");
+		go.layer = 10;
+		go.AddComponent<NavTargetDetector>();
+		InfectedZombie z = AddUnit<InfectedZombie>(go, Vector3.zero, 3f);
+		z.m_noticeFXPrefab = Prefab("NoticeFX");
+		z.m_DamagePerSecond = 5f;
+		return go;
+	}
+
+	/// <summary>A civilian waiting to be picked up: standing, a target with attack spots, offering
+	/// itself to the zombies around it.</summary>
+	static HumanVIP MakeCivilian(Vector3 pos, float health)
+	{
+		HumanVIP civ = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Civilian");
+			go.tag = "Human";
+			go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
+			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 6f;
+			civ = AddUnit<HumanVIP>(go, pos, 4f);
+			civ.m_Health = health;
+		});
+		civ.MyFollower.enabled = false;
+		return civ;
+	}
+
+	/// <summary>A zombie sent out by the zombie manager's emitter as a wanderer (the level has not
+	/// started spawning, so every new zombie wanders).</summary>
+	InfectedZombie EmitZombie(GameObject prefab, Vector3 pos)
+	{
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		emitter.transform.position = pos;
+		return emitter.EmitCreep(prefab).GetComponent<InfectedZombie>();
+	}
+
+	[Fact]
+	public void ZombieWandersNoticesACivilianAndDrainsItAtAnAttackSpot()
+	{
+		MakeLevel();
+		HumanVIP civ = MakeCivilian(new Vector3(15, 0, 15), 20f);
+		InfectedZombie z = EmitZombie(ZombiePrefab(), new Vector3(3, 0, 3));
+		EmitCreeps.TargetListQuery query = (EmitCreeps.TargetListQuery)z.GetComponent<NavTargetDetector>().Query;
+
+		Run(1f);
+		Assert.False(query.HasDest);
+		Assert.Equal(20f, civ.m_currHealth);
+
+		// Brought within the civilian's notice radius (6), it runs to a free spot beside it, claims
+		// it and bites at 5 a second.
+		z.transform.position = new Vector3(15, 0, 10.5f);
+		Run(3f);
+		Assert.Same(civ.gameObject, query.Target);
+		Assert.Same(civ, z.m_attackingHuman);
+		NavTargetAttackSpot spot = z.GetComponent<NavFollower>().m_destAttackSpot;
+		Assert.Same(z.gameObject, spot.m_claimer);
+		Assert.True((z.transform.position - spot.transform.position).magnitude < 0.35f);
+		Assert.InRange(civ.m_currHealth, 8f, 14f);
+	}
+
+	[Fact]
+	public void CivilianKilledByAZombieRisesAsAZombie()
+	{
+		MakeLevel();
+		HumanVIP civ = MakeCivilian(new Vector3(15, 0, 15), 2f);
+		EmitZombie(ZombiePrefab(), new Vector3(15, 0, 11));
+		for (int i = 0; i < 90 && civ != null; i++)
+			Engine.Step(1f / 30f);
+
+		// A second after its death the civilian is gone and a zombie of its killer's kind stands there.
+		Assert.True(civ == null);
+		InfectedZombie[] zombies = Object.FindObjectsOfType(typeof(InfectedZombie)) as InfectedZombie[];
+		Assert.Equal(2, zombies.Length);
+		Assert.Contains(zombies, z => (z.transform.position - new Vector3(15, 0, 15)).magnitude < 1f);
+		Assert.Equal(2, LANBEVOZombieManager.Instance.m_emitter.NumEmitted);
+	}
 }

@@ -143,7 +143,19 @@ namespace UnityEngine
 		static readonly HashSet<long> s_touching = new HashSet<long>();
 		static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
-		internal static void ResetState() { s_touching.Clear(); s_pairs.Clear(); }
+		static readonly HashSet<int> s_ignoredLayerPairs = new HashSet<int>();
+
+		internal static void ResetState() { s_touching.Clear(); s_pairs.Clear(); s_ignoredLayerPairs.Clear(); }
+
+		/// <summary>The layer collision matrix of the project's settings: colliders of the two layers
+		/// send each other no trigger messages.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
+			if (ignore) s_ignoredLayerPairs.Add(LayerPair(layer1, layer2)); else s_ignoredLayerPairs.Remove(LayerPair(layer1, layer2));
+		}
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_ignoredLayerPairs.Contains(LayerPair(layer1, layer2)); }
+		static int LayerPair(int a, int b) { return Mathf.Min(a, b) * 32 + Mathf.Max(a, b); }
 		internal static void Forget(GameObject go)
 		{
 			foreach (long k in s_pairs.Where(p => p.Value.Key.gameObject == (object)go || p.Value.Value.gameObject == (object)go).Select(p => p.Key).ToList())
@@ -173,6 +185,7 @@ namespace UnityEngine
 					Collider a = live[i], b = live[j];
 					if (!a.isTrigger && !b.isTrigger) continue;
 					if (a.gameObject == b.gameObject) continue;
+					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
 					if (ra == null && rb == null) continue;
 					if (ra != null && ra == rb) continue;
