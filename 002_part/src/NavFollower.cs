@@ -505,6 +505,9 @@ public class NavFollower : NavDeflector, JALVANEXNotifyReset {
             }
 
         }
+        // Stuck once something has obstructed the move for longer than s_maxStuckTime.
+        m_stuckValue = (m_obstruct != null) ? m_stuckValue + Time.deltaTime : 0f;
+        m_stuck = m_stuckValue > s_maxStuckTime;
 
         // Keeps the previous facing while there is no direction or no movement, because
         // LookRotation of a zero vector has no valid rotation.

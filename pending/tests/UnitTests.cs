@@ -176,16 +176,29 @@ public class UnitTests : GameTest
 		return unit;
 	}
 
-	/// <summary>A zombie as its prefab has it: on the infected layer, with a detector.</summary>
-	GameObject ZombiePrefab()
+	/// <summary>An infected as its prefab has it: on the infected layer, with a detector, and a
+	/// blocker (a circle of radius 0.5) whose count the first walk takes down, so that it blocks
+	/// others while it stands still.</summary>
+	T InfectedPrefab<T>(string name) where T : InfectedZombie
 	{
-		GameObject go = Prefab("Zombie");
+		GameObject go = Prefab(name);
 		go.layer = 10;
 		go.AddComponent<NavTargetDetector>();
-		InfectedZombie z = AddUnit<InfectedZombie>(go, Vector3.zero, 3f);
+		NavBlocker b = go.AddComponent<NavBlocker>();
+		b.m_blockerType = NavBlocker.BlockerType.CIRCLE;
+		b.m_blocking = 1;
+		b.m_override = true;
+		b.m_overrideMin = new Vector3(-0.5f, 0, -0.5f);
+		b.m_overrideMax = new Vector3(0.5f, 0, 0.5f);
+		T z = AddUnit<T>(go, Vector3.zero, 3f);
 		z.m_noticeFXPrefab = Prefab("NoticeFX");
 		z.m_DamagePerSecond = 5f;
-		return go;
+		return z;
+	}
+
+	GameObject ZombiePrefab()
+	{
+		return InfectedPrefab<InfectedZombie>("Zombie").gameObject;
 	}
 
 	/// <summary>A civilian waiting to be picked up: standing, a target with attack spots, offering
@@ -254,5 +267,110 @@ public class UnitTests : GameTest
 		Assert.Equal(2, zombies.Length);
 		Assert.Contains(zombies, z => (z.transform.position - new Vector3(15, 0, 15)).magnitude < 1f);
 		Assert.Equal(2, LANBEVOZombieManager.Instance.m_emitter.NumEmitted);
+	}
+
+	[Fact]
+	public void GeneralRecruitsFollowersUpToItsCap()
+	{
+		MakeLevel();
+		InfectedGeneral generalPrefab = InfectedPrefab<InfectedGeneral>("General");
+		generalPrefab.m_recruitRange = 6f;
+		generalPrefab.m_maxRecruits = 2;
+		generalPrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+		GameObject zombiePrefab = ZombiePrefab();
+		zombiePrefab.GetComponent<NavFollower>().m_bGeneralRecruitable = true;
+
+		InfectedGeneral general = (InfectedGeneral)EmitZombie(generalPrefab.gameObject, new Vector3(5, 0, 5));
+		NavFollower[] zombies = new NavFollower[4];
+		for (int i = 0; i < 3; i++)
+			zombies[i] = EmitZombie(zombiePrefab, new Vector3(3 + 2 * i, 0, 3)).GetComponent<NavFollower>();
+		zombies[3] = EmitZombie(zombiePrefab, new Vector3(18, 0, 18)).GetComponent<NavFollower>();
+		Run(0.5f);
+
+		// Two of the three in range march in a chain behind the general; the far one stays free.
+		Assert.Equal(2, general.m_recruits.Count);
+		Assert.Same(general.GetComponent<NavFollower>(), general.m_recruits[0].m_marchTarget);
+		Assert.Same(general.m_recruits[0], general.m_recruits[1].m_marchTarget);
+		Assert.Null(zombies[3].m_recruiter);
+		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
+	}
+
+	/// <summary>A placed defender: committed, a target with no attack spots that zombies notice
+	/// within 8.</summary>
+	static HumanBase MakeDefender(Vector3 pos, float health)
+	{
+		HumanBase human = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Defender");
+			go.tag = "Human";
+			NavTarget target = go.AddComponent<NavTarget>();
+			target.m_hasAttackSpots = false;
+			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 8f;
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			human = go.AddComponent<HumanBase>();
+			human.transform.position = pos;
+			human.m_assetRegistryID = "UnitSprite";
+			human.m_Health = health;
+		});
+		human.CommitPlacement(true);
+		return human;
+	}
+
+	[Fact]
+	public void GiantSmashesTheZombieThatBlocksIt()
+	{
+		MakeLevel();
+		MakeDefender(new Vector3(5, 0, 8), 1000f);
+		// A zombie biting the defender stands still on the giant's way to it.
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.GetComponent<NavFollower>().m_bUseAttackSpots = false;
+		InfectedZombie blocker = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 7));
+		Run(1f);
+		Assert.NotNull(blocker.m_attackingHuman);
+
+		InfectedGiant giantPrefab = InfectedPrefab<InfectedGiant>("Giant");
+		// A giant blocks, and is blocked, while it walks too.
+		giantPrefab.GetComponent<NavBlocker>().m_blocking = 2;
+		InfectedGiant giant = (InfectedGiant)EmitZombie(giantPrefab.gameObject, new Vector3(5, 0, 3));
+		float health = blocker.m_currHealth;
+		Run(3f);
+
+		Assert.True(blocker.m_currHealth < health, "blocker health " + blocker.m_currHealth);
+		Assert.True(giant.transform.position.z < 6.2f, "giant at " + giant.transform.position);
+	}
+
+	[Fact]
+	public void SpewerLobsItsShotAtAPlacedHuman()
+	{
+		MakeLevel();
+		InfectedSpewer spewerPrefab = InfectedPrefab<InfectedSpewer>("Spewer");
+		GameObject shot = Prefab("Spew");
+		WeaponSpew spew = shot.AddComponent<WeaponSpew>();
+		MoveArcToTarget arc = shot.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = spew;
+		spewerPrefab.m_weapon = shot;
+		HumanBase human = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Defender");
+			go.AddComponent<BoxCollider>();
+			human = go.AddComponent<HumanBase>();
+			human.transform.position = new Vector3(5, 0, 9);
+			human.m_assetRegistryID = "UnitSprite";
+			human.m_Health = 100f;
+		});
+		EmitZombie(spewerPrefab.gameObject, new Vector3(5, 0, 3)).GetComponent<NavFollower>().m_wanderSpeed = 0f;
+
+		// Still being placed: not a target.
+		Run(2f);
+		Assert.Equal(100f, human.m_currHealth);
+
+		human.CommitPlacement(true);
+		float shotDamage = LANBEVOZombieManager.Instance.m_zombieDamagePerSecond * spewerPrefab.m_shotCooldown;
+		Run(1.5f);
+		Assert.Equal(100f - shotDamage, human.m_currHealth, 3);
 	}
 }
