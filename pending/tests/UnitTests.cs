@@ -295,19 +295,23 @@ public class UnitTests : GameTest
 		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
 	}
 
-	/// <summary>A placed defender: committed, a target with no attack spots that zombies notice
-	/// within 8.</summary>
-	static HumanBase MakeDefender(Vector3 pos, float health)
+	/// <summary>A placed defender, committed; with a target, zombies notice it within 8 and attack
+	/// it where they touch it (it has no attack spots).</summary>
+	static HumanBase MakeDefender(Vector3 pos, float health, bool asTarget, System.Action<GameObject> equip = null)
 	{
 		HumanBase human = null;
 		Engine.BuildScene(() =>
 		{
 			GameObject go = new GameObject("Defender");
 			go.tag = "Human";
-			NavTarget target = go.AddComponent<NavTarget>();
-			target.m_hasAttackSpots = false;
-			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 8f;
+			if (asTarget)
+			{
+				go.AddComponent<NavTarget>().m_hasAttackSpots = false;
+				go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 8f;
+			}
 			go.AddComponent<SphereCollider>().isTrigger = true;
+			if (equip != null)
+				equip(go);
 			human = go.AddComponent<HumanBase>();
 			human.transform.position = pos;
 			human.m_assetRegistryID = "UnitSprite";
@@ -321,7 +325,7 @@ public class UnitTests : GameTest
 	public void GiantSmashesTheZombieThatBlocksIt()
 	{
 		MakeLevel();
-		MakeDefender(new Vector3(5, 0, 8), 1000f);
+		MakeDefender(new Vector3(5, 0, 8), 1000f, true);
 		// A zombie biting the defender stands still on the giant's way to it.
 		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
 		zombiePrefab.GetComponent<NavFollower>().m_bUseAttackSpots = false;
@@ -372,5 +376,114 @@ public class UnitTests : GameTest
 		float shotDamage = LANBEVOZombieManager.Instance.m_zombieDamagePerSecond * spewerPrefab.m_shotCooldown;
 		Run(1.5f);
 		Assert.Equal(100f - shotDamage, human.m_currHealth, 3);
+	}
+
+	/// <summary>The player runner, VIP 0: a target with attack spots that zombies notice within 6.
+	/// With nobody steering it, it stands.</summary>
+	static HumanVIPPlayer MakePlayer(Vector3 pos)
+	{
+		HumanVIPPlayer player = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Player");
+			go.tag = "Human";
+			go.AddComponent<AudioSource>();
+			go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.VIP;
+			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 6f;
+			player = AddUnit<HumanVIPPlayer>(go, pos, 4f);
+			player.m_knockBackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			player.m_knockBackSpeed = 1f;
+		});
+		player.MyFollower.WanderFunc = () => Vector3.zero;
+		return player;
+	}
+
+	[Fact]
+	public void PlayerRunnerTakesDamageRegeneratesAndDies()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(5, 0, 5));
+		bool deathDone = false;
+		LevelSetup.s_onPlayerDeath = () => deathDone = true;
+		Run(0.1f);
+		float full = player.Health;
+		Assert.Equal(full, player.m_currHealth);
+		// Its gear gives it 2 health a second back beyond the base regeneration.
+		PlayerStats.Instance.SetBaseStat(AffectedStat.Stat.HEALTH_REGEN, player.m_defaultRegenPerSecond + 2f);
+
+		// Bitten for a while: hurt and knocked back.
+		InfectedZombie z = EmitZombie(ZombiePrefab(), new Vector3(5, 0, 8));
+		bool knockedBack = false;
+		for (int i = 0; i < 60 && player.m_currHealth > full - 2f; i++)
+		{
+			Engine.Step(1f / 30f);
+			knockedBack |= player.IsKnockedBack;
+		}
+		Assert.True(knockedBack);
+		z.TakeDamage(1000f, null);
+		float hurt = player.m_currHealth;
+		Assert.True(hurt <= full - 2f && hurt > 0f, "health " + hurt);
+
+		// No regeneration for 5 seconds after the last hit, then 2 a second up to full.
+		Run(4.5f);
+		Assert.Equal(hurt, player.m_currHealth);
+		Run(0.5f + 0.5f);
+		Assert.True(player.m_currHealth > hurt && player.m_currHealth < hurt + 1.5f, "health " + player.m_currHealth);
+		Run(3f);
+		Assert.Equal(full, player.m_currHealth);
+
+		// Bitten to death: the area ends and the death is told once the die animation is over.
+		LANBEVOZombieManager.Instance.m_zombieDamagePerSecond = 1000f;
+		EmitZombie(ZombiePrefab(), new Vector3(5, 0, 8));
+		for (int i = 0; i < 90 && player.m_currHealth > 0f; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(player.enabled);
+		Assert.True(LevelSetup.Instance.AreaEnded);
+		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.DEATHS));
+		Assert.False(deathDone);
+		Run(player.GetAnimLength("die") + 0.1f);
+		Assert.True(deathDone);
+	}
+
+	[Fact]
+	public void DefenderWithAFirearmShootsAnInfectedInRangeAndReloadsAfterItsClip()
+	{
+		MakeLevel();
+		// As the level does when it starts: three humans a frame may look for a target.
+		HumanBase.InitHumanScheduler(3);
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_Health = 100f;
+		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 9));
+		InfectedZombie far = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 19));
+		HumanFirearm gun = null;
+		MakeDefender(new Vector3(5, 0, 4), 100f, false, go =>
+		{
+			gun = go.AddComponent<HumanFirearm>();
+			gun.m_attackRadius = 8f;
+			gun.m_damageDealt = 2f;
+			gun.m_shotCooldown = 0.5f;
+			gun.m_clipSize = 3;
+			gun.m_clipReloadTime = 2f;
+		});
+
+		// A clip of three shots half a second apart, a two-second reload, then the next shot.
+		Play(1.2f);
+		Assert.Equal(94f, near.m_currHealth);
+		Play(1.6f);
+		Assert.Equal(94f, near.m_currHealth);
+		Play(0.4f);
+		Assert.Equal(92f, near.m_currHealth);
+		Assert.Equal(100f, far.m_currHealth);
+	}
+
+	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
+	static void Play(float seconds)
+	{
+		for (float t = 0f; t < seconds - 0.001f; t += 1f / 30f)
+		{
+			HumanBase.PumpHumanScheduler(3);
+			Engine.Step(1f / 30f);
+		}
 	}
 }
