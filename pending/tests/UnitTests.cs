@@ -477,6 +477,76 @@ public class UnitTests : GameTest
 		Assert.Equal(100f, far.m_currHealth);
 	}
 
+	/// <summary>A projectile prefab that arcs to its target and tells its weapon when it lands.</summary>
+	T Shell<T>(string name) where T : WeaponBase
+	{
+		GameObject go = Prefab(name);
+		T weapon = go.AddComponent<T>();
+		MoveArcToTarget arc = go.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = weapon;
+		return weapon;
+	}
+
+	/// <summary>A launcher defender that throws its weapon once at the nearest infected in range.</summary>
+	static void MakeLauncher(Vector3 pos, WeaponBase weapon, float damage)
+	{
+		MakeDefender(pos, 100f, false, go =>
+		{
+			HumanLauncher launcher = go.AddComponent<HumanLauncher>();
+			launcher.m_weapon = weapon.gameObject;
+			launcher.m_attackRadius = 10f;
+			launcher.m_damageDealt = damage;
+			launcher.m_shotCooldown = 100f;
+		});
+	}
+
+	[Fact]
+	public void ExplosionDamagesByDistanceAndFireBurnsOverTime()
+	{
+		MakeLevel();
+		HumanBase.InitHumanScheduler(3);
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_Health = 1000f;
+		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+
+		// A grenade lands on the nearest zombie: full damage there, less 3.5 away (1 - (3.5/4)^6 of
+		// it), none beyond the radius of 4.
+		WeaponExplosive grenade = Shell<WeaponExplosive>("Grenade");
+		grenade.m_radius = 4f;
+		InfectedZombie hit = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 6));
+		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 9.5f));
+		InfectedZombie away = EmitZombie(zombiePrefab.gameObject, new Vector3(8, 0, 9.5f));
+		MakeLauncher(new Vector3(3, 0, 1), grenade, 50f);
+		Play(1.5f);
+		Assert.Equal(950f, hit.m_currHealth, 2);
+		Assert.Equal(1000f - 50f * (1f - Mathf.Pow(3.5f * 3.5f / 16f, 3f)), near.m_currHealth, 2);
+		Assert.Equal(1000f, away.m_currHealth);
+
+		// A molotov lands by another: the zombie burns while it stands in the fire, and for a second
+		// after the fire is out.
+		WeaponMolotov molotov = Shell<WeaponMolotov>("Molotov");
+		molotov.m_burnTime = 2f;
+		FireComponent fire = molotov.gameObject.AddComponent<FireComponent>();
+		fire.m_radius = 2f;
+		fire.m_litUnitBurnTime = 1f;
+		fire.m_litUnitDefaultFX = Prefab("Flames");
+		fire.m_burningFX = Prefab("Blaze");
+		fire.m_burningFX.AddComponent<ParticleEmitter>();
+		InfectedZombie burning = EmitZombie(zombiePrefab.gameObject, new Vector3(15, 0, 15));
+		MakeLauncher(new Vector3(15, 0, 9), molotov, 10f);
+		Play(1f);
+		float lit = burning.m_currHealth;
+		Assert.True(lit < 1000f);
+		Play(1f);
+		Assert.InRange(lit - burning.m_currHealth, 9f, 12f);
+		Play(2f);
+		float cold = burning.m_currHealth;
+		Play(1f);
+		Assert.Equal(cold, burning.m_currHealth);
+	}
+
 	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
 	static void Play(float seconds)
 	{
