@@ -547,6 +547,37 @@ public class UnitTests : GameTest
 		Assert.Equal(cold, burning.m_currHealth);
 	}
 
+	[Fact]
+	public void CappedSfxPlaysNoMoreThanItsCapAtOnce()
+	{
+		MakeLevel();
+		// A zombie's death splat: a one-second sound in the splat group (5 at once), switched off
+		// and kept for reuse once the sound is over.
+		GameObject splat = Prefab("Splat");
+		splat.AddComponent<SFXCountCap>().m_capGroup = SFXCountCap.eCapGroups.SPLATS;
+		splat.AddComponent<AudioSource>().clip = AudioClip.Create("splat", 44100, 1, 44100, false, false);
+		splat.AddComponent<FXKeepAliveWithSound>().m_bOnlyDisable = true;
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_DeathFX = splat;
+		List<InfectedZombie> zombies = new List<InfectedZombie>();
+		for (int i = 0; i < 9; i++)
+			zombies.Add(EmitZombie(zombiePrefab.gameObject, new Vector3(2 + i, 0, 5)));
+		Run(0.1f);
+
+		for (int i = 0; i < 7; i++)
+			zombies[i].TakeDamage(1000f, null);
+		Run(0.1f);
+		Assert.Equal(5, Object.FindObjectsOfType(typeof(SFXCountCap)).Length);
+
+		// Once those are over, the next deaths play again, on the kept splats.
+		Run(1.5f);
+		Assert.Empty(Object.FindObjectsOfType(typeof(SFXCountCap)));
+		zombies[7].TakeDamage(1000f, null);
+		zombies[8].TakeDamage(1000f, null);
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(SFXCountCap)).Length);
+		Assert.Equal(3, SFXCountCapMgr.ms_sfxCache[splat].Count);
+	}
+
 	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
 	static void Play(float seconds)
 	{
