@@ -578,6 +578,67 @@ public class UnitTests : GameTest
 		Assert.Equal(3, SFXCountCapMgr.ms_sfxCache[splat].Count);
 	}
 
+	/// <summary>A child that the snake member behind this one follows.</summary>
+	static void AddTrail(GameObject go)
+	{
+		Transform trail = new GameObject("SnakeTrailBehindTarget").transform;
+		trail.parent = go.transform;
+		trail.localPosition = new Vector3(0, 0, -1);
+	}
+
+	[Fact]
+	public void TrampolineFlipsThePlayerAndSendsTheSnakeAfterIt()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5));
+		PickupCollector collector = null;
+		CivilianPickup pickup = null;
+		Trampoline trampoline = null;
+		Engine.BuildScene(() =>
+		{
+			collector = player.gameObject.AddComponent<PickupCollector>();
+			AddTrail(player.gameObject);
+			pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
+			pickup.transform.position = new Vector3(2, 0, 8);
+			trampoline = new GameObject("Trampoline").AddComponent<Trampoline>();
+			trampoline.transform.position = new Vector3(8, 0, 5);
+			trampoline.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			trampoline.m_landing = new GameObject("Landing").transform;
+			trampoline.m_landing.position = new Vector3(14, 0, 5);
+		});
+		HumanVIP civ = MakeCivilian(new Vector3(2, 0, 8), 20f);
+		Engine.BuildScene(() => AddTrail(civ.gameObject));
+		civ.transform.parent = pickup.transform;
+		civ.GetComponent<NavTargetDetectorDetector>().enabled = false;
+		pickup.m_vip = civ;
+		Run(0.1f);
+
+		// The civilian picked up follows the player, who runs for a marker past the trampoline.
+		pickup.OnCollect(collector);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(17, 0, 5)) });
+
+		// Onto the trampoline: the player flips over to the landing, and the civilian is sent to it.
+		for (int i = 0; i < 90 && player.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(player.MyFollower.enabled);
+		Assert.Same(trampoline.gameObject, ((NavTargetQuery)civ.MyFollower.TargetQuery).Target);
+		Assert.Empty(collector.FollowerSnake);
+		Run(player.GetAnimLength("flip"));
+		Assert.True(player.MyFollower.enabled);
+		Assert.True((player.transform.position - new Vector3(14, 0, 5)).magnitude < 0.5f, "player at " + player.transform.position);
+		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.TRAMPOLINES));
+
+		// The civilian flips after it and falls in behind the player again.
+		for (int i = 0; i < 150 && civ.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(civ.MyFollower.enabled);
+		Run(civ.GetAnimLength("flip"));
+		Assert.True(civ.MyFollower.enabled);
+		Assert.True(civ.transform.position.x > 13.5f, "civilian at " + civ.transform.position);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+	}
+
 	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
 	static void Play(float seconds)
 	{
