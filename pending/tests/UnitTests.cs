@@ -379,8 +379,8 @@ public class UnitTests : GameTest
 	}
 
 	/// <summary>The player runner, VIP 0: a target with attack spots that zombies notice within 6.
-	/// With nobody steering it, it stands.</summary>
-	static HumanVIPPlayer MakePlayer(Vector3 pos)
+	/// With nobody steering it, it stands; with a collector it picks up and leads the snake.</summary>
+	static HumanVIPPlayer MakePlayer(Vector3 pos, float collectRadius = 0f)
 	{
 		HumanVIPPlayer player = null;
 		Engine.BuildScene(() =>
@@ -393,6 +393,11 @@ public class UnitTests : GameTest
 			player = AddUnit<HumanVIPPlayer>(go, pos, 4f);
 			player.m_knockBackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			player.m_knockBackSpeed = 1f;
+			if (collectRadius > 0f)
+			{
+				go.AddComponent<PickupCollector>().m_radius = collectRadius;
+				AddTrail(go);
+			}
 		});
 		player.MyFollower.WanderFunc = () => Vector3.zero;
 		return player;
@@ -590,14 +595,12 @@ public class UnitTests : GameTest
 	public void TrampolineFlipsThePlayerAndSendsTheSnakeAfterIt()
 	{
 		MakeLevel();
-		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5));
-		PickupCollector collector = null;
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5), 1f);
+		PickupCollector collector = player.Collector;
 		CivilianPickup pickup = null;
 		Trampoline trampoline = null;
 		Engine.BuildScene(() =>
 		{
-			collector = player.gameObject.AddComponent<PickupCollector>();
-			AddTrail(player.gameObject);
 			pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
 			pickup.transform.position = new Vector3(2, 0, 8);
 			trampoline = new GameObject("Trampoline").AddComponent<Trampoline>();
@@ -637,6 +640,104 @@ public class UnitTests : GameTest
 		Assert.True(civ.MyFollower.enabled);
 		Assert.True(civ.transform.position.x > 13.5f, "civilian at " + civ.transform.position);
 		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+	}
+
+	/// <summary>Starts the day as a level scene does: the camera's start hands the level its start
+	/// (placed humans committed, the day live), with the spawn manager and music the start uses.</summary>
+	static void StartLevel()
+	{
+		Engine.BuildScene(() =>
+		{
+			GameObject spawns = new GameObject("PizzaSpawnManager");
+			spawns.AddComponent<JALVANEXResetable>();
+			spawns.AddComponent<PizzaSpawnManager>();
+			GameObject music = new GameObject("MusicPlayer");
+			music.AddComponent<AudioSource>();
+			music.AddComponent<MusicPlayer>();
+			LevelSetup.Instance.m_musicPlayer = new GameObject("MusicControl").AddComponent<MusicControl>();
+			LevelSetup.Instance.m_musicPlayer.m_music = new AudioClip[0];
+			GameObject cam = new GameObject("SkyCam");
+			cam.AddComponent<Camera>();
+			SkyCam sky = cam.AddComponent<SkyCam>();
+			sky.m_audioListener = new GameObject("AudioListener").transform;
+			sky.m_otherThingsToRotate = new GameObject[0];
+		});
+		Run(0.1f);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+	}
+
+	[Fact]
+	public void ZombieManagerSpawnsItsOpeningHordeThenWavesOnTheNavmesh()
+	{
+		NavMesh nm = MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 2));
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		zm.m_creepPrefabs = new[] { new LANBEVOZombieManager.CreepRec { prefab = ZombiePrefab() },
+			new LANBEVOZombieManager.CreepRec { prefab = InfectedPrefab<InfectedGiant>("Giant").gameObject } };
+		zm.m_pickupPrefabs = new[] { Prefab("Crate") };
+		// After the day's sheet values: a horde of 6, waves 10 away from the player.
+		zm.m_minStartZombies = 6;
+		zm.m_maxStartZombies = 7;
+		zm.m_spawnRandRange = 10f;
+		StartLevel();
+
+		// The opening horde: one zombie a frame, all of the first kind, anywhere on the mesh.
+		Run(0.5f);
+		InfectedBase[] horde = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
+		Assert.Equal(6, horde.Length);
+		Assert.Equal(6, zm.NumZombies);
+		Assert.All(horde, z => Assert.IsType<InfectedZombie>(z));
+
+		// Four seconds in, the first wave comes, away from the player and on the mesh.
+		Run(4f);
+		InfectedBase[] all = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
+		Assert.True(all.Length > 6, "zombies " + all.Length);
+		Assert.Equal(all.Length, zm.NumZombies);
+		Assert.All(all, z => Assert.True(nm.OnMeshPoly(z.transform.position), "off the mesh at " + z.transform.position));
+		foreach (InfectedBase z in all)
+			if (System.Array.IndexOf(horde, z) < 0)
+				Assert.True((z.transform.position - player.transform.position).magnitude > 5f);
+	}
+
+	[Fact]
+	public void CiviliansPickedUpJoinTheSnake()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5), 1.5f);
+		PickupCollector collector = player.Collector;
+		HumanVIP[] civs = new HumanVIP[2];
+		for (int i = 0; i < 2; i++)
+		{
+			CivilianPickup pickup = null;
+			Vector3 pos = new Vector3(5 + 3 * i, 0, 5);
+			Engine.BuildScene(() =>
+			{
+				pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
+				pickup.transform.position = pos;
+				pickup.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+			});
+			civs[i] = MakeCivilian(pos, 20f);
+			Engine.BuildScene(() => AddTrail(civs[i].gameObject));
+			civs[i].transform.parent = pickup.transform;
+			civs[i].GetComponent<NavTargetDetectorDetector>().enabled = false;
+			pickup.m_vip = civs[i];
+		}
+		StartLevel();
+		LANBEVOZombieManager.Instance.enabled = false;
+
+		// The player runs through both: each joins the end of the snake.
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 5)) });
+		Run(3f);
+		Assert.Equal(new[] { civs[0].MyFollower, civs[1].MyFollower }, collector.FollowerSnake);
+		Assert.Same(player.transform.Find("SnakeTrailBehindTarget").gameObject, ((NavTargetQuery)civs[0].MyFollower.TargetQuery).Target);
+		Assert.Same(civs[0].transform.Find("SnakeTrailBehindTarget").gameObject, ((NavTargetQuery)civs[1].MyFollower.TargetQuery).Target);
+		Assert.Equal(2, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.CIVILIANS_COLLECTED));
+
+		// They follow it in line.
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 15)) });
+		Run(5f);
+		Assert.True(civs[0].transform.position.z > 8f && civs[1].transform.position.z > 6f, "civilians at " + civs[0].transform.position + " " + civs[1].transform.position);
+		Assert.True(civs[0].transform.position.z > civs[1].transform.position.z);
 	}
 
 	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
