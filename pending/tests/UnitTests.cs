@@ -173,6 +173,7 @@ public class UnitTests : GameTest
 		f.m_maxFacingDelta = 720f;
 		T unit = go.AddComponent<T>();
 		unit.m_assetRegistryID = "UnitSprite";
+		unit.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
 		return unit;
 	}
 
@@ -295,8 +296,8 @@ public class UnitTests : GameTest
 		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
 	}
 
-	/// <summary>A placed defender, committed; with a target, zombies notice it within 8 and attack
-	/// it where they touch it (it has no attack spots).</summary>
+	/// <summary>A defender being placed; with a target, zombies notice it within 8 and attack it
+	/// where they touch it (it has no attack spots).</summary>
 	static HumanBase MakeDefender(Vector3 pos, float health, bool asTarget, System.Action<GameObject> equip = null)
 	{
 		HumanBase human = null;
@@ -315,9 +316,9 @@ public class UnitTests : GameTest
 			human = go.AddComponent<HumanBase>();
 			human.transform.position = pos;
 			human.m_assetRegistryID = "UnitSprite";
+			human.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
 			human.m_Health = health;
 		});
-		human.CommitPlacement(true);
 		return human;
 	}
 
@@ -325,7 +326,7 @@ public class UnitTests : GameTest
 	public void GiantSmashesTheZombieThatBlocksIt()
 	{
 		MakeLevel();
-		MakeDefender(new Vector3(5, 0, 8), 1000f, true);
+		MakeDefender(new Vector3(5, 0, 8), 1000f, true).CommitPlacement(true);
 		// A zombie biting the defender stands still on the giant's way to it.
 		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
 		zombiePrefab.GetComponent<NavFollower>().m_bUseAttackSpots = false;
@@ -356,16 +357,7 @@ public class UnitTests : GameTest
 		arc.m_arcHeight = 2f;
 		arc.m_notifyScript = spew;
 		spewerPrefab.m_weapon = shot;
-		HumanBase human = null;
-		Engine.BuildScene(() =>
-		{
-			GameObject go = new GameObject("Defender");
-			go.AddComponent<BoxCollider>();
-			human = go.AddComponent<HumanBase>();
-			human.transform.position = new Vector3(5, 0, 9);
-			human.m_assetRegistryID = "UnitSprite";
-			human.m_Health = 100f;
-		});
+		HumanBase human = MakeDefender(new Vector3(5, 0, 9), 100f, false);
 		EmitZombie(spewerPrefab.gameObject, new Vector3(5, 0, 3)).GetComponent<NavFollower>().m_wanderSpeed = 0f;
 
 		// Still being placed: not a target.
@@ -470,7 +462,7 @@ public class UnitTests : GameTest
 			gun.m_shotCooldown = 0.5f;
 			gun.m_clipSize = 3;
 			gun.m_clipReloadTime = 2f;
-		});
+		}).CommitPlacement(true);
 
 		// A clip of three shots half a second apart, a two-second reload, then the next shot.
 		Play(1.2f);
@@ -504,7 +496,7 @@ public class UnitTests : GameTest
 			launcher.m_attackRadius = 10f;
 			launcher.m_damageDealt = damage;
 			launcher.m_shotCooldown = 100f;
-		});
+		}).CommitPlacement(true);
 	}
 
 	[Fact]
@@ -722,8 +714,9 @@ public class UnitTests : GameTest
 			civs[i].GetComponent<NavTargetDetectorDetector>().enabled = false;
 			pickup.m_vip = civs[i];
 		}
-		StartLevel();
+		// No zombies on this day.
 		LANBEVOZombieManager.Instance.enabled = false;
+		StartLevel();
 
 		// The player runs through both: each joins the end of the snake.
 		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 5)) });
