@@ -93,16 +93,15 @@ public class HumanBase : UnitBase
 	}
 
 	/// <summary>
-	/// Committing puts the human in the world (infected see it, its attackers start) and in the
-	/// level's schedule; uncommitting takes it out again.
+	/// Committing puts the human in the world (infected see it, its attackers start) and at the end
+	/// of the level's schedule; uncommitting takes it out again.
 	/// </summary>
 	public void CommitPlacement(bool bCommit)
 	{
 		m_bPlacementCommitted = bCommit;
-		if (bCommit && m_scheduleToken == null && s_humanScheduler != null)
+		LeaveSchedule();
+		if (bCommit && s_humanScheduler != null)
 			m_scheduleToken = s_humanScheduler.Add(this);
-		else if (!bCommit)
-			LeaveSchedule();
 	}
 
 	private void LeaveSchedule()
