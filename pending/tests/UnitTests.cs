@@ -1,0 +1,745 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Units, navigation and combat on a small navmesh: an L of three 10x10 squares, 0 (x 0-10, z 0-10),
+/// 1 (x 10-20, z 0-10) and 2 (x 10-20, z 10-20), so 0 and 2 meet only through 1.
+/// </summary>
+public class UnitTests : GameTest
+{
+	static NavMesh.MeshEdge Edge(int from, int to, int fromPoly, int toPoly)
+	{
+		return new NavMesh.MeshEdge { m_fromVert = from, m_toVert = to, m_fromPoly = fromPoly, m_toPoly = toPoly };
+	}
+
+	/// <summary>The mesh as the scene's NavMesh holds it: clockwise polygons, walls with no poly on
+	/// one side, and the first-move table (the edge to take from a poly toward another).</summary>
+	static NavMesh MakeNavMesh()
+	{
+		NavMesh nm = null;
+		Engine.BuildScene(() =>
+		{
+			nm = new GameObject("NavMesh").AddComponent<NavMesh>();
+			nm.m_meshVerts = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 0, 10), new Vector3(10, 0, 10), new Vector3(10, 0, 0),
+				new Vector3(20, 0, 0), new Vector3(20, 0, 10), new Vector3(10, 0, 20), new Vector3(20, 0, 20) };
+			nm.m_meshEdges = new List<NavMesh.MeshEdge> { Edge(0, 1, 0, -1), Edge(1, 2, 0, -1), Edge(2, 3, 0, 1), Edge(3, 0, 0, -1),
+				Edge(2, 5, 1, 2), Edge(5, 4, 1, -1), Edge(4, 3, 1, -1), Edge(2, 6, 2, -1), Edge(6, 7, 2, -1), Edge(7, 5, 2, -1) };
+			nm.m_meshPolyEdgeIndices = new List<int> { 0, 1, 2, 3, 2, 4, 5, 6, 7, 8, 9, 4 };
+			nm.m_meshPolyEdgeCounts = new List<int> { 4, 4, 4 };
+			nm.m_firstMoveIndices = new List<int> { -1, 2, 2, 2, -1, 4, 4, 4, -1 };
+		});
+		Run(0.1f);
+		return nm;
+	}
+
+	[Fact]
+	public void NavMeshPathsThroughTheNeighbourSnapsOntoTheMeshAndSeesWalls()
+	{
+		NavMesh nm = MakeNavMesh();
+
+		// From square 0 to square 2 the way goes round the corner (10,10) that square 1 shares.
+		NavPath path = new NavPath();
+		path.Prep(nm, new Vector3(5, 0, 5));
+		path.SetDest(new Vector3(15, 0, 18));
+		Vector3 dir = path.GetDir(new Vector3(5, 0, 5));
+		Assert.True(Vector3.Angle(dir, new Vector3(1, 0, 1)) < 1f, "dir " + dir);
+
+		// Above square 0: snapped onto its top edge.
+		Vector3 snapped = nm.ClosestOnMesh(new Vector3(3, 0, 14));
+		Assert.True((snapped - new Vector3(3, 0, 10)).magnitude < 0.01f, "snapped " + snapped);
+
+		Assert.True(nm.LosIntersect(new Vector3(5, 0, 8), new Vector3(15, 0, 18)));
+		Assert.False(nm.LosIntersect(new Vector3(5, 0, 2), new Vector3(15, 0, 15)));
+	}
+
+	/// <summary>A follower; with a radius it also blocks others as a circle.</summary>
+	static NavFollower MakeFollower(string name, Vector3 pos, float speed, float blockRadius = 0f)
+	{
+		NavFollower f = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject(name);
+			go.transform.position = pos;
+			f = go.AddComponent<NavFollower>();
+			f.m_speed = speed;
+			f.m_averageDirFactor = 1f;
+			f.m_completionDistance = 0.5f;
+			f.m_maxFacingDelta = 720f;
+			if (blockRadius > 0f)
+			{
+				NavBlocker b = go.AddComponent<NavBlocker>();
+				b.m_blockerType = NavBlocker.BlockerType.CIRCLE;
+				b.m_blocking = 1;
+				b.m_override = true;
+				b.m_overrideMin = new Vector3(-blockRadius, 0, -blockRadius);
+				b.m_overrideMax = new Vector3(blockRadius, 0, blockRadius);
+			}
+		});
+		return f;
+	}
+
+	static GameObject MakeMarker(Vector3 pos)
+	{
+		GameObject go = new GameObject("Marker");
+		go.transform.position = pos;
+		return go;
+	}
+
+	[Fact]
+	public void FollowerWalksRoundTheCornerToItsDestination()
+	{
+		NavMesh nm = MakeNavMesh();
+		NavFollower f = MakeFollower("Follower", new Vector3(5, 0, 5), 4f);
+		f.PrepNav(nm);
+		f.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 18)) });
+
+		bool crossedSquare1 = false;
+		for (int i = 0; i < 30 * 8; i++)
+		{
+			Engine.Step(1f / 30f);
+			Vector3 p = f.transform.position;
+			crossedSquare1 |= p.x > 10f && p.z < 10f;
+			Assert.False(p.x < 10f && p.z > 10f, "through the wall at " + p);
+		}
+		Assert.True(crossedSquare1);
+		Assert.True((f.transform.position - new Vector3(15, 0, 18)).magnitude < 0.6f, "at " + f.transform.position);
+	}
+
+	[Fact]
+	public void TwoBlockersKeepApart()
+	{
+		NavMesh nm = MakeNavMesh();
+		NavFollower walker = MakeFollower("Walker", new Vector3(2, 0, 5), 4f, 0.5f);
+		NavFollower standing = MakeFollower("Standing", new Vector3(8, 0, 5), 4f, 0.5f);
+		standing.m_bPause = true;
+		walker.PrepNav(nm);
+		walker.Seek(new NavTargetQuery { Target = MakeMarker(standing.transform.position) });
+		Run(3f);
+
+		// The two circles of radius 0.5 touch and stop there.
+		float gap = (walker.transform.position - standing.transform.position).magnitude;
+		Assert.True(gap > 0.9f && gap < 1.3f, "gap " + gap);
+	}
+
+	GameObject m_prefabs;
+
+	/// <summary>A prefab: a template kept under an inactive holder, so it never wakes but its copies do.</summary>
+	GameObject Prefab(string name)
+	{
+		if (m_prefabs == null)
+		{
+			m_prefabs = new GameObject("Prefabs");
+			m_prefabs.SetActive(false);
+		}
+		GameObject go = new GameObject(name);
+		go.transform.parent = m_prefabs.transform;
+		return go;
+	}
+
+	/// <summary>The level as a scene holds it: its controller (no player system), the unit mesh
+	/// registry with one sprite for every unit, the zombie manager with its emitter, and the navmesh.
+	/// In the layer matrix, as in the project's settings, attack spots meet only the level's walls:
+	/// not the infected, the units' areas (default layer) or each other.</summary>
+	NavMesh MakeLevel()
+	{
+		foreach (int layer in new[] { 0, 10, NavTargetAttackSpot.LAYER_IDX })
+			Physics.IgnoreLayerCollision(layer, NavTargetAttackSpot.LAYER_IDX);
+		PackedSprite sprite = Prefab("UnitSprite").AddComponent<PackedSprite>();
+		sprite.animations = System.Array.ConvertAll(new[] { "idle", "walk", "run", "rise", "explode", "die", "fire_i", "melee", "flip" },
+			a => new UVAnimation { name = a, frameCount = 4, framerate = 8f });
+		Engine.BuildScene(() =>
+		{
+			new GameObject("LevelSetup").AddComponent<LevelSetup>().m_bDoNotLoadPlayerSystem = true;
+			new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = sprite.gameObject;
+			LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();
+			zm.m_emitter = new GameObject("Emitter").AddComponent<EmitCreeps>();
+			zm.m_creepPrefabs = new LANBEVOZombieManager.CreepRec[0];
+		});
+		// As LevelSetup does on a level's load.
+		UnitAssetRegistry.Instance.SetupExisting();
+		return MakeNavMesh();
+	}
+
+	/// <summary>A unit's common parts: its mesh from the registry, a trigger body and a follower.</summary>
+	static T AddUnit<T>(GameObject go, Vector3 pos, float speed) where T : UnitBase
+	{
+		go.transform.position = pos;
+		go.AddComponent<SphereCollider>().isTrigger = true;
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		NavFollower f = go.AddComponent<NavFollower>();
+		f.m_speed = speed;
+		f.m_averageDirFactor = 1f;
+		f.m_maxFacingDelta = 720f;
+		T unit = go.AddComponent<T>();
+		unit.m_assetRegistryID = "UnitSprite";
+		unit.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
+		return unit;
+	}
+
+	/// <summary>An infected as its prefab has it: on the infected layer, with a detector, and a
+	/// blocker (a circle of radius 0.5) whose count the first walk takes down, so that it blocks
+	/// others while it stands still.</summary>
+	T InfectedPrefab<T>(string name) where T : InfectedZombie
+	{
+		GameObject go = Prefab(name);
+		go.layer = 10;
+		go.AddComponent<NavTargetDetector>();
+		NavBlocker b = go.AddComponent<NavBlocker>();
+		b.m_blockerType = NavBlocker.BlockerType.CIRCLE;
+		b.m_blocking = 1;
+		b.m_override = true;
+		b.m_overrideMin = new Vector3(-0.5f, 0, -0.5f);
+		b.m_overrideMax = new Vector3(0.5f, 0, 0.5f);
+		T z = AddUnit<T>(go, Vector3.zero, 3f);
+		z.m_noticeFXPrefab = Prefab("NoticeFX");
+		z.m_DamagePerSecond = 5f;
+		return z;
+	}
+
+	GameObject ZombiePrefab()
+	{
+		return InfectedPrefab<InfectedZombie>("Zombie").gameObject;
+	}
+
+	/// <summary>A civilian waiting to be picked up: standing, a target with attack spots, offering
+	/// itself to the zombies around it.</summary>
+	static HumanVIP MakeCivilian(Vector3 pos, float health)
+	{
+		HumanVIP civ = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Civilian");
+			go.tag = "Human";
+			go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
+			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 6f;
+			civ = AddUnit<HumanVIP>(go, pos, 4f);
+			civ.m_Health = health;
+		});
+		civ.MyFollower.enabled = false;
+		return civ;
+	}
+
+	/// <summary>A zombie sent out by the zombie manager's emitter as a wanderer (the level has not
+	/// started spawning, so every new zombie wanders).</summary>
+	InfectedZombie EmitZombie(GameObject prefab, Vector3 pos)
+	{
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		emitter.transform.position = pos;
+		return emitter.EmitCreep(prefab).GetComponent<InfectedZombie>();
+	}
+
+	[Fact]
+	public void ZombieWandersNoticesACivilianAndDrainsItAtAnAttackSpot()
+	{
+		MakeLevel();
+		HumanVIP civ = MakeCivilian(new Vector3(15, 0, 15), 20f);
+		InfectedZombie z = EmitZombie(ZombiePrefab(), new Vector3(3, 0, 3));
+		EmitCreeps.TargetListQuery query = (EmitCreeps.TargetListQuery)z.GetComponent<NavTargetDetector>().Query;
+
+		Run(1f);
+		Assert.False(query.HasDest);
+		Assert.Equal(20f, civ.m_currHealth);
+
+		// Brought within the civilian's notice radius (6), it runs to a free spot beside it, claims
+		// it and bites at 5 a second.
+		z.transform.position = new Vector3(15, 0, 10.5f);
+		Run(3f);
+		Assert.Same(civ.gameObject, query.Target);
+		Assert.Same(civ, z.m_attackingHuman);
+		NavTargetAttackSpot spot = z.GetComponent<NavFollower>().m_destAttackSpot;
+		Assert.Same(z.gameObject, spot.m_claimer);
+		Assert.True((z.transform.position - spot.transform.position).magnitude < 0.35f);
+		Assert.InRange(civ.m_currHealth, 8f, 14f);
+	}
+
+	[Fact]
+	public void CivilianKilledByAZombieRisesAsAZombie()
+	{
+		MakeLevel();
+		HumanVIP civ = MakeCivilian(new Vector3(15, 0, 15), 2f);
+		EmitZombie(ZombiePrefab(), new Vector3(15, 0, 11));
+		for (int i = 0; i < 90 && civ != null; i++)
+			Engine.Step(1f / 30f);
+
+		// A second after its death the civilian is gone and a zombie of its killer's kind stands there.
+		Assert.True(civ == null);
+		InfectedZombie[] zombies = Object.FindObjectsOfType(typeof(InfectedZombie)) as InfectedZombie[];
+		Assert.Equal(2, zombies.Length);
+		Assert.Contains(zombies, z => (z.transform.position - new Vector3(15, 0, 15)).magnitude < 1f);
+		Assert.Equal(2, LANBEVOZombieManager.Instance.m_emitter.NumEmitted);
+	}
+
+	[Fact]
+	public void GeneralRecruitsFollowersUpToItsCap()
+	{
+		MakeLevel();
+		InfectedGeneral generalPrefab = InfectedPrefab<InfectedGeneral>("General");
+		generalPrefab.m_recruitRange = 6f;
+		generalPrefab.m_maxRecruits = 2;
+		generalPrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+		GameObject zombiePrefab = ZombiePrefab();
+		zombiePrefab.GetComponent<NavFollower>().m_bGeneralRecruitable = true;
+
+		InfectedGeneral general = (InfectedGeneral)EmitZombie(generalPrefab.gameObject, new Vector3(5, 0, 5));
+		NavFollower[] zombies = new NavFollower[4];
+		for (int i = 0; i < 3; i++)
+			zombies[i] = EmitZombie(zombiePrefab, new Vector3(3 + 2 * i, 0, 3)).GetComponent<NavFollower>();
+		zombies[3] = EmitZombie(zombiePrefab, new Vector3(18, 0, 18)).GetComponent<NavFollower>();
+		Run(0.5f);
+
+		// Two of the three in range march in a chain behind the general; the far one stays free.
+		Assert.Equal(2, general.m_recruits.Count);
+		Assert.Same(general.GetComponent<NavFollower>(), general.m_recruits[0].m_marchTarget);
+		Assert.Same(general.m_recruits[0], general.m_recruits[1].m_marchTarget);
+		Assert.Null(zombies[3].m_recruiter);
+		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
+	}
+
+	/// <summary>A defender being placed; with a target, zombies notice it within 8 and attack it
+	/// where they touch it (it has no attack spots).</summary>
+	static HumanBase MakeDefender(Vector3 pos, float health, bool asTarget, System.Action<GameObject> equip = null)
+	{
+		HumanBase human = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Defender");
+			go.tag = "Human";
+			if (asTarget)
+			{
+				go.AddComponent<NavTarget>().m_hasAttackSpots = false;
+				go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 8f;
+			}
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			if (equip != null)
+				equip(go);
+			human = go.AddComponent<HumanBase>();
+			human.transform.position = pos;
+			human.m_assetRegistryID = "UnitSprite";
+			human.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
+			human.m_Health = health;
+		});
+		return human;
+	}
+
+	[Fact]
+	public void GiantSmashesTheZombieThatBlocksIt()
+	{
+		MakeLevel();
+		MakeDefender(new Vector3(5, 0, 8), 1000f, true).CommitPlacement(true);
+		// A zombie biting the defender stands still on the giant's way to it.
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.GetComponent<NavFollower>().m_bUseAttackSpots = false;
+		InfectedZombie blocker = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 7));
+		Run(1f);
+		Assert.NotNull(blocker.m_attackingHuman);
+
+		InfectedGiant giantPrefab = InfectedPrefab<InfectedGiant>("Giant");
+		// A giant blocks, and is blocked, while it walks too.
+		giantPrefab.GetComponent<NavBlocker>().m_blocking = 2;
+		InfectedGiant giant = (InfectedGiant)EmitZombie(giantPrefab.gameObject, new Vector3(5, 0, 3));
+		float health = blocker.m_currHealth;
+		Run(3f);
+
+		Assert.True(blocker.m_currHealth < health, "blocker health " + blocker.m_currHealth);
+		Assert.True(giant.transform.position.z < 6.2f, "giant at " + giant.transform.position);
+	}
+
+	[Fact]
+	public void SpewerLobsItsShotAtAPlacedHuman()
+	{
+		MakeLevel();
+		InfectedSpewer spewerPrefab = InfectedPrefab<InfectedSpewer>("Spewer");
+		GameObject shot = Prefab("Spew");
+		WeaponSpew spew = shot.AddComponent<WeaponSpew>();
+		MoveArcToTarget arc = shot.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = spew;
+		spewerPrefab.m_weapon = shot;
+		HumanBase human = MakeDefender(new Vector3(5, 0, 9), 100f, false);
+		EmitZombie(spewerPrefab.gameObject, new Vector3(5, 0, 3)).GetComponent<NavFollower>().m_wanderSpeed = 0f;
+
+		// Still being placed: not a target.
+		Run(2f);
+		Assert.Equal(100f, human.m_currHealth);
+
+		human.CommitPlacement(true);
+		float shotDamage = LANBEVOZombieManager.Instance.m_zombieDamagePerSecond * spewerPrefab.m_shotCooldown;
+		Run(1.5f);
+		Assert.Equal(100f - shotDamage, human.m_currHealth, 3);
+	}
+
+	/// <summary>The player runner, VIP 0: a target with attack spots that zombies notice within 6.
+	/// With nobody steering it, it stands; with a collector it picks up and leads the snake.</summary>
+	static HumanVIPPlayer MakePlayer(Vector3 pos, float collectRadius = 0f)
+	{
+		HumanVIPPlayer player = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject go = new GameObject("Player");
+			go.tag = "Human";
+			go.AddComponent<AudioSource>();
+			go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.VIP;
+			go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 6f;
+			player = AddUnit<HumanVIPPlayer>(go, pos, 4f);
+			player.m_knockBackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			player.m_knockBackSpeed = 1f;
+			if (collectRadius > 0f)
+			{
+				go.AddComponent<PickupCollector>().m_radius = collectRadius;
+				AddTrail(go);
+			}
+		});
+		player.MyFollower.WanderFunc = () => Vector3.zero;
+		return player;
+	}
+
+	[Fact]
+	public void PlayerRunnerTakesDamageRegeneratesAndDies()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(5, 0, 5));
+		bool deathDone = false;
+		LevelSetup.s_onPlayerDeath = () => deathDone = true;
+		Run(0.1f);
+		float full = player.Health;
+		Assert.Equal(full, player.m_currHealth);
+		// Its gear gives it 2 health a second back beyond the base regeneration.
+		PlayerStats.Instance.SetBaseStat(AffectedStat.Stat.HEALTH_REGEN, player.m_defaultRegenPerSecond + 2f);
+
+		// Bitten for a while: hurt and knocked back.
+		InfectedZombie z = EmitZombie(ZombiePrefab(), new Vector3(5, 0, 8));
+		bool knockedBack = false;
+		for (int i = 0; i < 60 && player.m_currHealth > full - 2f; i++)
+		{
+			Engine.Step(1f / 30f);
+			knockedBack |= player.IsKnockedBack;
+		}
+		Assert.True(knockedBack);
+		z.TakeDamage(1000f, null);
+		float hurt = player.m_currHealth;
+		Assert.True(hurt <= full - 2f && hurt > 0f, "health " + hurt);
+
+		// No regeneration for 5 seconds after the last hit, then 2 a second up to full.
+		Run(4.5f);
+		Assert.Equal(hurt, player.m_currHealth);
+		Run(0.5f + 0.5f);
+		Assert.True(player.m_currHealth > hurt && player.m_currHealth < hurt + 1.5f, "health " + player.m_currHealth);
+		Run(3f);
+		Assert.Equal(full, player.m_currHealth);
+
+		// Bitten to death: the area ends and the death is told once the die animation is over.
+		LANBEVOZombieManager.Instance.m_zombieDamagePerSecond = 1000f;
+		EmitZombie(ZombiePrefab(), new Vector3(5, 0, 8));
+		for (int i = 0; i < 90 && player.m_currHealth > 0f; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(player.enabled);
+		Assert.True(LevelSetup.Instance.AreaEnded);
+		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.DEATHS));
+		Assert.False(deathDone);
+		Run(player.GetAnimLength("die") + 0.1f);
+		Assert.True(deathDone);
+	}
+
+	[Fact]
+	public void DefenderWithAFirearmShootsAnInfectedInRangeAndReloadsAfterItsClip()
+	{
+		MakeLevel();
+		// As the level does when it starts: three humans a frame may look for a target.
+		HumanBase.InitHumanScheduler(3);
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_Health = 100f;
+		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 9));
+		InfectedZombie far = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 19));
+		HumanFirearm gun = null;
+		MakeDefender(new Vector3(5, 0, 4), 100f, false, go =>
+		{
+			gun = go.AddComponent<HumanFirearm>();
+			gun.m_attackRadius = 8f;
+			gun.m_damageDealt = 2f;
+			gun.m_shotCooldown = 0.5f;
+			gun.m_clipSize = 3;
+			gun.m_clipReloadTime = 2f;
+		}).CommitPlacement(true);
+
+		// A clip of three shots half a second apart, a two-second reload, then the next shot.
+		Play(1.2f);
+		Assert.Equal(94f, near.m_currHealth);
+		Play(1.6f);
+		Assert.Equal(94f, near.m_currHealth);
+		Play(0.4f);
+		Assert.Equal(92f, near.m_currHealth);
+		Assert.Equal(100f, far.m_currHealth);
+	}
+
+	/// <summary>A projectile prefab that arcs to its target and tells its weapon when it lands.</summary>
+	T Shell<T>(string name) where T : WeaponBase
+	{
+		GameObject go = Prefab(name);
+		T weapon = go.AddComponent<T>();
+		MoveArcToTarget arc = go.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = weapon;
+		return weapon;
+	}
+
+	/// <summary>A launcher defender that throws its weapon once at the nearest infected in range.</summary>
+	static void MakeLauncher(Vector3 pos, WeaponBase weapon, float damage)
+	{
+		MakeDefender(pos, 100f, false, go =>
+		{
+			HumanLauncher launcher = go.AddComponent<HumanLauncher>();
+			launcher.m_weapon = weapon.gameObject;
+			launcher.m_attackRadius = 10f;
+			launcher.m_damageDealt = damage;
+			launcher.m_shotCooldown = 100f;
+		}).CommitPlacement(true);
+	}
+
+	[Fact]
+	public void ExplosionDamagesByDistanceAndFireBurnsOverTime()
+	{
+		MakeLevel();
+		HumanBase.InitHumanScheduler(3);
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_Health = 1000f;
+		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+
+		// A grenade lands on the nearest zombie: full damage there, less 3.5 away (1 - (3.5/4)^6 of
+		// it), none beyond the radius of 4.
+		WeaponExplosive grenade = Shell<WeaponExplosive>("Grenade");
+		grenade.m_radius = 4f;
+		InfectedZombie hit = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 6));
+		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 9.5f));
+		InfectedZombie away = EmitZombie(zombiePrefab.gameObject, new Vector3(8, 0, 9.5f));
+		MakeLauncher(new Vector3(3, 0, 1), grenade, 50f);
+		Play(1.5f);
+		Assert.Equal(950f, hit.m_currHealth, 2);
+		Assert.Equal(1000f - 50f * (1f - Mathf.Pow(3.5f * 3.5f / 16f, 3f)), near.m_currHealth, 2);
+		Assert.Equal(1000f, away.m_currHealth);
+
+		// A molotov lands by another: the zombie burns while it stands in the fire, and for a second
+		// after the fire is out.
+		WeaponMolotov molotov = Shell<WeaponMolotov>("Molotov");
+		molotov.m_burnTime = 2f;
+		FireComponent fire = molotov.gameObject.AddComponent<FireComponent>();
+		fire.m_radius = 2f;
+		fire.m_litUnitBurnTime = 1f;
+		fire.m_litUnitDefaultFX = Prefab("Flames");
+		fire.m_burningFX = Prefab("Blaze");
+		fire.m_burningFX.AddComponent<ParticleEmitter>();
+		InfectedZombie burning = EmitZombie(zombiePrefab.gameObject, new Vector3(15, 0, 15));
+		MakeLauncher(new Vector3(15, 0, 9), molotov, 10f);
+		Play(1f);
+		float lit = burning.m_currHealth;
+		Assert.True(lit < 1000f);
+		Play(1f);
+		Assert.InRange(lit - burning.m_currHealth, 9f, 12f);
+		Play(2f);
+		float cold = burning.m_currHealth;
+		Play(1f);
+		Assert.Equal(cold, burning.m_currHealth);
+	}
+
+	[Fact]
+	public void CappedSfxPlaysNoMoreThanItsCapAtOnce()
+	{
+		MakeLevel();
+		// A zombie's death splat: a one-second sound in the splat group (5 at once), switched off
+		// and kept for reuse once the sound is over.
+		GameObject splat = Prefab("Splat");
+		splat.AddComponent<SFXCountCap>().m_capGroup = SFXCountCap.eCapGroups.SPLATS;
+		splat.AddComponent<AudioSource>().clip = AudioClip.Create("splat", 44100, 1, 44100, false, false);
+		splat.AddComponent<FXKeepAliveWithSound>().m_bOnlyDisable = true;
+		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
+		zombiePrefab.m_DeathFX = splat;
+		List<InfectedZombie> zombies = new List<InfectedZombie>();
+		for (int i = 0; i < 9; i++)
+			zombies.Add(EmitZombie(zombiePrefab.gameObject, new Vector3(2 + i, 0, 5)));
+		Run(0.1f);
+
+		for (int i = 0; i < 7; i++)
+			zombies[i].TakeDamage(1000f, null);
+		Run(0.1f);
+		Assert.Equal(5, Object.FindObjectsOfType(typeof(SFXCountCap)).Length);
+
+		// Once those are over, the next deaths play again, on the kept splats.
+		Run(1.5f);
+		Assert.Empty(Object.FindObjectsOfType(typeof(SFXCountCap)));
+		zombies[7].TakeDamage(1000f, null);
+		zombies[8].TakeDamage(1000f, null);
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(SFXCountCap)).Length);
+		Assert.Equal(3, SFXCountCapMgr.ms_sfxCache[splat].Count);
+	}
+
+	/// <summary>A child that the snake member behind this one follows.</summary>
+	static void AddTrail(GameObject go)
+	{
+		Transform trail = new GameObject("SnakeTrailBehindTarget").transform;
+		trail.parent = go.transform;
+		trail.localPosition = new Vector3(0, 0, -1);
+	}
+
+	[Fact]
+	public void TrampolineFlipsThePlayerAndSendsTheSnakeAfterIt()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5), 1f);
+		PickupCollector collector = player.Collector;
+		CivilianPickup pickup = null;
+		Trampoline trampoline = null;
+		Engine.BuildScene(() =>
+		{
+			pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
+			pickup.transform.position = new Vector3(2, 0, 8);
+			trampoline = new GameObject("Trampoline").AddComponent<Trampoline>();
+			trampoline.transform.position = new Vector3(8, 0, 5);
+			trampoline.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			trampoline.m_landing = new GameObject("Landing").transform;
+			trampoline.m_landing.position = new Vector3(14, 0, 5);
+		});
+		HumanVIP civ = MakeCivilian(new Vector3(2, 0, 8), 20f);
+		Engine.BuildScene(() => AddTrail(civ.gameObject));
+		civ.transform.parent = pickup.transform;
+		civ.GetComponent<NavTargetDetectorDetector>().enabled = false;
+		pickup.m_vip = civ;
+		Run(0.1f);
+
+		// The civilian picked up follows the player, who runs for a marker past the trampoline.
+		pickup.OnCollect(collector);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(17, 0, 5)) });
+
+		// Onto the trampoline: the player flips over to the landing, and the civilian is sent to it.
+		for (int i = 0; i < 90 && player.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(player.MyFollower.enabled);
+		Assert.Same(trampoline.gameObject, ((NavTargetQuery)civ.MyFollower.TargetQuery).Target);
+		Assert.Empty(collector.FollowerSnake);
+		Run(player.GetAnimLength("flip"));
+		Assert.True(player.MyFollower.enabled);
+		Assert.True((player.transform.position - new Vector3(14, 0, 5)).magnitude < 0.5f, "player at " + player.transform.position);
+		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.TRAMPOLINES));
+
+		// The civilian flips after it and falls in behind the player again.
+		for (int i = 0; i < 150 && civ.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(civ.MyFollower.enabled);
+		Run(civ.GetAnimLength("flip"));
+		Assert.True(civ.MyFollower.enabled);
+		Assert.True(civ.transform.position.x > 13.5f, "civilian at " + civ.transform.position);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+	}
+
+	/// <summary>Starts the day as a level scene does: the camera's start hands the level its start
+	/// (placed humans committed, the day live), with the spawn manager and music the start uses.</summary>
+	static void StartLevel()
+	{
+		Engine.BuildScene(() =>
+		{
+			GameObject spawns = new GameObject("PizzaSpawnManager");
+			spawns.AddComponent<JALVANEXResetable>();
+			spawns.AddComponent<PizzaSpawnManager>();
+			GameObject music = new GameObject("MusicPlayer");
+			music.AddComponent<AudioSource>();
+			music.AddComponent<MusicPlayer>();
+			LevelSetup.Instance.m_musicPlayer = new GameObject("MusicControl").AddComponent<MusicControl>();
+			LevelSetup.Instance.m_musicPlayer.m_music = new AudioClip[0];
+			GameObject cam = new GameObject("SkyCam");
+			cam.AddComponent<Camera>();
+			SkyCam sky = cam.AddComponent<SkyCam>();
+			sky.m_audioListener = new GameObject("AudioListener").transform;
+			sky.m_otherThingsToRotate = new GameObject[0];
+		});
+		Run(0.1f);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+	}
+
+	[Fact]
+	public void ZombieManagerSpawnsItsOpeningHordeThenWavesOnTheNavmesh()
+	{
+		NavMesh nm = MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 2));
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		zm.m_creepPrefabs = new[] { new LANBEVOZombieManager.CreepRec { prefab = ZombiePrefab() },
+			new LANBEVOZombieManager.CreepRec { prefab = InfectedPrefab<InfectedGiant>("Giant").gameObject } };
+		zm.m_pickupPrefabs = new[] { Prefab("Crate") };
+		// After the day's sheet values: a horde of 6, waves 10 away from the player.
+		zm.m_minStartZombies = 6;
+		zm.m_maxStartZombies = 7;
+		zm.m_spawnRandRange = 10f;
+		StartLevel();
+
+		// The opening horde: one zombie a frame, all of the first kind, anywhere on the mesh.
+		Run(0.5f);
+		InfectedBase[] horde = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
+		Assert.Equal(6, horde.Length);
+		Assert.Equal(6, zm.NumZombies);
+		Assert.All(horde, z => Assert.IsType<InfectedZombie>(z));
+
+		// Four seconds in, the first wave comes, away from the player and on the mesh.
+		Run(4f);
+		InfectedBase[] all = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
+		Assert.True(all.Length > 6, "zombies " + all.Length);
+		Assert.Equal(all.Length, zm.NumZombies);
+		Assert.All(all, z => Assert.True(nm.OnMeshPoly(z.transform.position), "off the mesh at " + z.transform.position));
+		foreach (InfectedBase z in all)
+			if (System.Array.IndexOf(horde, z) < 0)
+				Assert.True((z.transform.position - player.transform.position).magnitude > 5f);
+	}
+
+	[Fact]
+	public void CiviliansPickedUpJoinTheSnake()
+	{
+		MakeLevel();
+		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5), 1.5f);
+		PickupCollector collector = player.Collector;
+		HumanVIP[] civs = new HumanVIP[2];
+		for (int i = 0; i < 2; i++)
+		{
+			CivilianPickup pickup = null;
+			Vector3 pos = new Vector3(5 + 3 * i, 0, 5);
+			Engine.BuildScene(() =>
+			{
+				pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
+				pickup.transform.position = pos;
+				pickup.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+			});
+			civs[i] = MakeCivilian(pos, 20f);
+			Engine.BuildScene(() => AddTrail(civs[i].gameObject));
+			civs[i].transform.parent = pickup.transform;
+			civs[i].GetComponent<NavTargetDetectorDetector>().enabled = false;
+			pickup.m_vip = civs[i];
+		}
+		// No zombies on this day.
+		LANBEVOZombieManager.Instance.enabled = false;
+		StartLevel();
+
+		// The player runs through both: each joins the end of the snake.
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 5)) });
+		Run(3f);
+		Assert.Equal(new[] { civs[0].MyFollower, civs[1].MyFollower }, collector.FollowerSnake);
+		Assert.Same(player.transform.Find("SnakeTrailBehindTarget").gameObject, ((NavTargetQuery)civs[0].MyFollower.TargetQuery).Target);
+		Assert.Same(civs[0].transform.Find("SnakeTrailBehindTarget").gameObject, ((NavTargetQuery)civs[1].MyFollower.TargetQuery).Target);
+		Assert.Equal(2, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.CIVILIANS_COLLECTED));
+
+		// They follow it in line.
+		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(15, 0, 15)) });
+		Run(5f);
+		Assert.True(civs[0].transform.position.z > 8f && civs[1].transform.position.z > 6f, "civilians at " + civs[0].transform.position + " " + civs[1].transform.position);
+		Assert.True(civs[0].transform.position.z > civs[1].transform.position.z);
+	}
+
+	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
+	static void Play(float seconds)
+	{
+		for (float t = 0f; t < seconds - 0.001f; t += 1f / 30f)
+		{
+			HumanBase.PumpHumanScheduler(3);
+			Engine.Step(1f / 30f);
+		}
+	}
+}
