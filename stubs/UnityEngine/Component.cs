@@ -9,7 +9,6 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		[NonSerialized] internal GameObject m_gameObject;
-		[NonSerialized] internal bool m_engineAwoken;
 
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
@@ -17,7 +16,7 @@ namespace UnityEngine
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 		public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 
-		/// <summary>Stand-in only: called once when the component wakes on an active object.</summary>
+		/// <summary>Stand-in only: called each time the component's object becomes active (playOnAwake).</summary>
 		internal virtual void EngineAwake() { }
 
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }

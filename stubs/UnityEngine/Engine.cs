@@ -193,6 +193,7 @@ namespace UnityEngine
 			c.m_gameObject = go;
 			go.m_components.Add(c);
 			if (s_deferWake == 0 && go.activeInHierarchy) Wake(c);
+			else if (s_deferred != null && !s_deferred.Contains(go)) s_deferred.Add(go);
 			return c;
 		}
 
@@ -202,7 +203,7 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb == null)
 			{
-				if (!c.m_engineAwoken) { c.m_engineAwoken = true; c.EngineAwake(); }
+				c.EngineAwake();
 				return;
 			}
 			if (!mb.m_awoken)
