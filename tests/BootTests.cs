@@ -9,8 +9,8 @@ public class BootTests : GameTest
 	static JALVANEXPlayer Player { get { return AutoCreatedSingleton<JALVANEXPlayer>.Instance; } }
 	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
-	/// <summary>The splash scene as the example builds it, played until the splash goes on.</summary>
-	static SplashScreen Boot()
+	/// <summary>The splash scene as the example builds it.</summary>
+	static SplashScreen BuildSplash()
 	{
 		SplashScreen splash = null;
 		Engine.BuildScene(() =>
@@ -19,8 +19,14 @@ public class BootTests : GameTest
 			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
 			splash.m_loading = new GameObject("Loading");
 		});
-		Run(3f);
 		return splash;
+	}
+
+	/// <summary>The splash scene, played until the splash goes on.</summary>
+	static void Boot()
+	{
+		BuildSplash();
+		Run(3f);
 	}
 
 	/// <summary>The boot services and the sheets, as a scene's controller starts them.</summary>
@@ -53,13 +59,7 @@ public class BootTests : GameTest
 	/// 1.0.0).</summary>
 	static SplashScreen BootWithNewVersion()
 	{
-		SplashScreen splash = null;
-		Engine.BuildScene(() =>
-		{
-			splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
-			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
-			splash.m_loading = new GameObject("Loading");
-		});
+		SplashScreen splash = BuildSplash();
 		Engine.Step(1f / 30f);
 		AutoCreatedSingleton<RRGABTestManager>.Instance.ReceiveABTestData(new Dictionary<string, Dictionary<string, string>>
 		{
