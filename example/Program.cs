@@ -19,8 +19,14 @@ public static class Program
 		Engine.Reset();
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
-		// Only the empty scene the levels are switched through is known, and it holds nothing.
-		Engine.SceneLoader = scene => scene == "empty" ? () => { } : (Action)null;
+		// The scenes it can build: the empty scene the levels are switched through, which holds
+		// nothing, and a day's level (the map of the level sheet, the endless level and the tutorial).
+		Engine.SceneLoader = scene =>
+		{
+			if (scene == "empty") return () => { };
+			if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+			return null;
+		};
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>
@@ -36,6 +42,14 @@ public static class Program
 		}
 		Engine.Run(1f);
 		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+
+		// A day the boot went on into: the player comes in and runs.
+		if (LevelSetup.Exists())
+		{
+			Engine.Run(5f);
+			LevelSetup level = LevelSetup.Instance;
+			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
+		}
 		return 0;
 	}
 }

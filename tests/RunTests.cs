@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static DayScene;
 
 /// <summary>
 /// A day's run on a 60x60 square of navmesh. The player comes in through the exit in the middle of
@@ -11,241 +12,42 @@ using Xunit;
 /// </summary>
 public class RunTests : GameTest
 {
-	GameObject m_prefabs;
-
-	/// <summary>A prefab: a template kept under an inactive holder, so it never wakes but its copies do.</summary>
-	GameObject Prefab(string name)
-	{
-		if (m_prefabs == null)
-		{
-			m_prefabs = new GameObject("Prefabs");
-			m_prefabs.SetActive(false);
-		}
-		GameObject go = new GameObject(name);
-		go.transform.parent = m_prefabs.transform;
-		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static T Trigger<T>(GameObject go) where T : Collider
-	{
-		T c = go.AddComponent<T>();
-		c.isTrigger = true;
-		return c;
-	}
-
-	static GameObject At(GameObject go, float x, float z)
-	{
-		go.transform.position = new Vector3(x, 0, z);
-		return go;
-	}
-
-	/// <summary>An animation with clips of a second each; the first is its default.</summary>
-	static Animation AnimationWith(GameObject go, params string[] clipNames)
-	{
-		Animation anim = go.AddComponent<Animation>();
-		anim.playAutomatically = false;
-		foreach (string name in clipNames)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = name;
-			clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, 1f, 1f));
-			anim.AddClip(clip, name);
-		}
-		anim.clip = anim.GetClip(clipNames[0]);
-		return anim;
-	}
-
-	static PackedSprite Sprite(GameObject go, params string[] anims)
-	{
-		PackedSprite sprite = go.AddComponent<PackedSprite>();
-		sprite.animations = anims.Select(a => new UVAnimation { name = a, frameCount = 4, framerate = 8f }).ToArray();
-		return sprite;
-	}
-
-	static Renderer Visible(GameObject go)
-	{
-		Renderer r = go.AddComponent<MeshRenderer>();
-		r.sharedMaterial = new Material((Shader)null);
-		return r;
-	}
-
-	/// <summary>A sound player with one (silent) clip per category, played when asked.</summary>
-	static void Sounds(GameObject go, params string[] categories)
-	{
-		go.AddComponent<AudioSource>();
-		RandomizeCategorySound sound = go.AddComponent<RandomizeCategorySound>();
-		sound.m_playOnEnable = false;
-		sound.m_SoundSelection = new AudioClip[categories.Length];
-		sound.m_categories = new List<string>(categories);
-		sound.m_minIndex = Enumerable.Range(0, categories.Length).ToList();
-	}
-
 	static JALVANEXStoreItemUpgradable Upgrade(string powerup)
 	{
 		return (JALVANEXStoreItemUpgradable)SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("Upg" + powerup);
 	}
 
-	/// <summary>A unit's body: a trigger with a kinematic body, a follower, and its mesh from the registry.</summary>
-	static T Unit<T>(GameObject go) where T : UnitBase
-	{
-		Trigger<SphereCollider>(go).radius = 0.5f;
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		NavFollower follower = go.AddComponent<NavFollower>();
-		follower.m_averageDirFactor = 1f;
-		follower.m_maxFacingDelta = 720f;
-		T unit = go.AddComponent<T>();
-		unit.m_assetRegistryID = "UnitSprite";
-		unit.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
-		return unit;
-	}
-
-	/// <summary>A human the infected see, with the anchor its followers walk behind.</summary>
-	static T Human<T>(GameObject go) where T : HumanVIP
-	{
-		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
-		go.AddComponent<NavTargetDetectorDetector>();
-		Child(go, "SnakeTrailBehindTarget").transform.localPosition = new Vector3(0, 0, -1.5f);
-		return Unit<T>(go);
-	}
+	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
 	LevelSetup Level;
 	HumanVIPPlayer Player;
 	ExitArea Exit;
 	DeliveryLocation Delivery;
 	GameObject ZombiePrefab;
-	MysteryBox BoxPrefab;
-
-	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
 	/// <summary>
-	/// The boot (the services and the sheets, loaded while the splash is up), then the day's scene
-	/// with the objects the run's code looks up, built in the order their Starts need: the navmesh,
-	/// the HUD's view model and icons, the level controller, the zombie manager, the pickups, the
-	/// player, the exit, the scene's own extras and at last the sky camera, whose Start begins the day.
+	/// The boot (the services and the sheets, loaded while the splash is up, and the inventory, as the
+	/// main menu loads it), then the given day's scene as the start builds it, with the test's own
+	/// objects. The first frame begins the day.
 	/// </summary>
 	void BuildDay(int day = 1, System.Action extra = null)
 	{
-		// In the layer matrix pickups and the player's collector meet only each other.
-		for (int layer = 0; layer < 32; layer++)
-			if (layer != PickupBase.PICKUP_LAYER)
-				Physics.IgnoreLayerCollision(layer, PickupBase.PICKUP_LAYER);
 		LANBEVO_GameInfo.StaticInitialize();
 		Run(0.5f);
-		// As the main menu does before it sends the player into a day.
 		PlayerStats.Instance.m_inventory.LoadInventory();
 		PM.m_startingArea = day;
 		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
-
-		PackedSprite unitSprite = Sprite(Prefab("UnitSprite"), "idle", "walk", "run", "die", "melee", "flip", "shotgun");
-		PackedSprite icon = Sprite(Prefab("OverheadIcon"), "HumanIcons", "InfectedIcons");
-		ZombiePrefab = Prefab("Zombie");
-		ZombiePrefab.layer = 10;
-		ZombiePrefab.AddComponent<NavTargetDetector>();
-		Unit<InfectedZombie>(ZombiePrefab).m_noticeFXPrefab = Prefab("NoticeFX");
-		ZombiePrefab.GetComponent<NavFollower>().m_speed = 3f;
-
-		GameObject shield = Prefab("Shield");
-		Visible(shield);
-		shield.AddComponent<Shield>().m_duration = new float[] { 3f };
-		GameObject shotgun = Prefab("Shotgun");
-		Sounds(shotgun, "Shoot", "Equip");
-		Shotgun gun = shotgun.AddComponent<Shotgun>();
-		gun.m_muzzleFlash = Child(shotgun, "MuzzleFlash");
-		gun.m_rangeFinder = Visible(Child(shotgun, "RangeFinder"));
-		gun.m_charges = new int[] { 3 };
-		BoxPrefab = Prefab("MysteryBox").AddComponent<MysteryBox>();
-		Trigger<SphereCollider>(BoxPrefab.gameObject).radius = 0.5f;
-		Sounds(BoxPrefab.gameObject, "CollectSuccess", "CollectFail");
-		BoxPrefab.m_allowedPowerups = new List<PowerupBase> { shield.GetComponent<Shield>(), gun };
-		BoxPrefab.m_slotTime = 1f;
-
-		LevelGoalItem goalItem = Prefab("Pepperoni").AddComponent<LevelGoalItem>();
-		Trigger<SphereCollider>(goalItem.gameObject).radius = 0.5f;
-		goalItem.m_ItemName = new LocalizedString("Pepperoni");
-		goalItem.m_ItemNamePlural = new LocalizedString("Pepperonis");
-		Child(goalItem.gameObject, "Sprite").AddComponent<UISprite>();
-
 		Engine.BuildScene(() =>
 		{
-			NavMesh nm = new GameObject("NavMesh").AddComponent<NavMesh>();
-			nm.m_meshVerts = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 0, 60), new Vector3(60, 0, 60), new Vector3(60, 0, 0) };
-			nm.m_meshEdges = Enumerable.Range(0, 4).Select(i => new NavMesh.MeshEdge { m_fromVert = i, m_toVert = (i + 1) % 4, m_fromPoly = 0, m_toPoly = -1 }).ToList();
-			nm.m_meshPolyEdgeIndices = new List<int> { 0, 1, 2, 3 };
-			nm.m_meshPolyEdgeCounts = new List<int> { 4 };
-			nm.m_firstMoveIndices = new List<int> { -1 };
-
-			GameObject hud = new GameObject("HUD");
-			HUDViewModel hvm = hud.AddComponent<HUDViewModel>();
-			hvm.View = hud.AddComponent<NguiRootContext>();
-			hvm.m_thumbAreaLoc = Child(hud, "ThumbArea").transform;
-			hud.AddComponent<HUDManager>().m_overheadSpritePrefab = icon.gameObject;
-			GameObject popups = new GameObject("Popups");
-			popups.AddComponent<PopupViewModel>().View = popups.AddComponent<NguiRootContext>();
-			popups.AddComponent<PopupManager>();
-
-			GameObject level = new GameObject("LevelSetup");
-			Level = level.AddComponent<LevelSetup>();
-			Level.m_musicPlayer = level.AddComponent<MusicControl>();
-			Level.m_musicPlayer.m_music = new AudioClip[0];
-			Level.m_prefabsToInstantiate = new GameObject[0];
-			new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = unitSprite.gameObject;
-			LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();
-			zm.m_emitter = new GameObject("Emitter").AddComponent<EmitCreeps>();
-			zm.m_creepPrefabs = new[] { new LANBEVOZombieManager.CreepRec { prefab = ZombiePrefab }, new LANBEVOZombieManager.CreepRec { prefab = ZombiePrefab } };
-			zm.m_pickupPrefabs = new[] { BoxPrefab.gameObject };
-			zm.m_civilianPrefabs = new[] { Civilian(Prefab("Civilian")).transform.parent.gameObject };
-
-			PizzaSpawnManager psm = new GameObject("PizzaSpawnManager").AddComponent<PizzaSpawnManager>();
-			psm.m_spaceBetween = 5f;
-			psm.m_goalItemTypes = new List<PickupBase> { goalItem };
-			psm.m_pizzaFlightTime = 0.5f;
-			psm.m_pizzaBoxPrefab = Prefab("PizzaBox");
-			psm.m_pizzaDeliveryFX = Prefab("DeliveryFX");
-			psm.m_itemCratePrefab = Prefab("ItemCrate");
-			At(new GameObject("Bunch"), 30, 50).AddComponent<ToppingBunch>().m_toEnds = new List<Vector3> { new Vector3(0, 0, -10) };
-			GameObject delivery = At(new GameObject("Delivery"), 30, 32);
-			delivery.layer = PickupBase.PICKUP_LAYER;
-			Trigger<BoxCollider>(delivery).size = new Vector3(4, 4, 4);
-			Delivery = delivery.AddComponent<DeliveryLocation>();
-			Delivery.m_door = AnimationWith(Child(delivery, "Door"), "Take 001");
-
-			Player = Human<HumanVIPPlayer>(new GameObject("Player"));
-			Player.gameObject.AddComponent<AudioSource>();
-			Player.gameObject.AddComponent<PickupCollector>();
-
-			GameObject exit = At(new GameObject("Exit"), 30, 60);
-			Trigger<BoxCollider>(exit).size = new Vector3(10, 4, 4);
-			Exit = exit.AddComponent<ExitArea>();
-			Exit.m_enterOffmapDistance = 6f;
-			GameObject gate = Child(exit, "Gate");
-			Exit.m_gateTrigger = gate.AddComponent<ExitGateTrigger>();
-			Exit.m_gateTrigger.m_gateMesh = Child(gate, "GateMesh");
-			AnimationWith(Exit.m_gateTrigger.m_gateMesh, "GateOpenAnim");
-			Exit.m_gateTrigger.m_entranceCollider = Trigger<BoxCollider>(gate);
-			Exit.m_gateTrigger.m_exitCollider = Trigger<BoxCollider>(gate);
-
+			Build(false);
 			if (extra != null)
 				extra();
-
-			GameObject cam = new GameObject("SkyCam");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
-			SkyCam sky = cam.AddComponent<SkyCam>();
-			sky.m_otherThingsToRotate = new GameObject[0];
-			sky.m_audioListener = Child(cam, "AudioListener").transform;
-			sky.m_rageFXPrefab = Prefab("RageFX");
-			sky.m_miniMapCamera = Child(cam, "MiniMap").AddComponent<MiniMapCam>();
-			sky.m_miniMapCamera.gameObject.AddComponent<Camera>();
-			new GameObject("PlayerControl").AddComponent<PlayerControl>().m_miniMapArrowPrefab = Prefab("MapArrow");
 		});
+		Level = LevelSetup.Instance;
+		Player = Level.GetPlayer();
+		Exit = (ExitArea)Object.FindObjectOfType(typeof(ExitArea));
+		Delivery = (DeliveryLocation)Object.FindObjectOfType(typeof(DeliveryLocation));
+		ZombiePrefab = LANBEVOZombieManager.Instance.m_creepPrefabs[0].prefab;
 	}
 
 	/// <summary>Runs until the player has come in through the gate and has control.</summary>
@@ -312,27 +114,13 @@ public class RunTests : GameTest
 		Assert.True(Exit.m_gateTrigger.m_gateMesh.animation.IsPlaying("GateOpenAnim"));
 	}
 
-	/// <summary>A civilian waiting to be picked up: the pickup holding its VIP.</summary>
-	static HumanVIP Civilian(float x, float z)
-	{
-		return Civilian(At(new GameObject("Civilian"), x, z));
-	}
-
-	static HumanVIP Civilian(GameObject pickup)
-	{
-		Trigger<SphereCollider>(pickup).radius = 0.5f;
-		CivilianPickup cp = pickup.AddComponent<CivilianPickup>();
-		cp.m_vip = Human<HumanVIP>(Child(pickup, "VIP"));
-		return cp.m_vip;
-	}
-
 	[Fact]
 	public void ThePlayerEnteringTheOpenExitSavesTheFollowersAndEndsTheDay()
 	{
 		HumanVIP civ = null;
 		int transitions = 0;
 		ProgressionManager.s_onTransitionLevelEvent += () => transitions++;
-		BuildDay(1, () => civ = Civilian(30, 54));
+		BuildDay(1, () => civ = Civilian(At(new GameObject("Civilian"), 30, 54)));
 		RunUntilInControl();
 		Run(1.5f);
 		Assert.True(civ.IsFollowing);
@@ -384,9 +172,10 @@ public class RunTests : GameTest
 	}
 
 	/// <summary>A mystery box that holds only the given powerup.</summary>
-	MysteryBox BoxWith(PowerupBase powerup, float x, float z)
+	static MysteryBox BoxWith(PowerupBase powerup, float x, float z)
 	{
-		MysteryBox box = At((GameObject)Object.Instantiate(BoxPrefab.gameObject), x, z).GetComponent<MysteryBox>();
+		GameObject prefab = LANBEVOZombieManager.Instance.m_pickupPrefabs[0];
+		MysteryBox box = At((GameObject)Object.Instantiate(prefab), x, z).GetComponent<MysteryBox>();
 		box.m_allowedPowerups = new List<PowerupBase> { powerup };
 		return box;
 	}
@@ -570,8 +359,6 @@ public class RunTests : GameTest
 			UIButtonMessage tap = room.gameObject.AddComponent<UIButtonMessage>();
 			tap.target = room.gameObject;
 			tap.functionName = "StartSearch";
-			foreach (string tutorial in new[] { "Civilian", "CivilianEndless", "Powerup", "Item" })
-				typeof(LevelSetup).GetField("m_tutorial" + tutorial).SetValue(Level, Prefab("Tutorial" + tutorial));
 		});
 		InventoryItem got = null;
 		Room.s_onItemGet = (item, pos) => got = item;
