@@ -5,10 +5,10 @@ using Xunit;
 using static DayScene;
 
 /// <summary>
-/// A day's run on a 60x60 square of navmesh. The player comes in through the exit in the middle of
-/// the north edge and, left alone, runs south past three goal items at x 30, z 50-40 to the
-/// delivery point at z 32. On days 1 and 5 the camera is turned 90 degrees, so the Up key steers
-/// east and Left north.
+/// A day's run in the start's day scene (example/DayScene.cs): the player comes in through the exit
+/// in the middle of the north edge and, left alone, runs south past three goal items at x 30,
+/// z 50-40 to the delivery point at z 32. On days 1 and 5 the camera is turned 90 degrees, so the
+/// Up key steers east and Left north.
 /// </summary>
 public class RunTests : GameTest
 {
@@ -161,6 +161,7 @@ public class RunTests : GameTest
 		});
 		near.value = 5;
 		Player.Collector.m_radius = 3f;
+		// A coin pays its value times the coin value stat, whose base nothing in the game sets.
 		PlayerStats.Instance.SetBaseStat(AffectedStat.Stat.COIN_VALUE, 2f);
 		RunUntilInControl();
 		Run(2.5f);
