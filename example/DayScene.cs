@@ -118,7 +118,7 @@ public static class DayScene
 	}
 
 	/// <summary>
-	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's view models
+	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's view model
 	/// and icons, the level controller, the zombie manager, the goal items and the delivery point,
 	/// the player, the exit, the player's control (it reads the camera before the splash turns it
 	/// off), and at last the sky camera, whose Start begins the day unless the splash is still up
@@ -169,9 +169,6 @@ public static class DayScene
 		hvm.View = hud.AddComponent<NguiRootContext>();
 		hvm.m_thumbAreaLoc = Child(hud, "ThumbArea").transform;
 		hud.AddComponent<HUDManager>().m_overheadSpritePrefab = Sprite(Prefab("OverheadIcon"), "HumanIcons", "InfectedIcons").gameObject;
-		GameObject popups = new GameObject("Popups");
-		popups.AddComponent<PopupViewModel>().View = popups.AddComponent<NguiRootContext>();
-		popups.AddComponent<PopupManager>();
 
 		LevelSetup level = new GameObject("LevelSetup").AddComponent<LevelSetup>();
 		level.m_isTutorial = tutorial;

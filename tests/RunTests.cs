@@ -288,8 +288,14 @@ public class RunTests : GameTest
 	[Fact]
 	public void OnAKillTargetDayTheExitOpensWhenTheTargetIsReached()
 	{
-		// Day 5: 12 kills, and the box inside the entry holds that day's shotgun.
-		BuildDay(5);
+		// Day 5: 12 kills, and the box inside the entry holds that day's shotgun. The popups, kept
+		// from the main menu, tell of the target.
+		BuildDay(5, () =>
+		{
+			GameObject popups = new GameObject("Popups");
+			popups.AddComponent<PopupViewModel>().View = popups.AddComponent<NguiRootContext>();
+			popups.AddComponent<PopupManager>();
+		});
 		RunUntilInControl();
 		Assert.Equal(12, PopupViewModel.Instance.Context.KillAmount);
 		UICollectItem kills = HUDViewModel.Instance.Context.ItemsToCollect.GetItem(0);
