@@ -113,9 +113,9 @@ public class Shield : PowerupBase
                             if (shield != null)
                             {
                                 PowerupBase pb = Object.Instantiate(component.m_allowedPowerups[i]) as PowerupBase;
+                                pb.Create(target.gameObject);
                                 if (overridetime > 0.0f)
                                     ((Shield)pb).m_timeLeft = overridetime;
-                                pb.Create(target.gameObject);
                                 PowerupBase.s_currentPowerup = pb;
                                 // Setting j past the end together with break leaves both loops
                                 // after the first match.
