@@ -20,8 +20,15 @@ public static class Program
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
 		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, and the HUD that a day and the main menu load additively.
-		Engine.SceneLoader = scene => scene == "empty" ? () => { } : scene == "HUD" ? HudScene.Build : (Action)null;
+		// nothing, a day's level (the map of the level sheet, the endless level and the tutorial) and
+		// the HUD that a day and the main menu load additively.
+		Engine.SceneLoader = scene =>
+		{
+			if (scene == "empty") return () => { };
+			if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+			if (scene == "HUD") return HudScene.Build;
+			return null;
+		};
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>
@@ -37,6 +44,14 @@ public static class Program
 		}
 		Engine.Run(1f);
 		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+
+		// A day the boot went on into: the player comes in and runs.
+		if (LevelSetup.Exists())
+		{
+			Engine.Run(5f);
+			LevelSetup level = LevelSetup.Instance;
+			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
+		}
 		return 0;
 	}
 }
