@@ -1,13 +1,14 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
 /// <summary>
 /// The "HUD" scene, which a day's level and the main menu load additively. Its root lives on across
-/// level loads. Under it: the in-run HUD controller with its view model and the icon manager, the
-/// panels the HUD switches, among them the day's results (AreaTransitionController, with three
-/// friend faces) and the end of the run (EndOfGameController). The objects their code plays,
-/// fades or copies are set up here; every other object a controller names is a plain child named
-/// after its field.
+/// level loads. Under it: the in-run HUD controller with its view model and the icon manager, and
+/// the panels the HUD switches, among them the building search (four rooms to tap), the day's
+/// results (AreaTransitionController, with three friend faces) and the end of the run
+/// (EndOfGameController). The objects their code plays, fades or copies are set up here; every
+/// other object a controller names is a plain child named after its field.
 /// </summary>
 public static class HudScene
 {
@@ -47,6 +48,24 @@ public static class HudScene
 		hud.m_deathUpsellPanel = Animated(Child(go, "DeathUpsell"), "AreaCompleteAnimEnter", "AreaCompleteAnimExit");
 		hud.m_newDayStartPanel = Animated(Child(go, "NewDayStart"), "AreaCompleteAnimEnter", "AreaCompleteAnimExit");
 		hud.m_newDayAnim = hud.m_newDayStartPanel.animation;
+		// The building search: rooms to tap, each with the tint its search fades.
+		hud.m_buildingSearchPanel = Child(go, "BuildingSearch");
+		hud.m_buildingSearchPanel.SetActive(false);
+		Building building = hud.m_buildingSearchPanel.AddComponent<Building>();
+		building.m_hvm = model;
+		building.m_timeRemaining = 20f;
+		building.m_damagePerSecond = 5f;
+		building.m_rooms = new List<Room>();
+		for (int i = 0; i < 4; i++)
+		{
+			Room room = Child(hud.m_buildingSearchPanel, "Room" + i).AddComponent<Room>();
+			room.m_searchTime = 2f;
+			Child(room.gameObject, "Tint").AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			UIButtonMessage tap = room.gameObject.AddComponent<UIButtonMessage>();
+			tap.target = room.gameObject;
+			tap.functionName = "StartSearch";
+			building.m_rooms.Add(room);
+		}
 
 		AreaTransitionController results = (hud.m_areaTransitionPanel = Child(go, "AreaTransition")).AddComponent<AreaTransitionController>();
 		hud.m_areaTransitionController = results;

@@ -19,16 +19,7 @@ public static class Program
 		Engine.Reset();
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
-		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, a day's level (the map of the level sheet, the endless level and the tutorial) and
-		// the HUD that a day and the main menu load additively.
-		Engine.SceneLoader = scene =>
-		{
-			if (scene == "empty") return () => { };
-			if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
-			if (scene == "HUD") return HudScene.Build;
-			return null;
-		};
+		Engine.SceneLoader = SceneFor;
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>
@@ -53,5 +44,18 @@ public static class Program
 			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// The scenes the start can build: the empty scene the levels are switched through, which holds
+	/// nothing, a day's level (the map of the level sheet, the endless level and the tutorial) and
+	/// the HUD that a day and the main menu load additively.
+	/// </summary>
+	public static Action SceneFor(string scene)
+	{
+		if (scene == "empty") return () => { };
+		if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+		if (scene == "HUD") return HudScene.Build;
+		return null;
 	}
 }

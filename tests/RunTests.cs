@@ -26,15 +26,16 @@ public class RunTests : GameTest
 	GameObject ZombiePrefab;
 
 	/// <summary>
-	/// The boot (the services and the sheets, loaded while the splash is up, and the inventory, as the
-	/// main menu loads it), then the given day's scene as the start builds it, with the test's own
-	/// objects. The first frame begins the day.
+	/// The boot (the services and the sheets, loaded while the splash is up, and the inventory and the
+	/// HUD scene, as the main menu loads them), then the given day's scene as the start builds it, with
+	/// the test's own objects. The first frame begins the day.
 	/// </summary>
 	void BuildDay(int day = 1, System.Action extra = null)
 	{
 		LANBEVO_GameInfo.StaticInitialize();
 		Run(0.5f);
 		PlayerStats.Instance.m_inventory.LoadInventory();
+		Engine.BuildScene(HudScene.Build);
 		PM.m_startingArea = day;
 		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
 		Engine.BuildScene(() =>
@@ -342,36 +343,19 @@ public class RunTests : GameTest
 	[Fact]
 	public void SearchingABuildingGivesAnItem()
 	{
-		Room room = null;
 		BuildDay(1, () =>
 		{
 			// The building's door on the way in.
 			Trigger<BoxCollider>(At(new GameObject("BuildingDoor"), 30, 54)).size = new Vector3(4, 4, 2);
 			GameObject.Find("BuildingDoor").AddComponent<BuildingSearchTrigger>();
-			// The HUD's controller, with its building search panel holding one room.
-			InGameHUDControl hud = Child(new GameObject("HUDRoot"), "InGameHUD").AddComponent<InGameHUDControl>();
-			hud.m_HUDViewModel = HUDViewModel.Instance;
-			hud.m_healthRing = Visible(Child(hud.gameObject, "HealthRing"));
-			hud.m_newDayStartPanel = Child(hud.gameObject, "NewDay");
-			hud.m_newDayAnim = AnimationWith(hud.m_newDayStartPanel, "AreaCompleteAnimEnter", "AreaCompleteAnimExit");
-			hud.m_buildingSearchPanel = Child(hud.gameObject, "BuildingSearch");
-			hud.m_buildingSearchPanel.SetActive(false);
-			Building building = hud.m_buildingSearchPanel.AddComponent<Building>();
-			building.m_hvm = hud.m_HUDViewModel;
-			building.m_timeRemaining = 20f;
-			room = Child(hud.m_buildingSearchPanel, "Room").AddComponent<Room>();
-			room.m_searchTime = 2f;
-			Visible(Child(room.gameObject, "Tint"));
-			building.m_rooms = new List<Room> { room };
-			UIButtonMessage tap = room.gameObject.AddComponent<UIButtonMessage>();
-			tap.target = room.gameObject;
-			tap.functionName = "StartSearch";
 		});
 		InventoryItem got = null;
 		Room.s_onItemGet = (item, pos) => got = item;
 		RunUntilInControl();
 		Run(1f);
 		Assert.False(Player.gameObject.activeSelf);
+		// The HUD's building search panel is up.
+		Room room = InGameHUDControl.Instance.m_buildingSearchPanel.GetComponentInChildren<Room>();
 		Assert.True(room.gameObject.activeInHierarchy);
 
 		int items = PlayerStats.Instance.m_inventory.NumItems;
