@@ -196,6 +196,8 @@ public static class DayScene
 		delivery.AddComponent<DeliveryLocation>().m_door = AnimationWith(Child(delivery, "Door"), "Take 001");
 
 		HumanVIPPlayer player = Human<HumanVIPPlayer>(new GameObject("Player"));
+		// A hit slows the player down to nothing, and the speed comes back over the knockback.
+		player.m_knockBackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		player.gameObject.AddComponent<AudioSource>();
 		player.gameObject.AddComponent<PickupCollector>();
 

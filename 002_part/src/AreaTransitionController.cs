@@ -184,7 +184,7 @@ public class AreaTransitionController : MonoBehaviour
             // cooldown.
             if (timeString == string.Empty)
             {
-                lastCoinTime = DateTime.UtcNow.AddHours((double)(LANBEVO_GameInfo.HC_per_Saved_Cooldown - LANBEVO_GameInfo.HC_per_Saved_ToFirstCoin));
+                lastCoinTime = DateTime.UtcNow.AddHours(-(double)(LANBEVO_GameInfo.HC_per_Saved_Cooldown - LANBEVO_GameInfo.HC_per_Saved_ToFirstCoin));
                 JALVANEXPlayer.Instance.PlayerExtra["lastCoinTime"].SetValue(Convert.ToString(lastCoinTime, CultureInfo.InvariantCulture));
             }
             else

@@ -1,0 +1,209 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The HUD scene over a day of the start's day scene: the in-run HUD, the respawn upsell, the day's
+/// results and the end of the run.
+/// </summary>
+public class HudTests : GameTest
+{
+	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
+	static HUDUi Hud { get { return HUDViewModel.Instance.Context; } }
+
+	LevelSetup Level;
+	HumanVIPPlayer Player;
+
+	/// <summary>
+	/// The boot, the inventory and the HUD scene as the main menu loads them, then the given day with
+	/// the test's own objects, played until the player has come in and has control.
+	/// </summary>
+	void StartDay(int day, Action extra = null)
+	{
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(0.5f);
+		PlayerStats.Instance.m_inventory.LoadInventory();
+		Engine.BuildScene(HudScene.Build);
+		PM.m_startingArea = day;
+		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
+		Engine.BuildScene(() =>
+		{
+			DayScene.Build(false);
+			if (extra != null)
+				extra();
+		});
+		Level = LevelSetup.Instance;
+		Player = Level.GetPlayer();
+		for (int i = 0; i < 300 && !Level.HasControl; i++)
+			Engine.Step(1f / 30f);
+		Assert.True(Level.HasControl);
+	}
+
+	/// <summary>The player dies once the shield he came in with is gone; plays until the HUD has
+	/// taken the death.</summary>
+	void Die()
+	{
+		Run(2.5f);
+		Player.TakeDamage(10000f, null);
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		for (int i = 0; i < 300 && hud.m_mainHUDPanel.activeSelf; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(hud.m_mainHUDPanel.activeSelf);
+	}
+
+	[Fact]
+	public void TheHUDShowsTheRunsTimerScoreCoinsAndHealthAsTheyChange()
+	{
+		StartDay(1);
+		Assert.True(Hud.HaveShield);
+		Level.m_rageStart = Level.m_elapsedTime + 20.2f - PlayerStats.Instance.GetStatBonus(AffectedStat.Stat.TIME);
+		Run(0.5f);
+		Assert.Equal("0:20", Hud.TimeRemaining);
+		Assert.Equal(Color.yellow, Hud.TimeColor);
+
+		// The shield is gone after 3 s; then a hit shows on the health.
+		Run(2.5f);
+		Assert.False(Hud.HaveShield);
+		float health, total;
+		Player.GetHealthParams(out health, out total);
+		Player.TakeDamage(10f, null);
+		Run(0.1f);
+		Assert.Equal((int)total, Hud.TotalHealth);
+		Assert.Equal((health - 10f) / total, Hud.CurrentHealthPercent, 3);
+
+		// Meanwhile the player has delivered the goal items, which pays and scores.
+		Run(7.5f);
+		Assert.Equal("0:10", Hud.TimeRemaining);
+		Assert.Equal(Color.red, Hud.TimeColor);
+		Assert.Equal(3 * LANBEVO_GameInfo.SC_per_DeliveredGoalItem, Hud.CoinsGained);
+		Assert.Equal(PickupCollector.m_staticscore, Hud.Score);
+		Assert.True(Hud.Score >= PickupCollector.SCORE_DELIVERY_BONUS_PER_TOPPING);
+	}
+
+	[Fact]
+	public void DeathOffersTheRespawnUpsellWhosePurchaseAnswersUnpaidAndWhoseNoEndsTheRun()
+	{
+		// The main menu's popups, kept over the day.
+		PopupManager popups = new GameObject("Popups").AddComponent<PopupManager>();
+		popups.m_notEnoughCoinsPopupPanel = new GameObject("NotEnoughCoins");
+		popups.m_notEnoughCurrencySprite = popups.m_notEnoughCoinsPopupPanel.AddComponent<UISprite>();
+		popups.m_getCurrencyPopupPanel = new GameObject("GetCurrency");
+		// The upsell is offered from day 3 on.
+		StartDay(3);
+		Die();
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		Assert.True(hud.m_respawnUpsellPanel.activeSelf);
+		Assert.Equal(3, Hud.RespawnCost);
+
+		// No coins: the player is sent to get some; the coin pack he buys is not paid.
+		hud.RespawnUpsellYesButtonPressed();
+		Assert.True(popups.m_notEnoughCoinsPopupPanel.activeSelf);
+		popups.YesGetMoreCoinsButtonPressed();
+		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.PurchaseProduct("coins_100");
+		Run(0.1f);
+		Assert.Contains("Purchase coins_100", BillingService.Calls);
+		popups.BackFromGetCurrencyPopupPanel();
+		// The retry fails too, and says nothing more.
+		Run(1f);
+		Assert.False(popups.m_notEnoughCoinsPopupPanel.activeSelf);
+		Assert.True(Level.AreaEnded);
+		Assert.True(hud.m_respawnUpsellPanel.activeSelf);
+
+		hud.RespawnUpsellNoButtonPressed();
+		Run(1.1f);
+		Assert.True(hud.m_endOfGamePanel.activeSelf);
+		Run(1f);
+		Assert.False(hud.m_respawnUpsellPanel.activeSelf);
+		Run(3f);
+		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.DEATHS));
+		Assert.Equal(3, Hud.RestartAreaNum);
+		Assert.True(hud.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonRestart.activeSelf);
+	}
+
+	/// <summary>
+	/// Day 1 with a civilian on the way in, who follows the player on to the delivery and back out
+	/// through the exit; plays the day's results until the collect button is up. Gives the cash the
+	/// day counted.
+	/// </summary>
+	int SaveACivilianAndLeave(Action<HumanVIP> civilian = null)
+	{
+		HumanVIP civ = null;
+		StartDay(1, () => civ = DayScene.Civilian(DayScene.At(new GameObject("Civilian"), 30, 54)));
+		if (civilian != null)
+			civilian(civ);
+		Run(5.5f);
+		Level.ChooseExit();
+		// Left steers north, back to the exit.
+		Input.SetKey(KeyCode.LeftArrow, true);
+		for (int i = 0; i < 300 && !Level.AreaEnded; i++)
+			Engine.Step(1f / 30f);
+		Input.SetKey(KeyCode.LeftArrow, false);
+		int dayCash = PickupCollector.m_staticcoins;
+		AreaTransitionController results = InGameHUDControl.Instance.m_areaTransitionController;
+		for (int i = 0; i < 900 && !results.m_collectButton.activeInHierarchy; i++)
+			Engine.Step(1f / 30f);
+		Run(1.5f);
+		Assert.Equal(1, PM.GetStatThisArea(PlayerStats.TotalStat.CIVILIANS_SAVED) + PlayerStats.GetTotalStat(PlayerStats.TotalStat.CIVILIANS_SAVED));
+		return dayCash;
+	}
+
+	[Fact]
+	public void TheDaysResultsCountUpItsCashAndASavedFriendShowsAndBringsACashBonus()
+	{
+		int dayCash = SaveACivilianAndLeave(civ => { civ.m_fbID = "f1"; civ.m_fbName = "Ann"; });
+		AreaTransitionController results = InGameHUDControl.Instance.m_areaTransitionController;
+		// No premium coin yet: the first can come 12 hours after the first saved civilian (its clock
+		// starts 24 - 12 hours back). The cash for the civilian has the 15% friend bonus.
+		DateTime clock = DateTime.Parse(JALVANEXPlayer.Instance.PlayerExtra["lastCoinTime"].AsString(), CultureInfo.InvariantCulture);
+		Assert.Equal(12.0, (DateTime.UtcNow - clock).TotalHours, 1);
+		Assert.Equal("Cash", Hud.survivorGivenCurrency);
+		Assert.Equal(115, Hud.survivorGivenAmount);
+		Assert.True(dayCash > 0);
+		Assert.Equal(dayCash + 115, Hud.CoinsGained);
+		Assert.True(results.m_FBFriendFaces[0].gameObject.activeSelf);
+		Assert.Equal("Ann", results.m_FBFriendFaces[0].m_nameLabel.text);
+		Assert.False(results.m_FBFriendFaces[1].gameObject.activeSelf);
+
+		int coins = Hud.PlayerCoins;
+		results.CollectButtonPressed();
+		Run(2f);
+		Assert.Equal(coins + dayCash + 115, Hud.PlayerCoins);
+		Assert.False(results.m_currencyGainedLabel.activeSelf);
+		Assert.True(results.m_dayEndButtons[0].activeSelf);
+	}
+
+	[Fact]
+	public void ASavedCivilianCanBringAnItem()
+	{
+		int items = 0;
+		SaveACivilianAndLeave(civ =>
+		{
+			// Every saved civilian rolls for an item (the day's sheet row set its chance).
+			AreaTransitionController.m_itemChance = 1f;
+			items = PlayerStats.Instance.m_inventory.NumItems;
+		});
+		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+		Assert.NotNull(Hud.GainedItem.ItemData);
+		Assert.True(InGameHUDControl.Instance.m_areaTransitionController.m_itemGained.activeSelf);
+		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.ITEMS_FROM_CIVILIANS));
+	}
+
+	[Fact]
+	public void ASavedCivilianBringsAPremiumCoinOnceItsCooldownIsOver()
+	{
+		int dayCash = SaveACivilianAndLeave(civ =>
+		{
+			LANBEVO_GameInfo.HC_per_civ_randChance = 1f;
+			JALVANEXPlayer.Instance.PlayerExtra["lastCoinTime"].SetValue(
+				Convert.ToString(DateTime.UtcNow.AddHours(-LANBEVO_GameInfo.HC_per_Saved_Cooldown - 1), CultureInfo.InvariantCulture));
+		});
+		Assert.Equal("Coins", Hud.survivorGivenCurrency);
+		Assert.Equal(LANBEVO_GameInfo.HC_per_Saved_Amount, Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		// The coin is not counted with the cash.
+		Assert.Equal(dayCash, Hud.CoinsGained);
+		DateTime clock = DateTime.Parse(JALVANEXPlayer.Instance.PlayerExtra["lastCoinTime"].AsString(), CultureInfo.InvariantCulture);
+		Assert.InRange((DateTime.UtcNow - clock).TotalMinutes, 0, 1);
+	}
+}
