@@ -118,11 +118,11 @@ public static class DayScene
 	}
 
 	/// <summary>
-	/// Builds the scene's objects in the order their Starts need: the navmesh, the level controller,
-	/// the zombie manager, the goal items and the delivery point, the player, the exit, the player's
-	/// control (it reads the camera before the splash turns it off), and at last the sky camera,
-	/// whose Start begins the day unless the splash is still up (then the splash begins it). The
-	/// HUD, with its view model and icons, is the HUD scene, which the day loads unless it is up.
+	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
+	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
+	/// exit, the player's control (it reads the camera before the splash turns it off), and at last
+	/// the sky camera, whose Start begins the day unless the splash is still up (then the splash
+	/// begins it). The HUD, with its view model, is the HUD scene, which the day loads unless it is up.
 	/// </summary>
 	public static void Build(bool tutorial)
 	{
@@ -163,6 +163,8 @@ public static class DayScene
 		nm.m_meshPolyEdgeIndices = new List<int> { 0, 1, 2, 3 };
 		nm.m_meshPolyEdgeCounts = new List<int> { 4 };
 		nm.m_firstMoveIndices = new List<int> { -1 };
+
+		new GameObject("HUDManager").AddComponent<HUDManager>().m_overheadSpritePrefab = Sprite(Prefab("OverheadIcon"), "HumanIcons", "InfectedIcons").gameObject;
 
 		LevelSetup level = new GameObject("LevelSetup").AddComponent<LevelSetup>();
 		level.m_isTutorial = tutorial;

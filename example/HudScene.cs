@@ -4,11 +4,12 @@ using UnityEngine;
 
 /// <summary>
 /// The "HUD" scene, which a day's level and the main menu load additively. Its root lives on across
-/// level loads. Under it: the in-run HUD controller with its view model and the icon manager, and
-/// the panels the HUD switches, among them the building search (four rooms to tap), the day's
-/// results (AreaTransitionController, with three friend faces) and the end of the run
-/// (EndOfGameController). The objects their code plays, fades or copies are set up here; every
-/// other object a controller names is a plain child named after its field.
+/// level loads (the icons over the level are the day's, on its HUDManager). Under it: the in-run
+/// HUD controller with its view model, and the panels the HUD switches, among them the building
+/// search (four rooms to tap), the day's results (AreaTransitionController, with three friend
+/// faces) and the end of the run (EndOfGameController). The objects their code plays, fades or
+/// copies are set up here; every other object a controller names is a plain child named after its
+/// field.
 /// </summary>
 public static class HudScene
 {
@@ -25,11 +26,6 @@ public static class HudScene
 		model.Model = hud;
 		model.m_thumbAreaLoc = Child(go, "ThumbArea").transform;
 		hud.m_HUDViewModel = model;
-
-		HUDManager icons = go.AddComponent<HUDManager>();
-		PackedSprite icon = Child(prefabs, "OverheadIcon").AddComponent<PackedSprite>();
-		icon.animations = new[] { new UVAnimation { name = "HumanIcons", frameCount = 16 }, new UVAnimation { name = "InfectedIcons", frameCount = 16 } };
-		icons.m_overheadSpritePrefab = icon.gameObject;
 
 		GoalItemCollectEffect effect = Child(prefabs, "CollectEffect").AddComponent<GoalItemCollectEffect>();
 		Child(effect.gameObject, "Label").AddComponent<UILabel>();

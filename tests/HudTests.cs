@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -145,7 +146,7 @@ public class HudTests : GameTest
 		for (int i = 0; i < 900 && !results.m_collectButton.activeInHierarchy; i++)
 			Engine.Step(1f / 30f);
 		Run(1.5f);
-		Assert.Equal(1, PM.GetStatThisArea(PlayerStats.TotalStat.CIVILIANS_SAVED) + PlayerStats.GetTotalStat(PlayerStats.TotalStat.CIVILIANS_SAVED));
+		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.CIVILIANS_SAVED));
 		return dayCash;
 	}
 
@@ -205,5 +206,86 @@ public class HudTests : GameTest
 		Assert.Equal(dayCash, Hud.CoinsGained);
 		DateTime clock = DateTime.Parse(JALVANEXPlayer.Instance.PlayerExtra["lastCoinTime"].AsString(), CultureInfo.InvariantCulture);
 		Assert.InRange((DateTime.UtcNow - clock).TotalMinutes, 0, 1);
+	}
+
+	[Fact]
+	public void TheEndOfTheRunShowsItsStatsAddsTheMissionXPAndLevelsThePlayerUp()
+	{
+		StartDay(1);
+		// A player past the tutorial, 50 XP short of level 2, whose mission is done.
+		JALVANEXPlayer.Instance.PlayerExtra["tutNew"].SetValue((int)TutorialManager.eState.Complete);
+		PlayerStats.SetTotalStat(PlayerStats.TotalStat.PLAYER_CURRENT_XP, 450);
+		LANBEVO_AchievementsAndMissions.MissionDef mission = PlayerStats.Instance.m_currentMissions[0];
+		PlayerStats.SetTotalStat(mission.Stat, mission.AdjustedTarget);
+		Die();
+		EndOfGameController end = InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>();
+		for (int i = 0; i < 600 && !end.m_levelupTapToContinueLabel.activeSelf; i++)
+			Engine.Step(1f / 30f);
+		Assert.Equal("Day 1", Hud.AreasSurvived);
+		Assert.Equal(1, Hud.RestartAreaNum);
+		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.DEATHS));
+		Assert.Equal(450 + mission.XP_Reward, PlayerStats.GetTotalStat(PlayerStats.TotalStat.PLAYER_CURRENT_XP));
+		Assert.Equal(2, PlayerStats.Instance.GetPlayerLevel());
+		Assert.Equal(2, Hud.PlayerLevel);
+		Assert.NotEqual(0, Hud.UILevelUpRewards.Count);
+
+		// A tap closes the level-up and asks for a review.
+		end.ClickedThrough();
+		Run(1f);
+		Assert.False(end.m_levelUpPopupPanel.activeSelf);
+		Assert.Equal(1, AskForReview.AskCount);
+		Run(3f);
+		Assert.True(end.m_buttonGroup.activeSelf);
+	}
+
+	[Fact]
+	public void AnEndlessRunSubmitsItsScoreAndListsTheNeighbouringScores()
+	{
+		// The board as the menu fetched it, the player signed in to the game service.
+		Engine.Online = true;
+		new GameObject("GameCircle").AddComponent<GameCircleManager>();
+		JALVANEXLeaderboards boards = Singleton<JALVANEXLeaderboards>.Instance;
+		AGSLeaderboard online = new AGSLeaderboard { id = "EndlessLB" };
+		online.scores.Add(new AGSScore { playerAlias = "ann", scoreValue = 90000, rank = 1 });
+		online.scores.Add(new AGSScore { playerAlias = "bob", scoreValue = 1, rank = 2 });
+		AGSLeaderboardsClient.SimulatedLeaderboards = new List<AGSLeaderboard> { online };
+		AGSClient.SimulateSignIn("me");
+		Run(0.1f);
+		boards.CombineLeaderboards("EndlessLB", true);
+		Run(0.1f);
+
+		PM.IsEndlessMode = true;
+		StartDay(1);
+		Die();
+		Run(6f);
+		int score = PlayerStats.GetTotalStat(PlayerStats.TotalStat.SCORE);
+		Assert.Contains("SubmitScore EndlessLB " + score, AGSClient.Calls);
+		Assert.Equal(score, boards.GetMyHighscore("EndlessLB"));
+		// The players just above and below the score, and the board fetched once the submit was done.
+		Assert.Equal("ann", Hud.EOGNextFriend.PlayerName);
+		Assert.Equal("bob", Hud.EOGPrevFriend.PlayerName);
+		Assert.Equal(new[] { "ann", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
+		Assert.True(InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>().m_leaderboardGroup.activeSelf);
+	}
+
+	[Fact]
+	public void RestartingTheDaySpendsItsStamina()
+	{
+		StartDay(2);
+		Engine.SceneLoader = Program.SceneFor;
+		Die();
+		Run(5f);
+		int stamina = StaminaManager.GetStaminaLeft();
+		LevelSetup failed = Level;
+		InGameHUDControl.Instance.OnResetButtonPressed();
+		Assert.Equal(stamina - PlayerStats.Instance.GetStaminaCost(2), StaminaManager.GetStaminaLeft());
+
+		// The day is loaded again and starts over under the HUD.
+		Run(3f);
+		Assert.True(failed == null);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+		Assert.Equal(2, PM.GetCurrentLevel());
+		Assert.False(InGameHUDControl.Instance.m_endOfGamePanel.activeSelf);
+		Assert.True(InGameHUDControl.Instance.m_mainHUDPanel.activeSelf);
 	}
 }
