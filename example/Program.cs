@@ -19,8 +19,14 @@ public static class Program
 		Engine.Reset();
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
-		// Only the empty scene the levels are switched through is known, and it holds nothing.
-		Engine.SceneLoader = scene => scene == "empty" ? () => { } : (Action)null;
+		// The scenes it can build: the empty scene the levels are switched through, which holds
+		// nothing, and the main menu.
+		Engine.SceneLoader = scene =>
+		{
+			if (scene == "empty") return () => { };
+			if (scene == "MainMenu") return MainMenuScene.Build;
+			return null;
+		};
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -29,6 +30,36 @@ public class MenuTests : GameTest
 		message.target = target;
 		message.functionName = function;
 		return go;
+	}
+
+	readonly List<string> m_exceptions = new List<string>();
+
+	/// <summary>A profile past the tutorial, booted from the splash into the main menu (the HUD and
+	/// the day's level that the menu loads behind it are empty here); the exceptions logged on the
+	/// way are kept.</summary>
+	MainMenuControl BootToMenu()
+	{
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) m_exceptions.Add(text); });
+		Engine.SceneLoader = scene => scene == "MainMenu" ? MainMenuScene.Build : () => { };
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(1f);
+		TutorialManager.DebugSetState(TutorialManager.eState.Complete);
+		Engine.BuildScene(() =>
+		{
+			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
+			splash.m_loading = new GameObject("Loading");
+		});
+		Run(3f);
+		return MainMenuControl.Instance;
+	}
+
+	[Fact]
+	public void ProfilePastTheTutorialBootsToTheMainMenu()
+	{
+		MainMenuControl menu = BootToMenu();
+		Assert.True(menu.m_mainTitlePanel.activeInHierarchy);
+		Assert.True(m_exceptions.Count == 0, string.Join("\n", m_exceptions));
 	}
 
 	[Fact]
