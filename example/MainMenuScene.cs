@@ -16,6 +16,17 @@ public static class MainMenuScene
 		return go;
 	}
 
+	/// <summary>A tappable button that sends function to target.</summary>
+	static GameObject Button(GameObject parent, string name, GameObject target, string function)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<BoxCollider>();
+		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
+		return go;
+	}
+
 	static GameObject Panel(GameObject parent, string name)
 	{
 		GameObject go = Child(parent, name, false);
@@ -75,8 +86,8 @@ public static class MainMenuScene
 		menu.m_cheapestSCStoreItem = SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("ItemSC") as JALVANEXStoreItemConsumable;
 
 		// The inventory screen: the paper doll's six equipment slots, the selected-item overlays
-		// and the combine buttons.
-		InventoryControlUI inventory = Child(menu.m_inventoryPanel, "InventoryControl").AddComponent<InventoryControlUI>();
+		// and the combine buttons. Its control stays active while the combine panel is up.
+		InventoryControlUI inventory = Child(root, "InventoryControl").AddComponent<InventoryControlUI>();
 		inventory.m_menuControl = menu;
 		inventory.m_itemGrid = Child(menu.m_inventoryPanel, "Items").AddComponent<UIGrid>();
 		inventory.m_selectedItemPopup = Child(menu.m_inventoryPanel, "SelectedItem", false);
@@ -97,14 +108,14 @@ public static class MainMenuScene
 		}
 		menu.m_invControl = inventory;
 
-		BuildPopups();
+		BuildPopups(inventory);
 	}
 
 	/// <summary>
-	/// The popups with their view model, on a root of their own that stays up in the levels too, and
-	/// the special offers with their store buttons.
+	/// The popups with their view model and buttons, on a root of their own that stays up in the
+	/// levels too, and the special offers with their store buttons.
 	/// </summary>
-	static void BuildPopups()
+	static void BuildPopups(InventoryControlUI inventory)
 	{
 		GameObject root = new GameObject("Popups");
 		root.AddComponent<NguiRootContext>();
@@ -131,18 +142,30 @@ public static class MainMenuScene
 		popups.m_itemGainedPanel = Child(root, "ItemGained", false);
 
 		JALVANEXStoreRegistry store = SingletonResource<JALVANEXStoreRegistry>.Instance;
+		StoreButton refill = StoreTile(popups.m_getMoreStaminaPopupPanel, "Refill", store.GetItem("Stamina"));
+		refill.m_onCompleteReceiver = root;
+		refill.m_onCompleteMethod = "GetMoreStaminaYesButtonPressed";
+		Button(popups.m_getMoreStaminaPopupPanel, "No", root, "GetMoreStaminaNoButtonPressed");
+		Button(popups.m_notEnoughCoinsPopupPanel, "GetMore", root, "YesGetMoreCoinsButtonPressed");
+		Button(popups.m_notEnoughCoinsPopupPanel, "No", root, "DismissNotEnoughCoinsPopupPanel");
+		Button(popups.m_getCurrencyPopupPanel, "Back", root, "BackFromGetCurrencyPopupPanel");
+		Button(popups.m_reallySellItemPopupPanel, "Yes", inventory.gameObject, "SellEquippedButtonPressed");
+		Button(popups.m_reallySellItemPopupPanel, "No", root, "DismissReallySellItemPopupPanel");
+		Button(popups.m_itemGainedPanel, "OK", root, "NewItemOkButtonPressed");
+
 		SpecialOfferManager offers = root.AddComponent<SpecialOfferManager>();
 		offers.m_noobItem = store.GetItem("NoobOffer");
 		offers.m_specialOffers = new[] { store.GetItem("SpecialOffer") };
-		offers.m_noobOfferStoreButton = OfferButton(popups.m_noobOfferPanel, offers.m_noobItem);
-		offers.m_specialOfferStoreButton = OfferButton(popups.m_specialOfferPanel, offers.m_specialOffers[0]);
-		offers.m_storeItemOfferButton = OfferButton(popups.m_storeItemOfferPanel, null);
+		offers.m_noobOfferStoreButton = StoreTile(popups.m_noobOfferPanel, "Buy", offers.m_noobItem);
+		offers.m_specialOfferStoreButton = StoreTile(popups.m_specialOfferPanel, "Buy", offers.m_specialOffers[0]);
+		offers.m_storeItemOfferButton = StoreTile(popups.m_storeItemOfferPanel, "Buy", null);
 		offers.m_offerBonusAmount = Child(popups.m_storeItemOfferPanel, "Bonus").AddComponent<UILabel>();
 	}
 
-	static StoreButton OfferButton(GameObject panel, JALVANEXStoreItem item)
+	/// <summary>A store button for item, with its price label.</summary>
+	static StoreButton StoreTile(GameObject parent, string name, JALVANEXStoreItem item)
 	{
-		StoreButton button = Child(panel, "Buy").AddComponent<StoreButton>();
+		StoreButton button = Child(parent, name).AddComponent<StoreButton>();
 		button.gameObject.AddComponent<BoxCollider>();
 		button.m_storeItem = item;
 		button.m_cost = Child(button.gameObject, "Cost").AddComponent<UILabel>();

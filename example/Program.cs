@@ -42,6 +42,10 @@ public static class Program
 		}
 		Engine.Run(1f);
 		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+		if (MainMenuControl.Exists())
+		{
+			Console.WriteLine("Main menu up: " + MainMenuControl.Instance.IsActive);
+		}
 		return 0;
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,226 @@ public class MenuTests : GameTest
 		MainMenuControl menu = BootToMenu();
 		Assert.True(menu.m_mainTitlePanel.activeInHierarchy);
 		Assert.True(m_exceptions.Count == 0, string.Join("\n", m_exceptions));
+	}
+
+	static PopupManager Popups { get { return MonoSingleton<PopupManager>.Instance; } }
+	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
+
+	/// <summary>A tap on the named button of a popup.</summary>
+	static void Tap(GameObject popup, string button)
+	{
+		UICamera.Click(popup.transform.Find(button).gameObject);
+	}
+
+	[Fact]
+	public void MenuTabOpensItsPanelAndBackPopsTheStack()
+	{
+		MainMenuControl menu = BootToMenu();
+		menu.ShopButtonPressed();
+		Assert.True(menu.m_shopPanel.activeSelf);
+		Assert.False(menu.m_mainTitlePanel.activeSelf);
+		Assert.True(menu.m_backButton.activeSelf);
+		menu.InventoryButtonPressed();
+		Run(0.5f);
+		Assert.True(menu.m_inventoryPanel.activeSelf);
+		Assert.False(menu.m_shopPanel.activeSelf);
+		Assert.Equal(1f, menu.m_inventoryPanel.GetComponent<UIPanel>().alpha);
+
+		menu.BackHideBackButton();
+		Assert.True(menu.m_shopPanel.activeSelf);
+		Assert.False(menu.m_inventoryPanel.activeSelf);
+		Assert.True(menu.m_backButton.activeSelf);
+		menu.BackHideBackButton();
+		Assert.True(menu.m_mainTitlePanel.activeSelf);
+		Assert.False(menu.m_shopPanel.activeSelf);
+		Assert.False(menu.m_backButton.activeSelf);
+	}
+
+	[Fact]
+	public void PlaySpendsStaminaAndStartsTheDayOrOffersARefillThatStartsIt()
+	{
+		MainMenuControl menu = BootToMenu();
+		int full = StaminaManager.GetStaminaLeft();
+		int cost = AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(1);
+		menu.PlayButtonPressed();
+		Run(2f);
+		Assert.Equal(full - cost, StaminaManager.GetStaminaLeft());
+		Assert.False(menu.IsActive);
+
+		// Back in the menu with no stamina left.
+		menu.ShowMainMenu(true);
+		AutoCreatedSingleton<StaminaManager>.Instance.UseStamina(StaminaManager.GetStaminaLeft());
+		menu.PlayButtonPressed();
+		Run(1f);
+		Assert.True(menu.IsActive);
+		Assert.True(Popups.m_getMoreStaminaPopupPanel.activeSelf);
+		Assert.Equal(full, MonoSingleton<PopupViewModel>.Instance.Context.RefillStaminaAmount);
+
+		// The refill is bought with coins and the day starts.
+		Currency.AddCurrency(JALVANEXCurrency.HARD, 10);
+		Tap(Popups.m_getMoreStaminaPopupPanel, "Refill");
+		Assert.False(Popups.m_getMoreStaminaPopupPanel.activeSelf);
+		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Run(2f);
+		Assert.Equal(full - cost, StaminaManager.GetStaminaLeft());
+		Assert.False(menu.IsActive);
+	}
+
+	[Fact]
+	public void StoreButtonBuysAnUpgradeWithCashOrShowsNotEnoughCoinsAndRetriesAfterATopUp()
+	{
+		MainMenuControl menu = BootToMenu();
+		JALVANEXStoreItemUpgradable bomb = (JALVANEXStoreItemUpgradable)SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("UpgBomb");
+		bomb.Unlock();
+		StoreButton_Upgrade tile = null;
+		Engine.BuildScene(() =>
+		{
+			tile = new GameObject("BombTile").AddComponent<StoreButton_Upgrade>();
+			tile.transform.parent = menu.m_shopPanel.transform;
+			tile.gameObject.AddComponent<BoxCollider>();
+			tile.m_storeItem = bomb;
+			tile.m_cost = new GameObject("Cost").AddComponent<UILabel>();
+			tile.m_itemSprite = new GameObject("Icon").AddComponent<UISprite>();
+			tile.m_thingsToDimOnLock = new UIWidget[0];
+			tile.m_powerupMarks = new[] { new GameObject("Mark1"), new GameObject("Mark2") };
+		});
+		menu.ShopButtonPressed();
+		Run(0.5f);
+		Assert.Equal("500", tile.m_cost.text);
+
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 600);
+		UICamera.Click(tile.gameObject);
+		Assert.Equal(1, bomb.PurchasedLevel());
+		Assert.Equal(100, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+		Assert.Equal("1500", tile.m_cost.text);
+		Assert.True(tile.m_powerupMarks[0].activeSelf);
+		Assert.False(tile.m_powerupMarks[1].activeSelf);
+
+		Run(0.5f);
+		UICamera.Click(tile.gameObject);
+		Assert.Equal(1, bomb.PurchasedLevel());
+		Assert.False(Popups.m_processingPanel.activeSelf);
+		Assert.True(Popups.m_notEnoughCoinsPopupPanel.activeSelf);
+		Assert.Equal("Cash", Popups.m_notEnoughCurrencySprite.spriteName);
+
+		// Getting more: the currency popup; back from it with enough Cash, the upgrade is bought.
+		Tap(Popups.m_notEnoughCoinsPopupPanel, "GetMore");
+		Assert.True(Popups.m_getCurrencyPopupPanel.activeSelf);
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 1400);
+		Run(0.5f);
+		Tap(Popups.m_getCurrencyPopupPanel, "Back");
+		Assert.False(Popups.m_getCurrencyPopupPanel.activeSelf);
+		Assert.Equal(2, bomb.PurchasedLevel());
+		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+	}
+
+	[Fact]
+	public void InventorySelectsEquipsSellsAfterAskingAndCombinesItems()
+	{
+		MainMenuControl menu = BootToMenu();
+		Inventory inventory = AutoCreatedSingleton<PlayerStats>.Instance.m_inventory;
+		InventoryItem cap = InventoryItem.GenerateSpecific("Baseball Cap", 1, "Common");
+		InventoryItem shirt = InventoryItem.GenerateSpecific("T-Shirt", 2, "Common");
+		InventoryItem shoes = InventoryItem.GenerateSpecific("Sneakers", 3, "Common");
+		inventory.AddToInventory(cap);
+		inventory.AddToInventory(shirt);
+		inventory.AddToInventory(shoes);
+		menu.InventoryButtonPressed();
+		Run(0.5f);
+		MainMenuUi ui = menu.m_menuViewModel.Context;
+		InventoryControlUI screen = menu.m_invControl;
+		System.Func<InventoryItem, int> indexOf = item => ui.PlayerInventoryItems.Items.ToList().FindIndex(i => i.ItemData == item);
+
+		ui.PlayerInventoryItems.SelectItem(indexOf(cap));
+		Assert.True(screen.m_selectedItemPopup.activeSelf);
+		screen.EquipButtonPressed();
+		Assert.Equal(Inventory.Slot.HEAD, cap.EquippedSlot);
+		Assert.Same(cap, inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
+		Run(0.1f);
+
+		// Selling the equipped cap asks first.
+		ui.PlayerInventoryItems.SelectItem(indexOf(cap));
+		screen.SellButtonPressed();
+		Assert.True(Popups.m_reallySellItemPopupPanel.activeSelf);
+		Assert.Equal(3, inventory.NumItems);
+		Tap(Popups.m_reallySellItemPopupPanel, "Yes");
+		Assert.False(Popups.m_reallySellItemPopupPanel.activeSelf);
+		Assert.Equal(2, inventory.NumItems);
+		Assert.Null(inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
+		Assert.Equal(cap.TotalValue, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+		Run(0.1f);
+
+		// The shirt takes in the sneakers for 100 Cash.
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 100 - cap.TotalValue);
+		ui.PlayerInventoryItems.SelectItem(indexOf(shirt));
+		screen.CombineButtonPressed();
+		Assert.True(menu.m_combinePanel.activeSelf);
+		ui.PlayerInventoryCombineItems.SelectItem(0);
+		screen.CombineAddButtonPressed();
+		screen.StartCombinePressed();
+		Assert.True(menu.m_combineConfirmPanel.activeSelf);
+		screen.CombineConfirmPressed();
+		Run(8f);
+		Assert.Equal(1, inventory.NumItems);
+		Assert.Equal(-1, shoes.InventoryIndex);
+		Assert.True(shirt.Experience > 0);
+		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+	}
+
+	[Fact]
+	public void BindingShowsAViewModelPropertyAndFollowsItsChange()
+	{
+		MainMenuControl menu = BootToMenu();
+		UILabel cash = null;
+		Engine.BuildScene(() =>
+		{
+			cash = new GameObject("Cash").AddComponent<UILabel>();
+			cash.transform.parent = menu.m_mainTitlePanel.transform;
+			cash.gameObject.AddComponent<NguiBinding>().Path = "PlayerCoins";
+		});
+		Run(0.1f);
+		Assert.Equal("0", cash.text);
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 250);
+		Assert.Equal("250", cash.text);
+	}
+
+	[Fact]
+	public void SpecialOfferPopupShowsTheOfferedItemAndGivesItWhenBought()
+	{
+		BootToMenu();
+		Run(1f);
+		// A new courier's first offer: the sneakers of the noob offer.
+		Assert.True(Popups.IsOfferShowing());
+		Assert.True(Popups.m_noobOfferPanel.activeSelf);
+		InventoryItem offered = MonoSingleton<PopupViewModel>.Instance.Context.OfferedItem.ItemData;
+		Assert.Equal("Sneakers", offered.Name);
+
+		Currency.AddCurrency(JALVANEXCurrency.HARD, 5);
+		Tap(Popups.m_noobOfferPanel, "Buy");
+		Assert.False(Popups.IsOfferShowing());
+		Assert.Contains(offered, AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.m_itemList);
+		Assert.True(Popups.m_itemGainedPanel.activeSelf);
+		Assert.Same(offered, MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData);
+		Tap(Popups.m_itemGainedPanel, "OK");
+		Assert.False(Popups.m_itemGainedPanel.activeSelf);
+	}
+
+	[Fact]
+	public void ExitAlertAnswerQuitsOrStays()
+	{
+		MainMenuControl menu = BootToMenu();
+		JALVANEXEtcetera alerts = AutoCreatedSingleton<JALVANEXEtcetera>.Instance;
+		// Back on the title asks.
+		menu.BackHideBackButton();
+		Assert.Equal("Really Exit?", alerts.m_openAlerts[0].title);
+		alerts.SimulateButtonClick(1);
+		Run(0.5f);
+		Assert.False(Engine.QuitRequested);
+
+		menu.BackHideBackButton();
+		alerts.SimulateButtonClick(0);
+		Run(0.5f);
+		Assert.True(Engine.QuitRequested);
 	}
 
 	[Fact]
