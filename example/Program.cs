@@ -20,10 +20,12 @@ public static class Program
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
 		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, and the main menu.
+		// nothing, a day's level (the map of the level sheet, the endless level and the tutorial) and
+		// the main menu.
 		Engine.SceneLoader = scene =>
 		{
 			if (scene == "empty") return () => { };
+			if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
 			if (scene == "MainMenu") return MainMenuScene.Build;
 			return null;
 		};
@@ -45,6 +47,14 @@ public static class Program
 		if (MainMenuControl.Exists())
 		{
 			Console.WriteLine("Main menu up: " + MainMenuControl.Instance.IsActive);
+		}
+
+		// A day the boot went on into: the player comes in and runs.
+		if (LevelSetup.Exists())
+		{
+			Engine.Run(5f);
+			LevelSetup level = LevelSetup.Instance;
+			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
 		}
 		return 0;
 	}

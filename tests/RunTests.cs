@@ -1,0 +1,384 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static DayScene;
+
+/// <summary>
+/// A day's run in the start's day scene (example/DayScene.cs): the player comes in through the exit
+/// in the middle of the north edge and, left alone, runs south past three goal items at x 30,
+/// z 50-40 to the delivery point at z 32. On days 1 and 5 the camera is turned 90 degrees, so the
+/// Up key steers east and Left north.
+/// </summary>
+public class RunTests : GameTest
+{
+	static JALVANEXStoreItemUpgradable Upgrade(string powerup)
+	{
+		return (JALVANEXStoreItemUpgradable)SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("Upg" + powerup);
+	}
+
+	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
+
+	LevelSetup Level;
+	HumanVIPPlayer Player;
+	ExitArea Exit;
+	DeliveryLocation Delivery;
+	GameObject ZombiePrefab;
+
+	/// <summary>
+	/// The boot (the services and the sheets, loaded while the splash is up, and the inventory, as the
+	/// main menu loads it), then the given day's scene as the start builds it, with the test's own
+	/// objects. The first frame begins the day.
+	/// </summary>
+	void BuildDay(int day = 1, System.Action extra = null)
+	{
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(0.5f);
+		PlayerStats.Instance.m_inventory.LoadInventory();
+		PM.m_startingArea = day;
+		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
+		Engine.BuildScene(() =>
+		{
+			Build(false);
+			if (extra != null)
+				extra();
+		});
+		Level = LevelSetup.Instance;
+		Player = Level.GetPlayer();
+		Exit = (ExitArea)Object.FindObjectOfType(typeof(ExitArea));
+		Delivery = (DeliveryLocation)Object.FindObjectOfType(typeof(DeliveryLocation));
+		ZombiePrefab = LANBEVOZombieManager.Instance.m_creepPrefabs[0].prefab;
+	}
+
+	/// <summary>Runs until the player has come in through the gate and has control.</summary>
+	void RunUntilInControl()
+	{
+		for (int i = 0; i < 300 && !Level.HasControl; i++)
+			Engine.Step(1f / 30f);
+		Assert.True(Level.HasControl);
+	}
+
+	[Fact]
+	public void ManualStartBringsThePlayerInAndStartsTheDayThenRageComes()
+	{
+		BuildDay();
+		Engine.Step(1f / 30f);
+		Assert.True(Level.IsLevelLive);
+		Assert.Same(Exit, Level.m_entry);
+		Assert.False(Level.HasControl);
+		// Placed outside the entry, facing in.
+		Assert.True(Player.transform.position.z > 60f);
+		Assert.True(Vector3.Angle(Player.transform.forward, Vector3.back) < 1f);
+
+		RunUntilInControl();
+		Run(2f);
+		Assert.True(Level.m_LevelTimer > 2f);
+		Assert.True(Level.m_elapsedTime > 1.9f);
+		Assert.True(LANBEVOZombieManager.Instance.NumZombies >= 10);
+		Assert.False(Level.IsRaging);
+
+		// Rage starts once the time under control passes RageStart.
+		Level.m_rageStart = Level.m_elapsedTime + 1f - PlayerStats.Instance.GetStatBonus(AffectedStat.Stat.TIME);
+		Run(0.5f);
+		Assert.False(Level.IsRaging);
+		Run(1f);
+		Assert.True(Level.IsRaging);
+		Assert.Equal(Level.m_rageMaxDamage, Level.RageDamage);
+		Assert.True(Level.RageSpeed > 0f);
+	}
+
+	[Fact]
+	public void CollectingTheGoalItemsOpensADeliveryPointAndDeliveringPaysAndOpensTheExit()
+	{
+		bool exitUnlocked = false;
+		PizzaSpawnManager.s_onLevelExitUnlockedEvent += () => exitUnlocked = true;
+		BuildDay();
+		RunUntilInControl();
+		Assert.Equal(3, PizzaSpawnManager.Instance.NumNeeded("Pepperoni(Clone)"));
+		Assert.False(Delivery.enabled);
+
+		// Past the three items (z 50-40).
+		Run(3.6f);
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(Delivery.enabled);
+		Assert.False(Exit.collider.enabled);
+
+		// At the delivery point (z 32).
+		Run(1.5f);
+		Assert.True(Delivery.complete);
+		Assert.False(Delivery.enabled);
+		Assert.Equal(3 * LANBEVO_GameInfo.SC_per_DeliveredGoalItem, PickupCollector.m_staticcoins);
+		Assert.Equal(1, Player.Collector.NumDelivered);
+		Assert.True(exitUnlocked);
+		Assert.True(Exit.collider.enabled);
+		Assert.True(Exit.m_gateTrigger.m_gateMesh.animation.IsPlaying("GateOpenAnim"));
+	}
+
+	[Fact]
+	public void ThePlayerEnteringTheOpenExitSavesTheFollowersAndEndsTheDay()
+	{
+		HumanVIP civ = null;
+		int transitions = 0;
+		ProgressionManager.s_onTransitionLevelEvent += () => transitions++;
+		BuildDay(1, () => civ = Civilian(At(new GameObject("Civilian"), 30, 54)));
+		RunUntilInControl();
+		Run(1.5f);
+		Assert.True(civ.IsFollowing);
+		Level.ChooseExit();
+
+		// Left steers north, back to the exit.
+		Input.SetKey(KeyCode.LeftArrow, true);
+		for (int i = 0; i < 150 && !Level.AreaEnded; i++)
+			Engine.Step(1f / 30f);
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Assert.True(Level.AreaEnded);
+		Assert.False(Level.HasControl);
+		Assert.Equal(1, PM.GetStatThisArea(PlayerStats.TotalStat.CIVILIANS_SAVED));
+		Assert.True(civ.IsInvicible);
+
+		// The day ends three seconds later.
+		Run(2.5f);
+		Assert.Equal(0, transitions);
+		Run(1f);
+		Assert.Equal(1, transitions);
+	}
+
+	static T Pickup<T>(float x, float z) where T : PickupBase
+	{
+		GameObject go = At(new GameObject(typeof(T).Name), x, z);
+		Trigger<SphereCollider>(go).radius = 0.5f;
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void ACoinAddsItsValueToTheRunsCoinsAndTheMagnetPullsPickupsIn()
+	{
+		Coin near = null, far = null;
+		BuildDay(1, () =>
+		{
+			near = Pickup<Coin>(33, 50);
+			far = Pickup<Coin>(35, 50);
+		});
+		near.value = 5;
+		Player.Collector.m_radius = 3f;
+		// A coin pays its value times the coin value stat, whose base nothing in the game sets.
+		PlayerStats.Instance.SetBaseStat(AffectedStat.Stat.COIN_VALUE, 2f);
+		RunUntilInControl();
+		Run(2.5f);
+
+		// The magnet (3 wide) reached the coin 3 to the side, not the one 5 to the side.
+		Assert.True(near == null);
+		Assert.False(far == null);
+		Assert.Equal(10, PickupCollector.m_staticcoins);
+	}
+
+	/// <summary>A mystery box that holds only the given powerup.</summary>
+	static MysteryBox BoxWith(PowerupBase powerup, float x, float z)
+	{
+		GameObject prefab = LANBEVOZombieManager.Instance.m_pickupPrefabs[0];
+		MysteryBox box = At((GameObject)Object.Instantiate(prefab), x, z).GetComponent<MysteryBox>();
+		box.m_allowedPowerups = new List<PowerupBase> { powerup };
+		return box;
+	}
+
+	[Fact]
+	public void AMysteryBoxAppliesItsPowerupToThePlayer()
+	{
+		SpeedBoost boost = Prefab("SpeedBoost").AddComponent<SpeedBoost>();
+		boost.m_speedCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+		boost.m_fxPrefab = Prefab("Trail");
+		boost.m_fxPrefab.AddComponent<TrailRenderer>();
+		boost.m_killBox = Child(boost.gameObject, "KillBox");
+		BuildDay(1, () => BoxWith(boost, 30, 52));
+		boost.m_upgradeItem = Upgrade("SpeedBoost");
+		// The box offers only the powerups the player has unlocked in the store.
+		boost.m_upgradeItem.Unlock();
+		RunUntilInControl();
+		Run(1.5f);
+		Assert.True(MysteryBox.s_powerupSlotActive);
+		Run(1f);
+
+		SpeedBoost applied = PowerupBase.s_currentPowerup as SpeedBoost;
+		Assert.NotNull(applied);
+		Assert.True(applied.Applied);
+		Assert.Same(Player.transform, applied.transform.parent);
+		Assert.Equal(2f, Player.MyFollower.m_logicSpeedScale);
+		Assert.True(Object.FindObjectsOfType(typeof(MysteryBox)).Length == 0);
+	}
+
+	[Fact]
+	public void AShieldAbsorbsDamageAndThenExpires()
+	{
+		// The player comes in with a shield (3 s in this scene's box).
+		BuildDay();
+		RunUntilInControl();
+		Shield shield = PowerupBase.s_currentPowerup as Shield;
+		Assert.NotNull(shield);
+		float health = Player.m_currHealth;
+		Player.TakeDamage(5f, null);
+		Assert.Equal(health, Player.m_currHealth);
+		float left, total;
+		Player.GetShieldParams(out left, out total);
+		Assert.Equal(shield.m_damageConsumed, total);
+
+		Run(2.5f);
+		Assert.True(shield == null);
+		Player.GetShieldParams(out left, out total);
+		Assert.Equal(0f, total);
+		health = Player.m_currHealth;
+		Player.TakeDamage(5f, null);
+		Assert.Equal(health - 5f, Player.m_currHealth);
+	}
+
+	[Fact]
+	public void ABombKillsTheZombiesInItsBlast()
+	{
+		Bomb bomb = Prefab("Bomb").AddComponent<Bomb>();
+		// It draws the zombies to it as a target.
+		bomb.gameObject.AddComponent<NavTarget>();
+		bomb.m_ntdd = bomb.gameObject.AddComponent<NavTargetDetectorDetector>();
+		bomb.m_renderPrefab = Prefab("BombMesh");
+		bomb.m_explosionEffectPrefab = Prefab("Explosion");
+		BuildDay(1, () => BoxWith(bomb, 30, 52));
+		bomb.m_upgradeItem = Upgrade("Bomb");
+		bomb.m_upgradeItem.Unlock();
+		RunUntilInControl();
+		Run(2.5f);
+		Bomb dropped = Object.FindObjectOfType(typeof(Bomb)) as Bomb;
+		Assert.NotNull(dropped);
+		Vector3 at = dropped.transform.position;
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		List<InfectedZombie> near = new List<InfectedZombie>();
+		foreach (Vector3 offset in new[] { new Vector3(6, 0, 0), new Vector3(-6, 0, 0), new Vector3(0, 0, 8) })
+		{
+			emitter.transform.position = at + offset;
+			near.Add(emitter.EmitCreep(ZombiePrefab).GetComponent<InfectedZombie>());
+		}
+		int killed = PM.GetStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED);
+
+		Run(2.5f);
+		Assert.True(dropped == null);
+		Assert.All(near, z => Assert.True(z == null || z.m_currHealth <= 0f));
+		Assert.True(PM.GetStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED) >= killed + 3);
+	}
+
+	[Fact]
+	public void ASteeringKeyMovesThePlayerAlongTheNavmeshAndTheCameraFollows()
+	{
+		BuildDay();
+		RunUntilInControl();
+		Vector3 start = Player.transform.position;
+
+		// With the camera turned 90 degrees, Up is east.
+		Input.SetKey(KeyCode.UpArrow, true);
+		Run(1f);
+		Vector3 moved = Player.transform.position - start;
+		Assert.True(moved.x > 3f && Mathf.Abs(moved.z) < 1.5f, "moved " + moved);
+		Transform cam = SkyCam.Instance.transform;
+		Assert.Equal(Player.transform.position.x, cam.position.x, 2);
+		Assert.Equal(Player.transform.position.z, cam.position.z, 2);
+
+		// The east edge of the mesh holds it.
+		Run(6f);
+		Input.SetKey(KeyCode.UpArrow, false);
+		Assert.InRange(Player.transform.position.x, 58f, 60f);
+		Assert.True(NavMesh.Instance.OnMeshPoly(Player.transform.position));
+	}
+
+	[Fact]
+	public void OnAKillTargetDayTheExitOpensWhenTheTargetIsReached()
+	{
+		// Day 5: 12 kills, and the box inside the entry holds that day's shotgun. The popups, kept
+		// from the main menu, tell of the target.
+		BuildDay(5, () =>
+		{
+			GameObject popups = new GameObject("Popups");
+			popups.AddComponent<PopupViewModel>().View = popups.AddComponent<NguiRootContext>();
+			popups.AddComponent<PopupManager>();
+		});
+		RunUntilInControl();
+		Assert.Equal(12, PopupViewModel.Instance.Context.KillAmount);
+		UICollectItem kills = HUDViewModel.Instance.Context.ItemsToCollect.GetItem(0);
+		Assert.Equal(12, kills.NumNeeded);
+		for (int i = 0; i < 300 && !(PowerupBase.s_currentPowerup is Shotgun); i++)
+			Engine.Step(1f / 30f);
+		Assert.IsType<Shotgun>(PowerupBase.s_currentPowerup);
+		Assert.False(Exit.collider.enabled);
+
+		// Twelve zombies ahead of the player.
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		Vector3 at = Player.transform.position;
+		for (int i = 0; i < 12; i++)
+		{
+			emitter.transform.position = at + new Vector3(i % 4 * 2 - 3, 0, -8 - i / 4 * 2);
+			emitter.EmitCreep(ZombiePrefab);
+		}
+		Run(2f);
+		Assert.True(Exit.collider.enabled);
+		Assert.Equal("12", kills.NumCollected);
+		Assert.True(PM.GetStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED) >= 12);
+	}
+
+	[Fact]
+	public void TheCollectAllCheatKeyWorksOnlyInAQABuild()
+	{
+		BuildDay();
+		RunUntilInControl();
+		Input.PressKey(KeyCode.E);
+		Run(0.1f);
+		Assert.False(LANBEVODebug.Exists());
+		Assert.False(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+
+		Restart();
+		AndroidDevice.Settings["android.content.pm.PackageInfo.versionName"] = "1.0.0_QA";
+		BuildDay();
+		RunUntilInControl();
+		Input.PressKey(KeyCode.E);
+		Run(0.1f);
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(Delivery.enabled);
+	}
+
+	[Fact]
+	public void SearchingABuildingGivesAnItem()
+	{
+		Room room = null;
+		BuildDay(1, () =>
+		{
+			// The building's door on the way in.
+			Trigger<BoxCollider>(At(new GameObject("BuildingDoor"), 30, 54)).size = new Vector3(4, 4, 2);
+			GameObject.Find("BuildingDoor").AddComponent<BuildingSearchTrigger>();
+			// The HUD's controller, with its building search panel holding one room.
+			InGameHUDControl hud = Child(new GameObject("HUDRoot"), "InGameHUD").AddComponent<InGameHUDControl>();
+			hud.m_HUDViewModel = HUDViewModel.Instance;
+			hud.m_healthRing = Visible(Child(hud.gameObject, "HealthRing"));
+			hud.m_newDayStartPanel = Child(hud.gameObject, "NewDay");
+			hud.m_newDayAnim = AnimationWith(hud.m_newDayStartPanel, "AreaCompleteAnimEnter", "AreaCompleteAnimExit");
+			hud.m_buildingSearchPanel = Child(hud.gameObject, "BuildingSearch");
+			hud.m_buildingSearchPanel.SetActive(false);
+			Building building = hud.m_buildingSearchPanel.AddComponent<Building>();
+			building.m_hvm = hud.m_HUDViewModel;
+			building.m_timeRemaining = 20f;
+			room = Child(hud.m_buildingSearchPanel, "Room").AddComponent<Room>();
+			room.m_searchTime = 2f;
+			Visible(Child(room.gameObject, "Tint"));
+			building.m_rooms = new List<Room> { room };
+			UIButtonMessage tap = room.gameObject.AddComponent<UIButtonMessage>();
+			tap.target = room.gameObject;
+			tap.functionName = "StartSearch";
+		});
+		InventoryItem got = null;
+		Room.s_onItemGet = (item, pos) => got = item;
+		RunUntilInControl();
+		Run(1f);
+		Assert.False(Player.gameObject.activeSelf);
+		Assert.True(room.gameObject.activeInHierarchy);
+
+		int items = PlayerStats.Instance.m_inventory.NumItems;
+		room.SendMessage("OnClick");
+		Run(3.5f);
+		Assert.True(room.IsSearched);
+		Assert.NotNull(got);
+		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+	}
+}
