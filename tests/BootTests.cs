@@ -156,21 +156,6 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
-	public void RespawnUpsellIsOfferedOnlyFromItsDayOn()
-	{
-		StartServices();
-		new GameObject("RespawnUpsell").AddComponent<StoreItemRspawnUpsell>().ApplyABData(new Dictionary<string, string> { { "allowAfterDay", "6" } });
-		PM.m_startingArea = 5;
-		PM.Reset();
-		Run(1f);
-		Assert.False(PM.CheckRespawnUpsell());
-		PM.m_startingArea = 6;
-		PM.Reset();
-		Run(1f);
-		Assert.True(PM.CheckRespawnUpsell());
-	}
-
-	[Fact]
 	public void NextDayStartsOnlyOnceTheTransitionScreenIsGone()
 	{
 		StartServices();

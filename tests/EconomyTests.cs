@@ -8,14 +8,9 @@ using Xunit;
 /// </summary>
 public class EconomyTests : GameTest
 {
-	/// <summary>Counts the purchases it is told of, where a StoreItem_* responder would give them.</summary>
-	class CountingResponder : MonoBehaviour, IRRGStoreItemResponder
-	{
-		public int m_calls;
-		public void JALVANEXBuySuccess() { m_calls++; }
-	}
-
 	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
+	static Inventory Inventory { get { return AutoCreatedSingleton<PlayerStats>.Instance.m_inventory; } }
+	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
 	/// <summary>What the game's start-up does for the economy (LANBEVO_GameInfo): the currencies,
 	/// the local profile, the store catalogue, the currency packs and the store kit.</summary>
@@ -29,35 +24,49 @@ public class EconomyTests : GameTest
 		return store;
 	}
 
-	[Fact]
-	public void BuyingWithEnoughCashSpendsItRecordsItInTheProfileAndTellsTheResponder()
+	/// <summary>The boot (services, profile, sheets, store), then the main menu, whose shop sells the
+	/// soft-currency crate, for a profile past the tutorial.</summary>
+	static JALVANEXStoreItem BootToShopCrate()
 	{
-		JALVANEXStoreItem crate = StartGame().GetItem("ItemSC");
-		CountingResponder responder = crate.gameObject.AddComponent<CountingResponder>();
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(1f);
+		TutorialManager.DebugSetState(TutorialManager.eState.Complete);
+		Engine.BuildScene(MainMenuScene.Build);
+		Run(1f);
+		return SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("ItemSC");
+	}
+
+	[Fact]
+	public void BuyingACrateWithEnoughCashSpendsItRecordsItInTheProfileAndGivesAnItem()
+	{
+		JALVANEXStoreItem crate = BootToShopCrate();
+		int items = Inventory.NumItems;
 		Currency.AddCurrency("Cash", 1500);
 
 		Assert.True(crate.Buy());
 		Assert.Equal(500, Currency.GetCurrencyAmount(0));
 		Assert.Equal(1, crate.GetPurchased());
-		Assert.Equal(1, responder.m_calls);
+		Assert.Equal(items + 1, Inventory.NumItems);
+		Assert.True(MainMenuControl.Instance.m_inventoryPanel.activeSelf);
 
 		Run(0.1f);
 		Restart();
-		Assert.Equal(1, StartGame().GetItem("ItemSC").GetPurchased());
+		Assert.Equal(1, BootToShopCrate().GetPurchased());
 		Assert.Equal(500, Currency.GetCurrencyAmount(0));
+		Assert.Equal(items + 1, Inventory.NumItems);
 	}
 
 	[Fact]
-	public void BuyingWithTooLittleCashFailsAndSpendsNothing()
+	public void BuyingACrateWithTooLittleCashFailsAndSpendsNothing()
 	{
-		JALVANEXStoreItem crate = StartGame().GetItem("ItemSC");
-		CountingResponder responder = crate.gameObject.AddComponent<CountingResponder>();
+		JALVANEXStoreItem crate = BootToShopCrate();
+		int items = Inventory.NumItems;
 		Currency.AddCurrency(0, 999);
 
 		Assert.False(crate.Buy());
 		Assert.Equal(999, Currency.GetCurrencyAmount(0));
 		Assert.Equal(0, crate.GetPurchased());
-		Assert.Equal(0, responder.m_calls);
+		Assert.Equal(items, Inventory.NumItems);
 	}
 
 	[Fact]
@@ -157,12 +166,21 @@ public class EconomyTests : GameTest
 	}
 
 	[Fact]
-	public void ItsABDataTunesAConsumablesCost()
+	public void TheRespawnUpsellsABDataTunesItsCostAndTheDayItIsOfferedFrom()
 	{
-		JALVANEXStoreRegistry store = StartGame();
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(1f);
 		AutoCreatedSingleton<RRGABTestManager>.Instance.ReceiveABTestData(new Dictionary<string, Dictionary<string, string>> {
-			{ "Itm.RespawnUpsell", new Dictionary<string, string> { { "cost", "7" } } } });
+			{ "Itm.RespawnUpsell", new Dictionary<string, string> { { "cost", "7" }, { "allowAfterDay", "6" } } } });
+		Assert.Equal(7, SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("RespawnUpsell").GetCost());
 
-		Assert.Equal(7, store.GetItem("RespawnUpsell").GetCost());
+		PM.m_startingArea = 5;
+		PM.Reset();
+		Run(1f);
+		Assert.False(PM.CheckRespawnUpsell());
+		PM.m_startingArea = 6;
+		PM.Reset();
+		Run(1f);
+		Assert.True(PM.CheckRespawnUpsell());
 	}
 }
