@@ -35,6 +35,10 @@ public static class Program
 		}
 		Engine.Run(1f);
 		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+		if (MainMenuControl.Exists())
+		{
+			Console.WriteLine("Main menu up: " + MainMenuControl.Instance.IsActive);
+		}
 
 		// A day the boot went on into: the player comes in and runs.
 		if (LevelSetup.Exists())
@@ -48,13 +52,14 @@ public static class Program
 
 	/// <summary>
 	/// The scenes the start can build: the empty scene the levels are switched through, which holds
-	/// nothing, a day's level (the map of the level sheet, the endless level and the tutorial) and
-	/// the HUD that a day and the main menu load additively.
+	/// nothing, a day's level (the map of the level sheet, the endless level and the tutorial), the
+	/// main menu, and the HUD that a day and the main menu load additively.
 	/// </summary>
 	public static Action SceneFor(string scene)
 	{
 		if (scene == "empty") return () => { };
 		if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+		if (scene == "MainMenu") return MainMenuScene.Build;
 		if (scene == "HUD") return HudScene.Build;
 		return null;
 	}
