@@ -273,6 +273,8 @@ public class HudTests : GameTest
 	{
 		StartDay(2);
 		Engine.SceneLoader = Program.SceneFor;
+		// A friend saved in the failed run, as a civilian's rescue tells it.
+		EOG_FBFriendFace.AddSavedFriend("f1", "Ann");
 		Die();
 		Run(5f);
 		int stamina = StaminaManager.GetStaminaLeft();
@@ -287,5 +289,6 @@ public class HudTests : GameTest
 		Assert.Equal(2, PM.GetCurrentLevel());
 		Assert.False(InGameHUDControl.Instance.m_endOfGamePanel.activeSelf);
 		Assert.True(InGameHUDControl.Instance.m_mainHUDPanel.activeSelf);
+		Assert.Equal(0, EOG_FBFriendFace.HowManySavedFriends());
 	}
 }
