@@ -162,15 +162,13 @@ public class RunTests : GameTest
 		});
 		near.value = 5;
 		Player.Collector.m_radius = 3f;
-		// A coin pays its value times the coin value stat, whose base nothing in the game sets.
-		PlayerStats.Instance.SetBaseStat(AffectedStat.Stat.COIN_VALUE, 2f);
 		RunUntilInControl();
 		Run(2.5f);
 
 		// The magnet (3 wide) reached the coin 3 to the side, not the one 5 to the side.
 		Assert.True(near == null);
 		Assert.False(far == null);
-		Assert.Equal(10, PickupCollector.m_staticcoins);
+		Assert.Equal(5, PickupCollector.m_staticcoins);
 	}
 
 	/// <summary>A mystery box that holds only the given powerup.</summary>

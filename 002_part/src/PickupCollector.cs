@@ -125,6 +125,7 @@ public class PickupCollector : MonoBehaviour, JALVANEXNotifyReset {
 		lastPos = cachedTransform.position;
 		
 		AutoCreatedSingleton<PlayerStats>.Instance.SetBaseStat(AffectedStat.Stat.SCORE, 1.0f);
+		AutoCreatedSingleton<PlayerStats>.Instance.SetBaseStat(AffectedStat.Stat.COIN_VALUE, 1.0f);
 	}
 	
 	// Update is called once per frame
