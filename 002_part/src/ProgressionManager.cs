@@ -78,7 +78,7 @@ public class ProgressionManager : SingletonResource<ProgressionManager>
 			
 			IsTutorialLevel = m_startingArea == 0;
 			Array.Clear(m_statsThisArea, 0, m_statsThisArea.Length);
-			m_statsThisArea[(int)PlayerStats.TotalStat.LEVELS] = IsEndlessMode ? 0 : m_startingArea - 1;
+			m_statsThisArea[(int)PlayerStats.TotalStat.LEVELS] = IsEndlessMode || IsTutorialLevel ? 0 : m_startingArea - 1;
 			
 			// The level's objects are reset before they go, with no new day set up in them.
 			ResetIsGoingToNewLevel = true;
