@@ -20,11 +20,13 @@ public static class Program
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
 		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, and a day's level (the map of the level sheet, the endless level and the tutorial).
+		// nothing, a day's level (the map of the level sheet and the endless level) and the
+		// tutorial's day.
 		Engine.SceneLoader = scene =>
 		{
 			if (scene == "empty") return () => { };
-			if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+			if (scene == "City" || scene == "Endless") return () => DayScene.Build(false);
+			if (scene == "Tutorial") return TutorialScene.Build;
 			return null;
 		};
 
@@ -49,6 +51,17 @@ public static class Program
 			Engine.Run(5f);
 			LevelSetup level = LevelSetup.Instance;
 			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
+
+			// In the tutorial: the step the player is on, once its panel has come up.
+			Func<TutorialWithPanel> panelUp = () => Array.Find((TutorialWithPanel[])UnityEngine.Object.FindObjectsOfType(typeof(TutorialWithPanel)), s => s.m_tutorialPanel.activeSelf);
+			for (float t = 0f; t < 5f && level.m_isTutorial && panelUp() == null; t += 1f / 30f)
+			{
+				Engine.Step(1f / 30f);
+			}
+			foreach (TutorialBase step in UnityEngine.Object.FindObjectsOfType(typeof(TutorialBase)))
+			{
+				Console.WriteLine("Tutorial step: " + step.name + (step == panelUp() ? ", its panel up" : ""));
+			}
 		}
 		return 0;
 	}

@@ -161,10 +161,11 @@ public class TutorialTests : GameTest
 	}
 
 	/// <summary>A new player's boot into the tutorial day (the splash's part): the day manager loads
-	/// the tutorial's day with the test's steps, and the day starts with the HUD loaded beside it.
-	/// The player has seen the general tutorials (a civilian, a mystery box, an item). The steps'
-	/// panels wait for a tap from the start, and close by themselves only after a minute.</summary>
-	void PlayTutorialDay(System.Action steps)
+	/// the tutorial's day (the start's, or the day scene with the test's steps), and the day starts
+	/// with the HUD loaded beside it. The player has seen the general tutorials (a civilian, a
+	/// mystery box, an item). The steps' panels wait for a tap from the start, and close by
+	/// themselves only after a minute.</summary>
+	void PlayTutorialDay(System.Action scene)
 	{
 		TutorialWithPanel.s_timeToClickthrough = 0f;
 		TutorialWithPanel.s_timeToAutoClose = 60f;
@@ -172,11 +173,7 @@ public class TutorialTests : GameTest
 		foreach (TutorialManager.eGeneralTutorial general in new[] { TutorialManager.eGeneralTutorial.Civilian_Tut,
 			TutorialManager.eGeneralTutorial.Powerup_Tut, TutorialManager.eGeneralTutorial.Pickup_Item })
 			TutorialManager.SetGeneralTutorialStatus(general, true);
-		Engine.SceneLoader = scene => scene == "empty" ? () => { } : scene == "HUD" ? BuildHUD : scene == "Tutorial" ? () =>
-		{
-			Build(true);
-			steps();
-		} : (System.Action)null;
+		Engine.SceneLoader = name => name == "empty" ? () => { } : name == "HUD" ? BuildHUD : name == "Tutorial" ? scene : (System.Action)null;
 		ProgressionManager pm = SingletonResource<ProgressionManager>.Instance;
 		pm.StartCoroutine(pm.GotoTutorial());
 		RunUntil(() => LevelSetup.Exists() && LevelSetup.Instance.HasControl, 10f);
@@ -241,38 +238,29 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void FollowFingerStepFinishesWhenThePlayerRunsIntoItsTrigger()
+	public void NewPlayerBootsIntoTheTutorialDayWhoseFollowFingerStepFinishesOnItsTrigger()
 	{
-		TutorialFollowFinger step = null;
-		TutorialTrigger next = null;
-		PlayTutorialDay(() =>
-		{
-			next = Step<TutorialTrigger>("Next", null);
-			// Its trigger: a line down the day at x 45.
-			step = AddTrigger(Step<TutorialFollowFinger>("FollowFinger", next), 45, 30, 1, 60);
-			step.m_letPlayerRunTime = 30f;
-			step.m_fakeFinger = Child(step.m_tutorialPanel, "FakeFinger").transform;
-			step.m_fakeFinger.gameObject.AddComponent<UISprite>();
-			step.m_fakeFingerAnim = AnimationWith(Child(step.m_tutorialPanel, "FingerAnim"), "FakeFinger");
-			step.m_fakeJoypadAnim = AnimationWith(Child(step.m_tutorialPanel, "JoypadAnim"), "JoystickRotate");
-			step.m_fakePlayer = Child(step.m_tutorialPanel, "FakePlayer").transform;
-			RunInStep(step);
-		});
+		PlayTutorialDay(TutorialScene.Build);
+		TutorialFollowFinger step = (TutorialFollowFinger)Object.FindObjectOfType(typeof(TutorialFollowFinger));
+		Assert.Null(step);
 
-		// Past the first step the game slows to a pause and the panel shows over the HUD's pause
-		// panel, with the pause button off; a tap closes it, and the game speeds up again.
-		RunUntil(() => step.m_tutorialPanel.activeSelf, 10f);
+		// Past the first step the game slows to a pause and the finger panel shows over the HUD's
+		// pause panel, with the pause button off; a tap closes it, and the game speeds up again.
+		RunUntil(() => (step = (TutorialFollowFinger)Object.FindObjectOfType(typeof(TutorialFollowFinger))) != null, 10f);
+		RunUntil(() => step.m_tutorialPanel.activeSelf, 5f);
 		Assert.Same(m_hud.m_pausePanel.transform.parent, step.m_tutorialPanel.transform.parent);
 		Assert.False(m_hud.m_allowUserPause);
 		ClosePanel(step);
 		Assert.True(m_hud.m_allowUserPause);
 		Assert.True(step.gameObject.activeSelf);
 
-		// Steered east, the player runs into the step's trigger: the step is done and the next one
-		// starts.
+		// Steered east, the player runs into the step's trigger (x 45), well before the five seconds
+		// after the key would end it: the step is done and the toppings step starts.
 		Input.PressKey(KeyCode.RightArrow);
-		RunUntil(() => !step.gameObject.activeSelf, 5f);
-		Assert.True(next.gameObject.activeSelf && next.enabled);
+		RunUntil(() => !step.gameObject.activeSelf, 4f);
+		Assert.True(m_player.transform.position.x > 40f);
+		Assert.True(step.m_nextTutorial.gameObject.activeSelf);
+		Assert.IsType<TutorialPickupToppings>(step.m_nextTutorial);
 	}
 
 	static InfectedZombie[] Zombies()
@@ -288,6 +276,7 @@ public class TutorialTests : GameTest
 		Transform respawn = null;
 		PlayTutorialDay(() =>
 		{
+			Build(true);
 			next = Step<TutorialTrigger>("ToTheExit", null);
 			step = Step<TutorialZombies>("Zombies", next);
 			step.m_respawnTutorial = step;
@@ -331,6 +320,7 @@ public class TutorialTests : GameTest
 		TutorialTrigger next = null;
 		PlayTutorialDay(() =>
 		{
+			Build(true);
 			next = Step<TutorialTrigger>("ToTheExit", null);
 			delivery = Step<TutorialDeliverPizza>("DeliverPizza", next);
 			delivery.m_deliveryLocation = (DeliveryLocation)Object.FindObjectOfType(typeof(DeliveryLocation));
