@@ -20,13 +20,14 @@ public static class Program
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
 		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, a day's level (the map of the level sheet and the endless level) and the
-		// tutorial's day.
+		// nothing, a day's level (the map of the level sheet and the endless level), the tutorial's day
+		// and the main menu.
 		Engine.SceneLoader = scene =>
 		{
 			if (scene == "empty") return () => { };
 			if (scene == "City" || scene == "Endless") return () => DayScene.Build(false);
 			if (scene == "Tutorial") return TutorialScene.Build;
+			if (scene == "MainMenu") return MainMenuScene.Build;
 			return null;
 		};
 
@@ -44,6 +45,10 @@ public static class Program
 		}
 		Engine.Run(1f);
 		Console.WriteLine("Boot over; loaded scene: '" + Application.loadedLevelName + "'");
+		if (MainMenuControl.Exists())
+		{
+			Console.WriteLine("Main menu up: " + MainMenuControl.Instance.IsActive);
+		}
 
 		// A day the boot went on into: the player comes in and runs.
 		if (LevelSetup.Exists())
