@@ -13,11 +13,12 @@ public class TutorialTests : GameTest
 	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
 
 	MainMenuControl m_menu;
+	GameObject m_shopTab, m_deliverTab;
 
-	/// <summary>A menu tab whose button calls the menu control's handler.</summary>
+	/// <summary>A tab of the menu: its button calls the menu control's handler.</summary>
 	GameObject MenuTab(string name, string handler)
 	{
-		GameObject go = new GameObject(name);
+		GameObject go = Child(m_menu.transform.parent.gameObject, name);
 		go.AddComponent<BoxCollider>();
 		go.AddComponent<UIButton>();
 		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
@@ -26,38 +27,38 @@ public class TutorialTests : GameTest
 		return go;
 	}
 
-	/// <summary>The main menu as far as the menu steps use it: its control with the title and shop
-	/// panels, its view model, and the cheapest store items the shop badge is weighed by. The control
-	/// only wakes: its Start, the whole menu's set-up, is not what these tests are about.</summary>
-	void MakeMenu()
+	/// <summary>A profile whose tutorial day is over, booted from the splash into the start's main
+	/// menu (example/MainMenuScene.cs) with its shop and deliver tabs; the menu's start brings up
+	/// its item gift tutorial, which holds the given steps (the HUD and the day's level that the
+	/// menu loads behind it are empty here).</summary>
+	void BootToMenu(System.Action steps)
 	{
+		Engine.SceneLoader = scene => scene != "MainMenu" ? () => { } : (System.Action)(() =>
+		{
+			MainMenuScene.Build();
+			m_menu = (MainMenuControl)Object.FindObjectOfType(typeof(MainMenuControl));
+			m_shopTab = MenuTab("ShopTab", "ShopButtonPressed");
+			m_deliverTab = MenuTab("DeliverTab", "MainMenuButtonPressed");
+			steps();
+		});
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(1f);
+		TutorialManager.CompleteTutorial(TutorialManager.eState.TutorialBasics);
 		Engine.BuildScene(() =>
 		{
-			m_menu = new GameObject("MainMenuControl").AddComponent<MainMenuControl>();
-			m_menu.enabled = false;
-			m_menu.transform.parent = new GameObject("MainMenu").transform;
-			MainMenuViewModel model = new GameObject("MainMenuViewModel").AddComponent<MainMenuViewModel>();
-			model.View = model.gameObject.AddComponent<NguiRootContext>();
-			m_menu.m_menuViewModel = model;
-			m_menu.m_mainTitlePanel = new GameObject("MainTitle");
-			m_menu.m_shopPanel = new GameObject("Shop");
-			m_menu.m_shopPanel.SetActive(false);
-			m_menu.m_backButton = new GameObject("Back");
-			m_menu.m_shopItemsNotificationBadge = new GameObject("Badge");
-			m_menu.m_cheapestSCStoreItem = new GameObject("CheapestSC").AddComponent<JALVANEXStoreItemConsumable>();
-			m_menu.m_cheapestSCStoreItem.m_info.cost = 1000;
-			m_menu.m_cheapestHCStoreItem = new GameObject("CheapestHC").AddComponent<JALVANEXStoreItemConsumable>();
-			m_menu.m_cheapestHCStoreItem.m_currencyType = JALVANEXCurrency.HARD;
-			m_menu.m_cheapestHCStoreItem.m_info.cost = 50;
+			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
+			splash.m_loading = new GameObject("Loading");
 		});
-		// The tutorial day is over: the menu's tutorials come next.
-		TutorialManager.CompleteTutorial(TutorialManager.eState.TutorialBasics);
+		Run(3f);
+		Assert.True(m_menu.m_itemGiftTutorial_A.activeSelf);
 	}
 
-	/// <summary>A menu step as the scene holds it (its lists empty, not missing).</summary>
-	static TutorialMenuButton MenuStep(string name, TutorialMenuButton.Button button, bool active)
+	/// <summary>A step of the menu's item gift tutorial as the scene holds it (its lists empty, not
+	/// missing).</summary>
+	TutorialMenuButton MenuStep(string name, TutorialMenuButton.Button button, bool active)
 	{
-		TutorialMenuButton step = new GameObject(name).AddComponent<TutorialMenuButton>();
+		TutorialMenuButton step = Child(m_menu.m_itemGiftTutorial_A, name).AddComponent<TutorialMenuButton>();
 		step.m_whichButton = button;
 		step.m_scrollToDisable = new UIDraggablePanel[0];
 		step.m_buttonsToDisable = new List<UIButton>();
@@ -70,12 +71,9 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void MenuStepPressedAwardsItsCurrencyMovesTheTutorialOnAndEnablesTheNextStep()
 	{
-		MakeMenu();
 		TutorialMenuButton shopStep = null, itemStep = null;
-		GameObject shopTab = null;
-		Engine.BuildScene(() =>
+		BootToMenu(() =>
 		{
-			shopTab = MenuTab("ShopTab", "ShopButtonPressed");
 			itemStep = MenuStep("BuyItem", TutorialMenuButton.Button.SHOP_SCITEM, false);
 			shopStep = MenuStep("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
 			shopStep.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
@@ -83,12 +81,11 @@ public class TutorialTests : GameTest
 			shopStep.m_HCawarded = 5;
 			shopStep.m_nextTutorial = itemStep;
 		});
-		Run(0.1f);
 		Assert.Same(shopStep, TutorialMenuButton.s_activeTutorial);
 		Assert.Equal(250, m_menu.m_menuViewModel.Context.TutorialSCAward);
 		int cash = Currency.GetCurrencyAmount(0), coins = Currency.GetCurrencyAmount(1);
 
-		UICamera.Click(shopTab);
+		UICamera.Click(m_shopTab);
 		Run(0.1f);
 		Assert.True(m_menu.m_shopPanel.activeSelf);
 		Assert.Equal(cash + 250, Currency.GetCurrencyAmount(0));
@@ -108,36 +105,31 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void MenuStepLetsOnlyItsButtonThroughUntilItIsPressed()
 	{
-		MakeMenu();
 		TutorialMenuButton step = null;
-		GameObject shopTab = null, deliverTab = null;
 		UIButton play = null;
-		Engine.BuildScene(() =>
+		BootToMenu(() =>
 		{
-			shopTab = MenuTab("ShopTab", "ShopButtonPressed");
-			deliverTab = MenuTab("DeliverTab", "MainMenuButtonPressed");
 			play = MenuTab("Play", "PlayButtonPressed").GetComponent<UIButton>();
 			step = MenuStep("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
-			step.m_watchedButtons.Add(shopTab.transform);
+			step.m_watchedButtons.Add(m_shopTab.transform);
 			step.m_buttonsToDisable.Add(play);
 		});
-		Run(0.1f);
 		Assert.False(play.isEnabled);
-		Assert.True(TutorialMenuButton.CheckTutorialActive(shopTab.transform));
-		Assert.False(TutorialMenuButton.CheckTutorialActive(deliverTab.transform));
+		Assert.True(TutorialMenuButton.CheckTutorialActive(m_shopTab.transform));
+		Assert.False(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
 
 		// Another tab does not complete it.
-		UICamera.Click(deliverTab);
+		UICamera.Click(m_deliverTab);
 		Run(0.1f);
 		Assert.True(step.gameObject.activeSelf);
-		Assert.False(TutorialMenuButton.CheckTutorialActive(deliverTab.transform));
+		Assert.False(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
 
-		UICamera.Click(shopTab);
+		UICamera.Click(m_shopTab);
 		Run(0.1f);
 		Assert.False(step.gameObject.activeSelf);
 		Assert.Null(TutorialMenuButton.s_activeTutorial);
 		Assert.True(play.isEnabled);
-		Assert.True(TutorialMenuButton.CheckTutorialActive(deliverTab.transform));
+		Assert.True(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
 	}
 
 	// ---- the tutorial day ----
