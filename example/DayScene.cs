@@ -118,11 +118,11 @@ public static class DayScene
 	}
 
 	/// <summary>
-	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's view model
-	/// and icons, the level controller, the zombie manager, the goal items and the delivery point,
-	/// the player, the exit, the player's control (it reads the camera before the splash turns it
-	/// off), and at last the sky camera, whose Start begins the day unless the splash is still up
-	/// (then the splash begins it).
+	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
+	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
+	/// exit, the player's control (it reads the camera before the splash turns it off), and at last
+	/// the sky camera, whose Start begins the day unless the splash is still up (then the splash
+	/// begins it). The HUD, with its view model, is the HUD scene, which the day loads unless it is up.
 	/// </summary>
 	public static void Build(bool tutorial)
 	{
@@ -164,11 +164,7 @@ public static class DayScene
 		nm.m_meshPolyEdgeCounts = new List<int> { 4 };
 		nm.m_firstMoveIndices = new List<int> { -1 };
 
-		GameObject hud = new GameObject("HUDViews");
-		HUDViewModel hvm = hud.AddComponent<HUDViewModel>();
-		hvm.View = hud.AddComponent<NguiRootContext>();
-		hvm.m_thumbAreaLoc = Child(hud, "ThumbArea").transform;
-		hud.AddComponent<HUDManager>().m_overheadSpritePrefab = Sprite(Prefab("OverheadIcon"), "HumanIcons", "InfectedIcons").gameObject;
+		new GameObject("HUDManager").AddComponent<HUDManager>().m_overheadSpritePrefab = Sprite(Prefab("OverheadIcon"), "HumanIcons", "InfectedIcons").gameObject;
 
 		LevelSetup level = new GameObject("LevelSetup").AddComponent<LevelSetup>();
 		level.m_isTutorial = tutorial;
@@ -202,6 +198,8 @@ public static class DayScene
 		delivery.AddComponent<DeliveryLocation>().m_door = AnimationWith(Child(delivery, "Door"), "Take 001");
 
 		HumanVIPPlayer player = Human<HumanVIPPlayer>(new GameObject("Player"));
+		// A hit slows the player down to nothing, and the speed comes back over the knockback.
+		player.m_knockBackCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		player.gameObject.AddComponent<AudioSource>();
 		player.gameObject.AddComponent<PickupCollector>();
 

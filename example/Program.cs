@@ -19,17 +19,7 @@ public static class Program
 		Engine.Reset();
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
-		// The scenes it can build: the empty scene the levels are switched through, which holds
-		// nothing, a day's level (the map of the level sheet and the endless level), the tutorial's day
-		// and the main menu.
-		Engine.SceneLoader = scene =>
-		{
-			if (scene == "empty") return () => { };
-			if (scene == "City" || scene == "Endless") return () => DayScene.Build(false);
-			if (scene == "Tutorial") return TutorialScene.Build;
-			if (scene == "MainMenu") return MainMenuScene.Build;
-			return null;
-		};
+		Engine.SceneLoader = SceneFor;
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>
@@ -69,5 +59,20 @@ public static class Program
 			}
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// The scenes the start can build: the empty scene the levels are switched through, which holds
+	/// nothing, a day's level (the map of the level sheet and the endless level), the tutorial's
+	/// day, the main menu, and the HUD that a day and the main menu load additively.
+	/// </summary>
+	public static Action SceneFor(string scene)
+	{
+		if (scene == "empty") return () => { };
+		if (scene == "City" || scene == "Endless") return () => DayScene.Build(false);
+		if (scene == "Tutorial") return TutorialScene.Build;
+		if (scene == "MainMenu") return MainMenuScene.Build;
+		if (scene == "HUD") return HudScene.Build;
+		return null;
 	}
 }

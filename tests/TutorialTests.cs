@@ -137,24 +137,9 @@ public class TutorialTests : GameTest
 	HumanVIPPlayer m_player;
 	InGameHUDControl m_hud;
 
-	/// <summary>The HUD scene as far as the steps use it: the HUD control with its pause panel, main
-	/// panel and pause button, on the day's view model. The control only wakes: its Start, the HUD's
-	/// own set-up, is not what these tests are about.</summary>
-	void BuildHUD()
-	{
-		GameObject root = new GameObject("HUD");
-		m_hud = Child(root, "InGameHUDControl").AddComponent<InGameHUDControl>();
-		m_hud.enabled = false;
-		m_hud.m_pausePanel = Child(Child(root, "Anchor"), "PausePanel");
-		m_hud.m_pausePanel.SetActive(false);
-		m_hud.m_mainHUDPanel = Child(root, "MainPanel");
-		m_hud.m_HUDPauseButton = Child(m_hud.m_mainHUDPanel, "PauseButton");
-		m_hud.m_HUDViewModel = HUDViewModel.Instance;
-	}
-
 	/// <summary>A new player's boot into the tutorial day (the splash's part): the day manager loads
 	/// the tutorial's day (the start's, or the day scene with the test's steps), and the day starts
-	/// with the HUD loaded beside it. The player has seen the general tutorials (a civilian, a
+	/// with the start's HUD scene loaded beside it. The player has seen the general tutorials (a civilian, a
 	/// mystery box, an item). The steps' panels wait for a tap from the start, and close by
 	/// themselves only after a minute.</summary>
 	void PlayTutorialDay(System.Action scene)
@@ -165,12 +150,13 @@ public class TutorialTests : GameTest
 		foreach (TutorialManager.eGeneralTutorial general in new[] { TutorialManager.eGeneralTutorial.Civilian_Tut,
 			TutorialManager.eGeneralTutorial.Powerup_Tut, TutorialManager.eGeneralTutorial.Pickup_Item })
 			TutorialManager.SetGeneralTutorialStatus(general, true);
-		Engine.SceneLoader = name => name == "empty" ? () => { } : name == "HUD" ? BuildHUD : name == "Tutorial" ? scene : (System.Action)null;
+		Engine.SceneLoader = name => name == "Tutorial" ? scene : Program.SceneFor(name);
 		ProgressionManager pm = SingletonResource<ProgressionManager>.Instance;
 		pm.StartCoroutine(pm.GotoTutorial());
 		RunUntil(() => LevelSetup.Exists() && LevelSetup.Instance.HasControl, 10f);
 		Assert.True(pm.IsTutorialLevel);
 		m_player = LevelSetup.Instance.GetPlayer();
+		m_hud = InGameHUDControl.Instance;
 	}
 
 	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
