@@ -52,7 +52,7 @@ public static class TutorialScene
 
 	/// <summary>A step, inactive until the one before it is done; a panel step's panel is a child
 	/// (it moves to the HUD's pause panel when the step starts).</summary>
-	static T Step<T>(GameObject root, string name, TutorialBase next) where T : TutorialBase
+	public static T Step<T>(GameObject root, string name, TutorialBase next) where T : TutorialBase
 	{
 		GameObject go = Child(root, name);
 		go.SetActive(false);

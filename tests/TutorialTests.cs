@@ -167,20 +167,15 @@ public class TutorialTests : GameTest
 		Assert.True(condition());
 	}
 
-	/// <summary>A step as the scene holds it: inactive until the step before it is done; with a
-	/// panel for a panel step.</summary>
-	static T Step<T>(string name, TutorialBase next) where T : TutorialBase
+	GameObject m_steps;
+
+	/// <summary>A step as the start's tutorial scene holds it (inactive until the one before it is
+	/// done, a panel step with its panel).</summary>
+	T Step<T>(string name, TutorialBase next) where T : TutorialBase
 	{
-		T step = new GameObject(name).AddComponent<T>();
-		step.gameObject.SetActive(false);
-		step.m_nextTutorial = next;
-		TutorialWithPanel withPanel = step as TutorialWithPanel;
-		if (withPanel != null)
-		{
-			withPanel.m_tutorialPanel = new GameObject(name + "Panel");
-			withPanel.m_tutorialPanel.SetActive(false);
-		}
-		return step;
+		if (m_steps == null)
+			m_steps = new GameObject("Tutorial");
+		return TutorialScene.Step<T>(m_steps, name, next);
 	}
 
 	/// <summary>Puts the object at the point with a trigger box of the given size.</summary>
@@ -219,6 +214,7 @@ public class TutorialTests : GameTest
 	public void NewPlayerBootsIntoTheTutorialDayWhoseFollowFingerStepFinishesOnItsTrigger()
 	{
 		PlayTutorialDay(TutorialScene.Build);
+		// Only the first step is active when the day starts.
 		TutorialFollowFinger step = (TutorialFollowFinger)Object.FindObjectOfType(typeof(TutorialFollowFinger));
 		Assert.Null(step);
 
