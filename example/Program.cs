@@ -46,19 +46,31 @@ public static class Program
 			Engine.Run(5f);
 			LevelSetup level = LevelSetup.Instance;
 			Console.WriteLine("Day live: " + level.IsLevelLive + ", player in control: " + level.HasControl + ", at " + level.GetVIP(0).transform.position + ", level time " + level.m_LevelTimer.ToString("0.0") + " s");
+
+			// In the tutorial: the step the player is on, once its panel has come up.
+			Func<TutorialWithPanel> panelUp = () => Array.Find((TutorialWithPanel[])UnityEngine.Object.FindObjectsOfType(typeof(TutorialWithPanel)), s => s.m_tutorialPanel.activeSelf);
+			for (float t = 0f; t < 5f && level.m_isTutorial && panelUp() == null; t += 1f / 30f)
+			{
+				Engine.Step(1f / 30f);
+			}
+			foreach (TutorialBase step in UnityEngine.Object.FindObjectsOfType(typeof(TutorialBase)))
+			{
+				Console.WriteLine("Tutorial step: " + step.name + (step == panelUp() ? ", its panel up" : ""));
+			}
 		}
 		return 0;
 	}
 
 	/// <summary>
 	/// The scenes the start can build: the empty scene the levels are switched through, which holds
-	/// nothing, a day's level (the map of the level sheet, the endless level and the tutorial), the
-	/// main menu, and the HUD that a day and the main menu load additively.
+	/// nothing, a day's level (the map of the level sheet and the endless level), the tutorial's
+	/// day, the main menu, and the HUD that a day and the main menu load additively.
 	/// </summary>
 	public static Action SceneFor(string scene)
 	{
 		if (scene == "empty") return () => { };
-		if (scene == "City" || scene == "Endless" || scene == "Tutorial") return () => DayScene.Build(scene == "Tutorial");
+		if (scene == "City" || scene == "Endless") return () => DayScene.Build(false);
+		if (scene == "Tutorial") return TutorialScene.Build;
 		if (scene == "MainMenu") return MainMenuScene.Build;
 		if (scene == "HUD") return HudScene.Build;
 		return null;
