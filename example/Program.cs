@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	public static int Main()
+	public static int Main(string[] args)
 	{
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_DIR")))
 		{
@@ -20,6 +20,16 @@ public static class Program
 		Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
 		Engine.SceneLoader = SceneFor;
+
+		// "--past-tutorial": the saved profile's tutorial is marked done before the boot, through the
+		// project's own debug call, as if it had been played through.
+		if (Array.IndexOf(args, "--past-tutorial") >= 0)
+		{
+			LANBEVO_GameInfo.StaticInitialize();
+			Engine.Run(1f);
+			TutorialManager.DebugSetState(TutorialManager.eState.Complete);
+			AutoCreatedSingleton<JALVANEXPlayer>.Instance.SaveData();
+		}
 
 		// The splash scene: the splash screen with its Continue button and loading indicator.
 		Engine.BuildScene(() =>
@@ -40,8 +50,8 @@ public static class Program
 			Console.WriteLine("Main menu up: " + MainMenuControl.Instance.IsActive);
 		}
 
-		// A day the boot went on into: the player comes in and runs.
-		if (LevelSetup.Exists())
+		// A day the boot went on into (not the one the menu loads behind it): the player comes in and runs.
+		else if (LevelSetup.Exists())
 		{
 			Engine.Run(5f);
 			LevelSetup level = LevelSetup.Instance;
