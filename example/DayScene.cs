@@ -130,9 +130,6 @@ public static class DayScene
 		for (int layer = 0; layer < 32; layer++)
 			if (layer != PickupBase.PICKUP_LAYER)
 				Physics.IgnoreLayerCollision(layer, PickupBase.PICKUP_LAYER);
-		// Attack spots meet only the level's walls: not the infected, the units' areas or each other.
-		foreach (int layer in new[] { 0, 10, NavTargetAttackSpot.LAYER_IDX })
-			Physics.IgnoreLayerCollision(layer, NavTargetAttackSpot.LAYER_IDX);
 
 		GameObject zombie = Prefab("Zombie");
 		zombie.layer = 10;
