@@ -261,10 +261,16 @@ public class HudTests : GameTest
 		int score = PlayerStats.GetTotalStat(PlayerStats.TotalStat.SCORE);
 		Assert.Contains("SubmitScore EndlessLB " + score, AGSClient.Calls);
 		Assert.Equal(score, boards.GetMyHighscore("EndlessLB"));
-		// The players just above and below the score, and the board fetched once the submit was done.
+		// The players just above and below the score, and the board fetched once the submit was done,
+		// the player's own row in it, marked.
 		Assert.Equal("ann", Hud.EOGNextFriend.PlayerName);
 		Assert.Equal("bob", Hud.EOGPrevFriend.PlayerName);
-		Assert.Equal(new[] { "ann", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
+		Assert.Equal(new[] { "ann", "me", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
+		LeaderboardItem mine = Hud.LeaderboardList.Items.ElementAt(1);
+		Assert.Equal(2, mine.Rank);
+		Assert.Equal(score, mine.Score);
+		Assert.Equal(MainMenuModel.kleaderboardMeColor, mine.IsMe);
+		Assert.Equal(Color.white, Hud.LeaderboardList.Items.First().IsMe);
 		Assert.True(InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>().m_leaderboardGroup.activeSelf);
 	}
 

@@ -1,8 +1,10 @@
 // Stand-in for Amazon GameCircle's AGSLeaderboardsClient, AGSLeaderboard and AGSScore. Answers arrive
 // through GameCircleManager. A request for the leaderboards fails unless the service is ready and a test
-// put boards in SimulatedLeaderboards; a score submit fails unless the service is ready. Nothing is shown.
+// put boards in SimulatedLeaderboards; a score submit fails unless the service is ready, else it enters the
+// local player's best into the board of that id, ranked by score. Nothing is shown.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public static class AGSLeaderboardsClient
 {
@@ -23,6 +25,15 @@ public static class AGSLeaderboardsClient
 	{
 		AGSClient.Calls.Add("SubmitScore " + leaderboardId + " " + score);
 		bool ready = AGSClient.IsServiceReady();
+		AGSLeaderboard board = ready && SimulatedLeaderboards != null ? SimulatedLeaderboards.Find(b => b.id == leaderboardId) : null;
+		if (board != null)
+		{
+			AGSScore mine = board.scores.Find(s => s.playerAlias == AGSPlayerClient.s_alias);
+			if (mine == null) board.scores.Add(mine = new AGSScore { playerAlias = AGSPlayerClient.s_alias, scoreValue = score });
+			mine.scoreValue = Math.Max(mine.scoreValue, score);
+			board.scores = board.scores.OrderByDescending(s => s.scoreValue).ToList();
+			for (int i = 0; i < board.scores.Count; i++) board.scores[i].rank = i + 1;
+		}
 		GameCircleManager.Answer(() =>
 		{
 			if (ready && SubmitScoreSucceededEvent != null) SubmitScoreSucceededEvent(leaderboardId);
