@@ -237,6 +237,37 @@ public class TutorialTests : GameTest
 		Assert.IsType<TutorialPickupToppings>(step.m_nextTutorial);
 	}
 
+	[Fact]
+	public void ItemStepFinishesOnceAnItemLandsNearThePlayerAndItsPanelIsClosed()
+	{
+		ItemPickup item = null;
+		PlayTutorialDay(() =>
+		{
+			Build(true);
+			// A player who has not seen the item tutorial: the day brings up the level's item step.
+			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item, false);
+			GameObject prefab = ((LevelSetup)Object.FindObjectOfType(typeof(LevelSetup))).m_tutorialItem;
+			GameObject panel = Child(prefab, "Panel");
+			panel.SetActive(false);
+			prefab.AddComponent<TutorialPickupItem>().m_tutorialPanel = panel;
+			// A crate thrown out by a delivery, still in the air.
+			GameObject crate = At(new GameObject("ItemCrate"), 10, 30);
+			crate.tag = "PickupItem";
+			Trigger<SphereCollider>(crate).radius = 0.5f;
+			item = crate.AddComponent<ItemPickup>();
+		});
+		TutorialPickupItem step = (TutorialPickupItem)Object.FindObjectOfType(typeof(TutorialPickupItem));
+		Run(2f);
+		Assert.Null(step.m_target);
+
+		// Landed, it is noticed: the camera pans to it and the panel shows; closed, the step is done.
+		item.OnLanded();
+		ClosePanel(step);
+		Assert.Same(item.transform, step.m_target);
+		Assert.False(step.gameObject.activeSelf);
+		Assert.True(TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item));
+	}
+
 	static InfectedZombie[] Zombies()
 	{
 		return Object.FindObjectsOfType(typeof(InfectedZombie)) as InfectedZombie[];
