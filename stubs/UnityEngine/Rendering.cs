@@ -102,8 +102,15 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		/// <summary>Kept only: the stand-in has no per-frame hook to destroy the object.</summary>
-		public bool autodestruct;
+		public float time = 5f;
+		bool m_autodestruct;
+		/// <summary>Switched on, the trail's points fade out over its time and then its object is
+		/// destroyed, as Unity does for a trail left behind.</summary>
+		public bool autodestruct
+		{
+			get { return m_autodestruct; }
+			set { m_autodestruct = value; if (value) Object.Destroy(gameObject, time); }
+		}
 	}
 
 	public class Projector : Behaviour
