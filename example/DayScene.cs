@@ -104,7 +104,10 @@ public static class DayScene
 	{
 		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
 		go.AddComponent<NavTargetDetectorDetector>();
-		Child(go, "SnakeTrailBehindTarget").transform.localPosition = new Vector3(0, 0, -1.5f);
+		GameObject trail = Child(go, "SnakeTrailBehindTarget");
+		trail.transform.localPosition = new Vector3(0, 0, -1.5f);
+		// A target too: zombies after the player chase its first follower's anchor (HumanVIPPlayer.SnakeFollower).
+		trail.AddComponent<NavTarget>().m_hasAttackSpots = false;
 		return Unit<T>(go);
 	}
 
