@@ -506,8 +506,13 @@ namespace UnityEngine
 					continue;
 				}
 				if (!additive)
-					foreach (GameObject go in s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroyOnLoad).ToList())
-						DestroyNow(go);
+				{
+					// As Unity unloads a scene: every object is disabled first, then they are destroyed.
+					List<GameObject> roots = s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroyOnLoad).ToList();
+					foreach (Transform t in roots.SelectMany(g => g.transform.SelfAndDescendants()).ToList())
+						if (t.gameObject.activeInHierarchy) Sleep(t.gameObject);
+					foreach (GameObject go in roots) DestroyNow(go);
+				}
 				if (!s_levelNames.Contains(name)) s_levelNames.Add(name);
 				int index = s_levelNames.IndexOf(name);
 				if (!additive) { Application.s_loadedLevelName = name; Application.s_loadedLevel = index; Time.LevelLoaded(); }
