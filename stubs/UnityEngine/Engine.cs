@@ -490,6 +490,8 @@ namespace UnityEngine
 
 		internal static string LevelName(int index) { return index >= 0 && index < s_levelNames.Count ? s_levelNames[index] : null; }
 
+		/// <summary>Finishes the first pending load, as Unity finishes one load at a time over frames; a
+		/// scene not in the build only logs its error.</summary>
 		static void RunPendingLoads()
 		{
 			while (s_pendingLoads.Count > 0)
@@ -518,8 +520,9 @@ namespace UnityEngine
 				if (!additive) { Application.s_loadedLevelName = name; Application.s_loadedLevel = index; Time.LevelLoaded(); }
 				BuildScene(build);
 				if (!additive) SendToAll("OnLevelWasLoaded", index);
+				break;
 			}
-			Application.s_isLoadingLevel = false;
+			Application.s_isLoadingLevel = s_pendingLoads.Count > 0;
 		}
 	}
 
