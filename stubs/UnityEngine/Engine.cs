@@ -490,6 +490,8 @@ namespace UnityEngine
 
 		internal static string LevelName(int index) { return index >= 0 && index < s_levelNames.Count ? s_levelNames[index] : null; }
 
+		/// <summary>Finishes the first pending load, as Unity finishes one load at a time over frames; a
+		/// scene not in the build only logs its error.</summary>
 		static void RunPendingLoads()
 		{
 			while (s_pendingLoads.Count > 0)
@@ -506,15 +508,21 @@ namespace UnityEngine
 					continue;
 				}
 				if (!additive)
-					foreach (GameObject go in s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroyOnLoad).ToList())
-						DestroyNow(go);
+				{
+					// As Unity unloads a scene: every object is disabled first, then they are destroyed.
+					List<GameObject> roots = s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroyOnLoad).ToList();
+					foreach (Transform t in roots.SelectMany(g => g.transform.SelfAndDescendants()).ToList())
+						if (t.gameObject.activeInHierarchy) Sleep(t.gameObject);
+					foreach (GameObject go in roots) DestroyNow(go);
+				}
 				if (!s_levelNames.Contains(name)) s_levelNames.Add(name);
 				int index = s_levelNames.IndexOf(name);
 				if (!additive) { Application.s_loadedLevelName = name; Application.s_loadedLevel = index; Time.LevelLoaded(); }
 				BuildScene(build);
 				if (!additive) SendToAll("OnLevelWasLoaded", index);
+				break;
 			}
-			Application.s_isLoadingLevel = false;
+			Application.s_isLoadingLevel = s_pendingLoads.Count > 0;
 		}
 	}
 
