@@ -4,7 +4,8 @@ using Xunit;
 using static DayScene;
 
 /// <summary>The tutorials: the menu steps (awards, the tutorial state in the profile, the button
-/// gate) and the steps of the tutorial day, in the start's day scene (example/DayScene.cs: the
+/// gate, the free gift, the inventory's steps), the steps of the tutorial day and the level's
+/// steps for the general tutorials, in the start's day scene (example/DayScene.cs: the
 /// player comes in through the exit in the middle of the north edge of a 60x60 square and, left
 /// alone, runs south along x 30).</summary>
 public class TutorialTests : GameTest
@@ -13,7 +14,7 @@ public class TutorialTests : GameTest
 	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
 
 	MainMenuControl m_menu;
-	GameObject m_shopTab, m_deliverTab;
+	GameObject m_shopTab, m_deliverTab, m_chain;
 
 	/// <summary>A tab of the menu: its button calls the menu control's handler.</summary>
 	GameObject MenuTab(string name, string handler)
@@ -27,11 +28,12 @@ public class TutorialTests : GameTest
 		return go;
 	}
 
-	/// <summary>A profile whose tutorial day is over, booted from the splash into the start's main
-	/// menu (example/MainMenuScene.cs) with its shop and deliver tabs; the menu's start brings up
-	/// its item gift tutorial, which holds the given steps (the HUD and the day's level that the
+	/// <summary>A profile whose tutorial day is over (and the item gift tutorial too, for the
+	/// inventory tutorial), booted from the splash into the start's main menu
+	/// (example/MainMenuScene.cs) with its shop and deliver tabs; the menu's start brings up its
+	/// tutorial for the state, which holds the given steps (the HUD and the day's level that the
 	/// menu loads behind it are empty here).</summary>
-	void BootToMenu(System.Action steps)
+	void BootToMenu(System.Action steps, TutorialManager.eState state = TutorialManager.eState.TutorialShop_GiveItem)
 	{
 		Engine.SceneLoader = scene => scene != "MainMenu" ? () => { } : (System.Action)(() =>
 		{
@@ -39,11 +41,13 @@ public class TutorialTests : GameTest
 			m_menu = (MainMenuControl)Object.FindObjectOfType(typeof(MainMenuControl));
 			m_shopTab = MenuTab("ShopTab", "ShopButtonPressed");
 			m_deliverTab = MenuTab("DeliverTab", "MainMenuButtonPressed");
+			m_chain = state == TutorialManager.eState.TutorialEquip ? m_menu.m_inventoryTutorial_B : m_menu.m_itemGiftTutorial_A;
 			steps();
 		});
 		LANBEVO_GameInfo.StaticInitialize();
 		Run(1f);
-		TutorialManager.CompleteTutorial(TutorialManager.eState.TutorialBasics);
+		while (TutorialManager.CurrentState < state)
+			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
 		Engine.BuildScene(() =>
 		{
 			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
@@ -51,14 +55,14 @@ public class TutorialTests : GameTest
 			splash.m_loading = new GameObject("Loading");
 		});
 		Run(3f);
-		Assert.True(m_menu.m_itemGiftTutorial_A.activeSelf);
+		Assert.True(m_chain.activeSelf);
 	}
 
-	/// <summary>A step of the menu's item gift tutorial as the scene holds it (its lists empty, not
+	/// <summary>A step of the menu's tutorial as the scene holds it (its lists empty, not
 	/// missing).</summary>
-	TutorialMenuButton MenuStep(string name, TutorialMenuButton.Button button, bool active)
+	T MenuStep<T>(string name, TutorialMenuButton.Button button, bool active) where T : TutorialMenuButton
 	{
-		TutorialMenuButton step = Child(m_menu.m_itemGiftTutorial_A, name).AddComponent<TutorialMenuButton>();
+		T step = Child(m_chain, name).AddComponent<T>();
 		step.m_whichButton = button;
 		step.m_scrollToDisable = new UIDraggablePanel[0];
 		step.m_buttonsToDisable = new List<UIButton>();
@@ -74,8 +78,8 @@ public class TutorialTests : GameTest
 		TutorialMenuButton shopStep = null, itemStep = null;
 		BootToMenu(() =>
 		{
-			itemStep = MenuStep("BuyItem", TutorialMenuButton.Button.SHOP_SCITEM, false);
-			shopStep = MenuStep("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
+			itemStep = MenuStep<TutorialMenuButton>("BuyItem", TutorialMenuButton.Button.SHOP_SCITEM, false);
+			shopStep = MenuStep<TutorialMenuButton>("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
 			shopStep.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
 			shopStep.m_SCawarded = 250;
 			shopStep.m_HCawarded = 5;
@@ -110,7 +114,7 @@ public class TutorialTests : GameTest
 		BootToMenu(() =>
 		{
 			play = MenuTab("Play", "PlayButtonPressed").GetComponent<UIButton>();
-			step = MenuStep("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
+			step = MenuStep<TutorialMenuButton>("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
 			step.m_watchedButtons.Add(m_shopTab.transform);
 			step.m_buttonsToDisable.Add(play);
 		});
@@ -130,6 +134,87 @@ public class TutorialTests : GameTest
 		Assert.Null(TutorialMenuButton.s_activeTutorial);
 		Assert.True(play.isEnabled);
 		Assert.True(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
+	}
+
+	[Fact]
+	public void FreeGiftGivesTheTutorialItemInItsOwnBoxAndFinishesTheGiftStep()
+	{
+		TutorialMenuButton step = null;
+		StoreButton gift = null;
+		BootToMenu(() =>
+		{
+			step = MenuStep<TutorialMenuButton>("FreeItem", TutorialMenuButton.Button.MAIN_FREEITEM, true);
+			step.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
+			// The free gift: a store item for nothing that gives one item, shown in the gift's box.
+			GameObject item = Child(m_chain, "FreeGift");
+			TutorialGiveItem give = item.AddComponent<TutorialGiveItem>();
+			give.m_num = 1;
+			give.m_overrideSpriteName = "GiftBox";
+			gift = Child(m_chain, "GiftButton").AddComponent<StoreButton>();
+			gift.gameObject.AddComponent<BoxCollider>();
+			gift.m_storeItem = item.AddComponent<JALVANEXStoreItem>();
+		});
+
+		// The gift is the tutorial's item; the player stays on the main screen.
+		UICamera.Click(gift.gameObject);
+		Run(0.1f);
+		InventoryItem given = MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData;
+		Assert.StartsWith(given.Name + "|", TutorialManager.SCItem);
+		Assert.Contains(given, AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.m_itemList);
+		Assert.Equal("GiftBox", MonoSingleton<PopupViewModel>.Instance.Context.GainedItemBoxSprite);
+		Assert.True(MonoSingleton<PopupManager>.Instance.m_itemGainedPanel.activeSelf);
+		Assert.False(m_menu.m_inventoryPanel.activeSelf);
+		Assert.False(step.gameObject.activeSelf);
+		Assert.Equal(TutorialManager.eState.TutorialEquip, TutorialManager.CurrentState);
+	}
+
+	[Fact]
+	public void InventoryTutorialWatchesTheGridsItemsAndGoesBackToPickingOneWhenNothingIsEquipped()
+	{
+		GameObject inventoryTab = null;
+		TutorialMenu_InventoryItemButton pick = null;
+		TutorialGearEquip back = null;
+		BootToMenu(() =>
+		{
+			inventoryTab = MenuTab("InventoryTab", "InventoryButtonPressed");
+			// The inventory's grid shows the player's items.
+			NguiItemsSourceBinding items = m_menu.m_invControl.m_itemGrid.gameObject.AddComponent<NguiItemsSourceBinding>();
+			items.Path = "PlayerInventoryItems";
+			items.Template = Child(m_menu.transform.parent.gameObject, "ItemTemplate");
+			items.Template.SetActive(false);
+			items.Template.AddComponent<BoxCollider>();
+			back = MenuStep<TutorialGearEquip>("BackToMain", TutorialMenuButton.Button.BACK_MAIN, false);
+			back.minEquipped = 1;
+			TutorialMenuButton equip = MenuStep<TutorialMenuButton>("Equip", TutorialMenuButton.Button.INVENTORY_EQUIP_SLOT, false);
+			equip.m_nextTutorial = back;
+			pick = MenuStep<TutorialMenu_InventoryItemButton>("PickItem", TutorialMenuButton.Button.INVENTORY_ITEM_SELECTED, false);
+			pick.m_nextTutorial = equip;
+			back.m_prevTutorial = pick;
+			MenuStep<TutorialMenuButton>("OpenInventory", TutorialMenuButton.Button.TAB_INVENTORY, true).m_nextTutorial = pick;
+		}, TutorialManager.eState.TutorialEquip);
+		AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.AddToInventory(InventoryItem.GenerateSpecific("T-Shirt", 1, "Common"));
+		System.Func<GameObject> item = () => m_menu.m_invControl.m_itemGrid.transform.GetChild(0).gameObject;
+
+		// Opened, the inventory's items are the buttons the pick step lets through.
+		UICamera.Click(inventoryTab);
+		Run(0.5f);
+		Assert.Same(pick, TutorialMenuButton.s_activeTutorial);
+		Assert.True(TutorialMenuButton.CheckTutorialActive(item().transform));
+		Assert.False(TutorialMenuButton.CheckTutorialActive(inventoryTab.transform));
+
+		// Picked and equipped: the step back to the main screen is up.
+		UICamera.Click(item());
+		Run(0.1f);
+		m_menu.m_invControl.EquipButtonPressed();
+		Run(0.1f);
+		Assert.Same(back, TutorialMenuButton.s_activeTutorial);
+
+		// Taken off again: the tutorial goes back to picking an item.
+		UICamera.Click(item());
+		m_menu.m_invControl.EquipButtonPressed();
+		Run(0.1f);
+		Assert.False(back.gameObject.activeSelf);
+		Assert.Same(pick, TutorialMenuButton.s_activeTutorial);
 	}
 
 	// ---- the tutorial day ----
@@ -237,6 +322,67 @@ public class TutorialTests : GameTest
 		Assert.IsType<TutorialPickupToppings>(step.m_nextTutorial);
 	}
 
+	/// <summary>A player who has not seen the general tutorial: the day brings up the level's step
+	/// for it, the step's prefab with its panel.</summary>
+	static void LevelStep<T>(System.Func<LevelSetup, GameObject> prefabOf, TutorialManager.eGeneralTutorial general) where T : TutorialWithPanel
+	{
+		TutorialManager.SetGeneralTutorialStatus(general, false);
+		GameObject prefab = prefabOf((LevelSetup)Object.FindObjectOfType(typeof(LevelSetup)));
+		GameObject panel = Child(prefab, "Panel");
+		panel.SetActive(false);
+		prefab.AddComponent<T>().m_tutorialPanel = panel;
+	}
+
+	[Fact]
+	public void PowerupStepPansToAMysteryBoxOnceThePlayerComesNearAndMarksItsTutorialSeen()
+	{
+		GameObject box = null;
+		PlayTutorialDay(() =>
+		{
+			Build(true);
+			LevelStep<TutorialPowerup>(l => l.m_tutorialPowerup, TutorialManager.eGeneralTutorial.Powerup_Tut);
+			box = At(new GameObject("MysteryBox"), 55, 5);
+			box.tag = "MysteryBox";
+		});
+		TutorialPowerup step = (TutorialPowerup)Object.FindObjectOfType(typeof(TutorialPowerup));
+		Assert.Null(step.m_target);
+		Assert.True((box.transform.position - m_player.transform.position).magnitude > 50f);
+
+		// Within 50 units the camera pans to the box and the panel shows; closed, the step is done.
+		RunUntil(() => step.m_target != null, 10f);
+		Assert.True((box.transform.position - m_player.transform.position).magnitude <= 50f);
+		ClosePanel(step);
+		Assert.Same(box.transform, step.m_target);
+		Assert.False(step.gameObject.activeSelf);
+		Assert.True(TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Powerup_Tut));
+	}
+
+	[Fact]
+	public void CivilianStepPansToANearCivilianKeptAliveUntilThePanelClosesAndMarksItsTutorialSeen()
+	{
+		HumanVIP civ = null;
+		PlayTutorialDay(() =>
+		{
+			Build(true);
+			LevelStep<TutorialCivilian>(l => l.m_tutorialCivilian, TutorialManager.eGeneralTutorial.Civilian_Tut);
+			civ = Civilian(At(new GameObject("Civilian"), 55, 5));
+		});
+		TutorialCivilian step = (TutorialCivilian)Object.FindObjectOfType(typeof(TutorialCivilian));
+		Assert.Null(step.m_target);
+		Assert.False(civ.IsInvicible);
+
+		// Within 50 units the camera pans to it (never to the player, the first VIP), which is
+		// kept from harm until the panel is closed.
+		RunUntil(() => step.m_target != null, 10f);
+		Assert.Same(civ.transform, step.m_target);
+		Assert.True((civ.transform.position - m_player.transform.position).magnitude <= 50f);
+		Assert.True(civ.IsInvicible);
+		ClosePanel(step);
+		Assert.False(civ.IsInvicible);
+		Assert.False(step.gameObject.activeSelf);
+		Assert.True(TutorialManager.GetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Civilian_Tut));
+	}
+
 	[Fact]
 	public void ItemStepFinishesOnceAnItemLandsNearThePlayerAndItsPanelIsClosed()
 	{
@@ -244,12 +390,7 @@ public class TutorialTests : GameTest
 		PlayTutorialDay(() =>
 		{
 			Build(true);
-			// A player who has not seen the item tutorial: the day brings up the level's item step.
-			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item, false);
-			GameObject prefab = ((LevelSetup)Object.FindObjectOfType(typeof(LevelSetup))).m_tutorialItem;
-			GameObject panel = Child(prefab, "Panel");
-			panel.SetActive(false);
-			prefab.AddComponent<TutorialPickupItem>().m_tutorialPanel = panel;
+			LevelStep<TutorialPickupItem>(l => l.m_tutorialItem, TutorialManager.eGeneralTutorial.Pickup_Item);
 			// A crate thrown out by a delivery, still in the air.
 			GameObject crate = At(new GameObject("ItemCrate"), 10, 30);
 			crate.tag = "PickupItem";
