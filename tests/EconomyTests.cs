@@ -137,6 +137,22 @@ public class EconomyTests : GameTest
 	}
 
 	[Fact]
+	public void ARestoreThatFindsNothingStillAnswersTheOptionsScreenOnce()
+	{
+		StartGame();
+		OptionsControlUI options = null;
+		Engine.BuildScene(() => options = new GameObject("Options").AddComponent<OptionsControlUI>());
+
+		// Each tap waits for one answer and shows one alert, also when the store holds nothing.
+		options.OnRestoreButton();
+		Run(0.1f);
+		options.OnRestoreButton();
+		Run(0.1f);
+
+		Assert.Equal(2, AutoCreatedSingleton<JALVANEXEtcetera>.Instance.m_openAlerts.Count);
+	}
+
+	[Fact]
 	public void APaidCurrencyPackFromTheConfigAddsItsCurrency()
 	{
 		StartGame();

@@ -96,6 +96,12 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 
 	void OnPurchasesRestored(List<BillingService.Receipt> receipts)
 	{
+		// A restore that finds nothing still answers, so whoever waits on it stops waiting.
+		if (receipts.Count == 0)
+		{
+			OnRestoreFailed("No purchases to restore");
+			return;
+		}
 		foreach (BillingService.Receipt receipt in receipts)
 		{
 			if (JALVANEXStoreKitManager.purchaseRestoredEvent != null)
