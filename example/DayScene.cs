@@ -150,6 +150,7 @@ public static class DayScene
 		gun.m_rangeFinder = Visible(Child(shotgun, "RangeFinder"));
 		gun.m_charges = new int[] { 3 };
 		MysteryBox box = Prefab("MysteryBox").AddComponent<MysteryBox>();
+		box.gameObject.tag = "MysteryBox";
 		Trigger<SphereCollider>(box.gameObject).radius = 0.5f;
 		Sounds(box.gameObject, "CollectSuccess", "CollectFail");
 		box.m_allowedPowerups = new List<PowerupBase> { shield.GetComponent<Shield>(), gun };
