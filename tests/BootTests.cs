@@ -179,6 +179,19 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
+	public void ADayLoadedByTheResetStartsItselfWithItsGoalItems()
+	{
+		StartServices();
+		Engine.SceneLoader = Program.SceneFor;
+		Engine.BuildScene(HudScene.Build);
+		PM.m_startingArea = 2;
+		PM.Reset();
+		Run(2f);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(LevelGoalItem)));
+	}
+
+	[Fact]
 	public void AdSetUpRegistersUnitsPerLocationAndNoneShowsWhileAnOfferIsUp()
 	{
 		StartServices();

@@ -86,13 +86,13 @@ public class ProgressionManager : SingletonResource<ProgressionManager>
 			{
 				AutoCreatedSingleton<JALVANEXLevelResetManager>.Instance.Reset();
 			}
+			ResetIsGoingToNewLevel = false;
 			
 			string level = IsTutorialLevel ? m_tutorialLevel : (IsEndlessMode ? m_endlessLevel : AutoCreatedSingleton<PlayerStats>.Instance.GetMap(m_startingArea));
 			LevelLoader loader = new GameObject("LevelLoader").AddComponent<LevelLoader>();
 			DontDestroyOnLoad(loader.gameObject);
 			yield return loader.StartCoroutine(loader.Load(level));
 			
-			ResetIsGoingToNewLevel = false;
 			m_bResetting = false;
 		}
 		
