@@ -127,6 +127,31 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ARealMoneyPurchaseAnsweredUnpaidClosesTheProcessingPanelAndSaysItFailed()
+	{
+		MainMenuControl menu = BootToMenu();
+		JALVANEXStoreItem gold = SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("Tier_Gold");
+		StoreButton tile = null;
+		Engine.BuildScene(() =>
+		{
+			tile = new GameObject("GoldTile").AddComponent<StoreButton>();
+			tile.transform.parent = menu.m_shopPanel.transform;
+			tile.gameObject.AddComponent<BoxCollider>();
+			tile.m_storeItem = gold;
+			tile.m_cost = new GameObject("Cost").AddComponent<UILabel>();
+		});
+		menu.ShopButtonPressed();
+		Run(0.5f);
+
+		UICamera.Click(tile.gameObject);
+		Assert.True(Popups.m_processingPanel.activeSelf);
+		Run(0.5f);
+		Assert.False(Popups.m_processingPanel.activeSelf);
+		Assert.Single(JALVANEXEtcetera.Instance.m_openAlerts);
+		Assert.Equal(0, gold.GetPurchased());
+	}
+
+	[Fact]
 	public void StoreButtonBuysAnUpgradeWithCashOrShowsNotEnoughCoinsAndRetriesAfterATopUp()
 	{
 		MainMenuControl menu = BootToMenu();

@@ -44,6 +44,15 @@ public class PopupManager : MonoSingleton<PopupManager>
 	{
 		base.Awake();
 		DontDestroyOnLoad(gameObject);
+		// A real-money purchase answers later: either answer closes the processing panel.
+		JALVANEXStoreKitManager.purchaseFailedEvent += DismissProcessingPanel;
+		JALVANEXStoreKitManager.purchaseSucceededEvent += DismissProcessingPanel;
+	}
+
+	void OnDestroy()
+	{
+		JALVANEXStoreKitManager.purchaseFailedEvent -= DismissProcessingPanel;
+		JALVANEXStoreKitManager.purchaseSucceededEvent -= DismissProcessingPanel;
 	}
 
 	#region Stamina
@@ -218,6 +227,16 @@ public class PopupManager : MonoSingleton<PopupManager>
 	public void DismissProcessingPanel()
 	{
 		NGUITools.SetActive(m_processingPanel, false);
+	}
+
+	public void DismissProcessingPanel(string productId)
+	{
+		DismissProcessingPanel();
+	}
+
+	public void DismissProcessingPanel(string productId, JALVANEXStoreKit.ReceiptBase receipt, bool bSuspicious)
+	{
+		DismissProcessingPanel();
 	}
 
 	public void ShowInvSlotsFullPopupPanel()
