@@ -270,6 +270,29 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AMultiBindingOnABoolTintsItsWidgetAndFollowsTheChange()
+	{
+		UIAreaStartButton day = new UIAreaStartButton();
+		UISprite icon = null;
+		Engine.BuildScene(() =>
+		{
+			GameObject root = new GameObject("DayButton");
+			root.AddComponent<NguiRootContext>().SetContext(day);
+			icon = new GameObject("Lock").AddComponent<UISprite>();
+			icon.transform.parent = root.transform;
+			JALVANEX_NGUIMultiColorBinding tint = icon.gameObject.AddComponent<JALVANEX_NGUIMultiColorBinding>();
+			tint.CheckType = JALVANEX_NGUIMultiBinding.CHECK_TYPE.BOOLEAN;
+			tint.Paths.Add("ButtonLocked");
+			tint.m_Color1 = Color.red;
+			tint.m_Color2 = Color.green;
+		});
+		Run(0.1f);
+		Assert.Equal(Color.green, icon.color);
+		day.ButtonLocked = true;
+		Assert.Equal(Color.red, icon.color);
+	}
+
+	[Fact]
 	public void SpecialOfferPopupShowsTheOfferedItemAndGivesItWhenBought()
 	{
 		BootToMenu();

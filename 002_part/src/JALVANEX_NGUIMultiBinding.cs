@@ -59,6 +59,8 @@ public class JALVANEX_NGUIMultiBinding : NguiMultiBinding
             group.Add(typeof(ushort), null);
             group.Add(typeof(sbyte), null);
             group.Add(typeof(byte), null);
+            group.Add(typeof(bool), null);
+            group.Add(typeof(string), null);
             _propertyGroups.Add(group);
         }
     }
@@ -92,7 +94,7 @@ public class JALVANEX_NGUIMultiBinding : NguiMultiBinding
         // Old handlers are removed first so that rebinding does not stack duplicate subscriptions.
         Unbind();
 
-        // Every numeric type is looked up on the same path. A path whose context is missing keeps
+        // Every numeric type, bool and string is looked up on the same path. A path whose context is missing keeps
         // null entries, and OnChange then falls back to DefaultValue or 0.
         for (int i = 0; i < _propertyGroups.Count && i < Paths.Count; ++i)
         {
@@ -115,6 +117,8 @@ public class JALVANEX_NGUIMultiBinding : NguiMultiBinding
             _propertyGroups[i][typeof(ushort)] = ctx.FindProperty<ushort>(Paths[i], this);
             _propertyGroups[i][typeof(sbyte)] = ctx.FindProperty<sbyte>(Paths[i], this);
             _propertyGroups[i][typeof(byte)] = ctx.FindProperty<byte>(Paths[i], this);
+            _propertyGroups[i][typeof(bool)] = ctx.FindProperty<bool>(Paths[i], this);
+            _propertyGroups[i][typeof(string)] = ctx.FindProperty<string>(Paths[i], this);
         }
 
         // Only non-null entries are subscribed.
