@@ -107,19 +107,10 @@ public static class HudScene
 		return go;
 	}
 
-	/// <summary>An animation with a clip of a second for each name; the first is its default.</summary>
+	/// <summary>The object with an animation of a one-second clip for each name (the day scene's).</summary>
 	static GameObject Animated(GameObject go, params string[] clipNames)
 	{
-		Animation anim = go.AddComponent<Animation>();
-		anim.playAutomatically = false;
-		foreach (string name in clipNames)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = name;
-			clip.SetCurve("", typeof(Transform), "localScale.x", AnimationCurve.Linear(0f, 1f, 1f, 1f));
-			anim.AddClip(clip, name);
-		}
-		anim.clip = anim.GetClip(clipNames[0]);
+		DayScene.AnimationWith(go, clipNames);
 		return go;
 	}
 

@@ -36,6 +36,25 @@ public abstract class GameTest : IDisposable
 	/// <summary>Plays frames for the given seconds of game time.</summary>
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
+	/// <summary>The boot, the inventory and the HUD scene as the main menu loads them, then the given
+	/// day's scene as the start builds it, with the test's own objects.</summary>
+	protected static void LoadDay(int day, Action extra)
+	{
+		LANBEVO_GameInfo.StaticInitialize();
+		Run(0.5f);
+		PlayerStats.Instance.m_inventory.LoadInventory();
+		Engine.BuildScene(HudScene.Build);
+		ProgressionManager pm = SingletonResource<ProgressionManager>.Instance;
+		pm.m_startingArea = day;
+		pm.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
+		Engine.BuildScene(() =>
+		{
+			DayScene.Build(false);
+			if (extra != null)
+				extra();
+		});
+	}
+
 	/// <summary>A fresh start of the game in the same data folder: the objects and static state go,
 	/// the saved files stay.</summary>
 	protected static void Restart()

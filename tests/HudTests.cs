@@ -23,18 +23,7 @@ public class HudTests : GameTest
 	/// </summary>
 	void StartDay(int day, Action extra = null)
 	{
-		LANBEVO_GameInfo.StaticInitialize();
-		Run(0.5f);
-		PlayerStats.Instance.m_inventory.LoadInventory();
-		Engine.BuildScene(HudScene.Build);
-		PM.m_startingArea = day;
-		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
-		Engine.BuildScene(() =>
-		{
-			DayScene.Build(false);
-			if (extra != null)
-				extra();
-		});
+		LoadDay(day, extra);
 		Level = LevelSetup.Instance;
 		Player = Level.GetPlayer();
 		for (int i = 0; i < 300 && !Level.HasControl; i++)

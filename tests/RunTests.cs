@@ -32,18 +32,7 @@ public class RunTests : GameTest
 	/// </summary>
 	void BuildDay(int day = 1, System.Action extra = null)
 	{
-		LANBEVO_GameInfo.StaticInitialize();
-		Run(0.5f);
-		PlayerStats.Instance.m_inventory.LoadInventory();
-		Engine.BuildScene(HudScene.Build);
-		PM.m_startingArea = day;
-		PM.AddStatThisArea(PlayerStats.TotalStat.LEVELS, day - 1);
-		Engine.BuildScene(() =>
-		{
-			Build(false);
-			if (extra != null)
-				extra();
-		});
+		LoadDay(day, extra);
 		Level = LevelSetup.Instance;
 		Player = Level.GetPlayer();
 		Exit = (ExitArea)Object.FindObjectOfType(typeof(ExitArea));
