@@ -86,7 +86,7 @@ public static class DayScene
 	}
 
 	/// <summary>A unit's body: a trigger with a kinematic body, a follower, and its mesh from the registry.</summary>
-	static T Unit<T>(GameObject go) where T : UnitBase
+	public static T Unit<T>(GameObject go) where T : UnitBase
 	{
 		Trigger<SphereCollider>(go).radius = 0.5f;
 		go.AddComponent<Rigidbody>().isKinematic = true;

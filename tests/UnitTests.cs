@@ -165,15 +165,8 @@ public class UnitTests : GameTest
 	static T AddUnit<T>(GameObject go, Vector3 pos, float speed) where T : UnitBase
 	{
 		go.transform.position = pos;
-		go.AddComponent<SphereCollider>().isTrigger = true;
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		NavFollower f = go.AddComponent<NavFollower>();
-		f.m_speed = speed;
-		f.m_averageDirFactor = 1f;
-		f.m_maxFacingDelta = 720f;
-		T unit = go.AddComponent<T>();
-		unit.m_assetRegistryID = "UnitSprite";
-		unit.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
+		T unit = DayScene.Unit<T>(go);
+		unit.GetComponent<NavFollower>().m_speed = speed;
 		return unit;
 	}
 
