@@ -156,6 +156,26 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
+	public void AnAchievementUnlockedAtADayEndIsKeptUnderTheSameKeyAndPaidOnceAfterARestart()
+	{
+		Boot();
+		PM.AddStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED, 100);
+		PM.AddThisRunToSaveData(true);
+		int coins = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.HARD);
+		Player.SaveData();
+		// The key of achievement "1" is the same in every process.
+		Assert.Equal(1, Player.PlayerExtra["ach_49"].AsInt());
+
+		Restart();
+		Boot();
+		Assert.True(JALVANEXAchievements.GetAchievements().Find(a => a.Name == "1").IsUnlocked());
+		PM.AddThisRunToSaveData(true);
+		Player.SaveData();
+		Assert.Equal(coins, Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Assert.Equal(1, Player.PlayerExtra["ach_49"].AsInt());
+	}
+
+	[Fact]
 	public void NextDayStartsOnlyOnceTheTransitionScreenIsGone()
 	{
 		StartServices();

@@ -261,21 +261,12 @@ public class DataTests : GameTest
 	public void TheUnitCatalogueUnlocksAUnitAtItsLevel()
 	{
 		StartGame();
-		// The catalogue with one defender prefab; GameConfig reads its unlock and price from the
-		// FightingUnits sheet.
-		GameObject prefab = new GameObject("Brawler");
-		prefab.SetActive(false);
-		HumanBase brawler = prefab.AddComponent<HumanBase>();
-		HumanMeleeComponent melee = prefab.AddComponent<HumanMeleeComponent>();
-		InfectedObjectCatalogue.UnitInfo info = new InfectedObjectCatalogue.UnitInfo(brawler);
-		Engine.BuildScene(() =>
-		{
-			InfectedObjectCatalogue catalogue = new GameObject("Catalogue").AddComponent<InfectedObjectCatalogue>();
-			catalogue.m_units = new[] { info };
-			catalogue.m_infectedUnits = new GameObject[0];
-			catalogue.m_otherObjects = new GameObject[0];
-		});
-		GameConfig config = SingletonResource<GameConfig>.Instance;
+		// The catalogue's defenders, configured from the FightingUnits sheet when the game config
+		// is first read (for the experience a level needs).
+		Assert.Equal(1200, PlayerUser_Level.GetExpForLevel(3));
+		InfectedObjectCatalogue.UnitInfo info = SingletonResource<InfectedObjectCatalogue>.Instance.GetUnitInfo("Brawler");
+		HumanBase brawler = info.unit;
+		HumanMeleeComponent melee = brawler.GetComponent<HumanMeleeComponent>();
 		Assert.Equal(3, info.unlockedAtLevel);
 		Assert.Equal(500, info.costZollars);
 		Assert.Equal(15f, melee.m_meleeDamage);
@@ -289,7 +280,6 @@ public class DataTests : GameTest
 		Assert.False(info.IsAvailable(false));
 		info.Bought();
 		Assert.True(info.IsAvailable(false));
-		Assert.Equal(1200, config.GetExpForLevel(3));
 	}
 
 	[Fact]

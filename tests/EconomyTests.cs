@@ -110,6 +110,8 @@ public class EconomyTests : GameTest
 	public void APaidIAPItemIsOwnedOnceAndSetsThePlayerTier()
 	{
 		JALVANEXStoreItem silver = StartGame().GetItem("Tier_Silver");
+		// Read before the purchase, as the main menu's start does.
+		Assert.Equal(PlayerTier.ePlayerTier.Normal, PlayerTier.CurrentTier);
 		BillingService.SimulateNextPurchasePaid();
 
 		Assert.True(silver.Buy());

@@ -221,6 +221,9 @@ public class FoundationTests : GameTest
 		File.Delete(source);
 		Assert.Equal("news of the day", FetchCached(url));
 		Assert.Equal("news of the day", WWWCachedData.CheckForCached(url));
+		// A URL's cache file has the same name in every process.
+		WWWCachedData.CacheData("file:///news", "news of the day");
+		Assert.True(File.Exists(Path.Combine(DataDir, "RRGC_42D765A4")));
 	}
 
 	[Fact]

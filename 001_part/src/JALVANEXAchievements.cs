@@ -35,7 +35,7 @@ public class JALVANEXAchievements
 			
 			// The id is the string hash of the name, and it also forms the profile key, so
 			// renaming changes the key.
-			m_id = achName.GetHashCode();
+			m_id = JALVANEXCrypt.StableHash(achName);
 			m_triggeredVal = triggeredAt;
 			
 			ms_achievementData.Add(this);

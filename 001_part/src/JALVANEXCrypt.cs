@@ -23,6 +23,20 @@ public static class JALVANEXCrypt
 	}
 
 	/// <summary>
+	/// A small hash of the text that is the same in every process (string.GetHashCode is
+	/// randomised per process here), for the keys and seeds the game names after a string.
+	/// </summary>
+	public static int StableHash(string text)
+	{
+		int hash = 0;
+		foreach (char c in text)
+		{
+			hash = unchecked(hash * 31 + c);
+		}
+		return hash;
+	}
+
+	/// <summary>
 	/// The text with its hash line put in front.
 	/// </summary>
 	public static string AddFileHash(string text, bool bAppSalt)

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.IO;
 
 /// <summary>
-/// Cache entries are files named by the hex of string.GetHashCode of the URL. Two URLs with the
-/// same hash share one file, and hash values are not guaranteed to match across runtimes.
+/// Cache entries are files named by the hex of a stable hash of the URL. Two URLs with the
+/// same hash share one file.
 /// </summary>
 public class WWWCachedData
 {   // this class used by WWWProcessor to allow url fetches with cached results
@@ -13,7 +13,7 @@ public class WWWCachedData
 
     public static string CheckForCached(string url)
     {
-        int hash = url.GetHashCode();
+        int hash = JALVANEXCrypt.StableHash(url);
 
         string directory = Application.persistentDataPath;
         string filename = kCacheFilePrefix + hash.ToString("X");
@@ -37,7 +37,7 @@ public class WWWCachedData
     }
     public static void CacheData(string url, string results)
     {
-        int hash = url.GetHashCode();
+        int hash = JALVANEXCrypt.StableHash(url);
 
         string directory = Application.persistentDataPath;
         string filename = kCacheFilePrefix + hash.ToString("X");
@@ -51,7 +51,7 @@ public class WWWCachedData
     }
     public static void DestroyData(string url)
     {
-        int hash = url.GetHashCode();
+        int hash = JALVANEXCrypt.StableHash(url);
         DestroyData(hash);
     }
     public static void DestroyData(int hash)

@@ -481,8 +481,9 @@ public class MainMenuControl : MonoSingleton<MainMenuControl> {
         int newDayNum = m_currentlySelectedArea + 1;
         int oldDayNum = SingletonResource<ProgressionManager>.Instance.m_startingArea;
         // A different day from the one loaded last needs a full progression reset with loading
-        // screens; the same day replays without one.
-        bool switchmap = oldDayNum != newDayNum;
+        // screens, and so does any day after an endless run (the endless level is still loaded);
+        // the same day replays without one.
+        bool switchmap = oldDayNum != newDayNum || SingletonResource<ProgressionManager>.Instance.IsEndlessMode;
         SingletonResource<ProgressionManager>.Instance.m_startingArea = newDayNum;
 
         int oldStamina = StaminaManager.GetStaminaLeft();

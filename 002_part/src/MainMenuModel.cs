@@ -250,8 +250,7 @@ public class MainMenuModel : MonoBehaviour
 
 		Debug.Log("achievements count: " + achievements.Count);
 
-		// AchievementList is not cleared first, so each call appends the full achievement list
-		// again.
+		m_menuUI.AchievementList.Clear();
 		for(int i = 0;i < achievements.Count;i++)
 		{
 			bool showProgress = achievements[i].m_target > 1;

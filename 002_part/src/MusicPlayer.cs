@@ -134,7 +134,7 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
 					PlayNextTrack();
 			}
 		}
-        else if (m_trackList.Count > 0 && !audio.isPlaying && OptionsHandler.IsMusicOn && !m_bStopped )
+        else if (m_trackList.Count > 0 && !audio.isPlaying && OptionsHandler.IsMusicOn && !m_bStopped && !PauseHandler.IsPaused() )
 		{
 			// Starts the next track when one ends. m_bStopped keeps a stopping fade-out silent.
 			PlayNextTrack();

@@ -660,6 +660,7 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 			SingletonResource<SpreadSheetRepository>.CreateInstance();
 		
 		LANBEVO_AchievementsAndMissions.LoadCSV(SpreadSheetRepository.Achievements, false);
+		JALVANEXAchievements.RefreshAchievements();
 	}
 	
 	public void LoadProgressionInfo(bool success, string text)

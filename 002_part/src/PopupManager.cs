@@ -157,10 +157,12 @@ public class PopupManager : MonoSingleton<PopupManager>
 
 	#region Items gained
 	/// <summary>
-	/// Shows the gained items one by one, in a box drawn with boxSprite; OK moves to the next.
+	/// Shows the gained items one by one, in a box drawn with boxSprite; OK moves to the next. The
+	/// purchase that gave them is over, so the processing panel goes.
 	/// </summary>
 	public void ItemGainedSequenceStart(string boxSprite)
 	{
+		DismissProcessingPanel();
 		MonoSingleton<PopupViewModel>.Instance.Context.GainedItemBoxSprite = boxSprite;
 		NewItemOkButtonPressed();
 	}

@@ -68,8 +68,8 @@ public class SpecialOfferManager : MonoSingleton<SpecialOfferManager>
 			string[] itemTokens = m_noobItemData.Split('|');
 			if(itemTokens.Length >= 3) {
 				// The item is built from three tokens split on '|'. The second token only serves
-				// as a seed through its GetHashCode.
-				m_noobInventoryItem = InventoryItem.GenerateSpecific(itemTokens[0],itemTokens[1].GetHashCode(),itemTokens[2]);
+				// as a seed through its stable hash.
+				m_noobInventoryItem = InventoryItem.GenerateSpecific(itemTokens[0],JALVANEXCrypt.StableHash(itemTokens[1]),itemTokens[2]);
 			}else{
 				m_noobInventoryItem = null;	
 			}

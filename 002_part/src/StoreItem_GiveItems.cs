@@ -37,7 +37,7 @@ public class StoreItem_GiveItems : UnityEngine.MonoBehaviour, IRRGStoreItemRespo
                     string[] data = TutorialManager.SCItem.Split('|');
                     if (data.Length >= 3)
                     {
-                        ItemReceived(InventoryItem.GenerateSpecific(data[0], data[1].GetHashCode(), data[2]));
+                        ItemReceived(InventoryItem.GenerateSpecific(data[0], JALVANEXCrypt.StableHash(data[1]), data[2]));
                     }
                     // If the data is malformed, no item is received, so m_numRecieved never
                     // reaches m_num and the finishing step never runs.
@@ -48,7 +48,7 @@ public class StoreItem_GiveItems : UnityEngine.MonoBehaviour, IRRGStoreItemRespo
                     string[] data = TutorialManager.HCItem.Split('|');
                     if (data.Length >= 3)
                     {
-                        ItemReceived(InventoryItem.GenerateSpecific(data[0], data[1].GetHashCode(), data[2]));
+                        ItemReceived(InventoryItem.GenerateSpecific(data[0], JALVANEXCrypt.StableHash(data[1]), data[2]));
                     }
                     continue;
                 }

@@ -38,6 +38,14 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A serialized class as Unity's serializer makes one: by its parameterless
+		/// constructor, or with none run when it has none.</summary>
+		internal static object New(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+		}
+
 		static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth)
 		{
 			if (v == null) return null;
@@ -67,7 +75,7 @@ namespace UnityEngine
 			}
 			if (vt.IsValueType) return v;
 			if (!vt.IsSerializable || vt.IsGenericType || typeof(IDictionary).IsAssignableFrom(vt)) return Skip;
-			object n = Activator.CreateInstance(vt, true);
+			object n = New(vt);
 			for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(kFields))
 				{

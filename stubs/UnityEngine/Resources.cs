@@ -190,7 +190,7 @@ namespace UnityEngine
 				foreach (JsonElement item in e.EnumerateArray()) list.Add(Convert(item, et, null, prefabRoot));
 				return list;
 			}
-			object obj = Activator.CreateInstance(type, true);
+			object obj = CloneSupport.New(type);
 			foreach (JsonProperty p in e.EnumerateObject())
 			{
 				FieldInfo f = FindField(type, p.Name);
