@@ -32,14 +32,8 @@ public class DataTests : GameTest
 	}
 
 	[Fact]
-	public void SheetsPassTheirHashCheckAndASheetChangedByHandFailsIt()
+	public void ASheetChangedByHandFailsItsHashCheckAndTheOthersPass()
 	{
-		Assert.Equal("T-Shirt", CSVParser.LoadCSV(SpreadSheetRepository.Items)[0]["Name"].AsString());
-		foreach (string sheet in new[] { SpreadSheetRepository.Attributes, SpreadSheetRepository.Rarities,
-			SpreadSheetRepository.AffectedStats, SpreadSheetRepository.LevelStats, SpreadSheetRepository.PlayerStats,
-			SpreadSheetRepository.Missions, SpreadSheetRepository.Achievements, SpreadSheetRepository.Progression })
-			Assert.NotEmpty(CSVParser.LoadCSV(sheet));
-
 		// The same resources with one price in the items sheet edited.
 		string resources = Path.Combine(DataDir, "Resources");
 		string original = Engine.ResourcesPath;

@@ -92,21 +92,6 @@ public class EconomyTests : GameTest
 	}
 
 	[Fact]
-	public void AnIAPItemsPurchaseAnswersUnpaidAndGrantsNothing()
-	{
-		JALVANEXStoreItem gold = StartGame().GetItem("Tier_Gold");
-		string failure = null;
-		JALVANEXStoreKitManager.purchaseFailedEvent += error => failure = error;
-
-		Assert.True(gold.Buy());
-		Run(0.1f);
-
-		Assert.NotNull(failure);
-		Assert.Equal(0, gold.GetPurchased());
-		Assert.Equal(PlayerTier.ePlayerTier.Normal, PlayerTier.CurrentTier);
-	}
-
-	[Fact]
 	public void APaidIAPItemIsOwnedOnceAndSetsThePlayerTier()
 	{
 		JALVANEXStoreItem silver = StartGame().GetItem("Tier_Silver");

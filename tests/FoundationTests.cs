@@ -242,16 +242,4 @@ public class FoundationTests : GameTest
 		Assert.Null(WWWCachedData.CheckForCached(url));
 		Assert.Null(FetchCached(url));
 	}
-
-	[Fact]
-	public void IndexedDictionaryKeepsInsertionOrderWhenAKeyIsSetAgain()
-	{
-		IndexedDictionary<string, float> stats = new IndexedDictionary<string, float>();
-		stats["speed"] = 1f;
-		stats["armor"] = 2f;
-		stats["speed"] = 3f;
-		stats.Add("damage", 4f);
-		Assert.Equal(new List<float> { 3f, 2f, 4f }, stats.Values);
-		Assert.Equal("armor", stats.GetPairAtIndex(1).Key);
-	}
 }

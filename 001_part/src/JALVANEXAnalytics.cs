@@ -327,7 +327,7 @@ public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 #endif	
 	}
 
-    public static void LogEventWithParameters( string eventName, Dictionary<string, string> parameters, bool isTimed, bool bFlurryOnly = false)
+    public static void LogEventWithParameters( string eventName, Dictionary<string, string> parameters, bool isTimed = false, bool bFlurryOnly = false)
 	{
         if (m_defaultFillDictionary != null)
         {

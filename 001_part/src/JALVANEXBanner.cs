@@ -76,7 +76,7 @@ public class JALVANEXBanner : SingletonResource<JALVANEXBanner>
         if ( m_urlIdx >= 0 && m_urlIdx < m_customActions.Length )
         {
             loadEvent[ "dest" ] = m_customActions[ m_urlIdx ];
-            JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerClicked", loadEvent, false );
+            JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerClicked", loadEvent );
             // An action containing ':' is opened as a URL. Anything else goes to
             // ms_OnHandleAction.
             if ( m_customActions[ m_urlIdx ].Contains( ":" ) )
@@ -92,7 +92,7 @@ public class JALVANEXBanner : SingletonResource<JALVANEXBanner>
         }
 
         loadEvent[ "dest" ] = "default";
-        JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerClicked", loadEvent, false );
+        JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerClicked", loadEvent );
         if ( ms_OnHandleAction != null )
             ms_OnHandleAction( string.Empty );
     }
@@ -138,7 +138,7 @@ public class JALVANEXBanner : SingletonResource<JALVANEXBanner>
             loadEvent[ "dest" ] = "default";
         }
 
-        JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerShown", loadEvent, false );
+        JALVANEXAnalytics.LogEventWithParameters( "JALVANEXBannerShown", loadEvent );
     }
 
     public void DownloadSimpleCfg( string url )

@@ -42,9 +42,12 @@ public class JALVANEXStoreItem : MonoBehaviour
 	/// <summary>
 	/// The A/B test location: kItemPrefix plus the object name, built once and cached.
 	/// </summary>
-	public string Key {
-		get {
-			if( string.IsNullOrEmpty( m_key ) ) {
+	public string Key
+	{
+		get
+		{
+			if( string.IsNullOrEmpty( m_key ) )
+			{
 				m_key = kItemPrefix + gameObject.name;
 			}
 			return m_key;

@@ -117,12 +117,12 @@ public class ExitArea : IconedObjBase, JALVANEXNotifyReset
 				float pct = m_indicatorTimer / kIndicatorRevealTime;
 				// Squaring eases the motion in, so it starts slow and speeds up.
 				pct = Mathf.Clamp01( pct * pct );
-				m_iconSprite.transform.localPosition = HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP(0).transform.position );
+				m_iconSprite.transform.localPosition = HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP().transform.position );
 				m_iconSprite.transform.localScale = m_startingIconScale * Mathf.Lerp(0.0f, 1.0f, pct );
 			}
 			else if( m_indicatorTimer - kIndicatorRevealTime <= kIndicatorRevealWait )
 			{
-				m_iconSprite.transform.localPosition = HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP(0).transform.position );
+				m_iconSprite.transform.localPosition = HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP().transform.position );
 				m_iconSprite.transform.localScale = m_startingIconScale;
 			}
 			else
@@ -132,7 +132,7 @@ public class ExitArea : IconedObjBase, JALVANEXNotifyReset
 
 				m_iconSprite.transform.localScale = m_startingIconScale;
 				m_iconSprite.transform.localPosition = Vector3.Lerp( 
-					HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP(0).transform.position ), m_HUDPos, pct ); 
+					HUDManager.WorldToHUDPosition( MonoSingleton<LevelSetup>.Instance.GetVIP().transform.position ), m_HUDPos, pct ); 
 			}
 
 			m_indicatorTimer += Time.deltaTime;

@@ -87,9 +87,6 @@ public class HumanBase : UnitBase
 	{
 		LeaveSchedule();
 		base.OnDestroy();
-		m_shield = null;
-		m_components = null;
-		m_upgradeCostsTime = null;
 	}
 
 	/// <summary>

@@ -220,7 +220,7 @@ public class Inventory
 		analData["rarity"] = item.PrimaryRarity.Id.ToString();
 		analData["reqLvl"] = item.PlayerLevelReq.ToString();
 		analData["lvl"] = item.Level.ToString();
-		JALVANEXAnalytics.LogEventWithParameters("Inv_Add", analData, false);
+		JALVANEXAnalytics.LogEventWithParameters("Inv_Add", analData);
 		
 		int maxitem = MaxItems;
 		if (m_nextFreeIndex < maxitem || allowAboveMax) {
@@ -364,7 +364,7 @@ public class Inventory
 			analData["reqLvl"] = i.PlayerLevelReq.ToString();
 			analData["lvl"] = i.Level.ToString();
 			
-			JALVANEXAnalytics.LogEventWithParameters("Inv_Sell", analData, false);
+			JALVANEXAnalytics.LogEventWithParameters("Inv_Sell", analData);
 			return true;
 		}
 		return false;
@@ -392,7 +392,7 @@ public class Inventory
 			analData["upgLevel"] = targetLevel.ToString();
 			analData["cost"] = cost.ToString();
 			analData["currencyType"] = "0";
-			JALVANEXAnalytics.LogEventWithParameters("Buy_NotEnough", analData, false);
+			JALVANEXAnalytics.LogEventWithParameters("Buy_NotEnough", analData);
 			return false;
 		}
 		for (int i = 0; i < items.Count; i++) {

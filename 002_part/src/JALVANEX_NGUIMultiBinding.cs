@@ -94,8 +94,8 @@ public class JALVANEX_NGUIMultiBinding : NguiMultiBinding
         // Old handlers are removed first so that rebinding does not stack duplicate subscriptions.
         Unbind();
 
-        // Every numeric type, bool and string is looked up on the same path. A path whose context is missing keeps
-        // null entries, and OnChange then falls back to DefaultValue or 0.
+        // Every numeric type, bool and string is looked up on the same path. A path whose context
+        // is missing keeps null entries, and OnChange then falls back to DefaultValue or 0.
         for (int i = 0; i < _propertyGroups.Count && i < Paths.Count; ++i)
         {
             NguiDataContext ctx = GetContext(Paths[i]);

@@ -284,8 +284,8 @@ public class LANBEVO_Ads : MonoBehaviour
 							ad.MarkPreloaded();
 						}, 
 						ad => {
-							// The video offer is only offered once the tutorial has reached its
-							// end popup.
+							// The video offer is only offered once the tutorial has reached the
+							// wait for the starter offer.
 							if (TutorialManager.CurrentState >= TutorialManager.eState.NoobOfferWaitDay2)
 							{
 								// The object cast makes this a plain reference null check.
@@ -445,7 +445,7 @@ public class LANBEVO_Ads : MonoBehaviour
 					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					parameters["from"] = "vungle";
 					parameters["howmuch"] = m_vunghowmany.ToString();
-					JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters, false);
+					JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters);
 					
 					// Pays the whole part of m_vunghowmany, the same number shown in the prompt.
 					// Example: base 3 plus 0.5 gives 3.5, floored to 3 coins.
@@ -470,7 +470,7 @@ public class LANBEVO_Ads : MonoBehaviour
 				Dictionary<string, string> parameters = new Dictionary<string, string>();
 				parameters["from"] = "AdColony";
 				parameters["howmuch"] = amount.ToString();
-				JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters, false);
+				JALVANEXAnalytics.LogEventWithParameters("Ad.GotFree", parameters);
 				
 				Singleton<JALVANEXCurrency>.Instance.AddCurrency((int)JALVANEXCurrency.eType.TrackBall, amount);
 			}
@@ -533,7 +533,7 @@ public class LANBEVO_Ads : MonoBehaviour
 		parameters["provider"] = provider;
 		parameters["amount"] = coins.ToString();
 		parameters["type"] = m_tapjoyCurrencyType.ToString();
-		JALVANEXAnalytics.LogEventWithParameters("Offerwall_redeem", parameters, false);
+		JALVANEXAnalytics.LogEventWithParameters("Offerwall_redeem", parameters);
 	}
 
 	static void HandleNativeXAndroidManageronRedeemEvent(List<NativeXBalance> balances)
@@ -585,7 +585,7 @@ public class LANBEVO_Ads : MonoBehaviour
 			Debug.Log("tapjoy currency: " + howmany, "IAP");
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			parameters["amount"] = howmany.ToString();
-			JALVANEXAnalytics.LogEventWithParameters("GetFreeCoins", parameters, false);
+			JALVANEXAnalytics.LogEventWithParameters("GetFreeCoins", parameters);
 
 			// Points are held until Tapjoy confirms the spend; coins are only added in
 			// TapjoySpentCurrency, so a failed spend grants nothing.

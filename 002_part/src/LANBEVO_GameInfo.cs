@@ -231,8 +231,8 @@ public class LANBEVO_GameInfo
 		}
 		
 		{ // force having all current totals
-			// Every TotalStat below Count gets 0 if it is absent, so totals added later appear in
-			// older saves.
+			// Every TotalStat below NUM_TOTALS gets 0 if it is absent, so totals added later appear
+			// in older saves.
 			for (int i = 0; i < (int)PlayerStats.TotalStat.NUM_TOTALS; i++) {
 				PlayerStats.TotalStat currTotal = (PlayerStats.TotalStat)i;
 				KapiNode totalNode = totalsNode[currTotal.ToString()];

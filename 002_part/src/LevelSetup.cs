@@ -629,7 +629,7 @@ public class LevelSetup : MonoSingleton<LevelSetup>, JALVANEXNotifyReset
     return m_VIPs.Count;
   }
 
-  public HumanVIP GetVIP(int idx)
+  public HumanVIP GetVIP(int idx = 0)
   {
     if (idx < m_VIPs.Count)
     {

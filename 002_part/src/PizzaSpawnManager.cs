@@ -585,7 +585,8 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
         if (!ProgressionManager.Instance.IsEndlessMode)
         {
             // A crate can appear only outside endless mode, when no inventory item has been picked
-            // up yet, from the configured level onward, and from the NoobOfferWaitDay2 tutorial state on.
+            // up yet, from the configured level onward, and from the NoobOfferWaitDay2 tutorial
+            // state on.
             if (MonoSingleton<InGameHUDControl>.Instance.m_HUDViewModel.Context.InvItemsPickedUp == 0 &&
                 ProgressionManager.Instance.GetCurrentLevel() >= FirstItemPopoutLevel && TutorialManager.CurrentState >= TutorialManager.eState.NoobOfferWaitDay2)
             {

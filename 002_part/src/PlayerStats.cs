@@ -51,7 +51,6 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		SCore,
 		HCore
 	}
-	
 	//separating this out so we don't have to resave savedata with a lot of empty stats that won't ever be used
 	private static Dictionary<TotalStat, LocalizedString> s_statStrings;
 	public static string GetTotalStatString(TotalStat stat)

@@ -14,12 +14,6 @@ public class Trampoline : MonoBehaviour
 
 	private List<HumanVIP> m_inside = new List<HumanVIP>();
 
-	void OnDestroy()
-	{
-		m_landing = null;
-		m_inside = null;
-	}
-
 	void OnTriggerEnter(Collider other)
 	{
 		HumanVIP vip = other.GetComponent<HumanVIP>();
