@@ -9,7 +9,6 @@ using Xunit;
 public class EconomyTests : GameTest
 {
 	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
-	static Inventory Inventory { get { return AutoCreatedSingleton<PlayerStats>.Instance.m_inventory; } }
 	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
 	/// <summary>What the game's start-up does for the economy (LANBEVO_GameInfo): the currencies,
@@ -22,88 +21,6 @@ public class EconomyTests : GameTest
 		AutoCreatedSingleton<JALVANEXCurrencyIAPManager>.Instance.InitIAPList();
 		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.Init("public-key");
 		return store;
-	}
-
-	/// <summary>The boot (services, profile, sheets, store), then the main menu, whose shop sells the
-	/// soft-currency crate, for a profile past the tutorial.</summary>
-	static JALVANEXStoreItem BootToShopCrate()
-	{
-		LANBEVO_GameInfo.StaticInitialize();
-		Run(1f);
-		TutorialManager.DebugSetState(TutorialManager.eState.Complete);
-		Engine.BuildScene(MainMenuScene.Build);
-		Run(1f);
-		return SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("ItemSC");
-	}
-
-	[Fact]
-	public void BuyingACrateWithEnoughCashSpendsItRecordsItInTheProfileAndGivesAnItem()
-	{
-		JALVANEXStoreItem crate = BootToShopCrate();
-		int items = Inventory.NumItems;
-		Currency.AddCurrency("Cash", 1500);
-
-		Assert.True(crate.Buy());
-		Assert.Equal(500, Currency.GetCurrencyAmount(0));
-		Assert.Equal(1, crate.GetPurchased());
-		Assert.Equal(items + 1, Inventory.NumItems);
-		Assert.True(MainMenuControl.Instance.m_inventoryPanel.activeSelf);
-
-		Run(0.1f);
-		Restart();
-		Assert.Equal(1, BootToShopCrate().GetPurchased());
-		Assert.Equal(500, Currency.GetCurrencyAmount(0));
-		Assert.Equal(items + 1, Inventory.NumItems);
-	}
-
-	[Fact]
-	public void BuyingACrateWithTooLittleCashFailsAndSpendsNothing()
-	{
-		JALVANEXStoreItem crate = BootToShopCrate();
-		int items = Inventory.NumItems;
-		Currency.AddCurrency(0, 999);
-
-		Assert.False(crate.Buy());
-		Assert.Equal(999, Currency.GetCurrencyAmount(0));
-		Assert.Equal(0, crate.GetPurchased());
-		Assert.Equal(items, Inventory.NumItems);
-	}
-
-	[Fact]
-	public void AnUpgradableItemGainsALevelPerPurchaseUntilFullyOwned()
-	{
-		JALVANEXStoreItemUpgradable bomb = (JALVANEXStoreItemUpgradable)StartGame().GetItem("UpgBomb");
-		Assert.False(bomb.IsUnlocked());
-		bomb.Unlock();
-		Assert.True(bomb.IsUnlocked());
-		Currency.AddCurrency(0, 12000);
-
-		int[] costs = { 500, 1500, 3000, 6000 };
-		for (int level = 0; level < costs.Length; level++)
-		{
-			Assert.False(bomb.IsFullyOwned());
-			Assert.Equal(costs[level], bomb.GetCost());
-			Assert.True(bomb.Buy());
-			Assert.Equal(level + 1, bomb.PurchasedLevel());
-		}
-		Assert.True(bomb.IsFullyOwned());
-		Assert.False(bomb.Buy());
-		Assert.Equal(1000, Currency.GetCurrencyAmount(0));
-	}
-
-	[Fact]
-	public void AnIAPItemsPurchaseAnswersUnpaidAndGrantsNothing()
-	{
-		JALVANEXStoreItem gold = StartGame().GetItem("Tier_Gold");
-		string failure = null;
-		JALVANEXStoreKitManager.purchaseFailedEvent += error => failure = error;
-
-		Assert.True(gold.Buy());
-		Run(0.1f);
-
-		Assert.NotNull(failure);
-		Assert.Equal(0, gold.GetPurchased());
-		Assert.Equal(PlayerTier.ePlayerTier.Normal, PlayerTier.CurrentTier);
 	}
 
 	[Fact]
@@ -134,22 +51,6 @@ public class EconomyTests : GameTest
 		Assert.Equal(1, bronze.GetPurchased());
 		Assert.True(restoringWhenGiven);
 		Assert.False(AutoCreatedSingleton<JALVANEXStoreKit>.Instance.IsRestoring);
-	}
-
-	[Fact]
-	public void ARestoreThatFindsNothingStillAnswersTheOptionsScreenOnce()
-	{
-		StartGame();
-		OptionsControlUI options = null;
-		Engine.BuildScene(() => options = new GameObject("Options").AddComponent<OptionsControlUI>());
-
-		// Each tap waits for one answer and shows one alert, also when the store holds nothing.
-		options.OnRestoreButton();
-		Run(0.1f);
-		options.OnRestoreButton();
-		Run(0.1f);
-
-		Assert.Equal(2, AutoCreatedSingleton<JALVANEXEtcetera>.Instance.m_openAlerts.Count);
 	}
 
 	[Fact]

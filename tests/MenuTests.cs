@@ -1,50 +1,31 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The menus' jobs: tabs and Back, play, store, inventory, options, bindings, offers, pause,
-/// the news ticker and the exit alert.</summary>
+/// <summary>The menus' jobs, played by taps on the buttons of the start's main menu scene
+/// (example/MainMenuScene.cs): tabs and Back, a day and the endless mode played, the shop's tiles,
+/// the inventory, the options, the popups, the offers and the news ticker; and bindings and pause.</summary>
 public class MenuTests : GameTest
 {
-	/// <summary>A text asset read by Resources.Load from a file of this test's data folder.</summary>
-	TextAsset Text(string name, string text)
-	{
-		string original = Engine.ResourcesPath;
-		Engine.ResourcesPath = Path.Combine(DataDir, "Resources");
-		Directory.CreateDirectory(Engine.ResourcesPath);
-		File.WriteAllText(Path.Combine(Engine.ResourcesPath, name + ".txt"), text);
-		try { return (TextAsset)Resources.Load(name, typeof(TextAsset)); }
-		finally { Engine.ResourcesPath = original; }
-	}
+	static PopupManager Popups { get { return MonoSingleton<PopupManager>.Instance; } }
+	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
+	static Inventory Inventory { get { return AutoCreatedSingleton<PlayerStats>.Instance.m_inventory; } }
+	static JALVANEXEtcetera Alerts { get { return AutoCreatedSingleton<JALVANEXEtcetera>.Instance; } }
+	static JALVANEXStoreItem Item(string name) { return SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem(name); }
 
-	/// <summary>A tappable button under parent that sends function to target; a toggle button
-	/// flips its checkbox first.</summary>
-	static GameObject Button(string name, GameObject parent, GameObject target, string function, bool toggle = false)
+	/// <summary>A profile at the tutorial state (past the tutorial unless told), set up further by
+	/// profile once the services have started, booted from the splash into the start's main menu,
+	/// with the day's level and the HUD that it loads behind it (the start's scenes).</summary>
+	internal static MainMenuControl BootToMenu(TutorialManager.eState state = TutorialManager.eState.Complete, System.Action profile = null)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.AddComponent<BoxCollider>();
-		if (toggle) go.AddComponent<UICheckbox>();
-		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-		message.target = target;
-		message.functionName = function;
-		return go;
-	}
-
-	readonly List<string> m_exceptions = new List<string>();
-
-	/// <summary>A profile past the tutorial, booted from the splash into the main menu (the HUD and
-	/// the day's level that the menu loads behind it are empty here); the exceptions logged on the
-	/// way are kept.</summary>
-	MainMenuControl BootToMenu()
-	{
-		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) m_exceptions.Add(text); });
-		Engine.SceneLoader = scene => scene == "MainMenu" ? MainMenuScene.Build : () => { };
+		Engine.SceneLoader = Program.SceneFor;
 		LANBEVO_GameInfo.StaticInitialize();
 		Run(1f);
-		TutorialManager.DebugSetState(TutorialManager.eState.Complete);
+		while (TutorialManager.CurrentState < state)
+			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
+		if (profile != null)
+			profile();
 		Engine.BuildScene(() =>
 		{
 			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
@@ -55,218 +36,433 @@ public class MenuTests : GameTest
 		return MainMenuControl.Instance;
 	}
 
-	[Fact]
-	public void ProfilePastTheTutorialBootsToTheMainMenu()
+	/// <summary>The object at path under the menu's root (or under the popups' root for a path
+	/// starting with "Popups/").</summary>
+	internal static GameObject Find(string path)
 	{
-		MainMenuControl menu = BootToMenu();
-		Assert.True(menu.m_mainTitlePanel.activeInHierarchy);
-		Assert.True(m_exceptions.Count == 0, string.Join("\n", m_exceptions));
+		GameObject root = path.StartsWith("Popups/") ? Popups.gameObject : MainMenuControl.Instance.transform.parent.gameObject;
+		Transform t = root.transform.Find(path.StartsWith("Popups/") ? path.Substring(7) : path);
+		Assert.True(t != null, "no " + path);
+		return t.gameObject;
 	}
 
-	static PopupManager Popups { get { return MonoSingleton<PopupManager>.Instance; } }
-	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
-
-	/// <summary>A tap on the named button of a popup.</summary>
-	static void Tap(GameObject popup, string button)
+	/// <summary>A tap on the button at path, then a frame.</summary>
+	internal static void Tap(string path)
 	{
-		UICamera.Click(popup.transform.Find(button).gameObject);
+		UICamera.Click(Find(path));
+		Run(0.2f);
+	}
+
+	/// <summary>The screens of the menu that are open.</summary>
+	static string[] Open(MainMenuControl menu)
+	{
+		GameObject[] panels = { menu.m_mainTitlePanel, menu.m_inventoryPanel, menu.m_shopPanel, menu.m_achievementPanel, menu.m_statsPanel,
+			menu.m_optionsPanel, menu.m_profilePanel, menu.m_leaderboardPanel, menu.m_daySelectPanel };
+		return panels.Where(p => p.activeSelf).Select(p => p.name).ToArray();
 	}
 
 	[Fact]
-	public void MenuTabOpensItsPanelAndBackPopsTheStack()
+	public void TabsOpenTheirScreensAndBackGoesBackThroughThemOrAsksToExit()
 	{
+		List<string> exceptions = new List<string>();
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); });
 		MainMenuControl menu = BootToMenu();
-		menu.ShopButtonPressed();
-		Assert.True(menu.m_shopPanel.activeSelf);
-		Assert.False(menu.m_mainTitlePanel.activeSelf);
-		Assert.True(menu.m_backButton.activeSelf);
-		menu.InventoryButtonPressed();
-		Run(0.5f);
-		Assert.True(menu.m_inventoryPanel.activeSelf);
-		Assert.False(menu.m_shopPanel.activeSelf);
-		Assert.Equal(1f, menu.m_inventoryPanel.GetComponent<UIPanel>().alpha);
-
-		menu.BackHideBackButton();
-		Assert.True(menu.m_shopPanel.activeSelf);
-		Assert.False(menu.m_inventoryPanel.activeSelf);
-		Assert.True(menu.m_backButton.activeSelf);
-		menu.BackHideBackButton();
-		Assert.True(menu.m_mainTitlePanel.activeSelf);
-		Assert.False(menu.m_shopPanel.activeSelf);
+		Assert.Equal(new[] { "MainTitle" }, Open(menu));
 		Assert.False(menu.m_backButton.activeSelf);
-	}
 
-	[Fact]
-	public void PlaySpendsStaminaAndStartsTheDayOrOffersARefillThatStartsIt()
-	{
-		MainMenuControl menu = BootToMenu();
-		int full = StaminaManager.GetStaminaLeft();
-		int cost = AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(1);
-		menu.PlayButtonPressed();
-		Run(2f);
-		Assert.Equal(full - cost, StaminaManager.GetStaminaLeft());
-		Assert.False(menu.IsActive);
-
-		// Back in the menu with no stamina left.
-		menu.ShowMainMenu(true);
-		AutoCreatedSingleton<StaminaManager>.Instance.UseStamina(StaminaManager.GetStaminaLeft());
-		menu.PlayButtonPressed();
-		Run(1f);
-		Assert.True(menu.IsActive);
-		Assert.True(Popups.m_getMoreStaminaPopupPanel.activeSelf);
-		Assert.Equal(full, MonoSingleton<PopupViewModel>.Instance.Context.RefillStaminaAmount);
-
-		// The refill is bought with coins and the day starts.
-		Currency.AddCurrency(JALVANEXCurrency.HARD, 10);
-		Tap(Popups.m_getMoreStaminaPopupPanel, "Refill");
-		Assert.False(Popups.m_getMoreStaminaPopupPanel.activeSelf);
-		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
-		Run(2f);
-		Assert.Equal(full - cost, StaminaManager.GetStaminaLeft());
-		Assert.False(menu.IsActive);
-	}
-
-	[Fact]
-	public void ARealMoneyPurchaseAnsweredUnpaidClosesTheProcessingPanelAndSaysItFailed()
-	{
-		MainMenuControl menu = BootToMenu();
-		JALVANEXStoreItem gold = SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("Tier_Gold");
-		StoreButton tile = null;
-		Engine.BuildScene(() =>
+		// Each tap opens its screen alone, with Back; Back goes back through them to the title.
+		string[] taps = { "MainTitle/DaySelect", "Tabs/Shop", "Tabs/Inventory", "Tabs/Options", "Tabs/Profile", "Profile/Achievements" };
+		foreach (string tap in taps)
 		{
-			tile = new GameObject("GoldTile").AddComponent<StoreButton>();
-			tile.transform.parent = menu.m_shopPanel.transform;
-			tile.gameObject.AddComponent<BoxCollider>();
-			tile.m_storeItem = gold;
-			tile.m_cost = new GameObject("Cost").AddComponent<UILabel>();
-		});
-		menu.ShopButtonPressed();
-		Run(0.5f);
+			Tap(tap);
+			Assert.Equal(new[] { tap.Substring(tap.IndexOf('/') + 1) }, Open(menu));
+			Assert.True(menu.m_backButton.activeSelf);
+		}
+		Assert.Equal(1f, menu.m_achievementPanel.GetComponent<UIPanel>().alpha);
+		Tap("BackButton");
+		Tap("Profile/Stats");
+		Assert.Equal(new[] { "Stats" }, Open(menu));
+		Tap("BackButton");
+		Tap("Profile/Leaderboard");
+		Assert.Equal(new[] { "Leaderboard" }, Open(menu));
+		foreach (string back in new[] { "Profile", "Options", "Inventory", "Shop", "DaySelect", "MainTitle" })
+		{
+			Tap("BackButton");
+			Assert.Equal(new[] { back }, Open(menu));
+		}
+		Assert.False(menu.m_backButton.activeSelf);
 
-		UICamera.Click(tile.gameObject);
+		// More games asks the ad service for its page.
+		Tap("MainTitle/MoreGames");
+		Assert.Contains("ContentRequest more_games", PlayHaven.PlayHavenManager.Calls);
+
+		// Back on the title, reached by its tab, asks first; No stays, Yes quits.
+		Tap("Tabs/Shop");
+		Tap("Tabs/Deliver");
+		Tap("BackButton");
+		Assert.Equal("Really Exit?", Alerts.m_openAlerts[0].title);
+		Alerts.SimulateButtonClick(1);
+		Run(0.5f);
+		Assert.False(Engine.QuitRequested);
+		Assert.Equal(new[] { "MainTitle" }, Open(menu));
+		Tap("Tabs/Shop");
+		Tap("Tabs/Deliver");
+		Tap("BackButton");
+		Alerts.SimulateButtonClick(0);
+		Run(0.5f);
+		Assert.True(Engine.QuitRequested);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
+	[Fact]
+	public void ADayPickedOnTheCalendarIsPlayed()
+	{
+		MainMenuControl menu = BootToMenu(profile: () => PlayerStats.SetTotalStat(PlayerStats.TotalStat.MAX_DAY_COMPLETED, 4));
+		MainMenuUi ui = menu.m_menuViewModel.Context;
+		Tap("MainTitle/DaySelect");
+		// Past day three the day select tells once that days can be played again.
+		Tap("Popups/ReplayLevelsInfo/OK");
+		Assert.False(Popups.m_replayLevelsInfoPopup.activeSelf);
+
+		// Today (the fifth day) is checked; a day after it is locked, a day before it is played again.
+		Assert.True(Find("DaySelect/CalendarDays/004").GetComponent<UICheckbox>().isChecked);
+		Assert.Equal("Play", ui.PlayButtonText);
+		Tap("DaySelect/CalendarDays/006");
+		Assert.False(menu.m_playButton.activeSelf);
+		Tap("DaySelect/CalendarDays/001");
+		Assert.True(menu.m_playButton.activeSelf);
+		Assert.Equal("Replay", ui.PlayButtonText);
+		Assert.False(Find("DaySelect/CalendarDays/004").GetComponent<UICheckbox>().isChecked);
+
+		int stamina = StaminaManager.GetStaminaLeft();
+		Tap("DaySelect/PlayButton");
+		Assert.Equal(stamina - AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(2), StaminaManager.GetStaminaLeft());
+		Run(3f);
+		Assert.False(menu.IsActive);
+		Assert.Equal(2, SingletonResource<ProgressionManager>.Instance.GetCurrentLevel());
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+	}
+
+	[Fact]
+	public void EndlessIsLockedUntilBoughtAndThenPlayed()
+	{
+		MainMenuControl menu = BootToMenu();
+		Tap("MainTitle/DaySelect");
+		Tap("DaySelect/EndlessButton");
+		Assert.True(Popups.m_endlessModePopupPanel.activeSelf);
+		Assert.Equal("Or unlock it by completing day 10.", Find("Popups/EndlessMode/EndlessMode/Unlock").GetComponent<UILabel>().text);
+		Tap("Popups/EndlessMode/No");
+		Assert.False(Popups.m_endlessModePopupPanel.activeSelf);
+		Assert.True(menu.IsActive);
+
+		// Bought with Coins from the popup, endless starts at once for one stamina.
+		int stamina = StaminaManager.GetStaminaLeft();
+		Tap("DaySelect/EndlessButton");
+		Currency.AddCurrency(JALVANEXCurrency.HARD, Item("EndlessMode").GetCost());
+		Tap("Popups/EndlessMode/EndlessMode");
+		Assert.True(Item("EndlessMode").IsFullyOwned());
+		Assert.False(Popups.m_endlessModePopupPanel.activeSelf);
+		Assert.Equal(stamina - 1, StaminaManager.GetStaminaLeft());
+		Run(3f);
+		Assert.False(menu.IsActive);
+		Assert.True(SingletonResource<ProgressionManager>.Instance.IsEndlessMode);
+		Assert.Equal("Endless", Application.loadedLevelName);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+	}
+
+	[Fact]
+	public void ShopTilesBuyAnUpgradeToItsTopACrateKeptInTheProfileAndATierUnpaidAndAskForMoreCash()
+	{
+		MainMenuControl menu = BootToMenu();
+		UILabel cash = Find("MainTitle/Cash").GetComponent<UILabel>();
+		Assert.Equal("0", cash.text);
+		Tap("Tabs/Shop");
+
+		// A locked upgrade takes no tap; an unlocked one is bought a level a tap up to its top, and
+		// then goes from the shop.
+		StoreButton_Upgrade bomb = Find("Shop/Tiles/UpgBomb").GetComponent<StoreButton_Upgrade>();
+		JALVANEXStoreItemUpgradable bombItem = (JALVANEXStoreItemUpgradable)bomb.m_storeItem;
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 11000);
+		Tap("Shop/Tiles/UpgBomb");
+		Assert.Equal(0, bombItem.PurchasedLevel());
+		Assert.Equal(Color.grey, bomb.m_itemSprite.color);
+		bombItem.Unlock();
+		Assert.Equal(Color.white, bomb.m_itemSprite.color);
+		Assert.False(bomb.m_lockedObject.activeSelf);
+		int[] costs = { 500, 1500, 3000, 6000 };
+		for (int level = 0; level < costs.Length; level++)
+		{
+			Assert.Equal(costs[level].ToString(), bomb.m_cost.text);
+			Tap("Shop/Tiles/UpgBomb");
+			Assert.Equal(level + 1, bombItem.PurchasedLevel());
+			Assert.Equal(Enumerable.Range(0, 4).Select(i => i <= level), bomb.m_powerupMarks.Select(m => m.activeSelf));
+		}
+		Assert.True(bombItem.IsFullyOwned());
+		Assert.False(bomb.gameObject.activeSelf);
+		Assert.Equal("0", cash.text);
+
+		// Too little Cash for a crate: the player is asked to get more, and back with enough, the
+		// crate is bought, recorded and given, and the inventory shows it.
+		int items = Inventory.NumItems;
+		Tap("Shop/Tiles/ItemSC");
+		Assert.True(Popups.m_notEnoughCoinsPopupPanel.activeSelf);
+		Assert.False(Popups.m_processingPanel.activeSelf);
+		Assert.Equal("Cash", Popups.m_notEnoughCurrencySprite.spriteName);
+		Tap("Popups/NotEnoughCoins/GetMore");
+		Assert.True(Popups.m_getCurrencyPopupPanel.activeSelf);
+		Currency.AddCurrency(JALVANEXCurrency.SOFT, 1500);
+		Tap("Popups/GetCurrency/Back");
+		Assert.False(Popups.m_getCurrencyPopupPanel.activeSelf);
+		Assert.Equal("500", cash.text);
+		Assert.Equal(1, Item("ItemSC").GetPurchased());
+		Assert.Equal(items + 1, Inventory.NumItems);
+		Assert.True(Popups.m_itemGainedPanel.activeSelf);
+		Assert.True(menu.m_inventoryPanel.activeSelf);
+		Tap("Popups/ItemGained/OK");
+
+		// A tier is bought with real money: answered unpaid, the processing panel closes and the
+		// player is told.
+		Tap("Tabs/Shop");
+		UICamera.Click(Find("Shop/Tiles/Tier_Gold"));
 		Assert.True(Popups.m_processingPanel.activeSelf);
 		Run(0.5f);
 		Assert.False(Popups.m_processingPanel.activeSelf);
-		Assert.Single(JALVANEXEtcetera.Instance.m_openAlerts);
-		Assert.Equal(0, gold.GetPurchased());
+		Assert.Equal("Purchase Incomplete.", Alerts.m_openAlerts.Last().title);
+		Assert.Equal(0, Item("Tier_Gold").GetPurchased());
+
+		// The profile keeps what was bought.
+		Restart();
+		BootToMenu();
+		Assert.Equal(1, Item("ItemSC").GetPurchased());
+		Assert.True(Item("UpgBomb").IsFullyOwned());
+		Assert.Equal(500, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+		Assert.Equal(items + 1, Inventory.NumItems);
 	}
 
 	[Fact]
-	public void StoreButtonBuysAnUpgradeWithCashOrShowsNotEnoughCoinsAndRetriesAfterATopUp()
+	public void InventoryRowsAreSelectedEquippedOnTheDollSoldAfterAskingAndCombined()
 	{
 		MainMenuControl menu = BootToMenu();
-		JALVANEXStoreItemUpgradable bomb = (JALVANEXStoreItemUpgradable)SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("UpgBomb");
-		bomb.Unlock();
-		StoreButton_Upgrade tile = null;
-		Engine.BuildScene(() =>
-		{
-			tile = new GameObject("BombTile").AddComponent<StoreButton_Upgrade>();
-			tile.transform.parent = menu.m_shopPanel.transform;
-			tile.gameObject.AddComponent<BoxCollider>();
-			tile.m_storeItem = bomb;
-			tile.m_cost = new GameObject("Cost").AddComponent<UILabel>();
-			tile.m_itemSprite = new GameObject("Icon").AddComponent<UISprite>();
-			tile.m_thingsToDimOnLock = new UIWidget[0];
-			tile.m_powerupMarks = new[] { new GameObject("Mark1"), new GameObject("Mark2") };
-		});
-		menu.ShopButtonPressed();
-		Run(0.5f);
-		Assert.Equal("500", tile.m_cost.text);
-
-		Currency.AddCurrency(JALVANEXCurrency.SOFT, 600);
-		UICamera.Click(tile.gameObject);
-		Assert.Equal(1, bomb.PurchasedLevel());
-		Assert.Equal(100, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
-		Assert.Equal("1500", tile.m_cost.text);
-		Assert.True(tile.m_powerupMarks[0].activeSelf);
-		Assert.False(tile.m_powerupMarks[1].activeSelf);
-
-		Run(0.5f);
-		UICamera.Click(tile.gameObject);
-		Assert.Equal(1, bomb.PurchasedLevel());
-		Assert.False(Popups.m_processingPanel.activeSelf);
-		Assert.True(Popups.m_notEnoughCoinsPopupPanel.activeSelf);
-		Assert.Equal("Cash", Popups.m_notEnoughCurrencySprite.spriteName);
-
-		// Getting more: the currency popup; back from it with enough Cash, the upgrade is bought.
-		Tap(Popups.m_notEnoughCoinsPopupPanel, "GetMore");
-		Assert.True(Popups.m_getCurrencyPopupPanel.activeSelf);
-		Currency.AddCurrency(JALVANEXCurrency.SOFT, 1400);
-		Run(0.5f);
-		Tap(Popups.m_getCurrencyPopupPanel, "Back");
-		Assert.False(Popups.m_getCurrencyPopupPanel.activeSelf);
-		Assert.Equal(2, bomb.PurchasedLevel());
-		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
-	}
-
-	[Fact]
-	public void InventorySelectsEquipsSellsAfterAskingAndCombinesItems()
-	{
-		MainMenuControl menu = BootToMenu();
-		Inventory inventory = AutoCreatedSingleton<PlayerStats>.Instance.m_inventory;
 		InventoryItem cap = InventoryItem.GenerateSpecific("Baseball Cap", 1, "Common");
 		InventoryItem shirt = InventoryItem.GenerateSpecific("T-Shirt", 2, "Common");
 		InventoryItem shoes = InventoryItem.GenerateSpecific("Sneakers", 3, "Common");
-		inventory.AddToInventory(cap);
-		inventory.AddToInventory(shirt);
-		inventory.AddToInventory(shoes);
-		menu.InventoryButtonPressed();
-		Run(0.5f);
+		Inventory.AddToInventory(cap);
+		Inventory.AddToInventory(shirt);
+		Inventory.AddToInventory(shoes);
+		Tap("Tabs/Inventory");
+		Run(0.3f);
 		MainMenuUi ui = menu.m_menuViewModel.Context;
-		InventoryControlUI screen = menu.m_invControl;
-		System.Func<InventoryItem, int> indexOf = item => ui.PlayerInventoryItems.Items.ToList().FindIndex(i => i.ItemData == item);
+		System.Func<InventoryItem, string> row = item => "Inventory/Items/" + ui.PlayerInventoryItems.Items.ToList().FindIndex(i => i.ItemData == item).ToString("D3");
 
-		ui.PlayerInventoryItems.SelectItem(indexOf(cap));
-		Assert.True(screen.m_selectedItemPopup.activeSelf);
-		screen.EquipButtonPressed();
+		// Picked, the cap goes on the doll's head slot.
+		Tap(row(cap));
+		Assert.True(menu.m_invControl.m_selectedItemPopup.activeSelf);
+		Tap("Inventory/EquipSlots/HEAD");
 		Assert.Equal(Inventory.Slot.HEAD, cap.EquippedSlot);
-		Assert.Same(cap, inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
-		Run(0.1f);
+		Assert.Same(cap, Inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
+		Tap("Inventory/SelectedItem/Cancel");
+		Assert.False(menu.m_invControl.m_selectedItemPopup.activeSelf);
 
 		// Selling the equipped cap asks first.
-		ui.PlayerInventoryItems.SelectItem(indexOf(cap));
-		screen.SellButtonPressed();
+		Tap(row(cap));
+		Tap("Inventory/SelectedItem/Sell");
 		Assert.True(Popups.m_reallySellItemPopupPanel.activeSelf);
-		Assert.Equal(3, inventory.NumItems);
-		Tap(Popups.m_reallySellItemPopupPanel, "Yes");
+		Assert.Equal(3, Inventory.NumItems);
+		Tap("Popups/ReallySellItem/Yes");
 		Assert.False(Popups.m_reallySellItemPopupPanel.activeSelf);
-		Assert.Equal(2, inventory.NumItems);
-		Assert.Null(inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
+		Assert.Equal(2, Inventory.NumItems);
+		Assert.Null(Inventory.m_equippedItems[(int)Inventory.Slot.HEAD]);
 		Assert.Equal(cap.TotalValue, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
-		Run(0.1f);
 
 		// The shirt takes in the sneakers for 100 Cash.
 		Currency.AddCurrency(JALVANEXCurrency.SOFT, 100 - cap.TotalValue);
-		ui.PlayerInventoryItems.SelectItem(indexOf(shirt));
-		screen.CombineButtonPressed();
+		Tap(row(shirt));
+		Tap("Inventory/SelectedItem/Combine");
 		Assert.True(menu.m_combinePanel.activeSelf);
-		ui.PlayerInventoryCombineItems.SelectItem(0);
-		screen.CombineAddButtonPressed();
-		screen.StartCombinePressed();
+		Assert.False(Find("Combine/CombineStart").GetComponent<UIButton>().isEnabled);
+		Tap("Combine/CombineItems/000");
+		Tap("Combine/CombineAdd");
+		Tap("Combine/CombineStart");
 		Assert.True(menu.m_combineConfirmPanel.activeSelf);
-		screen.CombineConfirmPressed();
+		Tap("CombineConfirm/Yes");
 		Run(8f);
-		Assert.Equal(1, inventory.NumItems);
+		Assert.Equal(1, Inventory.NumItems);
 		Assert.Equal(-1, shoes.InventoryIndex);
 		Assert.True(shirt.Experience > 0);
 		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.SOFT));
+		Tap("CombineProcess");
+		Assert.False(menu.m_combineProcessPopupPanel.activeSelf);
 	}
 
 	[Fact]
-	public void BindingShowsAViewModelPropertyAndFollowsItsChange()
+	public void OptionsTogglesAreKeptForTheNextStartAndRestoreAnswersEachTap()
+	{
+		BootToMenu();
+		Tap("Tabs/Options");
+		UICheckbox music = Find("Options/OptionsControl/Music").GetComponent<UICheckbox>();
+		UICheckbox sound = Find("Options/OptionsControl/Sound").GetComponent<UICheckbox>();
+		Assert.True(music.isChecked && sound.isChecked);
+		Tap("Options/OptionsControl/Music");
+		Assert.False(OptionsHandler.IsMusicOn);
+		Assert.False(music.isChecked);
+		Assert.True(OptionsHandler.IsSFXOn);
+		Tap("Options/OptionsControl/Sound");
+		Assert.False(OptionsHandler.IsSFXOn);
+		Assert.False(sound.isChecked);
+
+		// Facebook: a sign-in is asked for (this phone has no account).
+		Tap("Options/OptionsControl/Facebook");
+		Assert.Contains(FacebookCombo.Calls, c => c.StartsWith("loginWithReadPermissions"));
+
+		// Each Restore waits for one answer and shows one alert, also when the store holds nothing.
+		Tap("Options/OptionsControl/Restore");
+		Tap("Options/OptionsControl/Restore");
+		Assert.Equal(new[] { "Restore Failed", "Restore Failed" }, Alerts.m_openAlerts.Select(a => a.title));
+
+		Restart();
+		BootToMenu();
+		Tap("Tabs/Options");
+		Assert.False(OptionsHandler.IsMusicOn || OptionsHandler.IsSFXOn);
+		Assert.False(Find("Options/OptionsControl/Music").GetComponent<UICheckbox>().isChecked);
+		Assert.False(Find("Options/OptionsControl/Sound").GetComponent<UICheckbox>().isChecked);
+		Tap("Options/OptionsControl/Music");
+		Assert.True(OptionsHandler.IsMusicOn);
+		Assert.True(Find("Options/OptionsControl/Music").GetComponent<UICheckbox>().isChecked);
+	}
+
+	[Fact]
+	public void PopupsButtonsLeadToTheShopAndToMoreCashAddSlotsToAFullInventoryAndRefillStamina()
 	{
 		MainMenuControl menu = BootToMenu();
-		UILabel cash = null;
-		Engine.BuildScene(() =>
+		// Get more items: its Shop button opens the shop.
+		Tap("MainTitle/GetMoreItems");
+		Assert.True(Popups.m_getMoreItemsPopupPanel.activeSelf);
+		Tap("Popups/GetMoreItems/Shop");
+		Assert.False(Popups.m_getMoreItemsPopupPanel.activeSelf);
+		Assert.True(menu.m_shopPanel.activeSelf);
+
+		// Short of Cash, getting more: free gold opens the offer wall; multipliers scroll the shop
+		// to its upgrades.
+		Tap("Shop/Tiles/ItemSC");
+		Tap("Popups/NotEnoughCoins/GetMore");
+		Tap("Popups/GetCurrency/FreeGold");
+		Assert.Contains("showOfferWall", SuperSonicAndroid.Calls);
+		List<string> exceptions = new List<string>();
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); });
+		Tap("Popups/GetCurrency/Multipliers");
+		Run(0.5f);
+		Assert.False(Popups.m_getCurrencyPopupPanel.activeSelf);
+		Assert.True(menu.m_shopPanel.activeSelf);
+		Assert.Empty(exceptions);
+
+		// A full inventory keeps Play from starting: No stays, Sell opens the inventory, Add slots
+		// offers more slots for Coins.
+		while (!Inventory.AboveMaxSize)
+			Inventory.AddToInventory(InventoryItem.GenerateSpecific("T-Shirt", Inventory.NumItems, "Common"));
+		Tap("Tabs/Deliver");
+		Tap("MainTitle/DaySelect");
+		Tap("DaySelect/PlayButton");
+		Assert.True(Popups.m_invSlotsFullPopupPanel.activeSelf);
+		Tap("Popups/InvSlotsFull/No");
+		Assert.False(Popups.m_invSlotsFullPopupPanel.activeSelf);
+		Tap("DaySelect/PlayButton");
+		Tap("Popups/InvSlotsFull/Sell");
+		Assert.False(Popups.m_invSlotsFullPopupPanel.activeSelf);
+		Assert.True(menu.m_inventoryPanel.activeSelf);
+		Tap("BackButton");
+		Tap("DaySelect/PlayButton");
+		Tap("Popups/InvSlotsFull/AddSlots");
+		Assert.False(Popups.m_invSlotsFullPopupPanel.activeSelf);
+		Assert.True(Popups.m_addMoreSlotsPopupPanel.activeSelf);
+		int slots = Inventory.MaxItems;
+		Currency.AddCurrency(JALVANEXCurrency.HARD, Item("InvSlots").GetCost());
+		Tap("Popups/AddMoreSlots/InvSlots");
+		Assert.Equal(slots + 5, Inventory.MaxItems);
+		Assert.False(Popups.m_addMoreSlotsPopupPanel.activeSelf);
+		Assert.False(Popups.m_processingPanel.activeSelf);
+
+		// With no stamina left Play offers a refill: No keeps the menu; bought with Coins, the day
+		// starts.
+		int full = StaminaManager.GetStaminaLeft();
+		AutoCreatedSingleton<StaminaManager>.Instance.UseStamina(full);
+		Tap("DaySelect/PlayButton");
+		Assert.True(Popups.m_getMoreStaminaPopupPanel.activeSelf);
+		Tap("Popups/GetMoreStamina/No");
+		Assert.False(Popups.m_getMoreStaminaPopupPanel.activeSelf);
+		Tap("DaySelect/PlayButton");
+		Currency.AddCurrency(JALVANEXCurrency.HARD, Item("Stamina").GetCost());
+		Tap("Popups/GetMoreStamina/Refill");
+		Assert.False(Popups.m_getMoreStaminaPopupPanel.activeSelf);
+		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Assert.Equal(full - AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(1), StaminaManager.GetStaminaLeft());
+		Run(3f);
+		Assert.False(menu.IsActive);
+	}
+
+	[Fact]
+	public void SpecialOfferClosedComesBackFromItsButtonAndGivesItsItemWhenBought()
+	{
+		BootToMenu();
+		Run(1f);
+		// A new courier's first offer: the sneakers of the noob offer.
+		Assert.True(Popups.m_noobOfferPanel.activeSelf);
+		InventoryItem offered = MonoSingleton<PopupViewModel>.Instance.Context.OfferedItem.ItemData;
+		Assert.Equal("Sneakers", offered.Name);
+		GameObject offerButton = Find("MainTitle/SpecialOffer");
+		Assert.False(offerButton.collider.enabled);
+
+		// Closed, it waits behind the title's offer button.
+		Tap("Popups/NoobOffer/Close");
+		Assert.False(Popups.IsOfferShowing());
+		Assert.True(offerButton.collider.enabled);
+		Tap("MainTitle/SpecialOffer");
+		Assert.True(Popups.m_noobOfferPanel.activeSelf);
+		Assert.False(offerButton.collider.enabled);
+
+		Currency.AddCurrency(JALVANEXCurrency.HARD, 5);
+		Tap("Popups/NoobOffer/Buy");
+		Assert.False(Popups.IsOfferShowing());
+		Assert.Contains(offered, Inventory.m_itemList);
+		Assert.True(Popups.m_itemGainedPanel.activeSelf);
+		Assert.Same(offered, MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData);
+		Tap("Popups/ItemGained/OK");
+		Assert.False(Popups.m_itemGainedPanel.activeSelf);
+		Assert.False(offerButton.collider.enabled);
+	}
+
+	[Fact]
+	public void AStoreItemOfferBoughtPaysItsBonusCoins()
+	{
+		// A player who has seen the noob offer is offered a tier, by the A/B data's chance.
+		BootToMenu(profile: () =>
 		{
-			cash = new GameObject("Cash").AddComponent<UILabel>();
-			cash.transform.parent = menu.m_mainTitlePanel.transform;
-			cash.gameObject.AddComponent<NguiBinding>().Path = "PlayerCoins";
+			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.NoobOffer, true);
+			AutoCreatedSingleton<RRGABTestManager>.Instance.ReceiveABTestData(new Dictionary<string, Dictionary<string, string>> {
+				{ "SpecialOffers", new Dictionary<string, string> { { "SIChance", "1" }, { "SIOptions", "Tier_Silver" } } } });
 		});
-		Run(0.1f);
-		Assert.Equal("0", cash.text);
-		Currency.AddCurrency(JALVANEXCurrency.SOFT, 250);
-		Assert.Equal("250", cash.text);
+		Run(1f);
+		Assert.True(Popups.m_storeItemOfferPanel.activeSelf);
+		Assert.Equal("5", Find("Popups/StoreItemOffer/Bonus").GetComponent<UILabel>().text);
+
+		BillingService.SimulateNextPurchasePaid();
+		Tap("Popups/StoreItemOffer/Buy");
+		Run(0.5f);
+		Assert.True(Item("Tier_Silver").IsFullyOwned());
+		Assert.Equal(5, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Assert.False(Popups.IsOfferShowing());
+		Assert.False(MonoSingleton<SpecialOfferManager>.Instance.HasActiveOffer);
+	}
+
+	[Fact]
+	public void NewsTickerScrollsItsMessagesInTurnWhenTheTitleIsOpened()
+	{
+		BootToMenu();
+		UILabel news = Find("MainTitle/News/Text").GetComponent<UILabel>();
+		Tap("Tabs/Shop");
+		Tap("Tabs/Deliver");
+		Assert.Equal("Deliver the goods and bring the survivors home.", news.text);
+		Run(4f);
+		Assert.Equal("Supply crates hold new gear for the road.", news.text);
 	}
 
 	[Fact]
@@ -290,76 +486,6 @@ public class MenuTests : GameTest
 		Assert.Equal(Color.green, icon.color);
 		day.ButtonLocked = true;
 		Assert.Equal(Color.red, icon.color);
-	}
-
-	[Fact]
-	public void SpecialOfferPopupShowsTheOfferedItemAndGivesItWhenBought()
-	{
-		BootToMenu();
-		Run(1f);
-		// A new courier's first offer: the sneakers of the noob offer.
-		Assert.True(Popups.IsOfferShowing());
-		Assert.True(Popups.m_noobOfferPanel.activeSelf);
-		InventoryItem offered = MonoSingleton<PopupViewModel>.Instance.Context.OfferedItem.ItemData;
-		Assert.Equal("Sneakers", offered.Name);
-
-		Currency.AddCurrency(JALVANEXCurrency.HARD, 5);
-		Tap(Popups.m_noobOfferPanel, "Buy");
-		Assert.False(Popups.IsOfferShowing());
-		Assert.Contains(offered, AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.m_itemList);
-		Assert.True(Popups.m_itemGainedPanel.activeSelf);
-		Assert.Same(offered, MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData);
-		Tap(Popups.m_itemGainedPanel, "OK");
-		Assert.False(Popups.m_itemGainedPanel.activeSelf);
-	}
-
-	[Fact]
-	public void ExitAlertAnswerQuitsOrStays()
-	{
-		MainMenuControl menu = BootToMenu();
-		JALVANEXEtcetera alerts = AutoCreatedSingleton<JALVANEXEtcetera>.Instance;
-		// Back on the title asks.
-		menu.BackHideBackButton();
-		Assert.Equal("Really Exit?", alerts.m_openAlerts[0].title);
-		alerts.SimulateButtonClick(1);
-		Run(0.5f);
-		Assert.False(Engine.QuitRequested);
-
-		menu.BackHideBackButton();
-		alerts.SimulateButtonClick(0);
-		Run(0.5f);
-		Assert.True(Engine.QuitRequested);
-	}
-
-	[Fact]
-	public void OptionsButtonsToggleMusicAndSound()
-	{
-		GameObject music = null, sound = null;
-		Engine.BuildScene(() =>
-		{
-			OptionsControlUI options = new GameObject("Options").AddComponent<OptionsControlUI>();
-			music = Button("Music", options.gameObject, options.gameObject, "MusicButtonToggle", true);
-			sound = Button("Sound", options.gameObject, options.gameObject, "SoundButtonToggle", true);
-			options.m_musicButton = music;
-			options.m_soundButton = sound;
-		});
-		Run(0.1f);
-		Assert.True(music.GetComponent<UICheckbox>().isChecked);
-
-		UICamera.Click(music);
-		Assert.False(OptionsHandler.IsMusicOn);
-		Assert.False(music.GetComponent<UICheckbox>().isChecked);
-		Assert.True(OptionsHandler.IsSFXOn);
-
-		UICamera.Click(sound);
-		Assert.False(OptionsHandler.IsSFXOn);
-		Assert.False(sound.GetComponent<UICheckbox>().isChecked);
-
-		UICamera.Click(music);
-		Assert.True(OptionsHandler.IsMusicOn);
-		Assert.True(music.GetComponent<UICheckbox>().isChecked);
-		Assert.Equal(1, PlayerPrefs.GetInt("music", -1));
-		Assert.Equal(0, PlayerPrefs.GetInt("sfx", -1));
 	}
 
 	[Fact]
@@ -387,42 +513,5 @@ public class MenuTests : GameTest
 		Run(0.5f);
 		Assert.True(Time.time > paused);
 		Assert.True(music.isPlaying);
-	}
-
-	[Fact]
-	public void NewsTickerScrollsItsMessagesInTurn()
-	{
-		UILabel label = null;
-		TextAsset bulletins = Text("Bulletins", "First news\n\"Second news\"");
-		Engine.BuildScene(() =>
-		{
-			Transform track = new GameObject("Ticker").transform;
-			Transform left = new GameObject("Left").transform;
-			left.parent = track;
-			left.localPosition = new Vector3(-100f, 0f, 0f);
-			Transform right = new GameObject("Right").transform;
-			right.parent = track;
-			right.localPosition = new Vector3(100f, 0f, 0f);
-			GameObject news = new GameObject("News");
-			news.transform.parent = track;
-			label = news.AddComponent<UILabel>();
-			BulletinLabel ticker = news.AddComponent<BulletinLabel>();
-			ticker.m_bulletins = bulletins;
-			ticker.m_leftmost = left;
-			ticker.m_rightmost = right;
-			ticker.m_scrollRate = 420f;
-			ticker.m_xPerCharacter = 0f;
-		});
-		Run(0.1f);
-		// The ticker starts when its panel is opened.
-		label.gameObject.SetActive(false);
-		label.gameObject.SetActive(true);
-		Assert.Equal("First news", label.text);
-		Run(0.5f);
-		Assert.InRange(label.transform.localPosition.x, -10f, 10f);
-		Run(0.6f);
-		Assert.Equal("Second news", label.text);
-		Run(1f);
-		Assert.Equal("First news", label.text);
 	}
 }
