@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,8 +14,9 @@ using UnityEngine;
 /// select: a checkbox a day of the selected month, Play and Endless. The profile: achievements,
 /// stats and leaderboard. The shop: a dragged panel with a tile for each item it sells. The
 /// inventory: the grid's item rows, the selected item's buttons, the paper doll's six slots and the
-/// combine screens. The menu's tutorials, one object a tutorial state. Art and music are blank; the
-/// news is Resources/Bulletins.txt.
+/// combine screens. The menu's tutorials, one object a tutorial state, each with its chain of steps:
+/// the free gift, the inventory, the Coins gift and the shop. Art and music are blank; the news is
+/// Resources/Bulletins.txt.
 /// </summary>
 public static class MainMenuScene
 {
@@ -139,11 +141,11 @@ public static class MainMenuScene
 		// The tabs, and the buttons of the title and the profile that open the other screens.
 		GameObject tabs = Child(root, "Tabs");
 		Tab(tabs, "Deliver", control, "MainMenuButtonPressed");
-		Tab(tabs, "Inventory", control, "InventoryButtonPressed");
-		Tab(tabs, "Shop", control, "ShopButtonPressed");
+		UIButton inventoryTab = Tab(tabs, "Inventory", control, "InventoryButtonPressed");
+		UIButton shopTab = Tab(tabs, "Shop", control, "ShopButtonPressed");
 		Tab(tabs, "Profile", control, "ProfileButtonPressed");
 		Tab(tabs, "Options", control, "OptionsButtonPressed");
-		Tab(menu.m_mainTitlePanel, "DaySelect", control, "DaySelectButtonPressed");
+		UIButton daySelect = Tab(menu.m_mainTitlePanel, "DaySelect", control, "DaySelectButtonPressed");
 		menu.m_moreGamesButton = Button(menu.m_mainTitlePanel, "MoreGames", control, "MoreGamesPressed");
 		Button(menu.m_profilePanel, "Achievements", control, "AchievementButtonPressed");
 		Button(menu.m_profilePanel, "Stats", control, "StatsButtonPressed");
@@ -183,7 +185,7 @@ public static class MainMenuScene
 		// tiers (a lower one shows as bought once a higher one is) and the endless mode.
 		JALVANEXStoreRegistry store = SingletonResource<JALVANEXStoreRegistry>.Instance;
 		GameObject tiles = Child(menu.m_shopPanel, "Tiles");
-		tiles.AddComponent<UIDraggablePanel>();
+		UIDraggablePanel shopScroll = tiles.AddComponent<UIDraggablePanel>();
 		foreach (string item in new[] { "ItemSC", "ItemHC", "InvSlots" })
 		{
 			Tile<StoreButton>(tiles, item, store.GetItem(item));
@@ -220,7 +222,7 @@ public static class MainMenuScene
 		inventory.m_selectedItemPopup = Child(menu.m_inventoryPanel, "SelectedItem", false);
 		inventory.m_equipButtonOverlay = Child(inventory.m_selectedItemPopup, "EquipOverlay");
 		inventory.m_combineButtonOverlay = Child(inventory.m_selectedItemPopup, "CombineOverlay");
-		Button(inventory.m_selectedItemPopup, "Equip", screen, "EquipButtonPressed");
+		GameObject equip = Button(inventory.m_selectedItemPopup, "Equip", screen, "EquipButtonPressed");
 		Button(inventory.m_selectedItemPopup, "Sell", screen, "SellButtonPressed");
 		Button(inventory.m_selectedItemPopup, "Combine", screen, "CombineButtonPressed");
 		inventory.m_cancelButton = Tab(inventory.m_selectedItemPopup, "Cancel", screen, "CloseButtonPressed");
@@ -255,10 +257,62 @@ public static class MainMenuScene
 		offer.AddComponent<UISprite>();
 		offer.AddComponent<HideIfSpecialOfferUp>();
 
+		// The menu's tutorials: MainMenuControl.Reset switches on the one of the tutorial state. A
+		// step keeps the day select's button off until it is done, then starts the next one.
+		List<UIButton> waits = new List<UIButton> { daySelect };
 		menu.m_itemGiftTutorial_A = Child(root, "TutorialGift", false);
+		JALVANEXStoreItem gift = Child(menu.m_itemGiftTutorial_A, "FreeGift").AddComponent<JALVANEXStoreItem>();
+		TutorialGiveItem giveItem = gift.gameObject.AddComponent<TutorialGiveItem>();
+		giveItem.m_num = 1;
+		giveItem.m_overrideSpriteName = "GiftBox";
+		StoreButton giftButton = Tile<StoreButton>(menu.m_itemGiftTutorial_A, "GiftButton", gift);
+		TutorialMenuButton takeGift = Step<TutorialMenuButton>(menu.m_itemGiftTutorial_A, "TakeGift", TutorialMenuButton.Button.MAIN_FREEITEM, null, waits, giftButton.transform);
+		takeGift.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
+		takeGift.gameObject.SetActive(true);
+
+		// The inventory: open it, pick an item, equip it, and back to the title with it on (with
+		// nothing on, back to picking).
 		menu.m_inventoryTutorial_B = Child(root, "TutorialInventory", false);
+		GameObject chain = menu.m_inventoryTutorial_B;
+		TutorialGearEquip backToMain = Step<TutorialGearEquip>(chain, "BackToMain", TutorialMenuButton.Button.BACK_MAIN, null, waits, menu.m_backButton.transform);
+		backToMain.m_completedTutorialState = TutorialManager.eState.TutorialEquip;
+		backToMain.minEquipped = 1;
+		TutorialMenuButton equipStep = Step<TutorialMenuButton>(chain, "Equip", TutorialMenuButton.Button.INVENTORY_EQUIP_SLOT, backToMain, waits, equip.transform);
+		backToMain.m_prevTutorial = Step<TutorialMenu_InventoryItemButton>(chain, "PickItem", TutorialMenuButton.Button.INVENTORY_ITEM_SELECTED, equipStep, waits);
+		Step<TutorialMenuButton>(chain, "OpenInventory", TutorialMenuButton.Button.TAB_INVENTORY, backToMain.m_prevTutorial, waits, inventoryTab.transform).gameObject.SetActive(true);
+
+		// The Coins gift, given when the shop is opened, and the shop: buy the premium crate.
 		menu.m_giftMoneyTutorial_C = Child(root, "TutorialMoney", false);
 		menu.m_shopTutorial_D = Child(root, "TutorialShop", false);
+		foreach (GameObject shopChain in new[] { menu.m_giftMoneyTutorial_C, menu.m_shopTutorial_D })
+		{
+			TutorialMenuButton buy = Step<TutorialMenuButton>(shopChain, "BuyPremiumCrate", TutorialMenuButton.Button.SHOP_HCITEM, null, waits, tiles.transform.Find("ItemHC"));
+			buy.m_completedTutorialState = TutorialManager.eState.TutorialShop_HC;
+			buy.m_scrollToDisable = new[] { shopScroll };
+			TutorialMenuButton openShop = Step<TutorialMenuButton>(shopChain, "OpenShop", TutorialMenuButton.Button.TAB_SHOP, buy, waits, shopTab.transform);
+			openShop.gameObject.SetActive(true);
+			if (shopChain == menu.m_giftMoneyTutorial_C)
+			{
+				openShop.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveMoney;
+				openShop.m_HCawarded = store.GetItem("ItemHC").GetCost();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A step of a menu tutorial, inactive until the one before it is done: it is done by the given
+	/// button, keeps the buttons in waits off until then and lets the watched ones through.
+	/// </summary>
+	static T Step<T>(GameObject chain, string name, TutorialMenuButton.Button button, TutorialBase next, List<UIButton> waits, params Transform[] watched) where T : TutorialMenuButton
+	{
+		T step = Child(chain, name, false).AddComponent<T>();
+		step.m_whichButton = button;
+		step.m_nextTutorial = next;
+		step.m_scrollToDisable = new UIDraggablePanel[0];
+		step.m_buttonsToDisable = new List<UIButton>(waits);
+		step.m_watchedButtons = new List<Transform>(watched);
+		step.m_arrowsToActivate = new List<GameObject>();
+		return step;
 	}
 
 	/// <summary>

@@ -2,219 +2,98 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static DayScene;
+using static MenuTests;
 
-/// <summary>The tutorials: the menu steps (awards, the tutorial state in the profile, the button
-/// gate, the free gift, the inventory's steps), the steps of the tutorial day and the level's
+/// <summary>The tutorials: the menu's, played through by taps in the start's main menu scene
+/// (example/MainMenuScene.cs), the steps of the tutorial day and the level's
 /// steps for the general tutorials, in the start's day scene (example/DayScene.cs: the
 /// player comes in through the exit in the middle of the north edge of a 60x60 square and, left
 /// alone, runs south along x 30).</summary>
 public class TutorialTests : GameTest
 {
-	static JALVANEXPlayer Player { get { return AutoCreatedSingleton<JALVANEXPlayer>.Instance; } }
 	static JALVANEXCurrency Currency { get { return Singleton<JALVANEXCurrency>.Instance; } }
+	static PopupContext Popup { get { return MonoSingleton<PopupViewModel>.Instance.Context; } }
+	static string Active { get { return TutorialMenuButton.s_activeTutorial == null ? null : TutorialMenuButton.s_activeTutorial.name; } }
 
-	MainMenuControl m_menu;
-	GameObject m_shopTab, m_deliverTab, m_chain;
-
-	/// <summary>A tab of the menu: its button calls the menu control's handler.</summary>
-	GameObject MenuTab(string name, string handler)
-	{
-		GameObject go = Child(m_menu.transform.parent.gameObject, name);
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<UIButton>();
-		UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-		message.target = m_menu.gameObject;
-		message.functionName = handler;
-		return go;
-	}
-
-	/// <summary>A profile whose tutorial day is over (and the item gift tutorial too, for the
-	/// inventory tutorial), booted from the splash into the start's main menu
-	/// (example/MainMenuScene.cs) with its shop and deliver tabs; the menu's start brings up its
-	/// tutorial for the state, which holds the given steps (the HUD and the day's level that the
-	/// menu loads behind it are empty here).</summary>
-	void BootToMenu(System.Action steps, TutorialManager.eState state = TutorialManager.eState.TutorialShop_GiveItem)
-	{
-		Engine.SceneLoader = scene => scene != "MainMenu" ? () => { } : (System.Action)(() =>
-		{
-			MainMenuScene.Build();
-			m_menu = (MainMenuControl)Object.FindObjectOfType(typeof(MainMenuControl));
-			m_shopTab = MenuTab("ShopTab", "ShopButtonPressed");
-			m_deliverTab = MenuTab("DeliverTab", "MainMenuButtonPressed");
-			m_chain = state == TutorialManager.eState.TutorialEquip ? m_menu.m_inventoryTutorial_B : m_menu.m_itemGiftTutorial_A;
-			steps();
-		});
-		LANBEVO_GameInfo.StaticInitialize();
-		Run(1f);
-		while (TutorialManager.CurrentState < state)
-			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
-		Engine.BuildScene(() =>
-		{
-			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
-			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
-			splash.m_loading = new GameObject("Loading");
-		});
-		Run(3f);
-		Assert.True(m_chain.activeSelf);
-	}
-
-	/// <summary>A step of the menu's tutorial as the scene holds it (its lists empty, not
-	/// missing).</summary>
-	T MenuStep<T>(string name, TutorialMenuButton.Button button, bool active) where T : TutorialMenuButton
-	{
-		T step = Child(m_chain, name).AddComponent<T>();
-		step.m_whichButton = button;
-		step.m_scrollToDisable = new UIDraggablePanel[0];
-		step.m_buttonsToDisable = new List<UIButton>();
-		step.m_watchedButtons = new List<Transform>();
-		step.m_arrowsToActivate = new List<GameObject>();
-		step.gameObject.SetActive(active);
-		return step;
-	}
-
+	/// <summary>The menu's tutorials, each brought up by the menu's start for its state (the start's
+	/// main menu, booted with MenuTests.BootToMenu).</summary>
 	[Fact]
-	public void MenuStepPressedAwardsItsCurrencyMovesTheTutorialOnAndEnablesTheNextStep()
+	public void MenuTutorialsArePlayedThroughFromTheFreeGiftToTheShop()
 	{
-		TutorialMenuButton shopStep = null, itemStep = null;
-		BootToMenu(() =>
-		{
-			itemStep = MenuStep<TutorialMenuButton>("BuyItem", TutorialMenuButton.Button.SHOP_SCITEM, false);
-			shopStep = MenuStep<TutorialMenuButton>("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
-			shopStep.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
-			shopStep.m_SCawarded = 250;
-			shopStep.m_HCawarded = 5;
-			shopStep.m_nextTutorial = itemStep;
-		});
-		Assert.Same(shopStep, TutorialMenuButton.s_activeTutorial);
-		Assert.Equal(250, m_menu.m_menuViewModel.Context.TutorialSCAward);
-		int cash = Currency.GetCurrencyAmount(0), coins = Currency.GetCurrencyAmount(1);
+		// Back from the tutorial day: the free gift, while the day select waits.
+		MainMenuControl menu = BootToMenu(TutorialManager.eState.TutorialShop_GiveItem);
+		Assert.True(menu.m_itemGiftTutorial_A.activeSelf);
+		Assert.Equal("TakeGift", Active);
+		Tap("MainTitle/DaySelect");
+		Assert.False(menu.m_daySelectPanel.activeSelf);
 
-		UICamera.Click(m_shopTab);
-		Run(0.1f);
-		Assert.True(m_menu.m_shopPanel.activeSelf);
-		Assert.Equal(cash + 250, Currency.GetCurrencyAmount(0));
-		Assert.Equal(cash + 250, m_menu.m_menuViewModel.Context.PlayerCoins);
-		Assert.Equal(coins + 5, Currency.GetCurrencyAmount(1));
-		Assert.Equal(TutorialManager.eState.TutorialEquip, TutorialManager.CurrentState);
-		Assert.False(shopStep.gameObject.activeSelf);
-		Assert.True(itemStep.gameObject.activeSelf && itemStep.enabled);
-		Assert.Same(itemStep, TutorialMenuButton.s_activeTutorial);
-
-		// The profile was saved with the new state.
-		Restart();
-		Player.SetLocalPlayer();
-		Assert.Equal(TutorialManager.eState.TutorialEquip, TutorialManager.CurrentState);
-	}
-
-	[Fact]
-	public void MenuStepLetsOnlyItsButtonThroughUntilItIsPressed()
-	{
-		TutorialMenuButton step = null;
-		UIButton play = null;
-		BootToMenu(() =>
-		{
-			play = MenuTab("Play", "PlayButtonPressed").GetComponent<UIButton>();
-			step = MenuStep<TutorialMenuButton>("OpenShop", TutorialMenuButton.Button.TAB_SHOP, true);
-			step.m_watchedButtons.Add(m_shopTab.transform);
-			step.m_buttonsToDisable.Add(play);
-		});
-		Assert.False(play.isEnabled);
-		Assert.True(TutorialMenuButton.CheckTutorialActive(m_shopTab.transform));
-		Assert.False(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
-
-		// Another tab does not complete it.
-		UICamera.Click(m_deliverTab);
-		Run(0.1f);
-		Assert.True(step.gameObject.activeSelf);
-		Assert.False(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
-
-		UICamera.Click(m_shopTab);
-		Run(0.1f);
-		Assert.False(step.gameObject.activeSelf);
-		Assert.Null(TutorialMenuButton.s_activeTutorial);
-		Assert.True(play.isEnabled);
-		Assert.True(TutorialMenuButton.CheckTutorialActive(m_deliverTab.transform));
-	}
-
-	[Fact]
-	public void FreeGiftGivesTheTutorialItemInItsOwnBoxAndFinishesTheGiftStep()
-	{
-		TutorialMenuButton step = null;
-		StoreButton gift = null;
-		BootToMenu(() =>
-		{
-			step = MenuStep<TutorialMenuButton>("FreeItem", TutorialMenuButton.Button.MAIN_FREEITEM, true);
-			step.m_completedTutorialState = TutorialManager.eState.TutorialShop_GiveItem;
-			// The free gift: a store item for nothing that gives one item, shown in the gift's box.
-			GameObject item = Child(m_chain, "FreeGift");
-			TutorialGiveItem give = item.AddComponent<TutorialGiveItem>();
-			give.m_num = 1;
-			give.m_overrideSpriteName = "GiftBox";
-			gift = Child(m_chain, "GiftButton").AddComponent<StoreButton>();
-			gift.gameObject.AddComponent<BoxCollider>();
-			gift.m_storeItem = item.AddComponent<JALVANEXStoreItem>();
-		});
-
-		// The gift is the tutorial's item; the player stays on the main screen.
-		UICamera.Click(gift.gameObject);
-		Run(0.1f);
-		InventoryItem given = MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData;
+		// The gift is the tutorial's item, shown in the gift's box; the player stays on the title.
+		Tap("TutorialGift/GiftButton");
+		InventoryItem given = Popup.GainedItem.ItemData;
 		Assert.StartsWith(given.Name + "|", TutorialManager.SCItem);
 		Assert.Contains(given, AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.m_itemList);
-		Assert.Equal("GiftBox", MonoSingleton<PopupViewModel>.Instance.Context.GainedItemBoxSprite);
+		Assert.Equal("GiftBox", Popup.GainedItemBoxSprite);
 		Assert.True(MonoSingleton<PopupManager>.Instance.m_itemGainedPanel.activeSelf);
-		Assert.False(m_menu.m_inventoryPanel.activeSelf);
-		Assert.False(step.gameObject.activeSelf);
+		Assert.True(menu.m_mainTitlePanel.activeSelf);
+		Assert.Null(Active);
 		Assert.Equal(TutorialManager.eState.TutorialEquip, TutorialManager.CurrentState);
-	}
+		Tap("Popups/ItemGained/OK");
+		Tap("MainTitle/DaySelect");
+		Assert.True(menu.m_daySelectPanel.activeSelf);
 
-	[Fact]
-	public void InventoryTutorialWatchesTheGridsItemsAndGoesBackToPickingOneWhenNothingIsEquipped()
-	{
-		GameObject inventoryTab = null;
-		TutorialMenu_InventoryItemButton pick = null;
-		TutorialGearEquip back = null;
-		BootToMenu(() =>
-		{
-			inventoryTab = MenuTab("InventoryTab", "InventoryButtonPressed");
-			// The inventory's grid shows the player's items.
-			NguiItemsSourceBinding items = m_menu.m_invControl.m_itemGrid.gameObject.AddComponent<NguiItemsSourceBinding>();
-			items.Path = "PlayerInventoryItems";
-			items.Template = Child(m_menu.transform.parent.gameObject, "ItemTemplate");
-			items.Template.SetActive(false);
-			items.Template.AddComponent<BoxCollider>();
-			back = MenuStep<TutorialGearEquip>("BackToMain", TutorialMenuButton.Button.BACK_MAIN, false);
-			back.minEquipped = 1;
-			TutorialMenuButton equip = MenuStep<TutorialMenuButton>("Equip", TutorialMenuButton.Button.INVENTORY_EQUIP_SLOT, false);
-			equip.m_nextTutorial = back;
-			pick = MenuStep<TutorialMenu_InventoryItemButton>("PickItem", TutorialMenuButton.Button.INVENTORY_ITEM_SELECTED, false);
-			pick.m_nextTutorial = equip;
-			back.m_prevTutorial = pick;
-			MenuStep<TutorialMenuButton>("OpenInventory", TutorialMenuButton.Button.TAB_INVENTORY, true).m_nextTutorial = pick;
-		}, TutorialManager.eState.TutorialEquip);
-		AutoCreatedSingleton<PlayerStats>.Instance.m_inventory.AddToInventory(InventoryItem.GenerateSpecific("T-Shirt", 1, "Common"));
-		System.Func<GameObject> item = () => m_menu.m_invControl.m_itemGrid.transform.GetChild(0).gameObject;
+		// The next start: the inventory. Another tab does not do; opened, its rows are the buttons
+		// the step to pick an item lets through.
+		Restart();
+		menu = BootToMenu(TutorialManager.eState.TutorialEquip);
+		Assert.True(menu.m_inventoryTutorial_B.activeSelf);
+		Tap("Tabs/Shop");
+		Assert.Equal("OpenInventory", Active);
+		Tap("Tabs/Inventory");
+		Assert.Equal("PickItem", Active);
+		Assert.True(TutorialMenuButton.CheckTutorialActive(Find("Inventory/Items/000").transform));
+		Assert.False(TutorialMenuButton.CheckTutorialActive(Find("Tabs/Inventory").transform));
 
-		// Opened, the inventory's items are the buttons the pick step lets through.
-		UICamera.Click(inventoryTab);
-		Run(0.5f);
-		Assert.Same(pick, TutorialMenuButton.s_activeTutorial);
-		Assert.True(TutorialMenuButton.CheckTutorialActive(item().transform));
-		Assert.False(TutorialMenuButton.CheckTutorialActive(inventoryTab.transform));
+		// Picked and equipped, Back to the title is next; taken off again, the tutorial goes back to
+		// picking.
+		Tap("Inventory/Items/000");
+		Assert.Equal("Equip", Active);
+		Tap("Inventory/SelectedItem/Equip");
+		Assert.Equal("BackToMain", Active);
+		Tap("Inventory/Items/000");
+		Tap("Inventory/SelectedItem/Equip");
+		Assert.Equal("PickItem", Active);
+		Tap("Inventory/Items/000");
+		Tap("Inventory/SelectedItem/Equip");
+		Tap("BackButton");
+		Assert.Equal("BackToMain", Active);
+		Tap("BackButton");
+		Assert.Null(Active);
+		Assert.Equal(TutorialManager.eState.NoobOfferWaitDay2, TutorialManager.CurrentState);
 
-		// Picked and equipped: the step back to the main screen is up.
-		UICamera.Click(item());
-		Run(0.1f);
-		m_menu.m_invControl.EquipButtonPressed();
-		Run(0.1f);
-		Assert.Same(back, TutorialMenuButton.s_activeTutorial);
+		// A day later (its end moves the tutorial on): the Coins gift, given when the shop is opened.
+		TutorialManager.CompleteTutorial(TutorialManager.eState.NoobOfferWaitDay2);
+		Restart();
+		menu = BootToMenu(TutorialManager.eState.TutorialShop_GiveMoney);
+		Assert.True(menu.m_giftMoneyTutorial_C.activeSelf);
+		int crate = SingletonResource<JALVANEXStoreRegistry>.Instance.GetItem("ItemHC").GetCost();
+		Assert.Equal(crate, menu.m_menuViewModel.Context.TutorialHCAward);
+		Tap("Tabs/Shop");
+		Assert.Equal(crate, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Assert.Equal(TutorialManager.eState.TutorialShop_HC, TutorialManager.CurrentState);
+		Assert.Equal("BuyPremiumCrate", Active);
 
-		// Taken off again: the tutorial goes back to picking an item.
-		UICamera.Click(item());
-		m_menu.m_invControl.EquipButtonPressed();
-		Run(0.1f);
-		Assert.False(back.gameObject.activeSelf);
-		Assert.Same(pick, TutorialMenuButton.s_activeTutorial);
+		// Left there, the next start has the shop's tutorial: the premium crate bought with the
+		// gift gives the tutorial's item, and the tutorial is complete.
+		Restart();
+		menu = BootToMenu(TutorialManager.eState.TutorialShop_HC);
+		Assert.True(menu.m_shopTutorial_D.activeSelf);
+		Tap("Tabs/Shop");
+		Tap("Shop/Tiles/ItemHC");
+		Assert.StartsWith(Popup.GainedItem.ItemData.Name + "|", TutorialManager.HCItem);
+		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
+		Assert.Equal(TutorialManager.eState.Complete, TutorialManager.CurrentState);
+		Assert.Null(Active);
+		Assert.True(menu.m_shopPanel.activeSelf);
 	}
 
 	// ---- the tutorial day ----
