@@ -46,7 +46,8 @@ public class MenuTests : GameTest
 		return t.gameObject;
 	}
 
-	/// <summary>A tap on the button at path, then a frame.</summary>
+	/// <summary>A tap on the button at path, then a fifth of a second of frames (past a store tile's
+	/// debounce).</summary>
 	internal static void Tap(string path)
 	{
 		UICamera.Click(Find(path));
