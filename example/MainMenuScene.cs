@@ -182,7 +182,8 @@ public static class MainMenuScene
 
 		// The shop: a panel dragged to scroll, with a tile for each item it sells: the crates and the
 		// inventory slots, the powerups' upgrades (dimmed until unlocked, a mark a level bought), the
-		// tiers (a lower one shows as bought once a higher one is) and the endless mode.
+		// tiers (a lower one shows as bought once a higher one is) and the endless mode. The upgrades
+		// and the endless mode are bought at once, with no processing panel.
 		JALVANEXStoreRegistry store = SingletonResource<JALVANEXStoreRegistry>.Instance;
 		GameObject tiles = Child(menu.m_shopPanel, "Tiles");
 		UIDraggablePanel shopScroll = tiles.AddComponent<UIDraggablePanel>();
@@ -193,6 +194,7 @@ public static class MainMenuScene
 		foreach (string item in new[] { "UpgBomb", "UpgGoop", "UpgHealthPack", "UpgShield", "UpgShotgun", "UpgSpeedBoost" })
 		{
 			StoreButton_Upgrade upgrade = Tile<StoreButton_Upgrade>(tiles, item, store.GetItem(item));
+			upgrade.m_bNoProcessingPanel = true;
 			upgrade.m_itemSprite = Child(upgrade.gameObject, "Icon").AddComponent<UISprite>();
 			upgrade.m_thingsToDimOnLock = new UIWidget[] { upgrade.m_itemSprite };
 			upgrade.m_lockedObject = Child(upgrade.gameObject, "Locked");
@@ -402,6 +404,7 @@ public static class MainMenuScene
 	static void EndlessTile(GameObject parent, JALVANEXStoreRegistry store)
 	{
 		StoreButton_Endless endless = Tile<StoreButton_Endless>(parent, "EndlessMode", store.GetItem("EndlessMode"));
+		endless.m_bNoProcessingPanel = true;
 		endless.m_secondDesc = Child(endless.gameObject, "Unlock").AddComponent<UILabel>();
 	}
 }

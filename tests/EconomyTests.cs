@@ -24,22 +24,6 @@ public class EconomyTests : GameTest
 	}
 
 	[Fact]
-	public void APaidIAPItemIsOwnedOnceAndSetsThePlayerTier()
-	{
-		JALVANEXStoreItem silver = StartGame().GetItem("Tier_Silver");
-		// Read before the purchase, as the main menu's start does.
-		Assert.Equal(PlayerTier.ePlayerTier.Normal, PlayerTier.CurrentTier);
-		BillingService.SimulateNextPurchasePaid();
-
-		Assert.True(silver.Buy());
-		Run(0.1f);
-
-		Assert.True(silver.IsFullyOwned());
-		Assert.False(silver.Buy());
-		Assert.Equal(PlayerTier.ePlayerTier.Silver, PlayerTier.CurrentTier);
-	}
-
-	[Fact]
 	public void ARestoreGivesAnOwnedIAPItemBackWhileTheKitIsRestoring()
 	{
 		JALVANEXStoreItem bronze = StartGame().GetItem("Tier_Bronze");

@@ -163,6 +163,7 @@ public class MenuTests : GameTest
 		Tap("Popups/EndlessMode/EndlessMode");
 		Assert.True(Item("EndlessMode").IsFullyOwned());
 		Assert.False(Popups.m_endlessModePopupPanel.activeSelf);
+		Assert.False(Popups.m_processingPanel.activeSelf);
 		Assert.Equal(stamina - 1, StaminaManager.GetStaminaLeft());
 		Run(3f);
 		Assert.False(menu.IsActive);
@@ -196,6 +197,7 @@ public class MenuTests : GameTest
 			Assert.Equal(costs[level].ToString(), bomb.m_cost.text);
 			Tap("Shop/Tiles/UpgBomb");
 			Assert.Equal(level + 1, bombItem.PurchasedLevel());
+			Assert.False(Popups.m_processingPanel.activeSelf);
 			Assert.Equal(Enumerable.Range(0, 4).Select(i => i <= level), bomb.m_powerupMarks.Select(m => m.activeSelf));
 		}
 		Assert.True(bombItem.IsFullyOwned());
@@ -423,6 +425,7 @@ public class MenuTests : GameTest
 		Currency.AddCurrency(JALVANEXCurrency.HARD, 5);
 		Tap("Popups/NoobOffer/Buy");
 		Assert.False(Popups.IsOfferShowing());
+		Assert.False(Popups.m_processingPanel.activeSelf);
 		Assert.Contains(offered, Inventory.m_itemList);
 		Assert.True(Popups.m_itemGainedPanel.activeSelf);
 		Assert.Same(offered, MonoSingleton<PopupViewModel>.Instance.Context.GainedItem.ItemData);
@@ -444,11 +447,15 @@ public class MenuTests : GameTest
 		Run(1f);
 		Assert.True(Popups.m_storeItemOfferPanel.activeSelf);
 		Assert.Equal("5", Find("Popups/StoreItemOffer/Bonus").GetComponent<UILabel>().text);
+		int stamina = StaminaManager.GetTotalStamina();
 
+		// Paid, the tier applies at once.
 		BillingService.SimulateNextPurchasePaid();
 		Tap("Popups/StoreItemOffer/Buy");
 		Run(0.5f);
 		Assert.True(Item("Tier_Silver").IsFullyOwned());
+		Assert.Equal(3f, PlayerTier.CoinsMultiplier);
+		Assert.Equal(stamina + 10, StaminaManager.GetTotalStamina());
 		Assert.Equal(5, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
 		Assert.False(Popups.IsOfferShowing());
 		Assert.False(MonoSingleton<SpecialOfferManager>.Instance.HasActiveOffer);
