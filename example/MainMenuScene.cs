@@ -11,8 +11,8 @@ using UnityEngine;
 /// the UI camera and the filler camera). Always up: the tabs (deliver, inventory, shop, profile,
 /// options) and Back. The title: the day select's button, more games, get more items, the special
 /// offer's button (shown while an offer waits unseen), the Cash label and the news ticker. The day
-/// select: a checkbox a day of the selected month, Play and Endless. The profile: achievements,
-/// stats and leaderboard. The shop: a dragged panel with a tile for each item it sells. The
+/// select: a checkbox a day of the selected month, Play and Endless. The profile: achievements
+/// (a row each), stats and leaderboard. The shop: a dragged panel with a tile for each item it sells. The
 /// inventory: the grid's item rows, the selected item's buttons, the paper doll's six slots and the
 /// combine screens. The menu's tutorials, one object a tutorial state, each with its chain of steps:
 /// the free gift, the inventory, the Coins gift and the shop. Art and music are blank; the news is
@@ -117,6 +117,7 @@ public static class MainMenuScene
 		menu.m_inventoryPanel = Panel(root, "Inventory");
 		menu.m_shopPanel = Panel(root, "Shop");
 		menu.m_achievementPanel = Panel(root, "Achievements");
+		Rows(Child(menu.m_achievementPanel, "List"), "AchievementList", templates, "Achievement");
 		menu.m_statsPanel = Panel(root, "Stats");
 		menu.m_optionsPanel = Panel(root, "Options");
 		menu.m_profilePanel = Panel(root, "Profile");
