@@ -1,5 +1,5 @@
 // Stand-in for NGUI's NGUITools helpers and UICamera (the camera that turns touches into
-// OnClick/OnPress messages; here a test's UICamera.Click stands for a tap).
+// OnPress/OnDrag messages; a test's UICamera.Click stands for a tap).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -61,6 +61,45 @@ public class UICamera : MonoBehaviour
 	public static GameObject fallThrough;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
+
+	// The object each finger pressed, which gets the rest of its touch.
+	readonly Dictionary<int, GameObject> mPressed = new Dictionary<int, GameObject>();
+
+	/// <summary>As NGUI does, the first UI camera sends each of Input's touches to the collider under
+	/// it, or else to fallThrough: OnPress(true) as it begins, OnDrag(delta) as it moves, OnPress(false)
+	/// as it ends.</summary>
+	void Update()
+	{
+		if (Object.FindObjectOfType(typeof(UICamera)) != this) return;
+		foreach (Touch touch in Input.touches)
+		{
+			GameObject go;
+			if (touch.phase == TouchPhase.Began) mPressed[touch.fingerId] = Raycast(touch.position) ?? fallThrough;
+			if (!mPressed.TryGetValue(touch.fingerId, out go) || go == null) continue;
+			if (touch.phase == TouchPhase.Began) go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			else if (touch.phase == TouchPhase.Moved) go.SendMessage("OnDrag", touch.deltaPosition, SendMessageOptions.DontRequireReceiver);
+			else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+			{
+				go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				mPressed.Remove(touch.fingerId);
+			}
+		}
+	}
+
+	/// <summary>The object of an enabled collider on a layer the camera draws whose box, seen through
+	/// the (orthographic) camera within its clip planes, holds the screen point; null if none.</summary>
+	GameObject Raycast(Vector2 pos)
+	{
+		Camera cam = cachedCamera;
+		foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
+		{
+			if (!c.enabled || (cam.cullingMask & (1 << c.gameObject.layer)) == 0) continue;
+			Vector3 a = cam.WorldToScreenPoint(c.bounds.min), b = cam.WorldToScreenPoint(c.bounds.max);
+			if (pos.x >= Mathf.Min(a.x, b.x) && pos.x <= Mathf.Max(a.x, b.x) && pos.y >= Mathf.Min(a.y, b.y) && pos.y <= Mathf.Max(a.y, b.y)
+				&& Mathf.Max(a.z, b.z) >= cam.nearClipPlane && Mathf.Min(a.z, b.z) <= cam.farClipPlane) return c.gameObject;
+		}
+		return null;
+	}
 
 	/// <summary>The UI camera whose camera draws the layer.</summary>
 	public static UICamera FindCameraForLayer(int layer)

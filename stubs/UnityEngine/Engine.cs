@@ -578,6 +578,9 @@ namespace UnityEngine
 			{
 				if (mb.m_destroyed) continue;
 				MethodInfo m = Find(mb.GetType(), name, arg != null);
+				// As in Unity, an argument the method cannot take calls its overload without one.
+				if (m != null && arg != null && m.GetParameters().Length == 1 && !m.GetParameters()[0].ParameterType.IsInstanceOfType(arg))
+					m = Find(mb.GetType(), name, false);
 				if (m == null) continue;
 				found = true;
 				Run(m, mb, arg);

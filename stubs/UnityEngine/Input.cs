@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Input, Touch and TouchPhase (Unity 4 API): nothing is pressed or touched
 // unless a test says so through the stand-in-only calls PressKey, SetKey, SetMousePosition and
-// SetTouches, which act from the next frame (Time.frameCount + 1) on.
+// SetTouches, which act from the next frame (Time.frameCount + 1) on. As on a phone, the first touch
+// also works the mouse: GetMouseButton(0) holds while the finger is down, and mousePosition is where
+// it is.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,9 +52,12 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { KeyValuePair<int, int> k; return s_keys.TryGetValue(key, out k) && k.Key == Time.frameCount; }
 		public static bool GetKeyUp(KeyCode key) { KeyValuePair<int, int> k; return s_keys.TryGetValue(key, out k) && k.Value == Time.frameCount; }
 
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButton(int button)
+		{
+			return GetKey(KeyCode.Mouse0 + button) || (button == 0 && touchCount > 0 && s_touches[0].phase != TouchPhase.Ended && s_touches[0].phase != TouchPhase.Canceled);
+		}
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static Vector3 mousePosition { get { return s_mousePosition; } }
+		public static Vector3 mousePosition { get { return touchCount > 0 ? (Vector3)s_touches[0].position : s_mousePosition; } }
 
 		public static bool anyKeyDown { get { return s_keys.Keys.Any(GetKeyDown); } }
 		/// <summary>No virtual buttons or axes are set up in the stand-in.</summary>
