@@ -411,9 +411,9 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
         
         if(shieldHealthTotal > 0.0f)
         {
-            // Shield values are pushed only when the shield amount changes. With no shield total,
-            // the shield UI is hidden.
-            if (shieldHealthLeft != shieldHealth)
+            // Shield values are pushed when the shield amount changes or the HUD shows no shield
+            // (a new one). With no shield total, the shield UI is hidden.
+            if (shieldHealthLeft != shieldHealth || !m_hudUI.HaveShield)
             {
                 shieldHealthLeft = shieldHealth;
 

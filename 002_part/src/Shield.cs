@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Shield : PowerupBase
 {
-	private float m_shieldTotal;
+	private float m_shieldLeft;
 	public float m_damageConsumed = 10f;
 
 	private HumanBase m_human;
@@ -15,13 +15,13 @@ public class Shield : PowerupBase
 	public float m_flickerSpeed = 6f;
 
     /// <summary>
-    /// Reports the starting absorb amount and the current one; both read the same field, which only
-    /// Create copies at spawn.
+    /// Reports the starting absorb amount and what the hits have left of it, which Create copies at
+    /// spawn.
     /// </summary>
     public void GetShieldParams(out float healthTotal, out float healthLeft)
     {
-        healthTotal = m_shieldTotal;
-        healthLeft = m_damageConsumed;
+        healthTotal = m_damageConsumed;
+        healthLeft = m_shieldLeft;
     }
 
     protected override void OnApply()
@@ -47,7 +47,7 @@ public class Shield : PowerupBase
 		transform.parent = human.transform;
 		transform.position = human.transform.position + Vector3.up;
 		renderer.enabled = false;
-		m_shieldTotal = m_damageConsumed;
+		m_shieldLeft = m_damageConsumed;
 		Apply();
 	}
 
@@ -79,13 +79,14 @@ public class Shield : PowerupBase
 	}
 
     /// <summary>
-    /// Absorbs the whole hit and returns 0 so nothing passes through; a hit during a running flash
-    /// does not restart it.
+    /// Absorbs the whole hit and returns 0 so nothing passes through, though the hit is taken off what
+    /// is reported left; a hit during a running flash does not restart it.
     /// </summary>
     public float TakeDamage(float amount, UnitBase instigator)
     {
 		if(m_damagePing <= 0f)
 			m_damagePing = m_damagePingLength;
+		m_shieldLeft = Mathf.Max(0f, m_shieldLeft - amount);
 
         return 0f;
     }
