@@ -6,8 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The HUD scene over a day of the start's day scene: the in-run HUD, the respawn upsell, the day's
-/// results and the end of the run.
+/// The HUD scene over a day of the start's day scene, played by touches and taps on its buttons: the
+/// in-run HUD and its steering, pause and building search, the upsells, the day's results and the
+/// end of the run.
 /// </summary>
 public class HudTests : GameTest
 {
@@ -43,13 +44,58 @@ public class HudTests : GameTest
 		Assert.False(hud.m_mainHUDPanel.activeSelf);
 	}
 
+	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
+	static void RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
+			Engine.Step(1f / 30f);
+		Assert.True(condition());
+	}
+
+	/// <summary>A tap on the named button of a panel.</summary>
+	static void Tap(GameObject panel, string button)
+	{
+		UICamera.Click(panel.transform.Find(button).gameObject);
+	}
+
+	/// <summary>The player is past the tutorial.</summary>
+	static void PastTheTutorial()
+	{
+		JALVANEXPlayer.Instance.PlayerExtra["tutNew"].SetValue((int)TutorialManager.eState.Complete);
+	}
+
+	/// <summary>A finger on the screen for a frame.</summary>
+	static void Touch(TouchPhase phase, Vector2 position, Vector2 delta)
+	{
+		Input.SetTouches(new Touch { phase = phase, position = position, deltaPosition = delta });
+		Engine.Step(1f / 30f);
+	}
+
+	[Fact]
+	public void ADragFromTheThumbAreaSteersThePlayer()
+	{
+		StartDay(1);
+		// The player runs south, to the right of the screen (on day 1 the sky camera has east at its
+		// top). A finger goes down on the thumb area, low on the left of the screen, and drags up.
+		Vector2 thumb = InGameHUDControl.Instance.m_uiCamera.camera.WorldToScreenPoint(HUDViewModel.Instance.m_thumbAreaLoc.position);
+		Vector3 start = Player.transform.position;
+		Touch(TouchPhase.Began, thumb, Vector2.zero);
+		for (int i = 1; i <= 30; i++)
+			Touch(TouchPhase.Moved, thumb + new Vector2(0f, 2f * i), new Vector2(0f, 2f));
+		Touch(TouchPhase.Ended, thumb + new Vector2(0f, 60f), Vector2.zero);
+		Assert.True(Player.transform.position.x > start.x + 3f);
+	}
+
 	[Fact]
 	public void TheHUDShowsTheRunsTimerScoreCoinsAndHealthAsTheyChange()
 	{
 		StartDay(1);
 		Assert.True(Hud.HaveShield);
+		// A hit on the shield he came in with shows on the shield.
+		Player.TakeDamage(4f, null);
 		Level.m_rageStart = Level.m_elapsedTime + 20.2f - PlayerStats.Instance.GetStatBonus(AffectedStat.Stat.TIME);
 		Run(0.5f);
+		Assert.Equal(0.6f, Hud.CurrentShieldPercent, 3);
 		Assert.Equal("0:20", Hud.TimeRemaining);
 		Assert.Equal(Color.yellow, Hud.TimeColor);
 
@@ -73,14 +119,16 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
-	public void DeathOffersTheRespawnUpsellWhosePurchaseAnswersUnpaidAndWhoseNoEndsTheRun()
+	public void DeathOffersTheRespawnUpsellWhosePurchaseAnswersUnpaidAndWhoseNoEndsTheRunWithTheDeathUpsell()
 	{
 		// The main menu's popups, kept over the day.
 		PopupManager popups = new GameObject("Popups").AddComponent<PopupManager>();
 		popups.m_notEnoughCoinsPopupPanel = new GameObject("NotEnoughCoins");
+		popups.m_notEnoughCoinsPopupPanel.SetActive(false);
 		popups.m_notEnoughCurrencySprite = popups.m_notEnoughCoinsPopupPanel.AddComponent<UISprite>();
 		popups.m_getCurrencyPopupPanel = new GameObject("GetCurrency");
-		// The upsell is offered from day 3 on.
+		// The upsell is offered from day 3 on; the day is the fourth failed in a row.
+		EndOfGameController.s_deathCounter = EndOfGameController.s_deathCounterMax - 1;
 		StartDay(3);
 		Die();
 		InGameHUDControl hud = InGameHUDControl.Instance;
@@ -88,7 +136,7 @@ public class HudTests : GameTest
 		Assert.Equal(3, Hud.RespawnCost);
 
 		// No coins: the player is sent to get some; the coin pack he buys is not paid.
-		hud.RespawnUpsellYesButtonPressed();
+		Tap(hud.m_respawnUpsellPanel, "Yes");
 		Assert.True(popups.m_notEnoughCoinsPopupPanel.activeSelf);
 		popups.YesGetMoreCoinsButtonPressed();
 		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.PurchaseProduct("coins_100");
@@ -101,7 +149,7 @@ public class HudTests : GameTest
 		Assert.True(Level.AreaEnded);
 		Assert.True(hud.m_respawnUpsellPanel.activeSelf);
 
-		hud.RespawnUpsellNoButtonPressed();
+		Tap(hud.m_respawnUpsellPanel, "No");
 		Run(1.1f);
 		Assert.True(hud.m_endOfGamePanel.activeSelf);
 		Run(1f);
@@ -110,17 +158,22 @@ public class HudTests : GameTest
 		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.DEATHS));
 		Assert.Equal(3, Hud.RestartAreaNum);
 		Assert.True(hud.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonRestart.activeSelf);
+
+		// The fourth failure offers the death upsell too; its No puts it away.
+		Assert.True(hud.m_deathUpsellPanel.activeInHierarchy);
+		Tap(hud.m_deathUpsellPanel, "No");
+		Run(2.1f);
+		Assert.False(hud.m_deathUpsellPanel.activeSelf);
 	}
 
 	/// <summary>
-	/// Day 1 with a civilian on the way in, who follows the player on to the delivery and back out
-	/// through the exit; plays the day's results until the collect button is up. Gives the cash the
-	/// day counted.
+	/// Day 1, with a civilian on the way in if one is given, who follows the player on to the delivery
+	/// and back out through the exit; plays until the area has ended. Gives the cash the day counted.
 	/// </summary>
-	int SaveACivilianAndLeave(Action<HumanVIP> civilian = null)
+	int LeaveDayOne(Action<HumanVIP> civilian)
 	{
 		HumanVIP civ = null;
-		StartDay(1, () => civ = DayScene.Civilian(DayScene.At(new GameObject("Civilian"), 30, 54)));
+		StartDay(1, civilian == null ? null : (Action)(() => civ = DayScene.Civilian(DayScene.At(new GameObject("Civilian"), 30, 54))));
 		if (civilian != null)
 			civilian(civ);
 		Run(5.5f);
@@ -130,10 +183,15 @@ public class HudTests : GameTest
 		for (int i = 0; i < 300 && !Level.AreaEnded; i++)
 			Engine.Step(1f / 30f);
 		Input.SetKey(KeyCode.LeftArrow, false);
-		int dayCash = PickupCollector.m_staticcoins;
-		AreaTransitionController results = InGameHUDControl.Instance.m_areaTransitionController;
-		for (int i = 0; i < 900 && !results.m_collectButton.activeInHierarchy; i++)
-			Engine.Step(1f / 30f);
+		return PickupCollector.m_staticcoins;
+	}
+
+	/// <summary>Day 1 with a civilian saved (see LeaveDayOne); plays the day's results until the
+	/// collect button is up. Gives the cash the day counted.</summary>
+	int SaveACivilianAndLeave(Action<HumanVIP> civilian)
+	{
+		int dayCash = LeaveDayOne(civilian);
+		RunUntil(() => InGameHUDControl.Instance.m_areaTransitionController.m_collectButton.activeInHierarchy, 30f);
 		Run(1.5f);
 		Assert.Equal(1, PlayerStats.GetTotalStat(PlayerStats.TotalStat.CIVILIANS_SAVED));
 		return dayCash;
@@ -157,7 +215,7 @@ public class HudTests : GameTest
 		Assert.False(results.m_FBFriendFaces[1].gameObject.activeSelf);
 
 		int coins = Hud.PlayerCoins;
-		results.CollectButtonPressed();
+		UICamera.Click(results.m_collectButton);
 		Run(2f);
 		Assert.Equal(coins + dayCash + 115, Hud.PlayerCoins);
 		Assert.False(results.m_currencyGainedLabel.activeSelf);
@@ -202,7 +260,7 @@ public class HudTests : GameTest
 	{
 		StartDay(1);
 		// A player past the tutorial, 50 XP short of level 2, whose mission is done.
-		JALVANEXPlayer.Instance.PlayerExtra["tutNew"].SetValue((int)TutorialManager.eState.Complete);
+		PastTheTutorial();
 		PlayerStats.SetTotalStat(PlayerStats.TotalStat.PLAYER_CURRENT_XP, 450);
 		LANBEVO_AchievementsAndMissions.MissionDef mission = PlayerStats.Instance.m_currentMissions[0];
 		PlayerStats.SetTotalStat(mission.Stat, mission.AdjustedTarget);
@@ -219,7 +277,7 @@ public class HudTests : GameTest
 		Assert.NotEqual(0, Hud.UILevelUpRewards.Count);
 
 		// A tap closes the level-up and asks for a review.
-		end.ClickedThrough();
+		UICamera.Click(end.m_frontClickCollider);
 		Run(1f);
 		Assert.False(end.m_levelUpPopupPanel.activeSelf);
 		Assert.Equal(1, AskForReview.AskCount);
@@ -267,6 +325,7 @@ public class HudTests : GameTest
 	public void RestartingTheDaySpendsItsStamina()
 	{
 		StartDay(2);
+		PastTheTutorial();
 		Engine.SceneLoader = Program.SceneFor;
 		// A friend saved in the failed run, as a civilian's rescue tells it.
 		EOG_FBFriendFace.AddSavedFriend("f1", "Ann");
@@ -274,7 +333,7 @@ public class HudTests : GameTest
 		Run(5f);
 		int stamina = StaminaManager.GetStaminaLeft();
 		LevelSetup failed = Level;
-		InGameHUDControl.Instance.OnResetButtonPressed();
+		UICamera.Click(InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonRestart);
 		Assert.Equal(stamina - PlayerStats.Instance.GetStaminaCost(2), StaminaManager.GetStaminaLeft());
 
 		// The day is loaded again and starts over under the HUD.
@@ -285,5 +344,98 @@ public class HudTests : GameTest
 		Assert.False(InGameHUDControl.Instance.m_endOfGamePanel.activeSelf);
 		Assert.True(InGameHUDControl.Instance.m_mainHUDPanel.activeSelf);
 		Assert.Equal(0, EOG_FBFriendFace.HowManySavedFriends());
+	}
+
+	[Fact]
+	public void ADayLeftWithNoSurvivorIsMarkedOnTheCalendarAndItsNextDayButtonStartsDay2WithItsShieldShown()
+	{
+		LeaveDayOne(null);
+		Engine.SceneLoader = Program.SceneFor;
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		AreaTransitionController results = hud.m_areaTransitionController;
+		EndOfGameController end = hud.m_endOfGamePanel.GetComponent<EndOfGameController>();
+		// The first day beaten: the end of the run marks its X on the calendar (and shows no endless
+		// reward).
+		Transform day1 = end.m_calendarButtonGrid.transform.Find("0");
+		RunUntil(() => day1.childCount > 0, 10f);
+		Assert.True(end.gameObject.activeInHierarchy);
+		Assert.False(end.m_endlessModeRewardPanel.activeInHierarchy);
+
+		// The results show no survivor, and no friend's face.
+		RunUntil(() => results.m_collectButton.activeInHierarchy, 30f);
+		Assert.True(results.m_noSurvivorRescuedGroup.activeInHierarchy);
+		Assert.DoesNotContain(results.m_FBFriendFaces, face => face.gameObject.activeInHierarchy);
+
+		UICamera.Click(results.m_collectButton);
+		RunUntil(() => results.m_dayEndButtons[0].activeInHierarchy, 3f);
+		UICamera.Click(results.m_dayEndButtons[0]);
+		RunUntil(() => LevelSetup.Exists() && LevelSetup.Instance != Level && LevelSetup.Instance.HasControl, 10f);
+		Assert.Equal(2, PM.GetCurrentLevel());
+		Assert.True(hud.m_mainHUDPanel.activeInHierarchy);
+		Assert.True(Hud.HaveShield);
+	}
+
+	[Fact]
+	public void ThePauseButtonStopsTheDayUntilResumedAndItsMainMenuButtonAsksBeforeLeaving()
+	{
+		StartDay(1);
+		PastTheTutorial();
+		Engine.SceneLoader = Program.SceneFor;
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		UICamera.Click(hud.m_HUDPauseButton);
+		Assert.True(hud.m_pauseButtons.activeInHierarchy);
+		Assert.False(hud.m_mainHUDPanel.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Tap(hud.m_pauseButtons, "Resume");
+		Run(0.1f);
+		Assert.False(hud.m_pausePanel.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Main Menu asks first: No stays, Yes leaves for the main menu.
+		UICamera.Click(hud.m_HUDPauseButton);
+		Tap(hud.m_pauseButtons, "MainMenu");
+		Tap(hud.m_exitConfirmPanel, "No");
+		Assert.False(hud.m_exitConfirmPanel.activeSelf);
+		Assert.True(hud.m_pausePanel.activeSelf);
+		Tap(hud.m_pauseButtons, "MainMenu");
+		Tap(hud.m_exitConfirmPanel, "Yes");
+		RunUntil(() => MainMenuControl.Exists() && MainMenuControl.Instance.IsActive, 5f);
+		Assert.False(hud.gameObject.activeInHierarchy);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void ABuildingIsSearchedByTappingItsRoomsAndLeftByItsButton()
+	{
+		// The day scene holds no building yet: its door on the way in.
+		StartDay(1, () => DayScene.Trigger<BoxCollider>(DayScene.At(new GameObject("BuildingDoor"), 30, 56)).gameObject.AddComponent<BuildingSearchTrigger>());
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		RunUntil(() => hud.m_buildingSearchPanel.activeSelf, 3f);
+		Assert.False(Player.gameObject.activeSelf);
+		Room room = hud.m_buildingSearchPanel.GetComponentInChildren<Room>();
+		UICamera.Click(room.gameObject);
+		RunUntil(() => room.IsSearched, 4f);
+
+		Tap(hud.m_buildingSearchPanel, "Leave");
+		Assert.False(hud.m_buildingSearchPanel.activeSelf);
+		Assert.True(Player.gameObject.activeSelf);
+		float z = Player.transform.position.z;
+		Run(1f);
+		Assert.True(Player.transform.position.z < z - 3f);
+	}
+
+	[Fact]
+	public void AnItemPickedUpFliesToTheHUDsItemLabel()
+	{
+		// The day scene's crate holds no item yet: one landed on the way in.
+		ItemPickup item = null;
+		StartDay(1, () => item = DayScene.Trigger<SphereCollider>(DayScene.At(new GameObject("ItemCrate"), 30, 56)).gameObject.AddComponent<ItemPickup>());
+		item.OnLanded();
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		Func<Transform> flying = () => hud.m_uiCamera.transform.Find("ItemCollectSprite(Clone)");
+		RunUntil(() => flying() != null, 3f);
+		RunUntil(() => flying() == null, 3f);
+		Run(1.1f);
+		Assert.Equal(Vector3.one, hud.m_itemCollectLabel.GetComponentInChildren<UISprite>().transform.localScale);
 	}
 }
