@@ -376,20 +376,25 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
-	public void ThePauseButtonStopsTheDayUntilResumedAndItsMainMenuButtonAsksBeforeLeaving()
+	public void ThePauseButtonStopsTheDayAndItsMusicUntilResumedAndItsMainMenuButtonAsksBeforeLeaving()
 	{
 		StartDay(1);
 		PastTheTutorial();
 		Engine.SceneLoader = Program.SceneFor;
 		InGameHUDControl hud = InGameHUDControl.Instance;
+		AudioSource music = SingletonResource<MusicPlayer>.Instance.audio;
+		Assert.True(music.isPlaying);
 		UICamera.Click(hud.m_HUDPauseButton);
 		Assert.True(hud.m_pauseButtons.activeInHierarchy);
 		Assert.False(hud.m_mainHUDPanel.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
+		Run(1f);
+		Assert.False(music.isPlaying);
 		Tap(hud.m_pauseButtons, "Resume");
 		Run(0.1f);
 		Assert.False(hud.m_pausePanel.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.True(music.isPlaying);
 
 		// Main Menu asks first: No stays, Yes leaves for the main menu.
 		UICamera.Click(hud.m_HUDPauseButton);

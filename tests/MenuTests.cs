@@ -145,7 +145,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void EndlessIsLockedUntilBoughtAndThenPlayed()
+	public void EndlessIsLockedUntilBoughtThenPlayedAndLeftForTheMenuWhosePlayPlaysTheSelectedDay()
 	{
 		MainMenuControl menu = BootToMenu();
 		Tap("MainTitle/DaySelect");
@@ -169,6 +169,26 @@ public class MenuTests : GameTest
 		Assert.False(menu.IsActive);
 		Assert.True(SingletonResource<ProgressionManager>.Instance.IsEndlessMode);
 		Assert.Equal("Endless", Application.loadedLevelName);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+
+		// Left from the pause, the menu comes back (and resets) with a row an achievement; Play on
+		// the day still selected plays that day's level, not the endless one.
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		UICamera.Click(hud.m_HUDPauseButton);
+		UICamera.Click(hud.m_pauseButtons.transform.Find("MainMenu").gameObject);
+		UICamera.Click(hud.m_exitConfirmPanel.transform.Find("Yes").gameObject);
+		Run(3f);
+		Assert.True(menu.IsActive);
+		Tap("Tabs/Profile");
+		Tap("Profile/Achievements");
+		Assert.Equal(JALVANEXAchievements.GetAchievements().Count, Find("Achievements/List").transform.childCount);
+		Tap("Tabs/Deliver");
+		Tap("MainTitle/DaySelect");
+		Tap("DaySelect/PlayButton");
+		Run(3f);
+		Assert.False(menu.IsActive);
+		Assert.False(SingletonResource<ProgressionManager>.Instance.IsEndlessMode);
+		Assert.Equal(AutoCreatedSingleton<PlayerStats>.Instance.GetMap(1), Application.loadedLevelName);
 		Assert.True(LevelSetup.Instance.IsLevelLive);
 	}
 
@@ -494,32 +514,5 @@ public class MenuTests : GameTest
 		Assert.Equal(Color.green, icon.color);
 		day.ButtonLocked = true;
 		Assert.Equal(Color.red, icon.color);
-	}
-
-	[Fact]
-	public void PauseStopsTheGameClockAndTheAudio()
-	{
-		AudioSource music = null;
-		Engine.BuildScene(() =>
-		{
-			GameObject go = new GameObject("Music");
-			music = go.AddComponent<AudioSource>();
-			music.clip = AudioClip.Create("Theme", 44100 * 60, 1, 44100, false, false);
-			music.loop = true;
-			go.AddComponent<AudioSourceExtras>().m_SoundType = AudioSourceExtras.eType.MUSIC;
-		});
-		Run(0.5f);
-		Assert.True(music.isPlaying);
-
-		PauseHandler.PauseGame();
-		float paused = Time.time;
-		Run(1f);
-		Assert.Equal(paused, Time.time);
-		Assert.False(music.isPlaying);
-
-		PauseHandler.UnpauseGame();
-		Run(0.5f);
-		Assert.True(Time.time > paused);
-		Assert.True(music.isPlaying);
 	}
 }
