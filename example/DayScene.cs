@@ -6,7 +6,8 @@ using UnityEngine;
 /// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it and
 /// the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The player
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
-/// goal items at x 30, z 50-40 to the delivery point at z 32. Prefabs are templates kept under an
+/// goal items at x 30, z 50-40 to the delivery point at z 32. Among the prefabs: three goal item
+/// types (as many as the level sheet asks for in a day). Prefabs are templates kept under an
 /// inactive holder, so they never wake but their copies do. Art and sound are blank.
 /// </summary>
 public static class DayScene
@@ -120,6 +121,17 @@ public static class DayScene
 		return cp.m_vip;
 	}
 
+	/// <summary>A goal item type: a pickup with its name for the HUD's list.</summary>
+	static LevelGoalItem GoalItem(string name, string plural)
+	{
+		LevelGoalItem item = Prefab(name).AddComponent<LevelGoalItem>();
+		Trigger<SphereCollider>(item.gameObject).radius = 0.5f;
+		item.m_ItemName = new LocalizedString(name);
+		item.m_ItemNamePlural = new LocalizedString(plural);
+		Child(item.gameObject, "Sprite").AddComponent<UISprite>();
+		return item;
+	}
+
 	/// <summary>
 	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
 	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
@@ -155,11 +167,6 @@ public static class DayScene
 		Sounds(box.gameObject, "CollectSuccess", "CollectFail");
 		box.m_allowedPowerups = new List<PowerupBase> { shield.GetComponent<Shield>(), gun };
 		box.m_slotTime = 1f;
-		LevelGoalItem goalItem = Prefab("Pepperoni").AddComponent<LevelGoalItem>();
-		Trigger<SphereCollider>(goalItem.gameObject).radius = 0.5f;
-		goalItem.m_ItemName = new LocalizedString("Pepperoni");
-		goalItem.m_ItemNamePlural = new LocalizedString("Pepperonis");
-		Child(goalItem.gameObject, "Sprite").AddComponent<UISprite>();
 
 		NavMesh nm = new GameObject("NavMesh").AddComponent<NavMesh>();
 		nm.m_meshVerts = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 0, 60), new Vector3(60, 0, 60), new Vector3(60, 0, 0) };
@@ -190,7 +197,8 @@ public static class DayScene
 
 		PizzaSpawnManager psm = new GameObject("PizzaSpawnManager").AddComponent<PizzaSpawnManager>();
 		psm.m_spaceBetween = 5f;
-		psm.m_goalItemTypes = new List<PickupBase> { goalItem };
+		// As many goal item types as the level sheet asks for in a day (three from day 12).
+		psm.m_goalItemTypes = new List<PickupBase> { GoalItem("Pepperoni", "Pepperonis"), GoalItem("Mushroom", "Mushrooms"), GoalItem("Olive", "Olives") };
 		psm.m_pizzaFlightTime = 0.5f;
 		psm.m_pizzaBoxPrefab = Prefab("PizzaBox");
 		psm.m_pizzaDeliveryFX = Prefab("DeliveryFX");

@@ -40,6 +40,9 @@ public class RunTests : GameTest
 		ZombiePrefab = LANBEVOZombieManager.Instance.m_creepPrefabs[0].prefab;
 	}
 
+	/// <summary>The name of the goal items the day spawned (a type of the scene's, picked at random).</summary>
+	static string Goal { get { return ((LevelGoalItem)Object.FindObjectOfType(typeof(LevelGoalItem))).name; } }
+
 	/// <summary>Runs until the player has come in through the gate and has control.</summary>
 	void RunUntilInControl()
 	{
@@ -84,12 +87,13 @@ public class RunTests : GameTest
 		PizzaSpawnManager.s_onLevelExitUnlockedEvent += () => exitUnlocked = true;
 		BuildDay();
 		RunUntilInControl();
-		Assert.Equal(3, PizzaSpawnManager.Instance.NumNeeded("Pepperoni(Clone)"));
+		string goal = Goal;
+		Assert.Equal(3, PizzaSpawnManager.Instance.NumNeeded(goal));
 		Assert.False(Delivery.enabled);
 
 		// Past the three items (z 50-40).
 		Run(3.6f);
-		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough(goal));
 		Assert.True(Delivery.enabled);
 		Assert.False(Exit.collider.enabled);
 
@@ -315,7 +319,7 @@ public class RunTests : GameTest
 		Input.PressKey(KeyCode.E);
 		Run(0.1f);
 		Assert.False(LANBEVODebug.Exists());
-		Assert.False(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.False(PizzaSpawnManager.Instance.CollectedEnough(Goal));
 
 		Restart();
 		AndroidDevice.Settings["android.content.pm.PackageInfo.versionName"] = "1.0.0_QA";
@@ -323,7 +327,7 @@ public class RunTests : GameTest
 		RunUntilInControl();
 		Input.PressKey(KeyCode.E);
 		Run(0.1f);
-		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough(Goal));
 		Assert.True(Delivery.enabled);
 	}
 
@@ -351,5 +355,38 @@ public class RunTests : GameTest
 		Assert.True(room.IsSearched);
 		Assert.NotNull(got);
 		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+	}
+
+	/// <summary>The goal items listed on the HUD.</summary>
+	static List<UICollectItem> Goals()
+	{
+		EZData.Collection<UICollectItem> list = HUDViewModel.Instance.Context.ItemsToCollect;
+		return Enumerable.Range(0, list.Count).Select(i => list.GetItem(i)).ToList();
+	}
+
+	[Fact]
+	public void Day4AndAnEndlessRunsDifficultyStepsSpawnAsManyGoalTypesAsTheSheetAsks()
+	{
+		// Day 4 asks for two.
+		BuildDay(4);
+		RunUntilInControl();
+		Assert.True(Level.IsLevelLive);
+		Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+
+		// An endless run starts at day 1's one, and each difficulty step (the delivery of all the
+		// goals chooses one) goes three days on: days 4 and 7 ask for two.
+		Restart();
+		PM.IsEndlessMode = true;
+		BuildDay();
+		RunUntilInControl();
+		Assert.Single(Goals());
+		for (int step = 1; step <= 2; step++)
+		{
+			Level.ChooseExit();
+			Run(0.2f);
+			Assert.Equal(1 + 3 * step, PM.GetCurrentLevel());
+			Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+			Assert.NotEmpty(Object.FindObjectsOfType(typeof(LevelGoalItem)));
+		}
 	}
 }

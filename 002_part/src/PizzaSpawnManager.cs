@@ -150,6 +150,7 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
 		int numDeliveriesThisArea = ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.LEVELS);
 		m_remainingBunches = new List<ToppingBunch>(m_toppingBunches.Count);
 		m_removedBunches = new List<ToppingBunch>();
+		m_goalItemTypes.AddRange(m_chosenItems);
 		m_chosenItems.Clear();
 		foreach (ToppingBunch c in m_toppingBunches)
 		{
@@ -270,8 +271,8 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
                     int goalItemIndex = UnityEngine.Random.Range(0, m_goalItemTypes.Count);
                     m_chosenItems.Add(m_goalItemTypes[goalItemIndex]);
                     goalItem = m_goalItemTypes[goalItemIndex].gameObject;
-                    // Removing the chosen type from the pool keeps goal items distinct. The pool
-                    // shrinks for good, so many resets with new goals can empty it.
+                    // Removing the chosen type from the pool keeps goal items distinct; OnReset
+                    // puts the chosen types back.
                     m_goalItemTypes.RemoveAt(goalItemIndex);
                 }
 
