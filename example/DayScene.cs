@@ -6,9 +6,11 @@ using UnityEngine;
 /// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it and
 /// the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The player
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
-/// goal items at x 30, z 50-40 to the delivery point at z 32. Among the prefabs: three goal item
-/// types (as many as the level sheet asks for in a day). Prefabs are templates kept under an
-/// inactive holder, so they never wake but their copies do. Art and sound are blank.
+/// goal items at x 30, z 50-40 to the delivery point at z 32. Its humans are tagged "Human", so that
+/// the level commits their placement and zombies bite them; the civilian the zombie manager spawns
+/// comes committed. Among the prefabs: three goal item types (as many as the level sheet asks for in
+/// a day). Prefabs are templates kept under an inactive holder, so they never wake but their copies
+/// do. Art and sound are blank.
 /// </summary>
 public static class DayScene
 {
@@ -100,9 +102,11 @@ public static class DayScene
 		return unit;
 	}
 
-	/// <summary>A human the infected see, with the anchor its followers walk behind.</summary>
+	/// <summary>A human the infected see, tagged so that the level commits its placement when the
+	/// day starts, with the anchor its followers walk behind.</summary>
 	static T Human<T>(GameObject go) where T : HumanVIP
 	{
+		go.tag = "Human";
 		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
 		go.AddComponent<NavTargetDetectorDetector>();
 		GameObject trail = Child(go, "SnakeTrailBehindTarget");
@@ -112,12 +116,15 @@ public static class DayScene
 		return Unit<T>(go);
 	}
 
-	/// <summary>A civilian waiting to be picked up: the pickup holding its VIP.</summary>
+	/// <summary>A civilian waiting to be picked up: the pickup holding its VIP, whose placement is
+	/// committed (the level commits only the humans there when the day starts, not the ones the
+	/// zombie manager spawns later).</summary>
 	public static HumanVIP Civilian(GameObject pickup)
 	{
 		Trigger<SphereCollider>(pickup).radius = 0.5f;
 		CivilianPickup cp = pickup.AddComponent<CivilianPickup>();
 		cp.m_vip = Human<HumanVIP>(Child(pickup, "VIP"));
+		cp.m_vip.m_bPlacementCommitted = true;
 		return cp.m_vip;
 	}
 

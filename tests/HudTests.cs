@@ -61,7 +61,8 @@ public class HudTests : GameTest
 		Player.TakeDamage(10f, null);
 		Run(0.1f);
 		Assert.Equal((int)total, Hud.TotalHealth);
-		Assert.Equal((health - 10f) / total, Hud.CurrentHealthPercent, 3);
+		// The day's zombies may have bitten him too since.
+		Assert.InRange(Hud.CurrentHealthPercent, Player.m_currHealth / total, (health - 10f) / total);
 
 		// Meanwhile the player has delivered the goal items, which pays and scores.
 		Run(7.5f);

@@ -8,7 +8,8 @@ using static DayScene;
 /// A day's run in the start's day scene (example/DayScene.cs): the player comes in through the exit
 /// in the middle of the north edge and, left alone, runs south past three goal items at x 30,
 /// z 50-40 to the delivery point at z 32. On days 1 and 5 the camera is turned 90 degrees, so the
-/// Up key steers east and Left north.
+/// Up key steers east, Left north and Down west; on day 2 it is turned 180 degrees, so Down steers
+/// north.
 /// </summary>
 public class RunTests : GameTest
 {
@@ -42,6 +43,27 @@ public class RunTests : GameTest
 
 	/// <summary>The name of the goal items the day spawned (a type of the scene's, picked at random).</summary>
 	static string Goal { get { return ((LevelGoalItem)Object.FindObjectOfType(typeof(LevelGoalItem))).name; } }
+
+	/// <summary>Zombies sent out by the zombie manager's emitter at the given offsets from the point.</summary>
+	List<InfectedZombie> EmitZombies(Vector3 at, params Vector3[] offsets)
+	{
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		List<InfectedZombie> zombies = new List<InfectedZombie>();
+		foreach (Vector3 offset in offsets)
+		{
+			emitter.transform.position = at + offset;
+			zombies.Add(emitter.EmitCreep(ZombiePrefab).GetComponent<InfectedZombie>());
+		}
+		return zombies;
+	}
+
+	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
+	static void RunUntil(System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
+			Engine.Step(1f / 30f);
+		Assert.True(condition());
+	}
 
 	/// <summary>Runs until the player has come in through the gate and has control.</summary>
 	void RunUntilInControl()
@@ -355,6 +377,42 @@ public class RunTests : GameTest
 		Assert.True(room.IsSearched);
 		Assert.NotNull(got);
 		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+	}
+
+	[Fact]
+	public void ZombiesBiteThePlayerUntilHeDies()
+	{
+		BuildDay();
+		RunUntilInControl();
+		// Left alone, he runs on into the south edge and stands there; zombies all round him.
+		RunUntil(() => Player.transform.position.z < 0.5f, 15f);
+		EmitZombies(Player.transform.position, new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, 0, 1),
+			new Vector3(1, 0, 1), new Vector3(-1, 0, 1), new Vector3(0, 0, 2));
+		RunUntil(() => Level.AreaEnded, 15f);
+		Assert.True(Player.m_currHealth <= 0f);
+		Assert.False(Level.HasControl);
+		Assert.Equal(1, PM.GetStatThisArea(PlayerStats.TotalStat.DEATHS));
+	}
+
+	[Fact]
+	public void ACivilianSpawnedInTheDayIsBittenAndRisesAsAZombie()
+	{
+		BuildDay();
+		RunUntilInControl();
+		CivilianPickup civ = null;
+		RunUntil(() => (civ = (CivilianPickup)Object.FindObjectOfType(typeof(CivilianPickup))) != null, 15f);
+		HumanVIP vip = civ.m_vip;
+		Vector3 at = vip.transform.position;
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		List<InfectedZombie> biters = EmitZombies(at, new Vector3(0.8f, 0, 0), new Vector3(-0.8f, 0, 0));
+		int emitted = emitter.NumEmitted;
+
+		Run(1f);
+		Assert.True(vip.m_currHealth < vip.Health);
+		// A second after its death it is gone, and a zombie of its killer's kind stands there.
+		RunUntil(() => vip == null, 5f);
+		Assert.Equal(emitted + 1, emitter.NumEmitted);
+		Assert.Contains((InfectedZombie[])Object.FindObjectsOfType(typeof(InfectedZombie)), z => !biters.Contains(z) && (z.transform.position - at).magnitude < 1f);
 	}
 
 	/// <summary>The goal items listed on the HUD.</summary>
