@@ -9,8 +9,8 @@ using UnityEngine;
 /// goal items at x 30, z 50-40 to the delivery point at z 32. Its humans are tagged "Human", so that
 /// the level commits their placement and zombies bite them; the civilian the zombie manager spawns
 /// comes committed. Among the prefabs: three goal item types (as many as the level sheet asks for in
-/// a day). Prefabs are templates kept under an inactive holder, so they never wake but their copies
-/// do. Art and sound are blank.
+/// a day) and the item crate a delivery throws from day 2. Prefabs are templates kept under an
+/// inactive holder, so they never wake but their copies do. Art is blank; sounds are silent clips.
 /// </summary>
 public static class DayScene
 {
@@ -77,13 +77,13 @@ public static class DayScene
 		return r;
 	}
 
-	/// <summary>A sound player with one (silent) clip per category, played when asked.</summary>
+	/// <summary>A sound player with one silent clip (a second long) per category, played when asked.</summary>
 	static void Sounds(GameObject go, params string[] categories)
 	{
 		go.AddComponent<AudioSource>();
 		RandomizeCategorySound sound = go.AddComponent<RandomizeCategorySound>();
 		sound.m_playOnEnable = false;
-		sound.m_SoundSelection = new AudioClip[categories.Length];
+		sound.m_SoundSelection = categories.Select(c => AudioClip.Create(c, 44100, 1, 44100, false, false)).ToArray();
 		sound.m_categories = new List<string>(categories);
 		sound.m_minIndex = Enumerable.Range(0, categories.Length).ToList();
 	}
@@ -137,6 +137,17 @@ public static class DayScene
 		item.m_ItemNamePlural = new LocalizedString(plural);
 		Child(item.gameObject, "Sprite").AddComponent<UISprite>();
 		return item;
+	}
+
+	/// <summary>The crate a delivery throws from day 2, holding an inventory item: the code lands it 4
+	/// above the ground, so its trigger (collected once it has landed) reaches down to the player.</summary>
+	static GameObject ItemCrate()
+	{
+		GameObject crate = Prefab("ItemCrate");
+		crate.tag = "PickupItem";
+		Trigger<SphereCollider>(crate).radius = 4.5f;
+		crate.AddComponent<ItemPickup>();
+		return crate;
 	}
 
 	/// <summary>
@@ -209,7 +220,7 @@ public static class DayScene
 		psm.m_pizzaFlightTime = 0.5f;
 		psm.m_pizzaBoxPrefab = Prefab("PizzaBox");
 		psm.m_pizzaDeliveryFX = Prefab("DeliveryFX");
-		psm.m_itemCratePrefab = Prefab("ItemCrate");
+		psm.m_itemCratePrefab = ItemCrate();
 		At(new GameObject("Bunch"), 30, 50).AddComponent<ToppingBunch>().m_toEnds = new List<Vector3> { new Vector3(0, 0, -10) };
 		GameObject delivery = At(new GameObject("Delivery"), 30, 32);
 		delivery.layer = PickupBase.PICKUP_LAYER;

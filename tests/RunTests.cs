@@ -415,6 +415,34 @@ public class RunTests : GameTest
 		Assert.Contains((InfectedZombie[])Object.FindObjectsOfType(typeof(InfectedZombie)), z => !biters.Contains(z) && (z.transform.position - at).magnitude < 1f);
 	}
 
+	[Fact]
+	public void TheCrateADeliveryThrowsFromDay2LandsAndIsPickedUpForAnItem()
+	{
+		BuildDay(2);
+		// A player past the tutorial's shop and equip steps (the crates come from then on), with a
+		// magnet 3 wide.
+		while (TutorialManager.CurrentState < TutorialManager.eState.NoobOfferWaitDay2)
+			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
+		Player.Collector.m_radius = 3f;
+		RunUntilInControl();
+		RunUntil(() => Delivery.complete, 8f);
+		ItemPickup crate = null;
+		RunUntil(() => (crate = (ItemPickup)Object.FindObjectOfType(typeof(ItemPickup))) != null, 2f);
+		Assert.False(crate.collider.enabled);
+
+		// Landed 4 above the ground near the delivery.
+		RunUntil(() => crate.collider.enabled, 2f);
+		Assert.Equal(4f, crate.transform.position.y, 3);
+
+		// Back north (on day 2 the camera is turned 180 degrees, so Down steers north), the
+		// player picks it up.
+		Input.PressKey(KeyCode.DownArrow);
+		RunUntil(() => crate == null, 5f);
+		// Its item waits on the HUD for the day's results.
+		Assert.Equal(1, HUDViewModel.Instance.Context.InvItemsPickedUp);
+		Assert.NotNull(HUDViewModel.Instance.Context.InvItemPickedUpItem.ItemData);
+	}
+
 	/// <summary>The goal items listed on the HUD.</summary>
 	static List<UICollectItem> Goals()
 	{
