@@ -6,11 +6,13 @@ using UnityEngine;
 /// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it and
 /// the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The player
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
-/// goal items at x 30, z 50-40 to the delivery point at z 32. Its humans are tagged "Human", so that
-/// the level commits their placement and zombies bite them; the civilian the zombie manager spawns
-/// comes committed. Among the prefabs: three goal item types (as many as the level sheet asks for in
-/// a day) and the item crate a delivery throws from day 2. Prefabs are templates kept under an
-/// inactive holder, so they never wake but their copies do. Art is blank; sounds are silent clips.
+/// goal items at x 30, z 50-40 to the delivery point at z 32. Beside his way lie coins (x 33-37,
+/// z 50) and a building's door (x 20, z 52-60), which opens the HUD's building search. Its humans are
+/// tagged "Human", so that the level commits their placement and zombies bite them; the civilian the
+/// zombie manager spawns comes committed. Among the prefabs: three goal item types (as many as the
+/// level sheet asks for in a day) and the item crate a delivery throws from day 2. Prefabs are
+/// templates kept under an inactive holder, so they never wake but their copies do. Art is blank;
+/// sounds are silent clips.
 /// </summary>
 public static class DayScene
 {
@@ -150,6 +152,22 @@ public static class DayScene
 		return crate;
 	}
 
+	/// <summary>Coins beside the player's way, east of it (3, 5 and 7 to the side), and west of it
+	/// the door of a building, whose search the HUD opens.</summary>
+	static void CoinsAndBuilding()
+	{
+		int[] values = { 5, 1, 1 };
+		for (int i = 0; i < values.Length; i++)
+		{
+			GameObject coin = At(new GameObject("Coin"), 33 + 2 * i, 50);
+			Trigger<SphereCollider>(coin).radius = 0.5f;
+			coin.AddComponent<Coin>().value = values[i];
+		}
+		GameObject door = At(new GameObject("BuildingDoor"), 20, 56);
+		Trigger<BoxCollider>(door).size = new Vector3(4, 4, 8);
+		door.AddComponent<BuildingSearchTrigger>();
+	}
+
 	/// <summary>
 	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
 	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
@@ -226,6 +244,7 @@ public static class DayScene
 		delivery.layer = PickupBase.PICKUP_LAYER;
 		Trigger<BoxCollider>(delivery).size = new Vector3(4, 4, 4);
 		delivery.AddComponent<DeliveryLocation>().m_door = AnimationWith(Child(delivery, "Door"), "Take 001");
+		CoinsAndBuilding();
 
 		HumanVIPPlayer player = Human<HumanVIPPlayer>(new GameObject("Player"));
 		// A hit slows the player down to nothing, and the speed comes back over the knockback.

@@ -159,23 +159,14 @@ public class RunTests : GameTest
 		Assert.Equal(1, transitions);
 	}
 
-	static T Pickup<T>(float x, float z) where T : PickupBase
-	{
-		GameObject go = At(new GameObject(typeof(T).Name), x, z);
-		Trigger<SphereCollider>(go).radius = 0.5f;
-		return go.AddComponent<T>();
-	}
-
 	[Fact]
-	public void ACoinAddsItsValueToTheRunsCoinsAndTheMagnetPullsPickupsIn()
+	public void ACoinPaysItsValueAndTheMagnetPullsPickupsIn()
 	{
-		Coin near = null, far = null;
-		BuildDay(1, () =>
-		{
-			near = Pickup<Coin>(33, 50);
-			far = Pickup<Coin>(35, 50);
-		});
-		near.value = 5;
+		BuildDay();
+		// The scene's coins east of the way: 3 and 5 to the side of it.
+		Coin[] coins = (Coin[])Object.FindObjectsOfType(typeof(Coin));
+		Coin near = coins.Single(c => c.transform.position.x == 33f);
+		Coin far = coins.Single(c => c.transform.position.x == 35f);
 		Player.Collector.m_radius = 3f;
 		RunUntilInControl();
 		Run(2.5f);
@@ -354,19 +345,16 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void SearchingABuildingGivesAnItem()
+	public void WalkingIntoTheBuildingOpensItsSearchAndARoomSearchedGivesAnItem()
 	{
-		BuildDay(1, () =>
-		{
-			// The building's door on the way in.
-			Trigger<BoxCollider>(At(new GameObject("BuildingDoor"), 30, 54)).size = new Vector3(4, 4, 2);
-			GameObject.Find("BuildingDoor").AddComponent<BuildingSearchTrigger>();
-		});
+		BuildDay();
 		InventoryItem got = null;
 		Room.s_onItemGet = (item, pos) => got = item;
 		RunUntilInControl();
-		Run(1f);
-		Assert.False(Player.gameObject.activeSelf);
+		// Down steers west, into the door of the building at x 20.
+		Input.PressKey(KeyCode.DownArrow);
+		RunUntil(() => !Player.gameObject.activeSelf, 3f);
+		Assert.True(Player.transform.position.x < 23f);
 		// The HUD's building search panel is up.
 		Room room = InGameHUDControl.Instance.m_buildingSearchPanel.GetComponentInChildren<Room>();
 		Assert.True(room.gameObject.activeInHierarchy);
