@@ -10,7 +10,8 @@ using UnityEngine;
 /// z 50) and a building's door (x 20, z 52-60), which opens the HUD's building search. Its humans are
 /// tagged "Human", so that the level commits their placement and zombies bite them; the civilian the
 /// zombie manager spawns comes committed. Among the prefabs: three goal item types (as many as the
-/// level sheet asks for in a day) and the item crate a delivery throws from day 2. Prefabs are
+/// level sheet asks for in a day), the item crate a delivery throws from day 2, and the level's steps
+/// of the general tutorials (a civilian, a mystery box, an item) with their panels. Prefabs are
 /// templates kept under an inactive holder, so they never wake but their copies do. Art is blank;
 /// sounds are silent clips.
 /// </summary>
@@ -141,6 +142,17 @@ public static class DayScene
 		return item;
 	}
 
+	/// <summary>A general tutorial's step that a day brings up for a player who has not seen it,
+	/// with its panel.</summary>
+	static GameObject LevelTutorial<T>(string name) where T : TutorialWithPanel
+	{
+		GameObject go = Prefab(name);
+		GameObject panel = Child(go, "Panel");
+		panel.SetActive(false);
+		go.AddComponent<T>().m_tutorialPanel = panel;
+		return go;
+	}
+
 	/// <summary>The crate a delivery throws from day 2, holding an inventory item: the code lands it 4
 	/// above the ground, so its trigger (collected once it has landed) reaches down to the player.</summary>
 	static GameObject ItemCrate()
@@ -219,10 +231,10 @@ public static class DayScene
 		level.m_musicPlayer.m_music = new[] { AudioClip.Create("DayMusic", 44100 * 90, 1, 44100, false, false) };
 		level.m_musicPlayer.m_endMusic = AudioClip.Create("RageMusic", 44100 * 60, 1, 44100, false, false);
 		level.m_prefabsToInstantiate = new GameObject[0];
-		level.m_tutorialCivilian = Prefab("TutorialCivilian");
-		level.m_tutorialCivilianEndless = Prefab("TutorialCivilianEndless");
-		level.m_tutorialPowerup = Prefab("TutorialPowerup");
-		level.m_tutorialItem = Prefab("TutorialItem");
+		level.m_tutorialCivilian = LevelTutorial<TutorialCivilian>("TutorialCivilian");
+		level.m_tutorialCivilianEndless = LevelTutorial<TutorialCivilian>("TutorialCivilianEndless");
+		level.m_tutorialPowerup = LevelTutorial<TutorialPowerup>("TutorialPowerup");
+		level.m_tutorialItem = LevelTutorial<TutorialPickupItem>("TutorialItem");
 		GameObject unitSprite = Sprite(Prefab("UnitSprite"), "idle", "walk", "run", "die", "melee", "flip", "shotgun", "pistol").gameObject;
 		new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = unitSprite;
 		LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();

@@ -37,11 +37,15 @@ public abstract class GameTest : IDisposable
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
 	/// <summary>The boot, the inventory and the HUD scene as the main menu loads them, then the given
-	/// day's scene as the start builds it, with the test's own objects.</summary>
+	/// day's scene as the start builds it, with the test's own objects. The player has seen the
+	/// level's tutorials (a civilian, a mystery box, an item).</summary>
 	protected static void LoadDay(int day, Action extra)
 	{
 		LANBEVO_GameInfo.StaticInitialize();
 		Run(0.5f);
+		foreach (TutorialManager.eGeneralTutorial general in new[] { TutorialManager.eGeneralTutorial.Civilian_Tut, TutorialManager.eGeneralTutorial.Endless_Civ_tut,
+			TutorialManager.eGeneralTutorial.Powerup_Tut, TutorialManager.eGeneralTutorial.Pickup_Item })
+			TutorialManager.SetGeneralTutorialStatus(general, true);
 		PlayerStats.Instance.m_inventory.LoadInventory();
 		Engine.BuildScene(HudScene.Build);
 		ProgressionManager pm = SingletonResource<ProgressionManager>.Instance;

@@ -322,17 +322,6 @@ public class TutorialTests : GameTest
 		Assert.IsType<TutorialPickupToppings>(step.m_nextTutorial);
 	}
 
-	/// <summary>A player who has not seen the general tutorial: the day brings up the level's step
-	/// for it, the step's prefab with its panel.</summary>
-	static void LevelStep<T>(System.Func<LevelSetup, GameObject> prefabOf, TutorialManager.eGeneralTutorial general) where T : TutorialWithPanel
-	{
-		TutorialManager.SetGeneralTutorialStatus(general, false);
-		GameObject prefab = prefabOf((LevelSetup)Object.FindObjectOfType(typeof(LevelSetup)));
-		GameObject panel = Child(prefab, "Panel");
-		panel.SetActive(false);
-		prefab.AddComponent<T>().m_tutorialPanel = panel;
-	}
-
 	[Fact]
 	public void PowerupStepPansToAMysteryBoxOnceThePlayerComesNearAndMarksItsTutorialSeen()
 	{
@@ -340,9 +329,9 @@ public class TutorialTests : GameTest
 		PlayTutorialDay(() =>
 		{
 			Build(true);
-			LevelStep<TutorialPowerup>(l => l.m_tutorialPowerup, TutorialManager.eGeneralTutorial.Powerup_Tut);
-			box = At(new GameObject("MysteryBox"), 55, 5);
-			box.tag = "MysteryBox";
+			// A player who has not seen its tutorial: the day brings up the scene's step for it.
+			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Powerup_Tut, false);
+			box = LANBEVOZombieManager.Instance.MakeAMysteryBox(new Vector3(55, 0, 5));
 		});
 		TutorialPowerup step = (TutorialPowerup)Object.FindObjectOfType(typeof(TutorialPowerup));
 		Assert.Null(step.m_target);
@@ -364,8 +353,10 @@ public class TutorialTests : GameTest
 		PlayTutorialDay(() =>
 		{
 			Build(true);
-			LevelStep<TutorialCivilian>(l => l.m_tutorialCivilian, TutorialManager.eGeneralTutorial.Civilian_Tut);
-			civ = Civilian(At(new GameObject("Civilian"), 55, 5));
+			// A player who has not seen its tutorial: the day brings up the scene's step for it.
+			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Civilian_Tut, false);
+			GameObject pickup = (GameObject)Object.Instantiate(LANBEVOZombieManager.Instance.m_civilianPrefabs[0], new Vector3(55, 0, 5), Quaternion.identity);
+			civ = pickup.GetComponent<CivilianPickup>().m_vip;
 		});
 		TutorialCivilian step = (TutorialCivilian)Object.FindObjectOfType(typeof(TutorialCivilian));
 		Assert.Null(step.m_target);
@@ -390,12 +381,11 @@ public class TutorialTests : GameTest
 		PlayTutorialDay(() =>
 		{
 			Build(true);
-			LevelStep<TutorialPickupItem>(l => l.m_tutorialItem, TutorialManager.eGeneralTutorial.Pickup_Item);
-			// A crate thrown out by a delivery, still in the air.
-			GameObject crate = At(new GameObject("ItemCrate"), 10, 30);
-			crate.tag = "PickupItem";
-			Trigger<SphereCollider>(crate).radius = 0.5f;
-			item = crate.AddComponent<ItemPickup>();
+			// A player who has not seen its tutorial: the day brings up the scene's step for it.
+			TutorialManager.SetGeneralTutorialStatus(TutorialManager.eGeneralTutorial.Pickup_Item, false);
+			// The scene's crate thrown out by a delivery, still in the air (it lands 4 above the ground).
+			GameObject crate = (GameObject)Object.Instantiate(PizzaSpawnManager.Instance.m_itemCratePrefab, new Vector3(10, 4, 30), Quaternion.identity);
+			item = crate.GetComponent<ItemPickup>();
 		});
 		TutorialPickupItem step = (TutorialPickupItem)Object.FindObjectOfType(typeof(TutorialPickupItem));
 		Run(2f);
