@@ -6,8 +6,14 @@ using UnityEngine;
 /// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it and
 /// the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The player
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
-/// goal items at x 30, z 50-40 to the delivery point at z 32. Prefabs are templates kept under an
-/// inactive holder, so they never wake but their copies do. Art and sound are blank.
+/// goal items at x 30, z 50-40 to the delivery point at z 32. Beside his way lie coins (x 33-37,
+/// z 50) and a building's door (x 20, z 52-60), which opens the HUD's building search. Its humans are
+/// tagged "Human", so that the level commits their placement and zombies bite them; the civilian the
+/// zombie manager spawns comes committed. Among the prefabs: three goal item types (as many as the
+/// level sheet asks for in a day), the item crate a delivery throws from day 2, and the level's steps
+/// of the general tutorials (a civilian, a mystery box, an item) with their panels. Prefabs are
+/// templates kept under an inactive holder, so they never wake but their copies do. Art is blank;
+/// sounds are silent clips.
 /// </summary>
 public static class DayScene
 {
@@ -74,13 +80,13 @@ public static class DayScene
 		return r;
 	}
 
-	/// <summary>A sound player with one (silent) clip per category, played when asked.</summary>
+	/// <summary>A sound player with one silent clip (a second long) per category, played when asked.</summary>
 	static void Sounds(GameObject go, params string[] categories)
 	{
 		go.AddComponent<AudioSource>();
 		RandomizeCategorySound sound = go.AddComponent<RandomizeCategorySound>();
 		sound.m_playOnEnable = false;
-		sound.m_SoundSelection = new AudioClip[categories.Length];
+		sound.m_SoundSelection = categories.Select(c => AudioClip.Create(c, 44100, 1, 44100, false, false)).ToArray();
 		sound.m_categories = new List<string>(categories);
 		sound.m_minIndex = Enumerable.Range(0, categories.Length).ToList();
 	}
@@ -99,9 +105,11 @@ public static class DayScene
 		return unit;
 	}
 
-	/// <summary>A human the infected see, with the anchor its followers walk behind.</summary>
+	/// <summary>A human the infected see, tagged so that the level commits its placement when the
+	/// day starts, with the anchor its followers walk behind.</summary>
 	static T Human<T>(GameObject go) where T : HumanVIP
 	{
+		go.tag = "Human";
 		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
 		go.AddComponent<NavTargetDetectorDetector>();
 		GameObject trail = Child(go, "SnakeTrailBehindTarget");
@@ -111,13 +119,65 @@ public static class DayScene
 		return Unit<T>(go);
 	}
 
-	/// <summary>A civilian waiting to be picked up: the pickup holding its VIP.</summary>
+	/// <summary>A civilian waiting to be picked up: the pickup holding its VIP, whose placement is
+	/// committed (the level commits only the humans there when the day starts, not the ones the
+	/// zombie manager spawns later).</summary>
 	public static HumanVIP Civilian(GameObject pickup)
 	{
 		Trigger<SphereCollider>(pickup).radius = 0.5f;
 		CivilianPickup cp = pickup.AddComponent<CivilianPickup>();
 		cp.m_vip = Human<HumanVIP>(Child(pickup, "VIP"));
+		cp.m_vip.m_bPlacementCommitted = true;
 		return cp.m_vip;
+	}
+
+	/// <summary>A goal item type: a pickup with its name for the HUD's list.</summary>
+	static LevelGoalItem GoalItem(string name, string plural)
+	{
+		LevelGoalItem item = Prefab(name).AddComponent<LevelGoalItem>();
+		Trigger<SphereCollider>(item.gameObject).radius = 0.5f;
+		item.m_ItemName = new LocalizedString(name);
+		item.m_ItemNamePlural = new LocalizedString(plural);
+		Child(item.gameObject, "Sprite").AddComponent<UISprite>();
+		return item;
+	}
+
+	/// <summary>A general tutorial's step that a day brings up for a player who has not seen it,
+	/// with its panel.</summary>
+	static GameObject LevelTutorial<T>(string name) where T : TutorialWithPanel
+	{
+		GameObject go = Prefab(name);
+		GameObject panel = Child(go, "Panel");
+		panel.SetActive(false);
+		go.AddComponent<T>().m_tutorialPanel = panel;
+		return go;
+	}
+
+	/// <summary>The crate a delivery throws from day 2, holding an inventory item: the code lands it 4
+	/// above the ground, so its trigger (collected once it has landed) reaches down to the player.</summary>
+	static GameObject ItemCrate()
+	{
+		GameObject crate = Prefab("ItemCrate");
+		crate.tag = "PickupItem";
+		Trigger<SphereCollider>(crate).radius = 4.5f;
+		crate.AddComponent<ItemPickup>();
+		return crate;
+	}
+
+	/// <summary>Coins beside the player's way, east of it (3, 5 and 7 to the side), and west of it
+	/// the door of a building, whose search the HUD opens.</summary>
+	static void CoinsAndBuilding()
+	{
+		int[] values = { 5, 1, 1 };
+		for (int i = 0; i < values.Length; i++)
+		{
+			GameObject coin = At(new GameObject("Coin"), 33 + 2 * i, 50);
+			Trigger<SphereCollider>(coin).radius = 0.5f;
+			coin.AddComponent<Coin>().value = values[i];
+		}
+		GameObject door = At(new GameObject("BuildingDoor"), 20, 56);
+		Trigger<BoxCollider>(door).size = new Vector3(4, 4, 8);
+		door.AddComponent<BuildingSearchTrigger>();
 	}
 
 	/// <summary>
@@ -155,11 +215,6 @@ public static class DayScene
 		Sounds(box.gameObject, "CollectSuccess", "CollectFail");
 		box.m_allowedPowerups = new List<PowerupBase> { shield.GetComponent<Shield>(), gun };
 		box.m_slotTime = 1f;
-		LevelGoalItem goalItem = Prefab("Pepperoni").AddComponent<LevelGoalItem>();
-		Trigger<SphereCollider>(goalItem.gameObject).radius = 0.5f;
-		goalItem.m_ItemName = new LocalizedString("Pepperoni");
-		goalItem.m_ItemNamePlural = new LocalizedString("Pepperonis");
-		Child(goalItem.gameObject, "Sprite").AddComponent<UISprite>();
 
 		NavMesh nm = new GameObject("NavMesh").AddComponent<NavMesh>();
 		nm.m_meshVerts = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 0, 60), new Vector3(60, 0, 60), new Vector3(60, 0, 0) };
@@ -176,10 +231,10 @@ public static class DayScene
 		level.m_musicPlayer.m_music = new[] { AudioClip.Create("DayMusic", 44100 * 90, 1, 44100, false, false) };
 		level.m_musicPlayer.m_endMusic = AudioClip.Create("RageMusic", 44100 * 60, 1, 44100, false, false);
 		level.m_prefabsToInstantiate = new GameObject[0];
-		level.m_tutorialCivilian = Prefab("TutorialCivilian");
-		level.m_tutorialCivilianEndless = Prefab("TutorialCivilianEndless");
-		level.m_tutorialPowerup = Prefab("TutorialPowerup");
-		level.m_tutorialItem = Prefab("TutorialItem");
+		level.m_tutorialCivilian = LevelTutorial<TutorialCivilian>("TutorialCivilian");
+		level.m_tutorialCivilianEndless = LevelTutorial<TutorialCivilian>("TutorialCivilianEndless");
+		level.m_tutorialPowerup = LevelTutorial<TutorialPowerup>("TutorialPowerup");
+		level.m_tutorialItem = LevelTutorial<TutorialPickupItem>("TutorialItem");
 		GameObject unitSprite = Sprite(Prefab("UnitSprite"), "idle", "walk", "run", "die", "melee", "flip", "shotgun", "pistol").gameObject;
 		new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = unitSprite;
 		LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();
@@ -190,16 +245,18 @@ public static class DayScene
 
 		PizzaSpawnManager psm = new GameObject("PizzaSpawnManager").AddComponent<PizzaSpawnManager>();
 		psm.m_spaceBetween = 5f;
-		psm.m_goalItemTypes = new List<PickupBase> { goalItem };
+		// As many goal item types as the level sheet asks for in a day (three from day 12).
+		psm.m_goalItemTypes = new List<PickupBase> { GoalItem("Pepperoni", "Pepperonis"), GoalItem("Mushroom", "Mushrooms"), GoalItem("Olive", "Olives") };
 		psm.m_pizzaFlightTime = 0.5f;
 		psm.m_pizzaBoxPrefab = Prefab("PizzaBox");
 		psm.m_pizzaDeliveryFX = Prefab("DeliveryFX");
-		psm.m_itemCratePrefab = Prefab("ItemCrate");
+		psm.m_itemCratePrefab = ItemCrate();
 		At(new GameObject("Bunch"), 30, 50).AddComponent<ToppingBunch>().m_toEnds = new List<Vector3> { new Vector3(0, 0, -10) };
 		GameObject delivery = At(new GameObject("Delivery"), 30, 32);
 		delivery.layer = PickupBase.PICKUP_LAYER;
 		Trigger<BoxCollider>(delivery).size = new Vector3(4, 4, 4);
 		delivery.AddComponent<DeliveryLocation>().m_door = AnimationWith(Child(delivery, "Door"), "Take 001");
+		CoinsAndBuilding();
 
 		HumanVIPPlayer player = Human<HumanVIPPlayer>(new GameObject("Player"));
 		// A hit slows the player down to nothing, and the speed comes back over the knockback.

@@ -8,7 +8,8 @@ using static DayScene;
 /// A day's run in the start's day scene (example/DayScene.cs): the player comes in through the exit
 /// in the middle of the north edge and, left alone, runs south past three goal items at x 30,
 /// z 50-40 to the delivery point at z 32. On days 1 and 5 the camera is turned 90 degrees, so the
-/// Up key steers east and Left north.
+/// Up key steers east, Left north and Down west; on day 2 it is turned 180 degrees, so Down steers
+/// north.
 /// </summary>
 public class RunTests : GameTest
 {
@@ -38,6 +39,30 @@ public class RunTests : GameTest
 		Exit = (ExitArea)Object.FindObjectOfType(typeof(ExitArea));
 		Delivery = (DeliveryLocation)Object.FindObjectOfType(typeof(DeliveryLocation));
 		ZombiePrefab = LANBEVOZombieManager.Instance.m_creepPrefabs[0].prefab;
+	}
+
+	/// <summary>The name of the goal items the day spawned (a type of the scene's, picked at random).</summary>
+	static string Goal { get { return ((LevelGoalItem)Object.FindObjectOfType(typeof(LevelGoalItem))).name; } }
+
+	/// <summary>Zombies sent out by the zombie manager's emitter at the given offsets from the point.</summary>
+	List<InfectedZombie> EmitZombies(Vector3 at, params Vector3[] offsets)
+	{
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		List<InfectedZombie> zombies = new List<InfectedZombie>();
+		foreach (Vector3 offset in offsets)
+		{
+			emitter.transform.position = at + offset;
+			zombies.Add(emitter.EmitCreep(ZombiePrefab).GetComponent<InfectedZombie>());
+		}
+		return zombies;
+	}
+
+	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
+	static void RunUntil(System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
+			Engine.Step(1f / 30f);
+		Assert.True(condition());
 	}
 
 	/// <summary>Runs until the player has come in through the gate and has control.</summary>
@@ -84,12 +109,13 @@ public class RunTests : GameTest
 		PizzaSpawnManager.s_onLevelExitUnlockedEvent += () => exitUnlocked = true;
 		BuildDay();
 		RunUntilInControl();
-		Assert.Equal(3, PizzaSpawnManager.Instance.NumNeeded("Pepperoni(Clone)"));
+		string goal = Goal;
+		Assert.Equal(3, PizzaSpawnManager.Instance.NumNeeded(goal));
 		Assert.False(Delivery.enabled);
 
 		// Past the three items (z 50-40).
 		Run(3.6f);
-		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough(goal));
 		Assert.True(Delivery.enabled);
 		Assert.False(Exit.collider.enabled);
 
@@ -133,23 +159,14 @@ public class RunTests : GameTest
 		Assert.Equal(1, transitions);
 	}
 
-	static T Pickup<T>(float x, float z) where T : PickupBase
-	{
-		GameObject go = At(new GameObject(typeof(T).Name), x, z);
-		Trigger<SphereCollider>(go).radius = 0.5f;
-		return go.AddComponent<T>();
-	}
-
 	[Fact]
-	public void ACoinAddsItsValueToTheRunsCoinsAndTheMagnetPullsPickupsIn()
+	public void ACoinPaysItsValueAndTheMagnetPullsPickupsIn()
 	{
-		Coin near = null, far = null;
-		BuildDay(1, () =>
-		{
-			near = Pickup<Coin>(33, 50);
-			far = Pickup<Coin>(35, 50);
-		});
-		near.value = 5;
+		BuildDay();
+		// The scene's coins east of the way: 3 and 5 to the side of it.
+		Coin[] coins = (Coin[])Object.FindObjectsOfType(typeof(Coin));
+		Coin near = coins.Single(c => c.transform.position.x == 33f);
+		Coin far = coins.Single(c => c.transform.position.x == 35f);
 		Player.Collector.m_radius = 3f;
 		RunUntilInControl();
 		Run(2.5f);
@@ -315,7 +332,7 @@ public class RunTests : GameTest
 		Input.PressKey(KeyCode.E);
 		Run(0.1f);
 		Assert.False(LANBEVODebug.Exists());
-		Assert.False(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.False(PizzaSpawnManager.Instance.CollectedEnough(Goal));
 
 		Restart();
 		AndroidDevice.Settings["android.content.pm.PackageInfo.versionName"] = "1.0.0_QA";
@@ -323,24 +340,21 @@ public class RunTests : GameTest
 		RunUntilInControl();
 		Input.PressKey(KeyCode.E);
 		Run(0.1f);
-		Assert.True(PizzaSpawnManager.Instance.CollectedEnough("Pepperoni(Clone)"));
+		Assert.True(PizzaSpawnManager.Instance.CollectedEnough(Goal));
 		Assert.True(Delivery.enabled);
 	}
 
 	[Fact]
-	public void SearchingABuildingGivesAnItem()
+	public void WalkingIntoTheBuildingOpensItsSearchAndARoomSearchedGivesAnItem()
 	{
-		BuildDay(1, () =>
-		{
-			// The building's door on the way in.
-			Trigger<BoxCollider>(At(new GameObject("BuildingDoor"), 30, 54)).size = new Vector3(4, 4, 2);
-			GameObject.Find("BuildingDoor").AddComponent<BuildingSearchTrigger>();
-		});
+		BuildDay();
 		InventoryItem got = null;
 		Room.s_onItemGet = (item, pos) => got = item;
 		RunUntilInControl();
-		Run(1f);
-		Assert.False(Player.gameObject.activeSelf);
+		// Down steers west, into the door of the building at x 20.
+		Input.PressKey(KeyCode.DownArrow);
+		RunUntil(() => !Player.gameObject.activeSelf, 3f);
+		Assert.True(Player.transform.position.x < 23f);
 		// The HUD's building search panel is up.
 		Room room = InGameHUDControl.Instance.m_buildingSearchPanel.GetComponentInChildren<Room>();
 		Assert.True(room.gameObject.activeInHierarchy);
@@ -351,5 +365,102 @@ public class RunTests : GameTest
 		Assert.True(room.IsSearched);
 		Assert.NotNull(got);
 		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+	}
+
+	[Fact]
+	public void ZombiesBiteThePlayerUntilHeDies()
+	{
+		BuildDay();
+		RunUntilInControl();
+		// Left alone, he runs on into the south edge and stands there; zombies all round him.
+		RunUntil(() => Player.transform.position.z < 0.5f, 15f);
+		EmitZombies(Player.transform.position, new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, 0, 1),
+			new Vector3(1, 0, 1), new Vector3(-1, 0, 1), new Vector3(0, 0, 2));
+		RunUntil(() => Level.AreaEnded, 15f);
+		Assert.True(Player.m_currHealth <= 0f);
+		Assert.False(Level.HasControl);
+		Assert.Equal(1, PM.GetStatThisArea(PlayerStats.TotalStat.DEATHS));
+	}
+
+	[Fact]
+	public void ACivilianSpawnedInTheDayIsBittenAndRisesAsAZombie()
+	{
+		BuildDay();
+		RunUntilInControl();
+		CivilianPickup civ = null;
+		RunUntil(() => (civ = (CivilianPickup)Object.FindObjectOfType(typeof(CivilianPickup))) != null, 15f);
+		HumanVIP vip = civ.m_vip;
+		Vector3 at = vip.transform.position;
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		List<InfectedZombie> biters = EmitZombies(at, new Vector3(0.8f, 0, 0), new Vector3(-0.8f, 0, 0));
+		int emitted = emitter.NumEmitted;
+
+		Run(1f);
+		Assert.True(vip.m_currHealth < vip.Health);
+		// A second after its death it is gone, and a zombie of its killer's kind stands there.
+		RunUntil(() => vip == null, 5f);
+		Assert.Equal(emitted + 1, emitter.NumEmitted);
+		Assert.Contains((InfectedZombie[])Object.FindObjectsOfType(typeof(InfectedZombie)), z => !biters.Contains(z) && (z.transform.position - at).magnitude < 1f);
+	}
+
+	[Fact]
+	public void TheCrateADeliveryThrowsFromDay2LandsAndIsPickedUpForAnItem()
+	{
+		BuildDay(2);
+		// A player past the tutorial's shop and equip steps (the crates come from then on), with a
+		// magnet 3 wide.
+		while (TutorialManager.CurrentState < TutorialManager.eState.NoobOfferWaitDay2)
+			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
+		Player.Collector.m_radius = 3f;
+		RunUntilInControl();
+		RunUntil(() => Delivery.complete, 8f);
+		ItemPickup crate = null;
+		RunUntil(() => (crate = (ItemPickup)Object.FindObjectOfType(typeof(ItemPickup))) != null, 2f);
+		Assert.False(crate.collider.enabled);
+
+		// Landed 4 above the ground near the delivery.
+		RunUntil(() => crate.collider.enabled, 2f);
+		Assert.Equal(4f, crate.transform.position.y, 3);
+
+		// Back north (on day 2 the camera is turned 180 degrees, so Down steers north), the
+		// player picks it up.
+		Input.PressKey(KeyCode.DownArrow);
+		RunUntil(() => crate == null, 5f);
+		// Its item waits on the HUD for the day's results.
+		Assert.Equal(1, HUDViewModel.Instance.Context.InvItemsPickedUp);
+		Assert.NotNull(HUDViewModel.Instance.Context.InvItemPickedUpItem.ItemData);
+	}
+
+	/// <summary>The goal items listed on the HUD.</summary>
+	static List<UICollectItem> Goals()
+	{
+		EZData.Collection<UICollectItem> list = HUDViewModel.Instance.Context.ItemsToCollect;
+		return Enumerable.Range(0, list.Count).Select(i => list.GetItem(i)).ToList();
+	}
+
+	[Fact]
+	public void Day4AndAnEndlessRunsDifficultyStepsSpawnAsManyGoalTypesAsTheSheetAsks()
+	{
+		// Day 4 asks for two.
+		BuildDay(4);
+		RunUntilInControl();
+		Assert.True(Level.IsLevelLive);
+		Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+
+		// An endless run starts at day 1's one, and each difficulty step (the delivery of all the
+		// goals chooses one) goes three days on: days 4 and 7 ask for two.
+		Restart();
+		PM.IsEndlessMode = true;
+		BuildDay();
+		RunUntilInControl();
+		Assert.Single(Goals());
+		for (int step = 1; step <= 2; step++)
+		{
+			Level.ChooseExit();
+			Run(0.2f);
+			Assert.Equal(1 + 3 * step, PM.GetCurrentLevel());
+			Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+			Assert.NotEmpty(Object.FindObjectsOfType(typeof(LevelGoalItem)));
+		}
 	}
 }
