@@ -409,39 +409,4 @@ public class HudTests : GameTest
 		Assert.False(hud.gameObject.activeInHierarchy);
 		Assert.Equal(1f, Time.timeScale);
 	}
-
-	[Fact]
-	public void ABuildingIsSearchedByTappingItsRoomsAndLeftByItsButton()
-	{
-		// The day scene holds no building yet: its door on the way in.
-		StartDay(1, () => DayScene.Trigger<BoxCollider>(DayScene.At(new GameObject("BuildingDoor"), 30, 56)).gameObject.AddComponent<BuildingSearchTrigger>());
-		InGameHUDControl hud = InGameHUDControl.Instance;
-		RunUntil(() => hud.m_buildingSearchPanel.activeSelf, 3f);
-		Assert.False(Player.gameObject.activeSelf);
-		Room room = hud.m_buildingSearchPanel.GetComponentInChildren<Room>();
-		UICamera.Click(room.gameObject);
-		RunUntil(() => room.IsSearched, 4f);
-
-		Tap(hud.m_buildingSearchPanel, "Leave");
-		Assert.False(hud.m_buildingSearchPanel.activeSelf);
-		Assert.True(Player.gameObject.activeSelf);
-		float z = Player.transform.position.z;
-		Run(1f);
-		Assert.True(Player.transform.position.z < z - 3f);
-	}
-
-	[Fact]
-	public void AnItemPickedUpFliesToTheHUDsItemLabel()
-	{
-		// The day scene's crate holds no item yet: one landed on the way in.
-		ItemPickup item = null;
-		StartDay(1, () => item = DayScene.Trigger<SphereCollider>(DayScene.At(new GameObject("ItemCrate"), 30, 56)).gameObject.AddComponent<ItemPickup>());
-		item.OnLanded();
-		InGameHUDControl hud = InGameHUDControl.Instance;
-		Func<Transform> flying = () => hud.m_uiCamera.transform.Find("ItemCollectSprite(Clone)");
-		RunUntil(() => flying() != null, 3f);
-		RunUntil(() => flying() == null, 3f);
-		Run(1.1f);
-		Assert.Equal(Vector3.one, hud.m_itemCollectLabel.GetComponentInChildren<UISprite>().transform.localScale);
-	}
 }

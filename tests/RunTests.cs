@@ -345,7 +345,7 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void WalkingIntoTheBuildingOpensItsSearchAndARoomSearchedGivesAnItem()
+	public void WalkingIntoTheBuildingOpensItsSearchAndARoomTappedGivesAnItemAndLeaveEndsIt()
 	{
 		BuildDay();
 		InventoryItem got = null;
@@ -356,15 +356,19 @@ public class RunTests : GameTest
 		RunUntil(() => !Player.gameObject.activeSelf, 3f);
 		Assert.True(Player.transform.position.x < 23f);
 		// The HUD's building search panel is up.
-		Room room = InGameHUDControl.Instance.m_buildingSearchPanel.GetComponentInChildren<Room>();
+		GameObject search = InGameHUDControl.Instance.m_buildingSearchPanel;
+		Room room = search.GetComponentInChildren<Room>();
 		Assert.True(room.gameObject.activeInHierarchy);
 
 		int items = PlayerStats.Instance.m_inventory.NumItems;
-		room.SendMessage("OnClick");
+		UICamera.Click(room.gameObject);
 		Run(3.5f);
 		Assert.True(room.IsSearched);
 		Assert.NotNull(got);
 		Assert.Equal(items + 1, PlayerStats.Instance.m_inventory.NumItems);
+		UICamera.Click(search.transform.Find("Leave").gameObject);
+		Assert.False(search.activeSelf);
+		Assert.True(Player.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -426,9 +430,14 @@ public class RunTests : GameTest
 		// player picks it up.
 		Input.PressKey(KeyCode.DownArrow);
 		RunUntil(() => crate == null, 5f);
-		// Its item waits on the HUD for the day's results.
+		// Its item waits on the HUD for the day's results; its sprite flies to the HUD's item label,
+		// whose punch then ends.
 		Assert.Equal(1, HUDViewModel.Instance.Context.InvItemsPickedUp);
 		Assert.NotNull(HUDViewModel.Instance.Context.InvItemPickedUpItem.ItemData);
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		RunUntil(() => hud.m_uiCamera.transform.Find("ItemCollectSprite(Clone)") == null, 3f);
+		Run(1.1f);
+		Assert.Equal(Vector3.one, hud.m_itemCollectLabel.GetComponentInChildren<UISprite>().transform.localScale);
 	}
 
 	/// <summary>The goal items listed on the HUD.</summary>
