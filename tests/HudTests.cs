@@ -122,15 +122,17 @@ public class HudTests : GameTest
 	[Fact]
 	public void DeathOffersTheRespawnUpsellWhosePurchaseAnswersUnpaidAndWhoseNoEndsTheRunWithTheDeathUpsell()
 	{
-		// The main menu's popups, kept over the day.
-		PopupManager popups = new GameObject("Popups").AddComponent<PopupManager>();
-		popups.m_notEnoughCoinsPopupPanel = new GameObject("NotEnoughCoins");
-		popups.m_notEnoughCoinsPopupPanel.SetActive(false);
-		popups.m_notEnoughCurrencySprite = popups.m_notEnoughCoinsPopupPanel.AddComponent<UISprite>();
-		popups.m_getCurrencyPopupPanel = new GameObject("GetCurrency");
-		// The upsell is offered from day 3 on; the day is the fourth failed in a row.
+		// The upsell is offered from day 3 on; the day is the fourth failed in a row. It is played from
+		// the main menu, whose popups stay up over the day.
+		MenuTests.BootToMenu(profile: () => PlayerStats.SetTotalStat(PlayerStats.TotalStat.MAX_DAY_COMPLETED, 2));
 		EndOfGameController.s_deathCounter = EndOfGameController.s_deathCounterMax - 1;
-		StartDay(3);
+		MenuTests.Tap("MainTitle/DaySelect");
+		MenuTests.Tap("DaySelect/PlayButton");
+		Run(3f);
+		Level = LevelSetup.Instance;
+		Player = Level.GetPlayer();
+		RunUntil(() => Level.HasControl, 10f);
+		PopupManager popups = MonoSingleton<PopupManager>.Instance;
 		Die();
 		InGameHUDControl hud = InGameHUDControl.Instance;
 		Assert.True(hud.m_respawnUpsellPanel.activeSelf);
@@ -139,11 +141,11 @@ public class HudTests : GameTest
 		// No coins: the player is sent to get some; the coin pack he buys is not paid.
 		Tap(hud.m_respawnUpsellPanel, "Yes");
 		Assert.True(popups.m_notEnoughCoinsPopupPanel.activeSelf);
-		popups.YesGetMoreCoinsButtonPressed();
+		MenuTests.Tap("Popups/NotEnoughCoins/GetMore");
 		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.PurchaseProduct("coins_100");
 		Run(0.1f);
 		Assert.Contains("Purchase coins_100", BillingService.Calls);
-		popups.BackFromGetCurrencyPopupPanel();
+		MenuTests.Tap("Popups/GetCurrency/Back");
 		// The retry fails too, and says nothing more.
 		Run(1f);
 		Assert.False(popups.m_notEnoughCoinsPopupPanel.activeSelf);
