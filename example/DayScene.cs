@@ -8,6 +8,7 @@ using UnityEngine;
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
 /// goal items at x 30, z 50-40 to the delivery point at z 32. Prefabs are templates kept under an
 /// inactive holder, so they never wake but their copies do. Art and sound are blank.
+/// The mystery box holds every powerup it can give, each but the pistol bought in the store.
 /// </summary>
 public static class DayScene
 {
@@ -120,6 +121,56 @@ public static class DayScene
 		return cp.m_vip;
 	}
 
+	/// <summary>In the project's layer matrix the layer meets only the infected (layer 10).</summary>
+	static void MeetsOnlyInfected(int layer)
+	{
+		for (int other = 0; other < 32; other++)
+			if (other != 10)
+				Physics.IgnoreLayerCollision(other, layer);
+	}
+
+	/// <summary>
+	/// The rest of the powerups the box can give, and for each the store upgrade it is bought with
+	/// (the pistol has none, so a new player's box gives it).
+	/// </summary>
+	static void Powerups(MysteryBox box)
+	{
+		HealthPack health = Prefab("HealthPack").AddComponent<HealthPack>();
+		health.m_sfx = AudioClip.Create("Heal", 44100, 1, 44100, false, false);
+		SpeedBoost boost = Prefab("SpeedBoost").AddComponent<SpeedBoost>();
+		boost.m_speedCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+		boost.m_fxPrefab = Prefab("Trail");
+		boost.m_fxPrefab.AddComponent<TrailRenderer>();
+		// From the third upgrade on it runs over the infected in its way.
+		boost.m_killBox = Child(boost.gameObject, "KillBox");
+		Trigger<SphereCollider>(boost.m_killBox).radius = 1f;
+		boost.m_killBox.AddComponent<WeaponKillbox>().m_damage = 100f;
+		Bomb bomb = Prefab("Bomb").AddComponent<Bomb>();
+		// It draws the infected to it, which rage to it.
+		bomb.gameObject.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.BOMB;
+		bomb.m_ntdd = bomb.gameObject.AddComponent<NavTargetDetectorDetector>();
+		bomb.m_renderPrefab = Visible(Prefab("BombMesh")).gameObject;
+		bomb.m_explosionEffectPrefab = Prefab("Explosion");
+		Goop goop = Prefab("Goop").AddComponent<Goop>();
+		// It slows the infected only: it lies on the act-region layer, as a melee reach does.
+		goop.gameObject.layer = HumanMeleeAttackArea.LAYER_IDX;
+		MeetsOnlyInfected(goop.gameObject.layer);
+		Trigger<SphereCollider>(goop.gameObject).radius = 0.5f;
+		Visible(Child(goop.gameObject, "Puddle"));
+		GameObject pistol = Prefab("Pistol");
+		Sounds(pistol, "Shoot", "Equip");
+		pistol.AddComponent<LineRenderer>();
+		Pistol gun = pistol.AddComponent<Pistol>();
+		gun.m_muzzleFlash = Child(pistol, "MuzzleFlash");
+		gun.m_rangeFinder = Visible(Child(pistol, "RangeFinder"));
+		gun.m_charges = new int[] { 3 };
+		box.m_allowedPowerups.AddRange(new PowerupBase[] { health, boost, bomb, goop });
+		JALVANEXStoreRegistry store = SingletonResource<JALVANEXStoreRegistry>.Instance;
+		foreach (PowerupBase powerup in box.m_allowedPowerups)
+			powerup.m_upgradeItem = (JALVANEXStoreItemUpgradable)store.GetItem("Upg" + powerup.name);
+		box.m_allowedPowerups.Add(gun);
+	}
+
 	/// <summary>
 	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
 	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
@@ -154,6 +205,7 @@ public static class DayScene
 		Trigger<SphereCollider>(box.gameObject).radius = 0.5f;
 		Sounds(box.gameObject, "CollectSuccess", "CollectFail");
 		box.m_allowedPowerups = new List<PowerupBase> { shield.GetComponent<Shield>(), gun };
+		Powerups(box);
 		box.m_slotTime = 1f;
 		LevelGoalItem goalItem = Prefab("Pepperoni").AddComponent<LevelGoalItem>();
 		Trigger<SphereCollider>(goalItem.gameObject).radius = 0.5f;

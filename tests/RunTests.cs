@@ -160,38 +160,65 @@ public class RunTests : GameTest
 		Assert.Equal(5, PickupCollector.m_staticcoins);
 	}
 
-	/// <summary>A mystery box that holds only the given powerup.</summary>
-	static MysteryBox BoxWith(PowerupBase powerup, float x, float z)
+	/// <summary>A copy of the scene's mystery box that gives only its powerup of the given kind.</summary>
+	static MysteryBox BoxWith<T>(float x, float z) where T : PowerupBase
 	{
 		GameObject prefab = LANBEVOZombieManager.Instance.m_pickupPrefabs[0];
 		MysteryBox box = At((GameObject)Object.Instantiate(prefab), x, z).GetComponent<MysteryBox>();
-		box.m_allowedPowerups = new List<PowerupBase> { powerup };
+		box.m_allowedPowerups = box.m_allowedPowerups.FindAll(p => p.GetType() == typeof(T));
 		return box;
+	}
+
+	/// <summary>Runs until the player touches a box and its spin is over.</summary>
+	static void RunThroughABox()
+	{
+		for (int i = 0; i < 120 && !MysteryBox.s_powerupSlotActive; i++)
+			Engine.Step(1f / 30f);
+		Assert.True(MysteryBox.s_powerupSlotActive);
+		for (int i = 0; i < 60 && MysteryBox.s_powerupSlotActive; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(MysteryBox.s_powerupSlotActive);
 	}
 
 	[Fact]
 	public void AMysteryBoxAppliesItsPowerupToThePlayer()
 	{
-		SpeedBoost boost = Prefab("SpeedBoost").AddComponent<SpeedBoost>();
-		boost.m_speedCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
-		boost.m_fxPrefab = Prefab("Trail");
-		boost.m_fxPrefab.AddComponent<TrailRenderer>();
-		boost.m_killBox = Child(boost.gameObject, "KillBox");
-		BuildDay(1, () => BoxWith(boost, 30, 52));
-		boost.m_upgradeItem = Upgrade("SpeedBoost");
-		// The box offers only the powerups the player has unlocked in the store.
-		boost.m_upgradeItem.Unlock();
+		// Boxes on the way in with a health pack and a speed boost; the box offers only the
+		// powerups the player has unlocked in the store.
+		MysteryBox healthBox = null;
+		BuildDay(1, () =>
+		{
+			healthBox = BoxWith<HealthPack>(30, 52);
+			BoxWith<SpeedBoost>(30, 40);
+		});
+		HealthPack pack = (HealthPack)healthBox.m_allowedPowerups[0];
+		Upgrade("HealthPack").Unlock();
+		Upgrade("SpeedBoost").Unlock();
 		RunUntilInControl();
-		Run(1.5f);
-		Assert.True(MysteryBox.s_powerupSlotActive);
-		Run(1f);
 
+		// The spin takes away the shield he came in with; hurt while it spins, he is healed by the
+		// pack when it ends.
+		for (int i = 0; i < 120 && !MysteryBox.s_powerupSlotActive; i++)
+			Engine.Step(1f / 30f);
+		Player.TakeDamage(30f, null);
+		float hurt = 0f;
+		for (int i = 0; i < 60 && MysteryBox.s_powerupSlotActive; i++)
+		{
+			hurt = Player.m_currHealth;
+			Engine.Step(1f / 30f);
+		}
+		Assert.InRange(Player.m_currHealth - hurt, pack.healthAmount - 0.5f, pack.healthAmount);
+		Assert.True(healthBox == null);
+
+		// The boost runs him at twice his speed, with its trail behind him.
+		RunThroughABox();
 		SpeedBoost applied = PowerupBase.s_currentPowerup as SpeedBoost;
 		Assert.NotNull(applied);
 		Assert.True(applied.Applied);
 		Assert.Same(Player.transform, applied.transform.parent);
+		Assert.NotNull(Player.GetComponentInChildren<TrailRenderer>());
+		Engine.Step(1f / 30f);
 		Assert.Equal(2f, Player.MyFollower.m_logicSpeedScale);
-		Assert.True(Object.FindObjectsOfType(typeof(MysteryBox)).Length == 0);
 	}
 
 	[Fact]
@@ -219,23 +246,42 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void ABombKillsTheZombiesInItsBlast()
+	public void GoopSlowsTheZombiesInItAndABombKillsTheZombiesInItsBlast()
 	{
-		Bomb bomb = Prefab("Bomb").AddComponent<Bomb>();
-		// It draws the zombies to it as a target.
-		bomb.gameObject.AddComponent<NavTarget>();
-		bomb.m_ntdd = bomb.gameObject.AddComponent<NavTargetDetectorDetector>();
-		bomb.m_renderPrefab = Prefab("BombMesh");
-		bomb.m_explosionEffectPrefab = Prefab("Explosion");
-		BuildDay(1, () => BoxWith(bomb, 30, 52));
-		bomb.m_upgradeItem = Upgrade("Bomb");
-		bomb.m_upgradeItem.Unlock();
+		BuildDay(1, () =>
+		{
+			BoxWith<Goop>(30, 52);
+			BoxWith<Bomb>(30, 36);
+		});
+		Upgrade("Goop").Unlock();
+		Upgrade("Bomb").Unlock();
 		RunUntilInControl();
-		Run(2.5f);
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+
+		// The goop spreads where the player took it; the zombies in it go at half speed.
+		RunThroughABox();
+		Goop goop = Object.FindObjectOfType(typeof(Goop)) as Goop;
+		Assert.NotNull(goop);
+		List<NavFollower> slowed = new List<NavFollower>();
+		foreach (Vector3 offset in new[] { new Vector3(5, 0, 0), new Vector3(-5, 0, 0) })
+		{
+			emitter.transform.position = goop.transform.position + offset;
+			slowed.Add(emitter.EmitCreep(ZombiePrefab).GetComponent<NavFollower>());
+		}
+		Run(0.2f);
+		Assert.All(slowed, z => Assert.Equal(goop.m_speedMult, z.m_logicSpeedScale));
+
+		// The next box ends it, and they go at their speed again.
+		for (int i = 0; i < 120 && !MysteryBox.s_powerupSlotActive; i++)
+			Engine.Step(1f / 30f);
+		Assert.True(goop == null);
+		Assert.All(slowed, z => Assert.Equal(1f, z.m_logicSpeedScale));
+
+		// That box drops a bomb, which draws the zombies in and kills those in its blast.
+		RunThroughABox();
 		Bomb dropped = Object.FindObjectOfType(typeof(Bomb)) as Bomb;
 		Assert.NotNull(dropped);
 		Vector3 at = dropped.transform.position;
-		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
 		List<InfectedZombie> near = new List<InfectedZombie>();
 		foreach (Vector3 offset in new[] { new Vector3(6, 0, 0), new Vector3(-6, 0, 0), new Vector3(0, 0, 8) })
 		{
@@ -244,10 +290,31 @@ public class RunTests : GameTest
 		}
 		int killed = PM.GetStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED);
 
-		Run(2.5f);
+		// Its fuse is two seconds, its blast half a second.
+		Run(3f);
 		Assert.True(dropped == null);
 		Assert.All(near, z => Assert.True(z == null || z.m_currHealth <= 0f));
 		Assert.True(PM.GetStatThisArea(PlayerStats.TotalStat.ZOMBIES_KILLED) >= killed + 3);
+	}
+
+	[Fact]
+	public void ANewPlayersBoxGivesThePistolWhichLocksOnAndShootsTheZombieAhead()
+	{
+		// The box as the scene holds it: the other powerups are still locked in the store.
+		BuildDay(1, () => At((GameObject)Object.Instantiate(LANBEVOZombieManager.Instance.m_pickupPrefabs[0]), 30, 52));
+		RunUntilInControl();
+		RunThroughABox();
+		Pistol pistol = PowerupBase.s_currentPowerup as Pistol;
+		Assert.NotNull(pistol);
+		Assert.Equal("pistol", Player.m_overrideRun);
+
+		// A zombie just ahead of him: a quarter of a second to lock on, then a shot.
+		EmitCreeps emitter = LANBEVOZombieManager.Instance.m_emitter;
+		emitter.transform.position = Player.transform.position + Player.transform.forward * 3f;
+		InfectedZombie ahead = emitter.EmitCreep(ZombiePrefab).GetComponent<InfectedZombie>();
+		Run(0.5f);
+		Assert.True(ahead.m_currHealth <= 0f);
+		Assert.Equal(pistol.m_charges[0] - 1, pistol.ChargesLeft);
 	}
 
 	[Fact]
