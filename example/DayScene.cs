@@ -8,7 +8,10 @@ using UnityEngine;
 /// comes in through the exit in the middle of the north edge and, left alone, runs south past the
 /// goal items at x 30, z 50-40 to the delivery point at z 32. Prefabs are templates kept under an
 /// inactive holder, so they never wake but their copies do. Art and sound are blank.
-/// The mystery box holds every powerup it can give, each but the pistol bought in the store.
+/// The mystery box holds every powerup it can give, each but the pistol bought in the store; the
+/// zombie manager sends the giant, the general and the spewer besides the plain zombie. West of the
+/// player's way stand a defender of each kind, where a timed wave comes ten seconds in; east of his
+/// way in is a trampoline.
 /// </summary>
 public static class DayScene
 {
@@ -171,6 +174,137 @@ public static class DayScene
 		box.m_allowedPowerups.Add(gun);
 	}
 
+	/// <summary>An infected of its own kind, built as the zombie is.</summary>
+	static T Creep<T>(string name) where T : InfectedZombie
+	{
+		GameObject go = Prefab(name);
+		go.layer = 10;
+		go.AddComponent<NavTargetDetector>();
+		T creep = Unit<T>(go);
+		creep.m_noticeFXPrefab = Prefab("NoticeFX");
+		return creep;
+	}
+
+	/// <summary>
+	/// The zombie manager's records of the creeps: the plain zombie, which a general can recruit, then
+	/// the giant, whose chance the day's sheet sets, and the general and the spewer with its shot, at a
+	/// chance of their own. The general makes its recruit area and the spewer its attack area when
+	/// they start.
+	/// </summary>
+	static LANBEVOZombieManager.CreepRec[] Creeps(GameObject zombie)
+	{
+		zombie.GetComponent<NavFollower>().m_bGeneralRecruitable = true;
+		MeetsOnlyInfected(RecruitArea.LAYER_IDX);
+		InfectedGiant giant = Creep<InfectedGiant>("Giant");
+		giant.m_Health = 50f;
+		InfectedGeneral general = Creep<InfectedGeneral>("General");
+		InfectedSpewer spewer = Creep<InfectedSpewer>("Spewer");
+		spewer.m_weapon = Prefab("Spew");
+		Arc(spewer.m_weapon.AddComponent<WeaponSpew>());
+		return new[] { new LANBEVOZombieManager.CreepRec { prefab = zombie }, new LANBEVOZombieManager.CreepRec { prefab = giant.gameObject },
+			new LANBEVOZombieManager.CreepRec { prefab = general.gameObject, chance = 0.05f }, new LANBEVOZombieManager.CreepRec { prefab = spewer.gameObject, chance = 0.05f } };
+	}
+
+	/// <summary>A shot that arcs to its target and tells its weapon when it lands.</summary>
+	static void Arc(WeaponBase weapon)
+	{
+		MoveArcToTarget arc = weapon.gameObject.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = weapon;
+	}
+
+	/// <summary>A defender: a standing human, which the level commits with the others when the day
+	/// starts; his kind's component goes on before him (he gathers them when he wakes).</summary>
+	static GameObject Defender(string name, float x, float z)
+	{
+		GameObject go = At(new GameObject(name), x, z);
+		go.tag = "Human";
+		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
+		go.AddComponent<NavTargetDetectorDetector>();
+		Trigger<SphereCollider>(go).radius = 0.5f;
+		return go;
+	}
+
+	static void Stand(GameObject go)
+	{
+		HumanBase human = go.AddComponent<HumanBase>();
+		human.m_assetRegistryID = "UnitSprite";
+		human.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
+		human.m_Health = 100f;
+	}
+
+	/// <summary>
+	/// One defender of each kind, along x 12 west of the player's way, where the timed wave comes: a
+	/// sniper (z 56), a rifleman (z 40), a grenadier with his grenade (z 24) and a brawler, whose reach
+	/// his start makes (z 8). Each is a human the infected see and come at.
+	/// </summary>
+	static void Defenders()
+	{
+		// A defender's attack area meets the infected and the other attack areas.
+		MeetsOnlyInfected(AttackArea.LAYER_IDX);
+		Physics.IgnoreLayerCollision(AttackArea.LAYER_IDX, AttackArea.LAYER_IDX, false);
+		MeetsOnlyInfected(HumanMeleeAttackArea.LAYER_IDX);
+		GameObject rifleman = Defender("Rifleman", 12, 40);
+		HumanFirearm rifle = rifleman.AddComponent<HumanFirearm>();
+		rifle.m_attackRadius = 8f;
+		rifle.m_damageDealt = 2f;
+		rifle.m_shotCooldown = 0.5f;
+		rifle.m_clipSize = 3;
+		rifle.m_clipReloadTime = 2f;
+		Stand(rifleman);
+		GameObject grenadier = Defender("Grenadier", 12, 24);
+		HumanLauncher launcher = grenadier.AddComponent<HumanLauncher>();
+		WeaponExplosive grenade = Prefab("Grenade").AddComponent<WeaponExplosive>();
+		grenade.m_radius = 4f;
+		Arc(grenade);
+		launcher.m_weapon = grenade.gameObject;
+		launcher.m_attackRadius = 10f;
+		launcher.m_damageDealt = 5f;
+		launcher.m_shotCooldown = 6f;
+		Stand(grenadier);
+		GameObject sniper = Defender("Sniper", 12, 56);
+		sniper.AddComponent<LineRenderer>();
+		HumanSniper scope = sniper.AddComponent<HumanSniper>();
+		scope.m_attackRadius = 12f;
+		scope.m_damageDealt = 5f;
+		scope.m_shotCooldown = 2f;
+		Stand(sniper);
+		GameObject brawler = Defender("Brawler", 12, 8);
+		HumanMeleeComponent melee = brawler.AddComponent<HumanMeleeComponent>();
+		melee.m_meleeDamage = 5f;
+		melee.m_meleeCooldown = 1f;
+		melee.m_meleeHitTime = 0.5f;
+		melee.m_meleeRange = 2f;
+		Stand(brawler);
+	}
+
+	/// <summary>The timed wave: three zombies from its emitter at the west edge (x 2, z 32), half a
+	/// second apart, ten seconds into the day; the HUD shows a blip where it comes.</summary>
+	static void TimedWave(GameObject zombie)
+	{
+		EmitCreeps emitter = At(new GameObject("WaveEmitter"), 2, 32).AddComponent<EmitCreeps>();
+		emitter.m_creepPrefab = zombie;
+		ScheduleCreeps schedule = new GameObject("ScheduleCreeps").AddComponent<ScheduleCreeps>();
+		schedule.m_creepEmitters.Add(emitter);
+		schedule.m_creepPrefabs.Add(zombie);
+		schedule.m_creepRequests.Add(new ScheduleCreeps._CreepRequest(10f, 0.5f, 3));
+		HUDManager hud = (HUDManager)Object.FindObjectOfType(typeof(HUDManager));
+		hud.m_radarBlipPrefab = Prefab("RadarBlip");
+		hud.m_radarBlipSfxPrefab = Prefab("RadarBlipSfx");
+		hud.m_radarBlipSfxPrefab.AddComponent<AudioSource>().clip = AudioClip.Create("Blip", 44100, 1, 44100, false, false);
+	}
+
+	/// <summary>A trampoline east of the player's way in (x 40, z 52-60) that flips him over to x 50.</summary>
+	static void PlaceTrampoline()
+	{
+		GameObject go = At(new GameObject("Trampoline"), 40, 56);
+		Trigger<BoxCollider>(go).size = new Vector3(2, 4, 8);
+		Trampoline trampoline = go.AddComponent<Trampoline>();
+		trampoline.m_landing = Child(go, "Landing").transform;
+		trampoline.m_landing.localPosition = new Vector3(10, 0, 0);
+	}
+
 	/// <summary>
 	/// Builds the scene's objects in the order their Starts need: the navmesh, the HUD's icons, the
 	/// level controller, the zombie manager, the goal items and the delivery point, the player, the
@@ -236,7 +370,10 @@ public static class DayScene
 		new GameObject("UnitAssetRegistry").AddComponent<UnitAssetRegistry>().m_resources["UnitSprite"] = unitSprite;
 		LANBEVOZombieManager zm = new GameObject("LANBEVOZombieManager").AddComponent<LANBEVOZombieManager>();
 		zm.m_emitter = new GameObject("Emitter").AddComponent<EmitCreeps>();
-		zm.m_creepPrefabs = new[] { new LANBEVOZombieManager.CreepRec { prefab = zombie }, new LANBEVOZombieManager.CreepRec { prefab = zombie } };
+		zm.m_creepPrefabs = Creeps(zombie);
+		Defenders();
+		TimedWave(zombie);
+		PlaceTrampoline();
 		zm.m_pickupPrefabs = new[] { box.gameObject };
 		zm.m_civilianPrefabs = new[] { Civilian(Prefab("Civilian")).transform.parent.gameObject };
 

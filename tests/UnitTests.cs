@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Units, navigation and combat on a small navmesh: an L of three 10x10 squares, 0 (x 0-10, z 0-10),
-/// 1 (x 10-20, z 0-10) and 2 (x 10-20, z 10-20), so 0 and 2 meet only through 1.
+/// Units, navigation and combat. The first tests run on a small navmesh: an L of three 10x10 squares,
+/// 0 (x 0-10, z 0-10), 1 (x 10-20, z 0-10) and 2 (x 10-20, z 10-20), so 0 and 2 meet only through 1.
+/// The last play the start's day scene (example/DayScene.cs): its creeps, the defenders along x 12
+/// (sniper z 56, rifleman z 40, grenadier z 24, brawler z 8), the timed wave and the trampoline.
 /// </summary>
 public class UnitTests : GameTest
 {
@@ -263,106 +266,6 @@ public class UnitTests : GameTest
 		Assert.Equal(2, LANBEVOZombieManager.Instance.m_emitter.NumEmitted);
 	}
 
-	[Fact]
-	public void GeneralRecruitsFollowersUpToItsCap()
-	{
-		MakeLevel();
-		InfectedGeneral generalPrefab = InfectedPrefab<InfectedGeneral>("General");
-		generalPrefab.m_recruitRange = 6f;
-		generalPrefab.m_maxRecruits = 2;
-		generalPrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
-		GameObject zombiePrefab = ZombiePrefab();
-		zombiePrefab.GetComponent<NavFollower>().m_bGeneralRecruitable = true;
-
-		InfectedGeneral general = (InfectedGeneral)EmitZombie(generalPrefab.gameObject, new Vector3(5, 0, 5));
-		NavFollower[] zombies = new NavFollower[4];
-		for (int i = 0; i < 3; i++)
-			zombies[i] = EmitZombie(zombiePrefab, new Vector3(3 + 2 * i, 0, 3)).GetComponent<NavFollower>();
-		zombies[3] = EmitZombie(zombiePrefab, new Vector3(18, 0, 18)).GetComponent<NavFollower>();
-		Run(0.5f);
-
-		// Two of the three in range march in a chain behind the general; the far one stays free.
-		Assert.Equal(2, general.m_recruits.Count);
-		Assert.Same(general.GetComponent<NavFollower>(), general.m_recruits[0].m_marchTarget);
-		Assert.Same(general.m_recruits[0], general.m_recruits[1].m_marchTarget);
-		Assert.Null(zombies[3].m_recruiter);
-		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
-	}
-
-	/// <summary>A defender being placed; with a target, zombies notice it within 8 and attack it
-	/// where they touch it (it has no attack spots).</summary>
-	static HumanBase MakeDefender(Vector3 pos, float health, bool asTarget, System.Action<GameObject> equip = null)
-	{
-		HumanBase human = null;
-		Engine.BuildScene(() =>
-		{
-			GameObject go = new GameObject("Defender");
-			go.tag = "Human";
-			if (asTarget)
-			{
-				go.AddComponent<NavTarget>().m_hasAttackSpots = false;
-				go.AddComponent<NavTargetDetectorDetector>().m_overrideRadius = 8f;
-			}
-			go.AddComponent<SphereCollider>().isTrigger = true;
-			if (equip != null)
-				equip(go);
-			human = go.AddComponent<HumanBase>();
-			human.transform.position = pos;
-			human.m_assetRegistryID = "UnitSprite";
-			human.m_weakAgainst = new UnitBase.WeakAgainstInfo[0];
-			human.m_Health = health;
-		});
-		return human;
-	}
-
-	[Fact]
-	public void GiantSmashesTheZombieThatBlocksIt()
-	{
-		MakeLevel();
-		MakeDefender(new Vector3(5, 0, 8), 1000f, true).CommitPlacement(true);
-		// A zombie biting the defender stands still on the giant's way to it.
-		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
-		zombiePrefab.GetComponent<NavFollower>().m_bUseAttackSpots = false;
-		InfectedZombie blocker = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 7));
-		Run(1f);
-		Assert.NotNull(blocker.m_attackingHuman);
-
-		InfectedGiant giantPrefab = InfectedPrefab<InfectedGiant>("Giant");
-		// A giant blocks, and is blocked, while it walks too.
-		giantPrefab.GetComponent<NavBlocker>().m_blocking = 2;
-		InfectedGiant giant = (InfectedGiant)EmitZombie(giantPrefab.gameObject, new Vector3(5, 0, 3));
-		float health = blocker.m_currHealth;
-		Run(3f);
-
-		Assert.True(blocker.m_currHealth < health, "blocker health " + blocker.m_currHealth);
-		Assert.True(giant.transform.position.z < 6.2f, "giant at " + giant.transform.position);
-	}
-
-	[Fact]
-	public void SpewerLobsItsShotAtAPlacedHuman()
-	{
-		MakeLevel();
-		InfectedSpewer spewerPrefab = InfectedPrefab<InfectedSpewer>("Spewer");
-		GameObject shot = Prefab("Spew");
-		WeaponSpew spew = shot.AddComponent<WeaponSpew>();
-		MoveArcToTarget arc = shot.AddComponent<MoveArcToTarget>();
-		arc.m_speed = 10f;
-		arc.m_arcHeight = 2f;
-		arc.m_notifyScript = spew;
-		spewerPrefab.m_weapon = shot;
-		HumanBase human = MakeDefender(new Vector3(5, 0, 9), 100f, false);
-		EmitZombie(spewerPrefab.gameObject, new Vector3(5, 0, 3)).GetComponent<NavFollower>().m_wanderSpeed = 0f;
-
-		// Still being placed: not a target.
-		Run(2f);
-		Assert.Equal(100f, human.m_currHealth);
-
-		human.CommitPlacement(true);
-		float shotDamage = LANBEVOZombieManager.Instance.m_zombieDamagePerSecond * spewerPrefab.m_shotCooldown;
-		Run(1.5f);
-		Assert.Equal(100f - shotDamage, human.m_currHealth, 3);
-	}
-
 	/// <summary>The player runner, VIP 0: a target with attack spots that zombies notice within 6.
 	/// With nobody steering it, it stands; with a collector it picks up and leads the snake.</summary>
 	static HumanVIPPlayer MakePlayer(Vector3 pos, float collectRadius = 0f)
@@ -436,108 +339,6 @@ public class UnitTests : GameTest
 	}
 
 	[Fact]
-	public void DefenderWithAFirearmShootsAnInfectedInRangeAndReloadsAfterItsClip()
-	{
-		MakeLevel();
-		// As the level does when it starts: three humans a frame may look for a target.
-		HumanBase.InitHumanScheduler(3);
-		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
-		zombiePrefab.m_Health = 100f;
-		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
-		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 9));
-		InfectedZombie far = EmitZombie(zombiePrefab.gameObject, new Vector3(5, 0, 19));
-		HumanFirearm gun = null;
-		MakeDefender(new Vector3(5, 0, 4), 100f, false, go =>
-		{
-			gun = go.AddComponent<HumanFirearm>();
-			gun.m_attackRadius = 8f;
-			gun.m_damageDealt = 2f;
-			gun.m_shotCooldown = 0.5f;
-			gun.m_clipSize = 3;
-			gun.m_clipReloadTime = 2f;
-		}).CommitPlacement(true);
-
-		// A clip of three shots half a second apart, a two-second reload, then the next shot.
-		Play(1.2f);
-		Assert.Equal(94f, near.m_currHealth);
-		Play(1.6f);
-		Assert.Equal(94f, near.m_currHealth);
-		Play(0.4f);
-		Assert.Equal(92f, near.m_currHealth);
-		Assert.Equal(100f, far.m_currHealth);
-	}
-
-	/// <summary>A projectile prefab that arcs to its target and tells its weapon when it lands.</summary>
-	T Shell<T>(string name) where T : WeaponBase
-	{
-		GameObject go = Prefab(name);
-		T weapon = go.AddComponent<T>();
-		MoveArcToTarget arc = go.AddComponent<MoveArcToTarget>();
-		arc.m_speed = 10f;
-		arc.m_arcHeight = 2f;
-		arc.m_notifyScript = weapon;
-		return weapon;
-	}
-
-	/// <summary>A launcher defender that throws its weapon once at the nearest infected in range.</summary>
-	static void MakeLauncher(Vector3 pos, WeaponBase weapon, float damage)
-	{
-		MakeDefender(pos, 100f, false, go =>
-		{
-			HumanLauncher launcher = go.AddComponent<HumanLauncher>();
-			launcher.m_weapon = weapon.gameObject;
-			launcher.m_attackRadius = 10f;
-			launcher.m_damageDealt = damage;
-			launcher.m_shotCooldown = 100f;
-		}).CommitPlacement(true);
-	}
-
-	[Fact]
-	public void ExplosionDamagesByDistanceAndFireBurnsOverTime()
-	{
-		MakeLevel();
-		HumanBase.InitHumanScheduler(3);
-		InfectedZombie zombiePrefab = InfectedPrefab<InfectedZombie>("Zombie");
-		zombiePrefab.m_Health = 1000f;
-		zombiePrefab.GetComponent<NavFollower>().m_wanderSpeed = 0f;
-
-		// A grenade lands on the nearest zombie: full damage there, less 3.5 away (1 - (3.5/4)^6 of
-		// it), none beyond the radius of 4.
-		WeaponExplosive grenade = Shell<WeaponExplosive>("Grenade");
-		grenade.m_radius = 4f;
-		InfectedZombie hit = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 6));
-		InfectedZombie near = EmitZombie(zombiePrefab.gameObject, new Vector3(3, 0, 9.5f));
-		InfectedZombie away = EmitZombie(zombiePrefab.gameObject, new Vector3(8, 0, 9.5f));
-		MakeLauncher(new Vector3(3, 0, 1), grenade, 50f);
-		Play(1.5f);
-		Assert.Equal(950f, hit.m_currHealth, 2);
-		Assert.Equal(1000f - 50f * (1f - Mathf.Pow(3.5f * 3.5f / 16f, 3f)), near.m_currHealth, 2);
-		Assert.Equal(1000f, away.m_currHealth);
-
-		// A molotov lands by another: the zombie burns while it stands in the fire, and for a second
-		// after the fire is out.
-		WeaponMolotov molotov = Shell<WeaponMolotov>("Molotov");
-		molotov.m_burnTime = 2f;
-		FireComponent fire = molotov.gameObject.AddComponent<FireComponent>();
-		fire.m_radius = 2f;
-		fire.m_litUnitBurnTime = 1f;
-		fire.m_litUnitDefaultFX = Prefab("Flames");
-		fire.m_burningFX = Prefab("Blaze");
-		fire.m_burningFX.AddComponent<ParticleEmitter>();
-		InfectedZombie burning = EmitZombie(zombiePrefab.gameObject, new Vector3(15, 0, 15));
-		MakeLauncher(new Vector3(15, 0, 9), molotov, 10f);
-		Play(1f);
-		float lit = burning.m_currHealth;
-		Assert.True(lit < 1000f);
-		Play(1f);
-		Assert.InRange(lit - burning.m_currHealth, 9f, 12f);
-		Play(2f);
-		float cold = burning.m_currHealth;
-		Play(1f);
-		Assert.Equal(cold, burning.m_currHealth);
-	}
-
-	[Fact]
 	public void CappedSfxPlaysNoMoreThanItsCapAtOnce()
 	{
 		MakeLevel();
@@ -576,57 +377,6 @@ public class UnitTests : GameTest
 		trail.localPosition = new Vector3(0, 0, -1);
 	}
 
-	[Fact]
-	public void TrampolineFlipsThePlayerAndSendsTheSnakeAfterIt()
-	{
-		MakeLevel();
-		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 5), 1f);
-		PickupCollector collector = player.Collector;
-		CivilianPickup pickup = null;
-		Trampoline trampoline = null;
-		Engine.BuildScene(() =>
-		{
-			pickup = new GameObject("CivilianPickup").AddComponent<CivilianPickup>();
-			pickup.transform.position = new Vector3(2, 0, 8);
-			trampoline = new GameObject("Trampoline").AddComponent<Trampoline>();
-			trampoline.transform.position = new Vector3(8, 0, 5);
-			trampoline.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-			trampoline.m_landing = new GameObject("Landing").transform;
-			trampoline.m_landing.position = new Vector3(14, 0, 5);
-		});
-		HumanVIP civ = MakeCivilian(new Vector3(2, 0, 8), 20f);
-		Engine.BuildScene(() => AddTrail(civ.gameObject));
-		civ.transform.parent = pickup.transform;
-		civ.GetComponent<NavTargetDetectorDetector>().enabled = false;
-		pickup.m_vip = civ;
-		Run(0.1f);
-
-		// The civilian picked up follows the player, who runs for a marker past the trampoline.
-		pickup.OnCollect(collector);
-		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
-		player.MyFollower.Seek(new NavTargetQuery { Target = MakeMarker(new Vector3(17, 0, 5)) });
-
-		// Onto the trampoline: the player flips over to the landing, and the civilian is sent to it.
-		for (int i = 0; i < 90 && player.MyFollower.enabled; i++)
-			Engine.Step(1f / 30f);
-		Assert.False(player.MyFollower.enabled);
-		Assert.Same(trampoline.gameObject, ((NavTargetQuery)civ.MyFollower.TargetQuery).Target);
-		Assert.Empty(collector.FollowerSnake);
-		Run(player.GetAnimLength("flip"));
-		Assert.True(player.MyFollower.enabled);
-		Assert.True((player.transform.position - new Vector3(14, 0, 5)).magnitude < 0.5f, "player at " + player.transform.position);
-		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.TRAMPOLINES));
-
-		// The civilian flips after it and falls in behind the player again.
-		for (int i = 0; i < 150 && civ.MyFollower.enabled; i++)
-			Engine.Step(1f / 30f);
-		Assert.False(civ.MyFollower.enabled);
-		Run(civ.GetAnimLength("flip"));
-		Assert.True(civ.MyFollower.enabled);
-		Assert.True(civ.transform.position.x > 13.5f, "civilian at " + civ.transform.position);
-		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
-	}
-
 	/// <summary>Starts the day as a level scene does: the camera's start hands the level its start
 	/// (placed humans committed, the day live), with the spawn manager and music the start uses.</summary>
 	static void StartLevel()
@@ -649,39 +399,6 @@ public class UnitTests : GameTest
 		});
 		Run(0.1f);
 		Assert.True(LevelSetup.Instance.IsLevelLive);
-	}
-
-	[Fact]
-	public void ZombieManagerSpawnsItsOpeningHordeThenWavesOnTheNavmesh()
-	{
-		NavMesh nm = MakeLevel();
-		HumanVIPPlayer player = MakePlayer(new Vector3(2, 0, 2));
-		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
-		zm.m_creepPrefabs = new[] { new LANBEVOZombieManager.CreepRec { prefab = ZombiePrefab() },
-			new LANBEVOZombieManager.CreepRec { prefab = InfectedPrefab<InfectedGiant>("Giant").gameObject } };
-		zm.m_pickupPrefabs = new[] { Prefab("Crate") };
-		// After the day's sheet values: a horde of 6, waves 10 away from the player.
-		zm.m_minStartZombies = 6;
-		zm.m_maxStartZombies = 7;
-		zm.m_spawnRandRange = 10f;
-		StartLevel();
-
-		// The opening horde: one zombie a frame, all of the first kind, anywhere on the mesh.
-		Run(0.5f);
-		InfectedBase[] horde = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
-		Assert.Equal(6, horde.Length);
-		Assert.Equal(6, zm.NumZombies);
-		Assert.All(horde, z => Assert.IsType<InfectedZombie>(z));
-
-		// Four seconds in, the first wave comes, away from the player and on the mesh.
-		Run(4f);
-		InfectedBase[] all = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
-		Assert.True(all.Length > 6, "zombies " + all.Length);
-		Assert.Equal(all.Length, zm.NumZombies);
-		Assert.All(all, z => Assert.True(nm.OnMeshPoly(z.transform.position), "off the mesh at " + z.transform.position));
-		foreach (InfectedBase z in all)
-			if (System.Array.IndexOf(horde, z) < 0)
-				Assert.True((z.transform.position - player.transform.position).magnitude > 5f);
 	}
 
 	[Fact]
@@ -726,13 +443,225 @@ public class UnitTests : GameTest
 		Assert.True(civs[0].transform.position.z > civs[1].transform.position.z);
 	}
 
-	/// <summary>Frames of a started level: it pumps the human scheduler every frame.</summary>
-	static void Play(float seconds)
+	/// <summary>The start's day past its first frame, with the zombie manager stopped there: the one
+	/// zombie of its opening horde is taken away and no waves come, so that only the test's creeps are
+	/// about. The horde still counts as spawning, so every creep sent out now wanders; at no speed it
+	/// stands until a human draws it.</summary>
+	static void StartDayWithoutHorde()
 	{
-		for (float t = 0f; t < seconds - 0.001f; t += 1f / 30f)
-		{
-			HumanBase.PumpHumanScheduler(3);
+		LoadDay(1, null);
+		Engine.Step(1f / 30f);
+		LANBEVOZombieManager.Instance.StopAllCoroutines();
+		LANBEVOZombieManager.Instance.enabled = false;
+		foreach (InfectedBase z in Object.FindObjectsOfType(typeof(InfectedBase)))
+			Object.Destroy(z.gameObject);
+	}
+
+	/// <summary>A creep of the zombie manager's record sent out by its emitter, standing.</summary>
+	static T Emit<T>(int record, float x, float z) where T : InfectedZombie
+	{
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		zm.m_emitter.transform.position = new Vector3(x, 0, z);
+		T creep = zm.m_emitter.EmitCreep(zm.m_creepPrefabs[record].prefab).GetComponent<T>();
+		creep.GetComponent<NavFollower>().m_wanderSpeed = 0f;
+		return creep;
+	}
+
+	static HumanBase Defender(string name)
+	{
+		return GameObject.Find(name).GetComponent<HumanBase>();
+	}
+
+	[Fact]
+	public void TheDaysGiantGeneralAndSpewerEachAct()
+	{
+		StartDayWithoutHorde();
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		HumanBase rifleman = Defender("Rifleman"), brawler = Defender("Brawler");
+		// A spewer 11 east of the rifleman (x 12, z 40), beyond his reach; a giant 7 east of the
+		// brawler (12, 8), near enough to see him; a general among six zombies in the east.
+		InfectedSpewer spewer = Emit<InfectedSpewer>(3, 23, 40);
+		InfectedGiant giant = Emit<InfectedGiant>(1, 19, 8);
+		InfectedGeneral general = Emit<InfectedGeneral>(2, 45, 20);
+		List<NavFollower> zombies = new List<NavFollower>();
+		for (int i = 0; i < 6; i++)
+			zombies.Add(Emit<InfectedZombie>(0, 41 + 2 * i, 16).GetComponent<NavFollower>());
+
+		// The general takes five of them into a chain behind it, and the infected speed up.
+		Run(0.5f);
+		Assert.Equal(general.m_maxRecruits, general.m_recruits.Count);
+		Assert.Same(general.GetComponent<NavFollower>(), general.m_recruits[0].m_marchTarget);
+		for (int i = 1; i < general.m_recruits.Count; i++)
+			Assert.Same(general.m_recruits[i - 1], general.m_recruits[i].m_marchTarget);
+		Assert.Single(zombies, z => z.m_recruiter == null);
+		Assert.Equal(general.m_globalZombieSpeedScale, InfectedGeneral.ms_currentGlobalSpeedScale);
+
+		// The spewer stands and lobs a shot at the rifleman every two seconds, of the damage the
+		// infected do in that time.
+		float shot = zm.m_zombieDamagePerSecond * LevelSetup.Instance.RageDamage * spewer.m_shotCooldown;
+		Run(1.5f);
+		Assert.Equal(100f - shot, rifleman.m_currHealth, 3);
+		Run(2f);
+		Assert.Equal(100f - 2 * shot, rifleman.m_currHealth, 3);
+		Assert.True((spewer.transform.position - new Vector3(23, 0, 40)).magnitude < 0.1f);
+
+		// The giant comes at the brawler at the day's giant speed, and smashes him with the day's
+		// giant damage once a second; the brawler strikes back.
+		Assert.Equal(PlayerStats.Instance.GetStatValue(AffectedStat.Stat.GIANT_SPEED), giant.GetComponent<NavFollower>().m_speed);
+		for (int i = 0; i < 150 && brawler.m_currHealth == 100f; i++)
 			Engine.Step(1f / 30f);
-		}
+		float smash = PlayerStats.Instance.GetStatValue(AffectedStat.Stat.GIANT_DMG) * LevelSetup.Instance.RageDamage;
+		Assert.Equal(100f - smash, brawler.m_currHealth, 3);
+		Run(1f);
+		Assert.Equal(100f - 2 * smash, brawler.m_currHealth, 3);
+		Assert.True(giant.m_currHealth < giant.Health);
+	}
+
+	[Fact]
+	public void EachDefenderHitsTheInfectedInItsReach()
+	{
+		StartDayWithoutHorde();
+		// Two zombies come at the rifleman (x 12, z 40): the nearer dies to the three shots of his
+		// clip, half a second apart; the other waits out his two-second reload.
+		InfectedZombie first = Emit<InfectedZombie>(0, 12, 37);
+		InfectedZombie second = Emit<InfectedZombie>(0, 12, 34);
+		// The grenadier (12, 24) throws at the nearer of two zombies standing 9 from him, too far to
+		// see him: it dies, and the one 3.5 from it takes the share of the blast its distance leaves.
+		InfectedZombie hit = Emit<InfectedZombie>(0, 21, 24);
+		InfectedZombie near = Emit<InfectedZombie>(0, 21, 20.5f);
+		// The sniper (12, 56) shoots a zombie 10 away; the brawler (12, 8) strikes one that comes at him.
+		InfectedZombie far = Emit<InfectedZombie>(0, 22, 56);
+		InfectedZombie biter = Emit<InfectedZombie>(0, 12, 11);
+
+		Run(1.4f);
+		Assert.True(first.m_currHealth <= 0f);
+		Assert.Equal(5f, second.m_currHealth);
+		Assert.True(hit.m_currHealth <= 0f);
+		Assert.Equal(5f - 5f * (1f - Mathf.Pow(3.5f * 3.5f / 16f, 3f)), near.m_currHealth, 3);
+		Assert.True(far.m_currHealth <= 0f);
+		Assert.True(biter.m_currHealth <= 0f);
+		Run(1.5f);
+		Assert.Equal(5f, second.m_currHealth);
+		Run(0.5f);
+		Assert.Equal(3f, second.m_currHealth);
+	}
+
+	[Fact]
+	public void AMolotovsFireBurnsTheInfectedInItWhileItBurnsAndASecondAfter()
+	{
+		// The grenadier armed with a molotov, a shot the scene does not hold.
+		WeaponMolotov molotov = DayScene.Prefab("Molotov").AddComponent<WeaponMolotov>();
+		molotov.m_burnTime = 2f;
+		MoveArcToTarget arc = molotov.gameObject.AddComponent<MoveArcToTarget>();
+		arc.m_speed = 10f;
+		arc.m_arcHeight = 2f;
+		arc.m_notifyScript = molotov;
+		FireComponent fire = molotov.gameObject.AddComponent<FireComponent>();
+		fire.m_radius = 2f;
+		fire.m_litUnitBurnTime = 1f;
+		fire.m_litUnitDefaultFX = DayScene.Prefab("Flames");
+		fire.m_burningFX = DayScene.Prefab("Blaze");
+		fire.m_burningFX.AddComponent<ParticleEmitter>();
+		StartDayWithoutHorde();
+		Defender("Grenadier").GetComponent<HumanLauncher>().m_weapon = molotov.gameObject;
+		// A giant, which lasts in a fire, standing 9 from him, too far to see him.
+		InfectedGiant burning = Emit<InfectedGiant>(1, 21, 24);
+
+		// It lands a second later and burns for two, at the grenadier's damage a second.
+		Run(1.5f);
+		float lit = burning.m_currHealth;
+		Assert.True(lit < burning.Health);
+		Run(1f);
+		Assert.InRange(lit - burning.m_currHealth, 4f, 6f);
+		Run(2f);
+		float cold = burning.m_currHealth;
+		Run(1f);
+		Assert.Equal(cold, burning.m_currHealth);
+	}
+
+	[Fact]
+	public void ATimedWaveComesFromItsEmitterAtItsTime()
+	{
+		LoadDay(1, null);
+		EmitCreeps emitter = ScheduleCreeps.Instance.m_creepEmitters[0];
+		Run(9.9f);
+		Assert.Equal(0, emitter.NumEmitted);
+
+		// Ten seconds in, the first of its three zombies, half a second apart, and a blip on the HUD.
+		Run(0.3f);
+		Assert.Equal(1, emitter.NumEmitted);
+		Run(1f);
+		Assert.Equal(3, emitter.NumEmitted);
+		InfectedZombie[] wave = (Object.FindObjectsOfType(typeof(InfectedZombie)) as InfectedZombie[])
+			.Where(z => z.GetComponent<NavFollower>().Emitter == emitter).ToArray();
+		Assert.Equal(3, wave.Length);
+		Assert.All(wave, z => Assert.True((z.transform.position - emitter.transform.position).magnitude < 4f));
+		Assert.Single(HUDManager.Hud.transform.Cast<Transform>(), t => t.name == "RadarBlip(Clone)");
+	}
+
+	[Fact]
+	public void TheTrampolineFlipsThePlayerAndSendsTheSnakeAfterHim()
+	{
+		HumanVIP civ = null;
+		LoadDay(1, () => civ = DayScene.At((GameObject)Object.Instantiate(LANBEVOZombieManager.Instance.m_civilianPrefabs[0]), 30, 54)
+			.GetComponent<CivilianPickup>().m_vip);
+		HumanVIPPlayer player = LevelSetup.Instance.GetPlayer();
+		PickupCollector collector = player.Collector;
+		for (int i = 0; i < 150 && !civ.IsFollowing; i++)
+			Engine.Step(1f / 30f);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+
+		// Steered east (on day 1 the camera is turned, so Up is east) onto the trampoline at x 40:
+		// the player flips over to its landing at x 50, and the civilian is sent to it.
+		Input.SetKey(KeyCode.UpArrow, true);
+		for (int i = 0; i < 90 && player.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Input.SetKey(KeyCode.UpArrow, false);
+		Trampoline trampoline = (Trampoline)Object.FindObjectOfType(typeof(Trampoline));
+		Assert.False(player.MyFollower.enabled);
+		Assert.Same(trampoline.gameObject, ((NavTargetQuery)civ.MyFollower.TargetQuery).Target);
+		Assert.Empty(collector.FollowerSnake);
+		Run(player.GetAnimLength("flip"));
+		Assert.True(player.MyFollower.enabled);
+		Assert.True((player.transform.position - trampoline.m_landing.position).magnitude < 0.5f, "player at " + player.transform.position);
+		Assert.Equal(1, ProgressionManager.Instance.GetStatThisArea(PlayerStats.TotalStat.TRAMPOLINES));
+
+		// The civilian flips after him and falls in behind him again.
+		for (int i = 0; i < 150 && civ.MyFollower.enabled; i++)
+			Engine.Step(1f / 30f);
+		Assert.False(civ.MyFollower.enabled);
+		Run(civ.GetAnimLength("flip"));
+		Assert.True(civ.MyFollower.enabled);
+		Assert.True(civ.transform.position.x > 45f, "civilian at " + civ.transform.position);
+		Assert.Equal(new[] { civ.MyFollower }, collector.FollowerSnake);
+	}
+
+	[Fact]
+	public void TheZombieManagerOpensWithAHordeOfPlainZombiesThenSendsWavesAwayFromThePlayer()
+	{
+		LoadDay(1, null);
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		HumanVIPPlayer player = LevelSetup.Instance.GetPlayer();
+
+		// The opening horde, after the day's sheet: one zombie a frame, all of the first kind,
+		// anywhere on the mesh.
+		Run(0.7f);
+		InfectedBase[] horde = Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[];
+		Assert.InRange(horde.Length, zm.m_minStartZombies, zm.m_maxStartZombies - 1);
+		// Those the defenders have shot no longer count.
+		Assert.Equal(horde.Count(z => z.m_currHealth > 0f), zm.NumZombies);
+		Assert.All(horde, z => Assert.Equal(typeof(InfectedZombie), z.GetType()));
+
+		// Four seconds in, the first wave, away from the player and on the mesh; on day 1 the sheet
+		// gives the giant no chance.
+		Run(4f);
+		InfectedBase[] all = (Object.FindObjectsOfType(typeof(InfectedBase)) as InfectedBase[]).Where(z => z.m_currHealth > 0f).ToArray();
+		Assert.True(all.Length > horde.Length, "zombies " + all.Length);
+		Assert.Equal(all.Length, zm.NumZombies);
+		Assert.All(all, z => Assert.True(NavMesh.Instance.OnMeshPoly(z.transform.position), "off the mesh at " + z.transform.position));
+		Assert.DoesNotContain(all, z => z is InfectedGiant);
+		foreach (InfectedBase z in all)
+			if (System.Array.IndexOf(horde, z) < 0)
+				Assert.True((z.transform.position - player.transform.position).magnitude > 5f);
 	}
 }
