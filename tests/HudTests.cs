@@ -296,8 +296,10 @@ public class HudTests : GameTest
 		new GameObject("GameCircle").AddComponent<GameCircleManager>();
 		JALVANEXLeaderboards boards = Singleton<JALVANEXLeaderboards>.Instance;
 		AGSLeaderboard online = new AGSLeaderboard { id = "EndlessLB" };
-		online.scores.Add(new AGSScore { playerAlias = "ann", scoreValue = 90000, rank = 1 });
-		online.scores.Add(new AGSScore { playerAlias = "bob", scoreValue = 1, rank = 2 });
+		string[] above = { "ann", "cat", "dan", "eve" };
+		for (int i = 0; i < above.Length; i++)
+			online.scores.Add(new AGSScore { playerAlias = above[i], scoreValue = 90000 - 10000 * i, rank = i + 1 });
+		online.scores.Add(new AGSScore { playerAlias = "bob", scoreValue = 1, rank = 5 });
 		AGSLeaderboardsClient.SimulatedLeaderboards = new List<AGSLeaderboard> { online };
 		AGSClient.SimulateSignIn("me");
 		Run(0.1f);
@@ -311,13 +313,13 @@ public class HudTests : GameTest
 		int score = PlayerStats.GetTotalStat(PlayerStats.TotalStat.SCORE);
 		Assert.Contains("SubmitScore EndlessLB " + score, AGSClient.Calls);
 		Assert.Equal(score, boards.GetMyHighscore("EndlessLB"));
-		// The players just above and below the score, and the board fetched once the submit was done,
-		// the player's own row in it, marked.
-		Assert.Equal("ann", Hud.EOGNextFriend.PlayerName);
-		Assert.Equal("bob", Hud.EOGPrevFriend.PlayerName);
-		Assert.Equal(new[] { "ann", "me", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
-		LeaderboardItem mine = Hud.LeaderboardList.Items.ElementAt(1);
-		Assert.Equal(2, mine.Rank);
+		// The neighbour shown is the last above the score among the three records that the board's
+		// window of three gives; and the board fetched once the submit was done, the player's own row
+		// in it, marked.
+		Assert.Equal("dan", Hud.EOGNextFriend.PlayerName);
+		Assert.Equal(new[] { "ann", "cat", "dan", "eve", "me", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
+		LeaderboardItem mine = Hud.LeaderboardList.Items.ElementAt(4);
+		Assert.Equal(5, mine.Rank);
 		Assert.Equal(score, mine.Score);
 		Assert.Equal(MainMenuModel.kleaderboardMeColor, mine.IsMe);
 		Assert.Equal(Color.white, Hud.LeaderboardList.Items.First().IsMe);

@@ -241,11 +241,12 @@ public class RunTests : GameTest
 	[Fact]
 	public void AShieldAbsorbsDamageAndThenExpires()
 	{
-		// The player comes in with a shield (3 s in this scene's box).
+		// The player comes in with a shield for 2.5 s (the box's lasts 3 s).
 		BuildDay();
+		RunUntil(() => PowerupBase.s_currentPowerup is Shield, 5f);
+		Shield shield = (Shield)PowerupBase.s_currentPowerup;
+		float applied = Time.time;
 		RunUntilInControl();
-		Shield shield = PowerupBase.s_currentPowerup as Shield;
-		Assert.NotNull(shield);
 		float health = Player.m_currHealth;
 		Player.TakeDamage(5f, null);
 		Assert.Equal(health, Player.m_currHealth);
@@ -253,8 +254,8 @@ public class RunTests : GameTest
 		Player.GetShieldParams(out left, out total);
 		Assert.Equal(shield.m_damageConsumed, total);
 
-		Run(2.5f);
-		Assert.True(shield == null);
+		RunUntil(() => shield == null, 3f);
+		Assert.InRange(Time.time - applied, 2.4f, 2.6f);
 		Player.GetShieldParams(out left, out total);
 		Assert.Equal(0f, total);
 		health = Player.m_currHealth;
