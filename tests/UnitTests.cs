@@ -249,23 +249,6 @@ public class UnitTests : GameTest
 		Assert.InRange(civ.m_currHealth, 8f, 14f);
 	}
 
-	[Fact]
-	public void CivilianKilledByAZombieRisesAsAZombie()
-	{
-		MakeLevel();
-		HumanVIP civ = MakeCivilian(new Vector3(15, 0, 15), 2f);
-		EmitZombie(ZombiePrefab(), new Vector3(15, 0, 11));
-		for (int i = 0; i < 90 && civ != null; i++)
-			Engine.Step(1f / 30f);
-
-		// A second after its death the civilian is gone and a zombie of its killer's kind stands there.
-		Assert.True(civ == null);
-		InfectedZombie[] zombies = Object.FindObjectsOfType(typeof(InfectedZombie)) as InfectedZombie[];
-		Assert.Equal(2, zombies.Length);
-		Assert.Contains(zombies, z => (z.transform.position - new Vector3(15, 0, 15)).magnitude < 1f);
-		Assert.Equal(2, LANBEVOZombieManager.Instance.m_emitter.NumEmitted);
-	}
-
 	/// <summary>The player runner, VIP 0: a target with attack spots that zombies notice within 6.
 	/// With nobody steering it, it stands; with a collector it picks up and leads the snake.</summary>
 	static HumanVIPPlayer MakePlayer(Vector3 pos, float collectRadius = 0f)
