@@ -27,7 +27,6 @@ public static class BillingService
 	public static event Action<string> RestoreFailed;
 
 	static bool s_nextPurchasePaid;
-	static string s_nextRestoreError;
 	static readonly List<string> s_owned = new List<string>();
 	static int s_lastOrder;
 	static Answers s_answers;
@@ -38,7 +37,6 @@ public static class BillingService
 		{
 			Calls.Clear();
 			s_nextPurchasePaid = false;
-			s_nextRestoreError = null;
 			s_owned.Clear();
 		};
 	}
@@ -63,13 +61,6 @@ public static class BillingService
 	public static void RestorePurchases()
 	{
 		Calls.Add("RestorePurchases");
-		string error = s_nextRestoreError;
-		s_nextRestoreError = null;
-		if (error != null)
-		{
-			Answer(() => { if (RestoreFailed != null) RestoreFailed(error); });
-			return;
-		}
 		List<Receipt> restored = new List<Receipt>();
 		foreach (string productId in s_owned)
 		{
@@ -91,12 +82,6 @@ public static class BillingService
 	public static void SimulateOwned(string productId)
 	{
 		s_owned.Add(productId);
-	}
-
-	/// <summary>Stand-in only: the next restore fails with error.</summary>
-	public static void SimulateNextRestoreFailed(string error)
-	{
-		s_nextRestoreError = error;
 	}
 
 	static void Answer(Action answer)

@@ -1,7 +1,7 @@
 // Stand-in for the native alerts and local notifications plug-in (an Etcetera-style wrapper). Shows
 // nothing: an alert stays open until a test answers it with SimulateButtonClick, which raises
-// JALVANEXEtceteraManager.alertButtonClickedEvent with that button's text. Notifications are only kept in
-// m_notifications. Clearing the notifications registers the default ones again (m_RegisterDefaultNotifications).
+// JALVANEXEtceteraManager.alertButtonClickedEvent with that button's text. Notifications are not kept.
+// Clearing the notifications registers the default ones again (m_RegisterDefaultNotifications).
 using System;
 using System.Collections.Generic;
 
@@ -14,20 +14,10 @@ public class JALVANEXEtcetera : AutoCreatedSingleton<JALVANEXEtcetera>
 		public string[] buttons;
 	}
 
-	public class Notification
-	{
-		public int secondsFromNow;
-		public string title;
-		public string subtitle;
-		public string tickerText;
-		public string extraData;
-	}
-
 	public static Action m_RegisterDefaultNotifications;
 
 	/// <summary>The alerts shown and not answered yet; the last one is on top.</summary>
 	public readonly List<Alert> m_openAlerts = new List<Alert>();
-	public readonly List<Notification> m_notifications = new List<Notification>();
 
 	public void ShowAlertWithTitleMessageOneButton(string title, string message, string button)
 	{
@@ -50,18 +40,10 @@ public class JALVANEXEtcetera : AutoCreatedSingleton<JALVANEXEtcetera>
 
 	public void ScheduleNotification(int secondsFromNow, string title, string subtitle, string tickerText, string extraData = "")
 	{
-		Notification note = new Notification();
-		note.secondsFromNow = secondsFromNow;
-		note.title = title;
-		note.subtitle = subtitle;
-		note.tickerText = tickerText;
-		note.extraData = extraData;
-		m_notifications.Add(note);
 	}
 
 	public void ClearNotifications()
 	{
-		m_notifications.Clear();
 		if (m_RegisterDefaultNotifications != null)
 		{
 			m_RegisterDefaultNotifications();

@@ -29,8 +29,6 @@ namespace UnityEngine
 		public string stringParameter = string.Empty;
 		public float floatParameter;
 		public Object objectReferenceParameter;
-		public string functionName = string.Empty;
-		public float time;
 	}
 
 	public sealed class AnimationState
@@ -51,7 +49,6 @@ namespace UnityEngine
 		public float length { get { return m_clip.length; } }
 		public bool enabled { get { Settle(); return m_enabled; } set { Rebase(); m_enabled = value; } }
 		public float time { get { Settle(); return Now(); } set { m_time = value; m_stamp = Time.time; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public float speed { get { return m_speed; } set { Rebase(); m_speed = value; } }
 		public WrapMode wrapMode { get { return m_wrapMode; } set { m_wrapMode = value; } }
 
@@ -114,7 +111,6 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return States().FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return States().ToList().GetEnumerator(); }
-		public int GetClipCount() { return States().Count; }
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -122,12 +118,6 @@ namespace UnityEngine
 			m_clips = m_clips.Concat(new[] { clip }).ToArray();
 			m_names = m_names.Concat(new[] { newName }).ToArray();
 			if (m_states != null) { m_states.RemoveAll(s => s.name == newName); m_states.Add(new AnimationState(this, clip, newName)); }
-		}
-		public void RemoveClip(string clipName)
-		{
-			int i = Array.IndexOf(m_names, clipName);
-			if (i >= 0) { m_clips = m_clips.Where((c, k) => k != i).ToArray(); m_names = m_names.Where((n, k) => k != i).ToArray(); }
-			if (m_states != null) m_states.RemoveAll(s => s.name == clipName);
 		}
 
 		public bool isPlaying { get { return States().Any(s => s.enabled); } }
@@ -154,8 +144,6 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
 		/// <summary>Plays the state once every other state has stopped (at once with QueueMode.PlayNow).</summary>
 		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
@@ -167,10 +155,7 @@ namespace UnityEngine
 			return state;
 		}
 
-		public void Stop() { m_queued = null; foreach (AnimationState s in States()) s.Stop(); }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 		public void Rewind() { foreach (AnimationState s in States()) s.time = 0f; }
-		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 		/// <summary>Nothing is posed in the stand-in.</summary>
 		public void Sample() { }
 	}

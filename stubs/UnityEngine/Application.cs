@@ -4,15 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, MetroPlayerX86 = 18, MetroPlayerX64 = 19, MetroPlayerARM = 20 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum RuntimePlatform { Android = 11 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Application
 	{
 		internal static string s_loadedLevelName = string.Empty;
-		internal static int s_loadedLevel;
-		internal static bool s_isLoadingLevel;
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		internal static readonly List<LogCallback> s_logCallbacks = new List<LogCallback>();
@@ -20,28 +18,18 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isWebPlayer { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static NetworkReachability internetReachability { get { return Engine.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string unityVersion { get { return "4.3.4f1"; } }
 
 		public static string persistentDataPath { get { return Engine.DataPath; } }
-		public static string temporaryCachePath { get { return Engine.DataPath; } }
-		public static string dataPath { get { return System.AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Engine.ResourcesPath; } }
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
-		public static bool isLoadingLevel { get { return s_isLoadingLevel; } }
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
-		public static void LoadLevel(int index) { Engine.LoadLevel(Engine.LevelName(index) ?? index.ToString(), false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevel(name, false); }
 		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.LoadLevel(name, true); }
 
-		public static void OpenURL(string url) { Engine.OpenedURLs.Add(url); }
+		public static void OpenURL(string url) { }
 		/// <summary>The player quits: every script hears OnApplicationQuit; Engine.QuitRequested is set.</summary>
 		public static void Quit()
 		{
@@ -49,7 +37,5 @@ namespace UnityEngine
 			Engine.SendToAll("OnApplicationQuit");
 		}
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallbacks.Clear(); if (handler != null) s_logCallbacks.Add(handler); }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { RegisterLogCallback(handler); }
-		public static void CaptureScreenshot(string filename) { }
 	}
 }

@@ -29,9 +29,7 @@ namespace UnityEngine
 		}
 
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
 		public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 
 		public bool Intersects(Bounds bounds)
 		{
@@ -39,47 +37,6 @@ namespace UnityEngine
 			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
 		}
 
-		public float SqrDistance(Vector3 point)
-		{
-			float d = 0f;
-			for (int i = 0; i < 3; i++)
-			{
-				float lo = m_Center[i] - m_Extents[i], hi = m_Center[i] + m_Extents[i], p = point[i];
-				if (p < lo) d += (lo - p) * (lo - p);
-				else if (p > hi) d += (p - hi) * (p - hi);
-			}
-			return d;
-		}
-
-		public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-
-		// Slab test; distance is where the ray enters the box (negative when it starts inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-			Vector3 o = ray.origin, dir = ray.direction;
-			distance = 0f;
-			for (int i = 0; i < 3; i++)
-			{
-				float lo = m_Center[i] - m_Extents[i], hi = m_Center[i] + m_Extents[i];
-				if (Math.Abs(dir[i]) < 1e-12f)
-				{
-					if (o[i] < lo || o[i] > hi) return false;
-					continue;
-				}
-				float t1 = (lo - o[i]) / dir[i], t2 = (hi - o[i]) / dir[i];
-				if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-				tMin = Math.Max(tMin, t1);
-				tMax = Math.Min(tMax, t2);
-				if (tMin > tMax) return false;
-			}
-			if (tMax < 0f) return false;
-			distance = float.IsNegativeInfinity(tMin) ? 0f : tMin;
-			return true;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 		public override bool Equals(object other) { return other is Bounds b && m_Center.Equals(b.m_Center) && m_Extents.Equals(b.m_Extents); }
 		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
 		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
@@ -14,17 +12,12 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.0196078438f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float m_aspect = -1f;
 
 		/// <summary>The first enabled camera tagged "MainCamera" on an active object.</summary>
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
-		/// <summary>Only set while a camera renders, which never happens in the stand-in.</summary>
-		public static Camera current { get { return null; } }
 		public static Camera[] allCameras { get { return ((Camera[])FindObjectsOfType(typeof(Camera))).Where(c => c.enabled).ToArray(); } }
 
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
@@ -34,7 +27,6 @@ namespace UnityEngine
 			get { return m_aspect > 0f ? m_aspect : pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; }
 			set { m_aspect = value; }
 		}
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public Rect pixelRect
 		{
@@ -73,13 +65,5 @@ namespace UnityEngine
 			Rect r = pixelRect;
 			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
 		}
-		/// <summary>From the near plane through the point (along the view direction when orthographic).</summary>
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 dir = orthographic ? transform.forward : origin - transform.position;
-			return new Ray(origin, dir);
-		}
-		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
 }

@@ -29,8 +29,7 @@ namespace UnityEngine
 		public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		/// <summary>The data folder (Application.persistentDataPath, PlayerPrefs), from GAME_DATA_DIR.</summary>
 		public static string DataPath { get; private set; }
-		/// <summary>URLs given to Application.OpenURL, and whether Application.Quit was called.</summary>
-		public static readonly List<string> OpenedURLs = new List<string>();
+		/// <summary>Whether Application.Quit was called.</summary>
 		public static bool QuitRequested;
 		/// <summary>Whether Application.internetReachability reports a network (a test's switch; off
 		/// after Reset). The services still answer only through their stand-ins.</summary>
@@ -58,8 +57,8 @@ namespace UnityEngine
 			Time.ResetClock();
 			Random.seed = 0;
 			SceneLoader = null;
-			OpenedURLs.Clear(); QuitRequested = false; Online = false;
-			Application.s_loadedLevelName = string.Empty; Application.s_loadedLevel = 0;
+			QuitRequested = false; Online = false;
+			Application.s_loadedLevelName = string.Empty;
 			ReadDataPath();
 			PlayerPrefs.Reload();
 			if (OnReset != null) OnReset();
@@ -454,19 +453,15 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float rate; }
+		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; }
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float rate)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float delay)
 		{
-			s_invokes.Add(new InvokeEntry { owner = mb, method = method, time = Time.time + delay, rate = rate });
+			s_invokes.Add(new InvokeEntry { owner = mb, method = method, time = Time.time + delay });
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
 		{
 			s_invokes.RemoveAll(e => e.owner == (object)mb && (method == null || e.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			return s_invokes.Any(e => e.owner == (object)mb && (method == null || e.method == method));
 		}
 		static void RunInvokes()
 		{
@@ -474,7 +469,7 @@ namespace UnityEngine
 			{
 				if (!s_invokes.Contains(e)) continue;
 				if (e.owner == null) { s_invokes.Remove(e); continue; }
-				if (e.rate > 0f) e.time += e.rate; else s_invokes.Remove(e);
+				s_invokes.Remove(e);
 				Messages.Invoke(e.owner, e.method, null, false);
 			}
 		}
@@ -484,11 +479,8 @@ namespace UnityEngine
 		{
 			AsyncOperation op = new AsyncOperation();
 			s_pendingLoads.Add(new KeyValuePair<string, AsyncOperation>((additive ? "+" : "") + name, op));
-			Application.s_isLoadingLevel = true;
 			return op;
 		}
-
-		internal static string LevelName(int index) { return index >= 0 && index < s_levelNames.Count ? s_levelNames[index] : null; }
 
 		/// <summary>Finishes the first pending load, as Unity finishes one load at a time over frames; a
 		/// scene not in the build only logs its error.</summary>
@@ -517,12 +509,11 @@ namespace UnityEngine
 				}
 				if (!s_levelNames.Contains(name)) s_levelNames.Add(name);
 				int index = s_levelNames.IndexOf(name);
-				if (!additive) { Application.s_loadedLevelName = name; Application.s_loadedLevel = index; Time.LevelLoaded(); }
+				if (!additive) Application.s_loadedLevelName = name;
 				BuildScene(build);
 				if (!additive) SendToAll("OnLevelWasLoaded", index);
 				break;
 			}
-			Application.s_isLoadingLevel = s_pendingLoads.Count > 0;
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject (Unity 4 API): components, the active state of a real tree,
-// tags and layers, Find*, SendMessage/BroadcastMessage by reflection and the Unity 4 shortcuts.
+// tags and layers, Find*, SendMessage by reflection and the Unity 4 shortcuts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,10 +18,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool register)
 		{
 			this.name = name;
@@ -65,7 +61,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { Type t = Engine.FindType(type); return t == null ? null : GetComponent(t); }
 		public Component[] GetComponents(Type type) { return Engine.TypedArray<Component>(type, m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c))); }
 		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
 
@@ -76,7 +71,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var all = m_transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
@@ -85,35 +79,13 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])GetComponentsInChildren(typeof(T), false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return (T[])GetComponentsInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; t != null; t = t.m_parent) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() where T : Component { return (T)GetComponentInParent(typeof(T)); }
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent) any |= Messages.Send(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (Transform t in m_transform.SelfAndDescendants().ToList()) any |= Messages.Send(t.gameObject, methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		public static GameObject Find(string name)
@@ -130,7 +102,6 @@ namespace UnityEngine
 			}
 			return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return Engine.SceneObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray(); }
 

@@ -1,22 +1,19 @@
 // Stand-in for UnityEngine.Input, Touch and TouchPhase (Unity 4 API): nothing is pressed or touched
-// unless a test says so through the stand-in-only calls PressKey, SetKey, SetMousePosition and
-// SetTouches, which act from the next frame (Time.frameCount + 1) on. As on a phone, the first touch
-// also works the mouse: GetMouseButton(0) holds while the finger is down, and mousePosition is where
-// it is.
+// unless a test says so through the stand-in-only calls PressKey, SetKey and SetTouches, which
+// act from the next frame (Time.frameCount + 1) on. As on a phone, the first touch also works the
+// mouse: GetMouseButton(0) holds while the finger is down, and mousePosition is where it is.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -24,11 +21,10 @@ namespace UnityEngine
 	{
 		// Each key is held over the frames [from, to).
 		static readonly Dictionary<KeyCode, KeyValuePair<int, int>> s_keys = new Dictionary<KeyCode, KeyValuePair<int, int>>();
-		static Vector3 s_mousePosition;
 		static Touch[] s_touches = new Touch[0];
 		static int s_touchFrame = -1;
 
-		static Input() { Engine.OnReset += () => { s_keys.Clear(); s_mousePosition = Vector3.zero; s_touches = new Touch[0]; s_touchFrame = -1; }; }
+		static Input() { Engine.OnReset += () => { s_keys.Clear(); s_touches = new Touch[0]; s_touchFrame = -1; }; }
 
 		static int Next { get { return Time.frameCount + 1; } }
 
@@ -43,30 +39,25 @@ namespace UnityEngine
 			if (down && !held) s_keys[key] = new KeyValuePair<int, int>(Next, int.MaxValue);
 			else if (!down && held) s_keys[key] = new KeyValuePair<int, int>(k.Key, Next);
 		}
-		/// <summary>Stand-in only: where the mouse is, in pixels from the bottom left.</summary>
-		public static void SetMousePosition(Vector3 position) { s_mousePosition = position; }
 		/// <summary>Stand-in only: the touches of the next frame (one frame only).</summary>
 		public static void SetTouches(params Touch[] touches) { s_touches = (Touch[])touches.Clone(); s_touchFrame = Next; }
 
 		public static bool GetKey(KeyCode key) { KeyValuePair<int, int> k; return s_keys.TryGetValue(key, out k) && k.Key <= Time.frameCount && Time.frameCount < k.Value; }
 		public static bool GetKeyDown(KeyCode key) { KeyValuePair<int, int> k; return s_keys.TryGetValue(key, out k) && k.Key == Time.frameCount; }
-		public static bool GetKeyUp(KeyCode key) { KeyValuePair<int, int> k; return s_keys.TryGetValue(key, out k) && k.Value == Time.frameCount; }
 
 		public static bool GetMouseButton(int button)
 		{
 			return GetKey(KeyCode.Mouse0 + button) || (button == 0 && touchCount > 0 && s_touches[0].phase != TouchPhase.Ended && s_touches[0].phase != TouchPhase.Canceled);
 		}
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static Vector3 mousePosition { get { return touchCount > 0 ? (Vector3)s_touches[0].position : s_mousePosition; } }
+		public static Vector3 mousePosition { get { return touchCount > 0 ? (Vector3)s_touches[0].position : Vector3.zero; } }
 
 		public static bool anyKeyDown { get { return s_keys.Keys.Any(GetKeyDown); } }
 		/// <summary>No virtual buttons or axes are set up in the stand-in.</summary>
 		public static bool GetButtonDown(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
 
 		public static Touch[] touches { get { return s_touchFrame == Time.frameCount ? (Touch[])s_touches.Clone() : new Touch[0]; } }
 		public static int touchCount { get { return s_touchFrame == Time.frameCount ? s_touches.Length : 0; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
-		public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
 	}
 }

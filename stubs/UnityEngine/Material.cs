@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Material and Shader (Unity 4 API): a material keeps its shader and its
-// named colours, floats, textures and texture offsets/scales; nothing is drawn. Shader.Find gives one
-// shader object per name; the global shader values are kept.
+// named colours, textures and texture offsets/scales; nothing is drawn. Shader.Find gives one shader
+// object per name.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
 		[System.NonSerialized] internal Renderer m_owner;
 		Shader m_shader;
 		Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-		Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
 		Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
@@ -23,7 +22,6 @@ namespace UnityEngine
 			m_shader = source.m_shader;
 			name = source.name;
 			m_colors = new Dictionary<string, Color>(source.m_colors);
-			m_floats = new Dictionary<string, float>(source.m_floats);
 			m_textures = new Dictionary<string, Texture>(source.m_textures);
 			m_offsets = new Dictionary<string, Vector2>(source.m_offsets);
 			m_scales = new Dictionary<string, Vector2>(source.m_scales);
@@ -40,7 +38,6 @@ namespace UnityEngine
 		public Shader shader { get { return m_shader; } set { m_shader = value; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public int renderQueue { get { return m_renderQueue >= 0 ? m_renderQueue : 2000; } set { m_renderQueue = value; } }
 
@@ -48,7 +45,7 @@ namespace UnityEngine
 		/// shader (_TintColor for the "Particles/" shaders, _Color for the others).</summary>
 		public bool HasProperty(string propertyName)
 		{
-			if (m_colors.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName)) return true;
+			if (m_colors.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName)) return true;
 			return propertyName == "_MainTex" || propertyName == TintName();
 		}
 		string TintName() { return m_shader != null && m_shader.name.StartsWith("Particles/") ? "_TintColor" : "_Color"; }
@@ -61,8 +58,6 @@ namespace UnityEngine
 			return Color.clear;
 		}
 		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
-		public float GetFloat(string propertyName) { float f; return m_floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
@@ -75,9 +70,7 @@ namespace UnityEngine
 	public sealed class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, object> s_globals = new Dictionary<string, object>();
 
-		static Shader() { Engine.OnReset += () => s_globals.Clear(); }
 		Shader() { }
 
 		/// <summary>Stand-in: every shader the game names is in the build; one object per name.</summary>
@@ -87,10 +80,7 @@ namespace UnityEngine
 			if (!s_shaders.TryGetValue(name, out s)) s_shaders[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static void SetGlobalColor(string propertyName, Color color) { s_globals[propertyName] = color; }
-		public static void SetGlobalFloat(string propertyName, float value) { s_globals[propertyName] = value; }
-		public static void SetGlobalTexture(string propertyName, Texture tex) { s_globals[propertyName] = tex; }
-		/// <summary>Stand-in only: a value given to one of the SetGlobal calls, or null.</summary>
-		public static object GetGlobal(string propertyName) { object v; return s_globals.TryGetValue(propertyName, out v) ? v : null; }
+		public static void SetGlobalColor(string propertyName, Color color) { }
+		public static void SetGlobalFloat(string propertyName, float value) { }
 	}
 }

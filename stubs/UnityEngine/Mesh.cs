@@ -30,18 +30,9 @@ namespace UnityEngine
 		public Vector2[] uv2 { get { return (Vector2[])m_uv2.Clone(); } set { m_uv2 = Copy(value); } }
 		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = Copy(value); } }
 		public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = Copy(value); } }
-		public int vertexCount { get { return m_vertices.Length; } }
-		public int subMeshCount { get { return 1; } }
 		public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
 
 		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
-
-		public void Clear()
-		{
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_tangents = new Vector4[0];
-			m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_colors = new Color[0]; m_triangles = new int[0];
-			m_bounds = new Bounds();
-		}
 
 		public void RecalculateBounds()
 		{
@@ -49,20 +40,6 @@ namespace UnityEngine
 			Bounds b = new Bounds(m_vertices[0], Vector3.zero);
 			foreach (Vector3 v in m_vertices) b.Encapsulate(v);
 			m_bounds = b;
-		}
-
-		/// <summary>Each vertex gets the normalised sum of its triangles' face normals.</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_vertices.Length];
-			for (int i = 0; i + 2 < m_triangles.Length; i += 3)
-			{
-				int a = m_triangles[i], b = m_triangles[i + 1], c = m_triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a]);
-				n[a] += face; n[b] += face; n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_normals = n;
 		}
 	}
 

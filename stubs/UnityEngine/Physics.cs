@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool m_enabled = true;
 		public bool isTrigger;
-		public PhysicMaterial material;
-		public PhysicMaterial sharedMaterial;
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public Rigidbody attachedRigidbody
 		{
@@ -80,66 +78,23 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-		internal override Bounds LocalBounds()
-		{
-			Vector3 size = Vector3.one * radius * 2f;
-			size[direction] = Mathf.Max(height, radius * 2f);
-			return new Bounds(center, size);
-		}
-	}
-
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
-		public bool smoothSphereCollisions;
 		internal override Bounds LocalBounds() { return sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero); }
 	}
-
-	public class PhysicMaterial : Object { }
-
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
-		public bool detectCollisions = true;
-		public bool freezeRotation;
-		public float mass = 1f;
-		public float drag;
-		public float angularDrag = 0.05f;
-		public RigidbodyConstraints constraints;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
 		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void AddForce(Vector3 force) { }
-		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void AddTorque(Vector3 torque) { }
-		public void Sleep() { }
-		public void WakeUp() { }
-		public bool IsSleeping() { return false; }
 	}
 
 	public static class Physics
 	{
-		public const int kDefaultRaycastLayers = -5;
-		public const int kAllLayers = -1;
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-		public const int IgnoreRaycastLayer = 4;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-
 		static readonly HashSet<long> s_touching = new HashSet<long>();
 		static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
@@ -167,7 +122,6 @@ namespace UnityEngine
 			return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<Collider>()).Where(c => !c.m_destroyed && c.m_enabled);
 		}
 
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			return Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapsSphere(position, radius)).ToArray();

@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine.Screen, ScreenOrientation and SleepTimeout (Unity 4 API): an 800x480
-// landscape phone screen. Screen.SetResolution changes the size; turning the orientation between
-// portrait and landscape swaps width and height, as a phone's screen does.
+// landscape phone screen; turning the orientation between portrait and landscape swaps width and
+// height, as a phone's screen does.
 namespace UnityEngine
 {
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, AutoRotation = 5 }
 
 	public sealed class SleepTimeout
 	{
-		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 
@@ -26,7 +25,6 @@ namespace UnityEngine
 
 		public static int width { get { return s_width; } }
 		public static int height { get { return s_height; } }
-		public static float dpi { get { return 240f; } }
 		public static int sleepTimeout { get; set; }
 		public static bool autorotateToPortrait { get; set; }
 		public static bool autorotateToPortraitUpsideDown { get; set; }
@@ -44,7 +42,5 @@ namespace UnityEngine
 				s_orientation = value;
 			}
 		}
-
-		public static void SetResolution(int width, int height, bool fullscreen) { s_width = width; s_height = height; }
 	}
 }

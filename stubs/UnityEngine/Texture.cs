@@ -1,59 +1,18 @@
-// Stand-in for UnityEngine.Texture and Texture2D (Unity 4 API): a texture has a size and blank
-// pixels that Get/SetPixel(s) read and write; LoadImage takes the size from a PNG or JPEG header
-// (the picture itself is not decoded).
+// Stand-in for UnityEngine.Texture and Texture2D (Unity 4 API): a blank texture; LoadImage checks for
+// the size in a PNG or JPEG header (the picture itself is not decoded).
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
-	public class Texture : Object
-	{
-		internal int m_width, m_height;
-		public virtual int width { get { return m_width; } set { m_width = value; } }
-		public virtual int height { get { return m_height; } set { m_height = value; } }
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture
 	{
-		Color[] m_pixels;
-		TextureFormat m_format;
+		public Texture2D(int width, int height) { }
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			m_width = width; m_height = height; m_format = format;
-		}
-
-		public TextureFormat format { get { return m_format; } }
-
-		Color[] Pixels { get { if (m_pixels == null || m_pixels.Length != m_width * m_height) m_pixels = new Color[m_width * m_height]; return m_pixels; } }
-		int Index(int x, int y)
-		{
-			if (wrapMode == TextureWrapMode.Clamp) { x = Mathf.Clamp(x, 0, m_width - 1); y = Mathf.Clamp(y, 0, m_height - 1); }
-			else { x = ((x % m_width) + m_width) % m_width; y = ((y % m_height) + m_height) % m_height; }
-			return y * m_width + x;
-		}
-
-		public Color GetPixel(int x, int y) { return m_width == 0 || m_height == 0 ? Color.clear : Pixels[Index(x, y)]; }
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) Pixels[y * m_width + x] = color; }
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-		public void SetPixels(Color[] colors) { if (colors.Length == m_width * m_height) m_pixels = (Color[])colors.Clone(); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-		/// <summary>Takes the size from PNG or JPEG data and clears the pixels; other data gives false
-		/// and leaves Unity's 8x8 "no image" size.</summary>
+		/// <summary>True for PNG or JPEG data with a size in its header; other data gives false.</summary>
 		public bool LoadImage(byte[] data)
 		{
 			int w, h;
-			bool ok = ImageSize(data, out w, out h);
-			if (!ok) { w = 8; h = 8; }
-			m_width = w; m_height = h; m_pixels = null;
-			return ok;
+			return ImageSize(data, out w, out h);
 		}
 
 		static bool ImageSize(byte[] d, out int w, out int h)

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; hasChanged = true; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; hasChanged = true; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; hasChanged = true; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -43,7 +42,6 @@ namespace UnityEngine
 			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale
 		{
 			get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
@@ -54,7 +52,6 @@ namespace UnityEngine
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == m_parent) return;
@@ -75,9 +72,6 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public void DetachChildren() { foreach (Transform c in m_children.ToList()) c.parent = null; }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
 		public IEnumerator GetEnumerator() { return m_children.ToList().GetEnumerator(); }
 
 		/// <summary>A child by name, or by a path of names separated by '/'.</summary>
@@ -95,15 +89,11 @@ namespace UnityEngine
 		public Transform FindChild(string name) { return Find(name); }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
 		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
@@ -112,22 +102,12 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
 		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{

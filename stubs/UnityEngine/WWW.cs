@@ -19,13 +19,11 @@ namespace UnityEngine
 		readonly string m_url;
 		byte[] m_bytes = new byte[0];
 		string m_error;
-		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		volatile bool m_done;
 		Texture2D m_texture;
 
 		public WWW(string url) : this(url, null, (IDictionary)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (IDictionary)null) { }
 		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, (IDictionary)headers) { }
 
 		WWW(string url, byte[] postData, IDictionary headers)
@@ -59,11 +57,7 @@ namespace UnityEngine
 							req.Content.Headers.TryAddWithoutValidation(h.Key.ToString(), h.Value.ToString());
 				using (HttpResponseMessage resp = await s_http.SendAsync(req))
 				{
-					Dictionary<string, string> hs = new Dictionary<string, string>();
-					hs["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-					foreach (var h in resp.Headers.Concat(resp.Content.Headers)) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
 					m_bytes = await resp.Content.ReadAsByteArrayAsync();
-					m_headers = hs;
 					if (!resp.IsSuccessStatusCode) m_error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
 			}
@@ -80,7 +74,6 @@ namespace UnityEngine
 
 		public string url { get { return m_url; } }
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
 		/// <summary>Null on success; else the reason the request failed.</summary>
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
@@ -92,8 +85,7 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-		public Dictionary<string, string> responseHeaders { get { return m_done ? m_headers : new Dictionary<string, string>(); } }
-		/// <summary>The downloaded picture (its size from the PNG/JPEG header); an 8x8 texture for other data.</summary>
+		/// <summary>The downloaded picture, as a blank texture.</summary>
 		public Texture2D texture
 		{
 			get
@@ -102,8 +94,6 @@ namespace UnityEngine
 				return m_texture;
 			}
 		}
-		/// <summary>No asset bundle format is read by the stand-in: always null.</summary>
-		public AssetBundle assetBundle { get { return null; } }
 		public void Dispose() { }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
@@ -114,7 +104,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		/// <summary>The fields URL-encoded as name=value pairs joined by '&amp;'.</summary>
 		public byte[] data
@@ -127,9 +116,5 @@ namespace UnityEngine
 		public Hashtable headers { get { return new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 	}
 
-	public sealed class AssetBundle : Object
-	{
-		public Object mainAsset { get { return null; } }
-		public void Unload(bool unloadAllLoadedObjects) { }
-	}
+	public sealed class AssetBundle : Object { }
 }
