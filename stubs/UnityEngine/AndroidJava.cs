@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass (Unity 4 API): the Java side of
-// the phone. Each call, field read or write goes to AndroidDevice (stand-in only), which records it
-// and answers from AndroidDevice.Settings, keyed "java.class.Name.member".
+// the phone. Each call or field read goes to AndroidDevice (stand-in only), which records it and
+// answers from AndroidDevice.Settings, keyed "java.class.Name.member".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,20 +11,13 @@ namespace UnityEngine
 	{
 		internal readonly string m_className;
 
-		public AndroidJavaObject(string className, params object[] args) : this(className, false)
-		{
-			AndroidDevice.Answer(className, "<init>", args);
-		}
 		internal AndroidJavaObject(string className, bool unused) { m_className = className; }
 
 		public void Call(string methodName, params object[] args) { AndroidDevice.Answer(m_className, methodName, args); }
 		public T Call<T>(string methodName, params object[] args) { return AndroidDevice.As<T>(AndroidDevice.Answer(m_className, methodName, args)); }
-		public void CallStatic(string methodName, params object[] args) { AndroidDevice.Answer(m_className, methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return AndroidDevice.As<T>(AndroidDevice.Answer(m_className, methodName, args)); }
 		public T Get<T>(string fieldName) { return AndroidDevice.As<T>(AndroidDevice.Answer(m_className, fieldName, null)); }
 		public T GetStatic<T>(string fieldName) { return AndroidDevice.As<T>(AndroidDevice.Answer(m_className, fieldName, null)); }
-		public void Set<T>(string fieldName, T val) { AndroidDevice.Settings[m_className + "." + fieldName] = val; }
-		public void SetStatic<T>(string fieldName, T val) { AndroidDevice.Settings[m_className + "." + fieldName] = val; }
 		public void Dispose() { }
 	}
 

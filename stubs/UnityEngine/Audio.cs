@@ -6,33 +6,28 @@ using System;
 
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Logarithmic = 0 }
 
 	public sealed class AudioClip : Object
 	{
-		int m_samples, m_channels, m_frequency;
+		int m_samples, m_frequency;
 
 		public float length { get { return m_frequency > 0 ? (float)m_samples / m_frequency : 0f; } }
-		public int samples { get { return m_samples; } }
-		public int channels { get { return m_channels; } }
-		public int frequency { get { return m_frequency; } }
-		public bool isReadyToPlay { get { return true; } }
 
 		/// <summary>A silent clip of lengthSamples samples at frequency per second.</summary>
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, m_samples = lengthSamples, m_channels = channels, m_frequency = frequency };
+			return new AudioClip { name = name, m_samples = lengthSamples, m_frequency = frequency };
 		}
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
-		static float s_volume = 1f, s_pausedTotal, s_pauseStart;
+		static float s_pausedTotal, s_pauseStart;
 		static bool s_pause;
 
-		static AudioListener() { Engine.OnReset += () => { s_volume = 1f; s_pause = false; s_pausedTotal = 0f; }; }
+		static AudioListener() { Engine.OnReset += () => { s_pause = false; s_pausedTotal = 0f; }; }
 
-		public static float volume { get { return s_volume; } set { s_volume = value; } }
 		public static bool pause
 		{
 			get { return s_pause; }
@@ -56,7 +51,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public float pan;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 
@@ -74,18 +68,6 @@ namespace UnityEngine
 				if (!m_playing || m_paused || clip == null || !isActiveAndEnabled) return false;
 				return loop || Elapsed < clip.length;
 			}
-		}
-
-		/// <summary>Seconds into the clip.</summary>
-		public float time
-		{
-			get
-			{
-				if (!m_playing || clip == null || clip.length <= 0f) return 0f;
-				float t = Mathf.Max(0f, Elapsed);
-				return loop ? t % clip.length : Mathf.Min(t, clip.length);
-			}
-			set { m_start = (m_paused ? m_pausedAt : AudioListener.Clock) - value / Mathf.Max(Mathf.Abs(pitch), 1e-6f); }
 		}
 
 		/// <summary>Starts the clip from the beginning, or resumes it after Pause.</summary>

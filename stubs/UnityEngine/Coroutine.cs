@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's yield instructions (Unity 4 API): Coroutine, WaitForSeconds,
-// WaitForEndOfFrame, WaitForFixedUpdate and AsyncOperation, run by the stand-in's frame loop.
+// WaitForEndOfFrame and AsyncOperation, run by the stand-in's frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_root;
 		internal string m_methodName;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
@@ -28,14 +27,10 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_done;
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
-
 		static void Write(object message, LogType type, string stackTrace = "")
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -16,20 +14,11 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(message, LogType.Log); }
-		public static void Log(object message, Object context) { Write(message, LogType.Log); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning); }
 		public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
 		public static void LogError(object message) { Write(message, LogType.Error); }
-		public static void LogError(object message, Object context) { Write(message, LogType.Error); }
 		public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? ""); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 }

@@ -387,7 +387,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { m_owner = mb, m_root = routine, m_methodName = methodName };
+			Coroutine co = new Coroutine { m_owner = mb, m_methodName = methodName };
 			co.m_stack.Push(routine);
 			s_coroutines.Add(co);
 			Advance(co);

@@ -4,7 +4,7 @@ namespace UnityEngine
 {
 	public sealed class GL
 	{
-		public const int LINES = 1, TRIANGLES = 4, QUADS = 7;
+		public const int LINES = 1;
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Vertex(Vector3 v) { }

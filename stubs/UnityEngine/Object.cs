@@ -14,7 +14,6 @@ namespace UnityEngine
 		[NonSerialized] public HideFlags hideFlags;
 
 		public virtual string name { get { return m_name ?? string.Empty; } set { m_name = value; } }
-		public int GetInstanceID() { return m_instanceId; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -31,10 +30,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-		public static void DestroyObject(Object obj) { Engine.Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
@@ -46,8 +42,6 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 		/// <summary>Active scene objects of the type (GameObjects or components), in an array of that
 		/// type as Unity gives it.</summary>
 		public static Object[] FindObjectsOfType(Type type) { return Engine.Find(type, false, false); }
@@ -55,7 +49,7 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfTypeIncludingAssets(Type type) { return Engine.Find(type, true, true); }
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { HideAndDontSave = 13 }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 	public enum Space { World = 0, Self = 1 }
 }

@@ -20,10 +20,10 @@ namespace UnityEngine
 				if (File.Exists(FilePath))
 					foreach (JsonProperty p in JsonDocument.Parse(File.ReadAllText(FilePath)).RootElement.EnumerateObject())
 					{
-						// Each value is kept as [kind, value] so that an int and a float stay apart.
+						// Each value is kept as [kind, value] so that an int and a string stay apart.
 						string kind = p.Value[0].GetString();
 						JsonElement v = p.Value[1];
-						s_prefs[p.Name] = kind == "i" ? (object)v.GetInt32() : kind == "f" ? (object)v.GetSingle() : v.GetString();
+						s_prefs[p.Name] = kind == "i" ? (object)v.GetInt32() : v.GetString();
 					}
 				return s_prefs;
 			}
@@ -35,23 +35,15 @@ namespace UnityEngine
 		static T Get<T>(string key, T defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is T ? (T)v : defaultValue; }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
-		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Engine.DataPath);
 			Dictionary<string, object[]> file = new Dictionary<string, object[]>();
 			foreach (KeyValuePair<string, object> p in Prefs)
-				file[p.Key] = new object[] { p.Value is int ? "i" : p.Value is float ? "f" : "s", p.Value };
+				file[p.Key] = new object[] { p.Value is int ? "i" : "s", p.Value };
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(file));
 		}
 	}

@@ -28,11 +28,6 @@ namespace UnityEngine
 			return min;
 		}
 
-		[Obsolete("Use Random.Range instead")]
-		public static float RandomRange(float min, float max) { return Range(min, max); }
-		[Obsolete("Use Random.Range instead")]
-		public static int RandomRange(int min, int max) { return Range(min, max); }
-
 		public static Vector3 onUnitSphere
 		{
 			get
@@ -48,17 +43,6 @@ namespace UnityEngine
 			{
 				float angle = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
 				return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-			}
-		}
-
-		// Uniform over all rotations.
-		public static Quaternion rotation
-		{
-			get
-			{
-				float u1 = value, u2 = Range(0f, 2f * Mathf.PI), u3 = Range(0f, 2f * Mathf.PI);
-				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
 			}
 		}
 	}

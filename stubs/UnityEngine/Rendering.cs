@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's renderers (Unity 4 API): Renderer, MeshRenderer, SkinnedMeshRenderer,
 // LineRenderer, TrailRenderer and Projector. State only, nothing draws. Reading material/materials
 // gives the renderer its own copies of the shared materials on first access, as Unity does.
-using System;
 
 namespace UnityEngine
 {
@@ -53,7 +52,6 @@ namespace UnityEngine
 		}
 
 		public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
-		public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
 
 		/// <summary>World-space box around the mesh (MeshFilter or skinned), or a point at the position.</summary>
 		public Bounds bounds
@@ -90,14 +88,11 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		Vector3[] m_positions = new Vector3[2];
 		public float startWidth = 1f, endWidth = 1f;
 
-		public void SetVertexCount(int count) { Array.Resize(ref m_positions, Mathf.Max(0, count)); }
-		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		/// <summary>Stand-in only: the points set so far.</summary>
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
 	}
 
 	public class TrailRenderer : Renderer
@@ -115,8 +110,6 @@ namespace UnityEngine
 
 	public class Projector : Behaviour
 	{
-		public bool isOrthoGraphic;
 		public float orthoGraphicSize = 10f;
-		public Material material;
 	}
 }

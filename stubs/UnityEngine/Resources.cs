@@ -20,7 +20,6 @@ namespace UnityEngine
 	{
 		internal byte[] m_bytes;
 		public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
-		public byte[] bytes { get { return m_bytes; } }
 	}
 
 	public static class Resources
@@ -35,7 +34,6 @@ namespace UnityEngine
 		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string key = path + "|" + systemTypeInstance.FullName;
@@ -72,18 +70,8 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static Object[] LoadAll(string path, Type type)
-		{
-			string dir = Path.Combine(Engine.ResourcesPath, path);
-			if (!Directory.Exists(dir)) return Engine.TypedArray<Object>(type, new Object[0]);
-			IEnumerable<string> names = Directory.GetFiles(dir).Select(f => Path.GetFileName(f))
-				.Select(f => f.EndsWith(".prefab.json") ? f.Substring(0, f.Length - 12) : Path.GetFileNameWithoutExtension(f)).Distinct();
-			return Engine.TypedArray(type, names.Select(n => Load(path + "/" + n, type)).Where(o => o != null));
-		}
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.Find(type, true, true); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	/// <summary>Stand-in only: builds an asset GameObject tree from a prefab's JSON.</summary>

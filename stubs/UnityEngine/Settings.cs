@@ -32,6 +32,5 @@ namespace UnityEngine
 		public static QualityLevel currentLevel { get { return (QualityLevel)s_level; } set { SetQualityLevel((int)value); } }
 		public static int GetQualityLevel() { return s_level; }
 		public static void SetQualityLevel(int index) { s_level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
 	}
 }

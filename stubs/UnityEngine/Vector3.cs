@@ -13,24 +13,9 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index) { case 0: return x; case 1: return y; case 2: return z; }
-				throw new IndexOutOfRangeException("Invalid Vector3 index!");
-			}
-			set
-			{
-				switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
-			}
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
@@ -39,9 +24,7 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float new_x, float new_y, float new_z) { x = new_x; y = new_y; z = new_z; }
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
 		public static Vector3 Normalize(Vector3 value)
 		{
@@ -53,23 +36,10 @@ namespace UnityEngine
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static float Distance(Vector3 a, Vector3 b) { return Magnitude(a - b); }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 		public static Vector3 Lerp(Vector3 from, Vector3 to, float t) { t = Mathf.Clamp01(t); return new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t); }
 		public static float Angle(Vector3 from, Vector3 to) { return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg; }
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return -2f * Dot(inNormal, inDirection) * inNormal + inDirection; }
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float d = Dot(onNormal, onNormal);
-			return d < float.Epsilon ? zero : onNormal * Dot(vector, onNormal) / d;
-		}
-
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			return vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
-		}
 
 		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
 		{
@@ -106,41 +76,6 @@ namespace UnityEngine
 			}
 			return MoveTowards(current, target, maxMagnitudeDelta);
 		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime, k = omega * deltaTime;
-			float exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-			Vector3 goal = target;
-			Vector3 change = ClampMagnitude(current - target, maxSpeed * smoothTime);
-			target = current - change;
-			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			Vector3 result = target + (change + temp) * exp;
-			if (Dot(goal - current, result - goal) > 0f)
-			{
-				result = goal;
-				currentVelocity = (result - goal) / deltaTime;
-			}
-			return result;
-		}
-
-		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-		{
-			normal = OrthoNormalAxis(normal);
-			tangent = tangent - Project(tangent, normal);
-			tangent = tangent.magnitude > kEpsilon ? tangent.normalized : OrthoNormalVectorFast(normal);
-		}
-
-		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent, ref Vector3 binormal)
-		{
-			OrthoNormalize(ref normal, ref tangent);
-			binormal = binormal - Project(binormal, normal) - Project(binormal, tangent);
-			binormal = binormal.magnitude > kEpsilon ? binormal.normalized : Cross(normal, tangent);
-		}
-
-		static Vector3 OrthoNormalAxis(Vector3 v) { return v.magnitude > kEpsilon ? v.normalized : right; }
 
 		// A unit vector perpendicular to the unit vector n.
 		internal static Vector3 OrthoNormalVectorFast(Vector3 n)
