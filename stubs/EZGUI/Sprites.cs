@@ -8,8 +8,7 @@ public abstract class SpriteRoot : MonoBehaviour
 {
 	public enum ANCHOR_METHOD
 	{
-		UPPER_LEFT, UPPER_CENTER, UPPER_RIGHT, MIDDLE_LEFT, MIDDLE_CENTER, MIDDLE_RIGHT,
-		BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, TEXTURE_OFFSET
+		UPPER_CENTER = 1, MIDDLE_CENTER = 4
 	}
 
 	public float width;

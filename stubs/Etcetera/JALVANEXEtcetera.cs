@@ -10,7 +10,6 @@ public class JALVANEXEtcetera : AutoCreatedSingleton<JALVANEXEtcetera>
 	public class Alert
 	{
 		public string title;
-		public string message;
 		public string[] buttons;
 	}
 
@@ -33,7 +32,6 @@ public class JALVANEXEtcetera : AutoCreatedSingleton<JALVANEXEtcetera>
 	{
 		Alert alert = new Alert();
 		alert.title = title;
-		alert.message = message;
 		alert.buttons = buttons;
 		m_openAlerts.Add(alert);
 	}

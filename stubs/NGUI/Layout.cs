@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>Places the active children in cells, maxPerLine to a line (0 = one line).</summary>
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine;
@@ -30,9 +30,7 @@ public class UIGrid : MonoBehaviour
 		foreach (Transform t in NGUITools.ActiveChildrenByName(transform))
 		{
 			float depth = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, depth)
-				: new Vector3(cellWidth * y, -cellHeight * x, depth);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, depth);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}
@@ -70,27 +68,18 @@ public class UITable : MonoBehaviour
 	}
 }
 
-/// <summary>A panel moved by dragging. With no clip area in the stand-in, a drag amount is only
-/// kept; a drag is Press(true), MoveRelative(...), Press(false), which raises onDragFinished.</summary>
+/// <summary>A panel moved by dragging. With no clip area in the stand-in nothing drags it, so
+/// onDragFinished is never raised.</summary>
 public class UIDraggablePanel : MonoBehaviour
 {
 	public delegate void OnDragFinished();
 
 	public OnDragFinished onDragFinished;
 
-	Vector2 mDragAmount;
-
-	public void SetDragAmount(float x, float y, bool updateScrollbars) { mDragAmount = new Vector2(x, y); }
+	public void SetDragAmount(float x, float y, bool updateScrollbars) { }
 
 	/// <summary>The stand-in has no scroll bars to update.</summary>
 	public void UpdateScrollbars(bool recalculateBounds) { }
-
-	public void MoveRelative(Vector3 relative) { transform.localPosition += relative; }
-
-	public void Press(bool pressed)
-	{
-		if (!pressed && enabled && onDragFinished != null) onDragFinished();
-	}
 }
 
 /// <summary>Springs its object's local position to target, faster with a higher strength.</summary>

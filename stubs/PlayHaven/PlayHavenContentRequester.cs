@@ -1,5 +1,5 @@
 // Stand-in for the PlayHaven SDK's PlayHavenContentRequester: only the project's flag that blocks
-// content requests (read by the PlayHavenManager stand-in).
+// content requests (the stand-in shows no content either way).
 namespace PlayHaven
 {
 	public class PlayHavenContentRequester

@@ -1,6 +1,6 @@
 // Stand-in for the PlayHaven SDK's PlayHavenManager (content/interstitial requests). Never shows content:
-// each request is answered at once with OnErrorContentRequest, as on a phone with no connection (or
-// "blocked" while PlayHavenContentRequester.s_blockRequests is set). Calls lists the placements asked for.
+// each request is answered at once with OnErrorContentRequest, as on a phone with no connection. Calls
+// lists the placements asked for.
 using System;
 using System.Collections.Generic;
 
@@ -32,7 +32,7 @@ namespace PlayHaven
 		{
 			Calls.Add("ContentRequest " + placement);
 			int requestId = ++m_lastRequestId;
-			Error error = new Error(PlayHavenContentRequester.s_blockRequests ? "blocked" : "offline");
+			Error error = new Error();
 			if (OnErrorContentRequest != null) OnErrorContentRequest(requestId, error);
 			return requestId;
 		}
@@ -41,12 +41,6 @@ namespace PlayHaven
 	/// <summary>Stand-in for PlayHaven's request error.</summary>
 	public class Error
 	{
-		public string description;
-
-		public Error(string description)
-		{
-			this.description = description;
-		}
 	}
 
 	/// <summary>Stand-in for PlayHaven's reason content was dismissed (never dismissed here: none is shown).</summary>

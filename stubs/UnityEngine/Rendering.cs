@@ -88,11 +88,9 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public float startWidth = 1f, endWidth = 1f;
-
 		public void SetVertexCount(int count) { }
 		public void SetPosition(int index, Vector3 position) { }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public class TrailRenderer : Renderer

@@ -14,13 +14,12 @@ namespace UnityEngine
 		[NonSerialized] Vector3 m_localPosition = Vector3.zero;
 		[NonSerialized] Quaternion m_localRotation = Quaternion.identity;
 		[NonSerialized] Vector3 m_localScale = Vector3.one;
-		[NonSerialized] public bool hasChanged = true;
 
 		internal Transform() { }
 
-		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
