@@ -31,13 +31,7 @@ public static class Program
 			AutoCreatedSingleton<JALVANEXPlayer>.Instance.SaveData();
 		}
 
-		// The splash scene: the splash screen with its Continue button and loading indicator.
-		Engine.BuildScene(() =>
-		{
-			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
-			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
-			splash.m_loading = new GameObject("Loading");
-		});
+		BuildSplash();
 
 		for (float t = 0f; t < 60f && (SplashScreen.s_isUp || t < 1f); t += 1f / 30f)
 		{
@@ -69,6 +63,19 @@ public static class Program
 			}
 		}
 		return 0;
+	}
+
+	/// <summary>The splash scene: the splash screen with its Continue button and loading indicator.</summary>
+	public static SplashScreen BuildSplash()
+	{
+		SplashScreen splash = null;
+		Engine.BuildScene(() =>
+		{
+			splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
+			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
+			splash.m_loading = new GameObject("Loading");
+		});
+		return splash;
 	}
 
 	/// <summary>

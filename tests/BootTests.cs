@@ -9,23 +9,10 @@ public class BootTests : GameTest
 	static JALVANEXPlayer Player { get { return AutoCreatedSingleton<JALVANEXPlayer>.Instance; } }
 	static ProgressionManager PM { get { return SingletonResource<ProgressionManager>.Instance; } }
 
-	/// <summary>The splash scene as the example builds it.</summary>
-	static SplashScreen BuildSplash()
-	{
-		SplashScreen splash = null;
-		Engine.BuildScene(() =>
-		{
-			splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
-			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
-			splash.m_loading = new GameObject("Loading");
-		});
-		return splash;
-	}
-
 	/// <summary>The splash scene, played until the splash goes on.</summary>
 	static void Boot()
 	{
-		BuildSplash();
+		Program.BuildSplash();
 		Run(3f);
 	}
 
@@ -59,7 +46,7 @@ public class BootTests : GameTest
 	/// 1.0.0).</summary>
 	static SplashScreen BootWithNewVersion()
 	{
-		SplashScreen splash = BuildSplash();
+		SplashScreen splash = Program.BuildSplash();
 		Engine.Step(1f / 30f);
 		AutoCreatedSingleton<RRGABTestManager>.Instance.ReceiveABTestData(new Dictionary<string, Dictionary<string, string>>
 		{

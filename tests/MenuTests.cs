@@ -26,12 +26,7 @@ public class MenuTests : GameTest
 			TutorialManager.CompleteTutorial(TutorialManager.CurrentState);
 		if (profile != null)
 			profile();
-		Engine.BuildScene(() =>
-		{
-			SplashScreen splash = new GameObject("SplashScreen").AddComponent<SplashScreen>();
-			splash.m_ContinueButton = new GameObject("ContinueButton").AddComponent<UIButton>();
-			splash.m_loading = new GameObject("Loading");
-		});
+		Program.BuildSplash();
 		Run(3f);
 		return MainMenuControl.Instance;
 	}
