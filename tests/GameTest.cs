@@ -36,6 +36,14 @@ public abstract class GameTest : IDisposable
 	/// <summary>Plays frames for the given seconds of game time.</summary>
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
+	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
+	protected static void RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
+			Engine.Step(1f / 30f);
+		Assert.True(condition());
+	}
+
 	/// <summary>The boot, the inventory and the HUD scene as the main menu loads them, then the given
 	/// day's scene as the start builds it, with the test's own objects. The player has seen the
 	/// level's tutorials (a civilian, a mystery box, an item).</summary>

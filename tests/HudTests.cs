@@ -44,14 +44,6 @@ public class HudTests : GameTest
 		Assert.False(hud.m_mainHUDPanel.activeSelf);
 	}
 
-	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
-	static void RunUntil(Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
-			Engine.Step(1f / 30f);
-		Assert.True(condition());
-	}
-
 	/// <summary>A tap on the named button of a panel.</summary>
 	static void Tap(GameObject panel, string button)
 	{

@@ -57,14 +57,6 @@ public class RunTests : GameTest
 		return zombies;
 	}
 
-	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
-	static void RunUntil(System.Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
-			Engine.Step(1f / 30f);
-		Assert.True(condition());
-	}
-
 	/// <summary>Runs until the player has come in through the gate and has control.</summary>
 	void RunUntilInControl()
 	{

@@ -123,14 +123,6 @@ public class TutorialTests : GameTest
 		m_hud = InGameHUDControl.Instance;
 	}
 
-	/// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
-	static void RunUntil(System.Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += 1f / 30f)
-			Engine.Step(1f / 30f);
-		Assert.True(condition());
-	}
-
 	GameObject m_steps;
 
 	/// <summary>A step as the start's tutorial scene holds it (inactive until the one before it is
