@@ -166,18 +166,18 @@ public class MenuTests : GameTest
 		Assert.Equal("Endless", Application.loadedLevelName);
 		Assert.True(LevelSetup.Instance.IsLevelLive);
 
-		// Left from the pause, the menu comes back (and resets) with a row an achievement; Play on
-		// the day still selected plays that day's level, not the endless one.
+		// Left from the pause, the menu comes back (and resets, reloading the level) with a row an
+		// achievement; Play on the day still selected, tapped during that reload, plays that day's
+		// level, not the endless one.
 		InGameHUDControl hud = InGameHUDControl.Instance;
 		UICamera.Click(hud.m_HUDPauseButton);
 		UICamera.Click(hud.m_pauseButtons.transform.Find("MainMenu").gameObject);
 		UICamera.Click(hud.m_exitConfirmPanel.transform.Find("Yes").gameObject);
-		Run(3f);
 		Assert.True(menu.IsActive);
-		Tap("Tabs/Profile");
+		UICamera.Click(Find("Tabs/Profile"));
 		Tap("Profile/Achievements");
 		Assert.Equal(JALVANEXAchievements.GetAchievements().Count, Find("Achievements/List").transform.childCount);
-		Tap("Tabs/Deliver");
+		UICamera.Click(Find("Tabs/Deliver"));
 		Tap("MainTitle/DaySelect");
 		Tap("DaySelect/PlayButton");
 		Run(3f);

@@ -29,6 +29,8 @@ public class ProgressionManager : SingletonResource<ProgressionManager>
 	
 	private int[] m_statsThisArea = new int[(int)PlayerStats.TotalStat.NUM_TOTALS];
 	private bool m_bResetting = false;
+	private int m_resetArea;
+	private bool m_resetEndless;
 	
 	public bool IsEndlessMode { get; set; }
 	public bool IsTutorialLevel { get; private set; }
@@ -57,24 +59,25 @@ public class ProgressionManager : SingletonResource<ProgressionManager>
 	
 	/// <summary>
 	/// Waits while the transition screen is up, starts the area's stats over and reloads the level
-	/// of the run. A reset asked for while one runs shares its load.
+	/// of the run. A reset asked for while one runs waits for it, then runs with the settings it
+	/// finds, unless they are the ones that reset has just loaded (the menu's reset on the empty level).
 	/// </summary>
 	public IEnumerator ResetCoroutine(bool bTransition)
 	{
-		if (m_bResetting)
+		bool bWaited = m_bResetting;
+		while (m_bResetting)
 		{
-			while (m_bResetting)
-			{
-				yield return 0;
-			}
+			yield return 0;
 		}
-		else
+		if (!bWaited || m_resetArea != m_startingArea || m_resetEndless != IsEndlessMode)
 		{
 			m_bResetting = true;
 			while (m_waitForTransitionScreen)
 			{
 				yield return 0;
 			}
+			m_resetArea = m_startingArea;
+			m_resetEndless = IsEndlessMode;
 			
 			IsTutorialLevel = m_startingArea == 0;
 			Array.Clear(m_statsThisArea, 0, m_statsThisArea.Length);
