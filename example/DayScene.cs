@@ -3,20 +3,21 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it and
-/// the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The player
-/// comes in through the exit in the middle of the north edge and, left alone, runs south past the
-/// goal items at x 30, z 50-40 to the delivery point at z 32. Beside his way lie coins (x 33-37,
-/// z 50) and a building's door (x 20, z 52-60), which opens the HUD's building search; east of his
-/// way in is a trampoline. West of his way stand a defender of each kind, where a timed wave comes
-/// ten seconds in. Its humans are tagged "Human", so that the level commits their placement and
-/// zombies bite them; the civilian the zombie manager spawns comes committed. The mystery box holds
-/// every powerup it can give, each but the pistol bought in the store; the zombie manager sends the
-/// giant, the general and the spewer besides the plain zombie. Among the prefabs: three goal item
-/// types (as many as the level sheet asks for in a day), the item crate a delivery throws from day 2,
-/// and the level's steps of the general tutorials (a civilian, a mystery box, an item) with their
-/// panels. Prefabs are templates kept under an inactive holder, so they never wake but their copies
-/// do. Art is blank; sounds are silent clips.
+/// A day's scene (the maps of the level sheet, "Endless" and "Tutorial"), as the start builds it
+/// and the tests play it: the objects the run's code looks up, on a 60x60 square of navmesh. The
+/// player comes in through the exit in the middle of the north edge and, left alone, runs south
+/// past the goal items at x 30, z 50-40 (from day 4 also those beside them at x 29 and 31, z 56-36;
+/// from day 12 more lie across the map south of the delivery point) to the delivery point at z 32.
+/// Beside his way lie coins (x 33-37, z 50) and a building's door (x 20, z 52-60), which opens the
+/// HUD's building search; east of his way in is a trampoline. West of his way stand a defender of
+/// each kind, where a timed wave comes ten seconds in. Its humans are tagged "Human", so that the
+/// level commits their placement and zombies bite them; the civilian the zombie manager spawns
+/// comes committed. The mystery box holds every powerup it can give, each but the pistol bought in
+/// the store; the zombie manager sends the giant, the general and the spewer besides the plain
+/// zombie. Among the prefabs: three goal item types (as many as the level sheet asks for in a day),
+/// the item crate a delivery throws from day 2, and the level's steps of the general tutorials (a
+/// civilian, a mystery box, an item) with their panels. Prefabs are templates kept under an
+/// inactive holder, so they never wake but their copies do. Art is blank; sounds are silent clips.
 /// </summary>
 public static class DayScene
 {
@@ -183,6 +184,15 @@ public static class DayScene
 		door.AddComponent<BuildingSearchTrigger>();
 	}
 
+	/// <summary>A line of goal items from the point to the offset, available once the run has
+	/// completed the given number of days (0: always).</summary>
+	static void Bunch(float x, float z, Vector3 toEnd, int earliestDay)
+	{
+		ToppingBunch bunch = At(new GameObject("Bunch"), x, z).AddComponent<ToppingBunch>();
+		bunch.m_toEnds = new List<Vector3> { toEnd };
+		bunch.m_earliestDayAvailable = earliestDay;
+	}
+
 	/// <summary>In the project's layer matrix the layer meets only the infected (layer 10).</summary>
 	static void MeetsOnlyInfected(int layer)
 	{
@@ -274,10 +284,12 @@ public static class DayScene
 	}
 
 	/// <summary>A defender: a standing human, which the level commits with the others when the day
-	/// starts; his kind's component goes on before him (he gathers them when he wakes).</summary>
+	/// starts, and resettable, so that once killed he is removed until the level's reset brings him
+	/// back; his kind's component goes on before him (he gathers them when he wakes).</summary>
 	static GameObject Defender(string name, float x, float z)
 	{
 		GameObject go = At(new GameObject(name), x, z);
+		go.AddComponent<JALVANEXResetable>();
 		go.tag = "Human";
 		go.AddComponent<NavTarget>().m_targetType = NavTarget.TargetType.HUMAN;
 		go.AddComponent<NavTargetDetectorDetector>();
@@ -439,7 +451,15 @@ public static class DayScene
 		psm.m_pizzaBoxPrefab = Prefab("PizzaBox");
 		psm.m_pizzaDeliveryFX = Prefab("DeliveryFX");
 		psm.m_itemCratePrefab = ItemCrate();
-		At(new GameObject("Bunch"), 30, 50).AddComponent<ToppingBunch>().m_toEnds = new List<Vector3> { new Vector3(0, 0, -10) };
+		Bunch(30, 50, new Vector3(0, 0, -10), 0);
+		// From day 4, when the sheet asks for a second goal type, two lines beside the first (five
+		// items each) on the player's way in; from day 12, when it asks for a third, four lines across
+		// the map south of the delivery point (nine each), so that every type gets as many items as the
+		// sheet asks for however the bunches are shared out.
+		Bunch(29, 56, new Vector3(0, 0, -20), 3);
+		Bunch(31, 56, new Vector3(0, 0, -20), 3);
+		for (int z = 22; z > 0; z -= 6)
+			Bunch(15, z, new Vector3(40, 0, 0), 11);
 		GameObject delivery = At(new GameObject("Delivery"), 30, 32);
 		delivery.layer = PickupBase.PICKUP_LAYER;
 		Trigger<BoxCollider>(delivery).size = new Vector3(4, 4, 4);

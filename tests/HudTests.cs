@@ -319,11 +319,16 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
-	public void RestartingTheDaySpendsItsStamina()
+	public void RestartingTheDaySpendsItsStaminaAndBringsBackTheDefendersItRemoved()
 	{
 		StartDay(2);
 		PastTheTutorial();
 		Engine.SceneLoader = Program.SceneFor;
+		// A defender killed is removed from the day.
+		GameObject grenadier = GameObject.Find("Grenadier");
+		grenadier.GetComponent<HumanBase>().TakeDamage(1000f, null);
+		Run(0.1f);
+		Assert.False(grenadier.activeSelf);
 		// A friend saved in the failed run, as a civilian's rescue tells it.
 		EOG_FBFriendFace.AddSavedFriend("f1", "Ann");
 		Die();
@@ -333,7 +338,7 @@ public class HudTests : GameTest
 		UICamera.Click(InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonRestart);
 		Assert.Equal(stamina - PlayerStats.Instance.GetStaminaCost(2), StaminaManager.GetStaminaLeft());
 
-		// The day is loaded again and starts over under the HUD.
+		// The day is loaded again and starts over under the HUD, with the defender back.
 		Run(3f);
 		Assert.True(failed == null);
 		Assert.True(LevelSetup.Instance.IsLevelLive);
@@ -341,6 +346,7 @@ public class HudTests : GameTest
 		Assert.False(InGameHUDControl.Instance.m_endOfGamePanel.activeSelf);
 		Assert.True(InGameHUDControl.Instance.m_mainHUDPanel.activeSelf);
 		Assert.Equal(0, EOG_FBFriendFace.HowManySavedFriends());
+		Assert.True(GameObject.Find("Grenadier").GetComponent<HumanBase>().m_currHealth > 0f);
 	}
 
 	[Fact]

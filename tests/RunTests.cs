@@ -510,26 +510,25 @@ public class RunTests : GameTest
 	[Fact]
 	public void Day4AndAnEndlessRunsDifficultyStepsSpawnAsManyGoalTypesAsTheSheetAsks()
 	{
-		// Day 4 asks for two.
+		// Day 4 asks for two, which the player runs past on his way in; delivered, they open the exit.
 		BuildDay(4);
 		RunUntilInControl();
-		Assert.True(Level.IsLevelLive);
 		Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+		RunUntil(() => Exit.collider.enabled, 8f);
 
 		// An endless run starts at day 1's one, and each difficulty step (the delivery of all the
-		// goals chooses one) goes three days on: days 4 and 7 ask for two.
+		// goals chooses one) goes three days on: day 4's two, delivered, step on to day 7's two.
 		Restart();
 		PM.IsEndlessMode = true;
 		BuildDay();
 		RunUntilInControl();
 		Assert.Single(Goals());
-		for (int step = 1; step <= 2; step++)
-		{
-			Level.ChooseExit();
-			Run(0.2f);
-			Assert.Equal(1 + 3 * step, PM.GetCurrentLevel());
-			Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
-			Assert.NotEmpty(Object.FindObjectsOfType(typeof(LevelGoalItem)));
-		}
+		Level.ChooseExit();
+		Run(0.2f);
+		Assert.Equal(4, PM.GetCurrentLevel());
+		Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+		RunUntil(() => PM.GetCurrentLevel() == 7, 8f);
+		Assert.Equal(2, Goals().Select(g => g.ItemName).Distinct().Count());
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(LevelGoalItem)));
 	}
 }
