@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The "HUD" scene, which a day's level and the main menu load additively. Its root (an NGUI root)
 /// lives on across level loads (the icons over the level are the day's, on its HUDManager). Under
-/// it: the UI camera, which hands a finger that hits no button to the player's control, and the
-/// in-run HUD controller with its view model: the thumb area low on the left of the camera's view,
+/// it, on a layer of its own: the UI camera, which draws that layer alone and hands a finger that
+/// hits no button to the player's control, and the in-run HUD controller with its view model: the
+/// thumb area low on the left of the camera's view,
 /// the main HUD with its pause and powerup buttons and the label a picked-up item flies to, the
 /// pause panel (resume, main menu, restart), the exit confirmation (yes, no), the respawn and death
 /// upsells (yes, no), the building search (four rooms to tap and a button out), the day's results
@@ -20,9 +21,15 @@ using UnityEngine;
 /// </summary>
 public static class HudScene
 {
+	/// <summary>The layer of the UI (the first of a project's own layers).</summary>
+	const int UILayer = 8;
+
 	public static void Build()
 	{
 		GameObject root = new GameObject("HUDRoot");
+		// As in NGUI, the HUD's objects lie on a layer of their own (each child takes its parent's),
+		// which the UI camera alone draws.
+		root.layer = UILayer;
 		root.AddComponent<UIRoot>();
 		GameObject prefabs = Child(root, "Prefabs");
 		prefabs.SetActive(false);
@@ -39,6 +46,7 @@ public static class HudScene
 		camera.orthographicSize = 1f;
 		camera.nearClipPlane = -10f;
 		camera.farClipPlane = 10f;
+		camera.cullingMask = 1 << UILayer;
 		hud.m_uiCamera = camera.gameObject.AddComponent<UICamera>();
 		model.m_thumbAreaLoc = Child(go, "ThumbArea").transform;
 		model.m_thumbAreaLoc.localPosition = new Vector3(-420f, -200f, 0f);
@@ -180,6 +188,7 @@ public static class HudScene
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
+		go.layer = parent.layer;
 		return go;
 	}
 

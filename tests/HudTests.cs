@@ -64,9 +64,15 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
-	public void ADragFromTheThumbAreaSteersThePlayer()
+	public void ADragFromTheThumbAreaSteersThePlayerOverACreepUnderTheFinger()
 	{
 		StartDay(1);
+		// A general in the corner of the map at the world's origin, where the UI camera is: his
+		// recruit area lies under the finger.
+		LANBEVOZombieManager zm = LANBEVOZombieManager.Instance;
+		zm.m_emitter.transform.position = new Vector3(2f, 0f, 2f);
+		zm.m_emitter.EmitCreep(zm.m_creepPrefabs[2].prefab);
+		Engine.Step(1f / 30f);
 		// The player runs south, to the right of the screen (on day 1 the sky camera has east at its
 		// top). A finger goes down on the thumb area, low on the left of the screen, and drags up.
 		Vector2 thumb = InGameHUDControl.Instance.m_uiCamera.camera.WorldToScreenPoint(HUDViewModel.Instance.m_thumbAreaLoc.position);
