@@ -12,11 +12,11 @@ using UnityEngine;
 /// options) and Back. The title: the day select's button, more games, get more items, the special
 /// offer's button (shown while an offer waits unseen), the Cash label and the news ticker. The day
 /// select: a checkbox a day of the selected month, Play and Endless. The profile: achievements
-/// (a row each), stats and leaderboard. The shop: a dragged panel with a tile for each item it sells. The
-/// inventory: the grid's item rows, the selected item's buttons, the paper doll's six slots and the
-/// combine screens. The menu's tutorials, one object a tutorial state, each with its chain of steps:
-/// the free gift, the inventory, the Coins gift and the shop. Art and music are blank; the news is
-/// Resources/Bulletins.txt.
+/// (a row each), stats and leaderboard (with its Facebook sign-in). The shop: a dragged panel with a
+/// tile for each item it sells. The inventory: the grid's item rows, the selected item's buttons, the
+/// paper doll's six slots and the combine screens. The menu's tutorials, one object a tutorial
+/// state, each with its chain of steps: the free gift, the inventory, the Coins gift and the shop.
+/// Art and music are blank; the news is Resources/Bulletins.txt.
 /// </summary>
 public static class MainMenuScene
 {
@@ -151,6 +151,7 @@ public static class MainMenuScene
 		Button(menu.m_profilePanel, "Achievements", control, "AchievementButtonPressed");
 		Button(menu.m_profilePanel, "Stats", control, "StatsButtonPressed");
 		Button(menu.m_profilePanel, "Leaderboard", control, "LeaderboardButtonPressed");
+		Button(menu.m_leaderboardPanel, "SignIn", control, "OnFBLBSignin");
 		UILabel cash = Child(menu.m_mainTitlePanel, "Cash").AddComponent<UILabel>();
 		cash.gameObject.AddComponent<NguiBinding>().Path = "PlayerCoins";
 

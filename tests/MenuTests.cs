@@ -349,6 +349,21 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void TheLeaderboardsSignInAnswersNotSignedInOfflineAndTheBoardStaysUp()
+	{
+		MainMenuControl menu = BootToMenu();
+		Tap("Tabs/Profile");
+		Tap("Profile/Leaderboard");
+		Tap("Leaderboard/SignIn");
+		JALVANEXFacebook fb = AutoCreatedSingleton<JALVANEXFacebook>.Instance;
+		Assert.Contains(FacebookCombo.Calls, c => c.StartsWith("loginWithReadPermissions"));
+		Assert.False(fb.IsLoggedIn());
+		Assert.Null(fb.m_reauthFinishedEvent);
+		Assert.Equal(new[] { "Leaderboard" }, Open(menu));
+		Assert.Empty(Alerts.m_openAlerts);
+	}
+
+	[Fact]
 	public void PopupsButtonsLeadToTheShopAndToMoreCashAddSlotsToAFullInventoryAndRefillStamina()
 	{
 		MainMenuControl menu = BootToMenu();
