@@ -109,11 +109,27 @@ public static class MainMenuScene
 		model.statsItems = new[] { PlayerStats.TotalStat.ITEMS_COLLECTED, PlayerStats.TotalStat.ITEMS_MAXED };
 		model.statsMisc = new[] { PlayerStats.TotalStat.ZOMBIES_KILLED, PlayerStats.TotalStat.CIVILIANS_SAVED };
 
+		// The title, on at load, and its news ticker, built before the menu's control, whose Start
+		// shows the title: the ticker has started by then, so its first message runs on the first
+		// title. The bundled messages scroll across it from right to left, one after the other.
+		GameObject title = Child(root, "MainTitle");
+		title.AddComponent<UIPanel>();
+		GameObject news = Child(title, "News");
+		BulletinLabel ticker = Child(news, "Text").AddComponent<BulletinLabel>();
+		ticker.gameObject.AddComponent<UILabel>();
+		ticker.m_bulletins = (TextAsset)Resources.Load("Bulletins", typeof(TextAsset));
+		ticker.m_leftmost = Child(news, "Left").transform;
+		ticker.m_leftmost.localPosition = new Vector3(-400f, 0f, 0f);
+		ticker.m_rightmost = Child(news, "Right").transform;
+		ticker.m_rightmost.localPosition = new Vector3(400f, 0f, 0f);
+		ticker.m_scrollRate = 800f;
+		ticker.m_xPerCharacter = 10f;
+
 		MainMenuControl menu = Child(root, "MainMenuControl").AddComponent<MainMenuControl>();
 		GameObject control = menu.gameObject;
 		menu.m_menuViewModel = viewModel;
 		menu.m_menuModel = model;
-		menu.m_mainTitlePanel = Panel(root, "MainTitle");
+		menu.m_mainTitlePanel = title;
 		menu.m_inventoryPanel = Panel(root, "Inventory");
 		menu.m_shopPanel = Panel(root, "Shop");
 		menu.m_achievementPanel = Panel(root, "Achievements");
@@ -154,19 +170,6 @@ public static class MainMenuScene
 		Button(menu.m_leaderboardPanel, "SignIn", control, "OnFBLBSignin");
 		UILabel cash = Child(menu.m_mainTitlePanel, "Cash").AddComponent<UILabel>();
 		cash.gameObject.AddComponent<NguiBinding>().Path = "PlayerCoins";
-
-		// The news ticker: the bundled messages scroll across the title from right to left, one
-		// after the other.
-		GameObject news = Child(menu.m_mainTitlePanel, "News");
-		BulletinLabel ticker = Child(news, "Text").AddComponent<BulletinLabel>();
-		ticker.gameObject.AddComponent<UILabel>();
-		ticker.m_bulletins = (TextAsset)Resources.Load("Bulletins", typeof(TextAsset));
-		ticker.m_leftmost = Child(news, "Left").transform;
-		ticker.m_leftmost.localPosition = new Vector3(-400f, 0f, 0f);
-		ticker.m_rightmost = Child(news, "Right").transform;
-		ticker.m_rightmost.localPosition = new Vector3(400f, 0f, 0f);
-		ticker.m_scrollRate = 800f;
-		ticker.m_xPerCharacter = 10f;
 
 		// The day select: a checkbox for each day of the selected month, Play and Endless.
 		menu.m_calendarDayGrid = Child(menu.m_daySelectPanel, "CalendarDays");

@@ -492,14 +492,12 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void NewsTickerScrollsItsMessagesInTurnWhenTheTitleIsOpened()
+	public void NewsTickerScrollsItsMessagesInTurnFromTheFirstTitle()
 	{
 		BootToMenu();
 		UILabel news = Find("MainTitle/News/Text").GetComponent<UILabel>();
-		Tap("Tabs/Shop");
-		Tap("Tabs/Deliver");
 		Assert.Equal("Deliver the goods and bring the survivors home.", news.text);
-		Run(4f);
+		Run(2f);
 		Assert.Equal("Supply crates hold new gear for the road.", news.text);
 	}
 
