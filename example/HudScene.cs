@@ -8,12 +8,12 @@ using UnityEngine;
 /// it: the UI camera, which hands a finger that hits no button to the player's control, and the
 /// in-run HUD controller with its view model: the thumb area low on the left of the camera's view,
 /// the main HUD with its pause and powerup buttons and the label a picked-up item flies to, the
-/// pause panel (resume, main menu, restart), the exit confirmation (yes, no), the respawn and death
+/// pause panel (resume, main menu, restart, special offer), the exit confirmation (yes, no), the respawn and death
 /// upsells (yes, no), the building search (four rooms to tap and a button out), the day's results
 /// (AreaTransitionController: collect, Facebook sign-in, the day-end buttons next day, menu,
 /// inventory and shop, and three friend faces in the survivor cash reward, hidden until a reward
-/// shows them) and the end of the run (EndOfGameController: the tap-through over it, restart and
-/// main menu, the tutorial's main menu, the calendar of thirty days to mark, and the endless reward,
+/// shows them) and the end of the run (EndOfGameController: the tap-through over it, restart, main
+/// menu and special offer, the tutorial's main menu, the calendar of thirty days to mark, and the endless reward,
 /// hidden, with its OK). Buttons are a collider and the message the code expects. The objects their
 /// code plays, fades or copies are set up here (copies from an inactive holder of prefabs); every
 /// other object a controller names is a plain child named after its field.
@@ -64,6 +64,7 @@ public static class HudScene
 		Button(hud.m_pauseButtons, "Resume", go, "OnResumeButtonPressed");
 		Button(hud.m_pauseButtons, "MainMenu", go, "OnMainMenuButtonPressed");
 		Button(hud.m_pauseButtons, "Restart", go, "OnResetButtonPressed");
+		Button(hud.m_pauseButtons, "SpecialOffer", go, "OnSpecialOfferPause");
 		hud.m_pauseTutorialButtons = Child(hud.m_pausePanel, "TutorialButtons");
 		Button(hud.m_pauseTutorialButtons, "Resume", go, "OnResumeButtonPressed");
 		hud.m_exitConfirmPanel = Child(go, "ExitConfirm");
@@ -156,6 +157,7 @@ public static class HudScene
 		end.m_buttonGroup = Child(end.gameObject, "ButtonGroup");
 		end.m_buttonRestart = Button(end.m_buttonGroup, "Restart", go, "OnResetButtonPressed");
 		Button(end.m_buttonGroup, "MainMenu", go, "OnMainMenuButtonPressed");
+		Button(end.m_buttonGroup, "SpecialOffer", go, "OnSpecialOfferEOG");
 		end.m_tutorialButtonGroup = Child(end.gameObject, "TutorialButtonGroup");
 		Button(end.m_tutorialButtonGroup, "MainMenu", go, "OnMainMenuButtonPressed");
 		end.m_endlessModeRewardPanel = Animated(Child(end.gameObject, "EndlessModeReward"), "AreaCompleteAnimEnter", "AreaCompleteAnimExit");

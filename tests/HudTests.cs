@@ -32,6 +32,17 @@ public class HudTests : GameTest
 		Assert.True(Level.HasControl);
 	}
 
+	/// <summary>The menu's Play plays the selected day, until the player has control.</summary>
+	void PlayTheMenusDay()
+	{
+		MenuTests.Tap("MainTitle/DaySelect");
+		MenuTests.Tap("DaySelect/PlayButton");
+		Run(3f);
+		Level = LevelSetup.Instance;
+		Player = Level.GetPlayer();
+		RunUntil(() => Level.HasControl, 10f);
+	}
+
 	/// <summary>The player dies once the shield he came in with is gone; plays until the HUD has
 	/// taken the death.</summary>
 	void Die()
@@ -118,12 +129,7 @@ public class HudTests : GameTest
 		// the main menu, whose popups stay up over the day.
 		MenuTests.BootToMenu(profile: () => PlayerStats.SetTotalStat(PlayerStats.TotalStat.MAX_DAY_COMPLETED, 2));
 		EndOfGameController.s_deathCounter = EndOfGameController.s_deathCounterMax - 1;
-		MenuTests.Tap("MainTitle/DaySelect");
-		MenuTests.Tap("DaySelect/PlayButton");
-		Run(3f);
-		Level = LevelSetup.Instance;
-		Player = Level.GetPlayer();
-		RunUntil(() => Level.HasControl, 10f);
+		PlayTheMenusDay();
 		PopupManager popups = MonoSingleton<PopupManager>.Instance;
 		Die();
 		InGameHUDControl hud = InGameHUDControl.Instance;
@@ -159,6 +165,29 @@ public class HudTests : GameTest
 		Tap(hud.m_deathUpsellPanel, "No");
 		Run(2.1f);
 		Assert.False(hud.m_deathUpsellPanel.activeSelf);
+	}
+
+	[Fact]
+	public void ThePausesAndTheRunsEndsSpecialOfferButtonsBringBackTheOfferTheMenuRolled()
+	{
+		MenuTests.BootToMenu();
+		Run(1f);
+		MenuTests.Tap("Popups/NoobOffer/Close");
+		PlayTheMenusDay();
+		InGameHUDControl hud = InGameHUDControl.Instance;
+		GameObject offer = MonoSingleton<PopupManager>.Instance.m_noobOfferPanel;
+		UICamera.Click(hud.m_HUDPauseButton);
+		Tap(hud.m_pauseButtons, "SpecialOffer");
+		Assert.True(offer.activeSelf);
+		MenuTests.Tap("Popups/NoobOffer/Close");
+		Tap(hud.m_pauseButtons, "Resume");
+
+		Die();
+		GameObject buttons = hud.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonGroup;
+		RunUntil(() => buttons.activeInHierarchy, 10f);
+		Assert.False(offer.activeSelf);
+		Tap(buttons, "SpecialOffer");
+		Assert.True(offer.activeSelf);
 	}
 
 	/// <summary>
