@@ -364,6 +364,17 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ARestoredPaidTierComesBackOnceAndTurnsTheAdsOff()
+	{
+		BootToMenu(profile: () => BillingService.SimulateOwned("tier_bronze"));
+		Tap("Tabs/Options");
+		Tap("Options/OptionsControl/Restore");
+		Assert.Equal(1, Item("Tier_Bronze").GetPurchased());
+		Assert.True(AutoCreatedSingleton<JALVANEXAdManager>.Instance.AreAdsDisabled);
+		Assert.Equal(new[] { "Done restoring" }, Alerts.m_openAlerts.Select(a => a.title));
+	}
+
+	[Fact]
 	public void PopupsButtonsLeadToTheShopAndToMoreCashAddSlotsToAFullInventoryAndRefillStamina()
 	{
 		MainMenuControl menu = BootToMenu();

@@ -65,7 +65,8 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
 	void OnPurchaseSucceeded(string productId, JALVANEXStoreKit.ReceiptBase receipt, bool bSuspicious)
 	{
 		IAPInfo info = m_iapList.Find(i => i.id == productId);
-		if (info != null)
+		// A restore gives back no currency.
+		if (info != null && !receipt.restored)
 		{
 			Singleton<JALVANEXCurrency>.Instance.AddCurrency(info.currencyType, info.currencyValue);
 		}

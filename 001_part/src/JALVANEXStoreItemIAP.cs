@@ -48,9 +48,12 @@ public class JALVANEXStoreItemIAP : JALVANEXStoreItem
 		return true;
 	}
 
+	/// <summary>
+	/// A restored purchase is given by OnPurchaseRestored, not again here.
+	/// </summary>
 	void OnPurchaseSucceeded(string productId, JALVANEXStoreKit.ReceiptBase receipt, bool bSuspicious)
 	{
-		if (productId == m_productID)
+		if (productId == m_productID && !receipt.restored)
 		{
 			BuySuccess();
 		}

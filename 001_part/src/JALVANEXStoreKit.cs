@@ -20,6 +20,8 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 	{
 		public string productId;
 		public string orderId;
+		/// <summary>A purchase a restore gave back: purchaseRestoredEvent's listeners give its item.</summary>
+		public bool restored;
 
 		public ReceiptBase(BillingService.Receipt receipt)
 		{
@@ -104,9 +106,15 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 		}
 		foreach (BillingService.Receipt receipt in receipts)
 		{
+			ReceiptBase restored = new ReceiptBase(receipt) { restored = true };
 			if (JALVANEXStoreKitManager.purchaseRestoredEvent != null)
 			{
-				JALVANEXStoreKitManager.purchaseRestoredEvent(new ReceiptBase(receipt));
+				JALVANEXStoreKitManager.purchaseRestoredEvent(restored);
+			}
+			// A restored purchase is one the player made: it is reported paid too (the ads go off).
+			if (JALVANEXStoreKitManager.purchaseSucceededEvent != null)
+			{
+				JALVANEXStoreKitManager.purchaseSucceededEvent(receipt.productId, restored, false);
 			}
 		}
 		IsRestoring = false;

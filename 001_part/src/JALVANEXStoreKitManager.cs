@@ -2,8 +2,8 @@ using System;
 
 /// <summary>
 /// The results of the store's purchases and restores, raised by JALVANEXStoreKit. A restore raises
-/// purchaseRestoredEvent once for each purchase the store gives back, or purchaseRestoreFailedEvent
-/// when it gives back none.
+/// purchaseRestoredEvent, then purchaseSucceededEvent with the receipt marked restored, once for each
+/// purchase the store gives back, or purchaseRestoreFailedEvent when it gives back none.
 /// </summary>
 public static class JALVANEXStoreKitManager
 {
