@@ -349,6 +349,32 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void TheLeaderboardsSignInAnswersNotSignedInOfflineAndTheBoardStaysUp()
+	{
+		MainMenuControl menu = BootToMenu();
+		Tap("Tabs/Profile");
+		Tap("Profile/Leaderboard");
+		Tap("Leaderboard/SignIn");
+		JALVANEXFacebook fb = AutoCreatedSingleton<JALVANEXFacebook>.Instance;
+		Assert.Contains(FacebookCombo.Calls, c => c.StartsWith("loginWithReadPermissions"));
+		Assert.False(fb.IsLoggedIn());
+		Assert.Null(fb.m_reauthFinishedEvent);
+		Assert.Equal(new[] { "Leaderboard" }, Open(menu));
+		Assert.Empty(Alerts.m_openAlerts);
+	}
+
+	[Fact]
+	public void ARestoredPaidTierComesBackOnceAndTurnsTheAdsOff()
+	{
+		BootToMenu(profile: () => BillingService.SimulateOwned("tier_bronze"));
+		Tap("Tabs/Options");
+		Tap("Options/OptionsControl/Restore");
+		Assert.Equal(1, Item("Tier_Bronze").GetPurchased());
+		Assert.True(AutoCreatedSingleton<JALVANEXAdManager>.Instance.AreAdsDisabled);
+		Assert.Equal(new[] { "Done restoring" }, Alerts.m_openAlerts.Select(a => a.title));
+	}
+
+	[Fact]
 	public void PopupsButtonsLeadToTheShopAndToMoreCashAddSlotsToAFullInventoryAndRefillStamina()
 	{
 		MainMenuControl menu = BootToMenu();
@@ -477,14 +503,12 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void NewsTickerScrollsItsMessagesInTurnWhenTheTitleIsOpened()
+	public void NewsTickerScrollsItsMessagesInTurnFromTheFirstTitle()
 	{
 		BootToMenu();
 		UILabel news = Find("MainTitle/News/Text").GetComponent<UILabel>();
-		Tap("Tabs/Shop");
-		Tap("Tabs/Deliver");
 		Assert.Equal("Deliver the goods and bring the survivors home.", news.text);
-		Run(4f);
+		Run(2f);
 		Assert.Equal("Supply crates hold new gear for the road.", news.text);
 	}
 
