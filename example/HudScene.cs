@@ -7,17 +7,17 @@ using UnityEngine;
 /// lives on across level loads (the icons over the level are the day's, on its HUDManager). Under
 /// it, on a layer of its own: the UI camera, which draws that layer alone and hands a finger that
 /// hits no button to the player's control, and the in-run HUD controller with its view model: the
-/// thumb area low on the left of the camera's view,
-/// the main HUD with its pause and powerup buttons and the label a picked-up item flies to, the
-/// pause panel (resume, main menu, restart, special offer), the exit confirmation (yes, no), the respawn and death
-/// upsells (yes, no), the building search (four rooms to tap and a button out), the day's results
-/// (AreaTransitionController: collect, Facebook sign-in, the day-end buttons next day, menu,
-/// inventory and shop, and three friend faces in the survivor cash reward, hidden until a reward
-/// shows them) and the end of the run (EndOfGameController: the tap-through over it, restart, main
-/// menu and special offer, the tutorial's main menu, the calendar of thirty days to mark, and the endless reward,
-/// hidden, with its OK). Buttons are a collider and the message the code expects. The objects their
-/// code plays, fades or copies are set up here (copies from an inactive holder of prefabs); every
-/// other object a controller names is a plain child named after its field.
+/// thumb area low on the left of the camera's view, the main HUD with its pause and powerup buttons
+/// and the label a picked-up item flies to, the pause panel (resume, main menu, restart, special
+/// offer), the exit confirmation (yes, no), the respawn and death upsells (yes, no), the building
+/// search (four rooms to tap and a button out), the day's results (AreaTransitionController:
+/// collect, Facebook sign-in, the day-end buttons next day, menu, inventory and shop, and three
+/// friend faces in the survivor cash reward, hidden until a reward shows them) and the end of the
+/// run (EndOfGameController: the tap-through over it, restart, main menu and special offer, the
+/// tutorial's main menu, the calendar of thirty days to mark, and the endless reward, hidden, with
+/// its OK). Buttons are a collider and the message the code expects. The objects their code plays,
+/// fades or copies are set up here (copies from an inactive holder of prefabs); every other object
+/// a controller names is a plain child named after its field.
 /// </summary>
 public static class HudScene
 {
