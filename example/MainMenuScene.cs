@@ -5,18 +5,19 @@ using UnityEngine;
 /// <summary>
 /// The "MainMenu" scene, as the start builds it and the tests use it: the menu's controllers
 /// (MainMenuControl under the root it keeps across loads, the view models and the model, the
-/// inventory screen, the options screen, the popups and the special offers), the objects their
-/// code looks up, and a button for each tap a player makes (a collider and the message the code
+/// inventory screen, the options screen, the popups and the special offers), the objects their code
+/// looks up, and a button for each tap a player makes (a collider and the message the code
 /// expects). The root is the UI root, scaled for the screen's orientation (MainMenuOrientate, with
 /// the UI camera and the filler camera). Always up: the tabs (deliver, inventory, shop, profile,
-/// options) and Back. The title: the day select's button, more games, get more items, the special
-/// offer's button (shown while an offer waits unseen), the Cash label and the news ticker. The day
-/// select: a checkbox a day of the selected month, Play and Endless. The profile: achievements
-/// (a row each), stats and leaderboard (with its Facebook sign-in). The shop: a dragged panel with a
-/// tile for each item it sells. The inventory: the grid's item rows, the selected item's buttons, the
-/// paper doll's six slots and the combine screens. The menu's tutorials, one object a tutorial
-/// state, each with its chain of steps: the free gift, the inventory, the Coins gift and the shop.
-/// Art and music are blank; the news is Resources/Bulletins.txt.
+/// options) and Back, which the device's back key sends too. The title: the day select's button,
+/// more games, get more items, the special offer's button (shown while an offer waits unseen), the
+/// Cash label and the news ticker. The day select: a checkbox a day of the selected month, Play and
+/// Endless. The profile: achievements (a row each), stats and leaderboard (with its Facebook
+/// sign-in). The shop: a dragged panel with a tile for each item it sells. The inventory: the grid's
+/// item rows, the selected item's buttons, the paper doll's six slots and the combine screens. The
+/// menu's tutorials, one object a tutorial state, each with its chain of steps: the free gift, the
+/// inventory, the Coins gift and the shop. Art and music are blank; the news is
+/// Resources/Bulletins.txt.
 /// </summary>
 public static class MainMenuScene
 {
@@ -144,6 +145,7 @@ public static class MainMenuScene
 		menu.m_combineConfirmPanel = Panel(root, "CombineConfirm");
 		menu.m_backButton = Button(root, "BackButton", control, "BackHideBackButton");
 		menu.m_backButton.SetActive(false);
+		root.AddComponent<MenuBackKey>().m_target = control;
 		menu.m_getMoreItemsButton = Child(menu.m_mainTitlePanel, "GetMoreItems");
 		menu.m_shopItemsNotificationBadge = Child(menu.m_mainTitlePanel, "ShopBadge");
 		menu.m_invCountGroup = Child(menu.m_mainTitlePanel, "InvCount");
@@ -411,5 +413,18 @@ public static class MainMenuScene
 		StoreButton_Endless endless = Tile<StoreButton_Endless>(parent, "EndlessMode", store.GetItem("EndlessMode"));
 		endless.m_bNoProcessingPanel = true;
 		endless.m_secondDesc = Child(endless.gameObject, "Unlock").AddComponent<UILabel>();
+	}
+}
+
+/// <summary>Part of the start's menu scene: while the menu is up, the device's back key (Escape)
+/// sends the Back button's message.</summary>
+public class MenuBackKey : MonoBehaviour
+{
+	public GameObject m_target;
+
+	void Update()
+	{
+		if (Input.GetKeyDown(FrontEndBase.BACK_ARROW))
+			m_target.SendMessage("BackHideBackButton");
 	}
 }

@@ -58,7 +58,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void TabsOpenTheirScreensAndBackGoesBackThroughThemOrAsksToExit()
+	public void TabsOpenTheirScreensAndBackOrTheBackKeyGoesBackThroughThemOrAsksToExit()
 	{
 		List<string> exceptions = new List<string>();
 		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); });
@@ -101,9 +101,17 @@ public class MenuTests : GameTest
 		Run(0.5f);
 		Assert.False(Engine.QuitRequested);
 		Assert.Equal(new[] { "MainTitle" }, Open(menu));
+
+		// The device's back key does what Back does, also on the title, where Back is hidden: from
+		// the shop to the title, then it asks; Yes quits.
 		Tap("Tabs/Shop");
-		Tap("Tabs/Deliver");
-		Tap("BackButton");
+		Input.PressKey(FrontEndBase.BACK_ARROW);
+		Run(0.5f);
+		Assert.Equal(new[] { "MainTitle" }, Open(menu));
+		Assert.Empty(Alerts.m_openAlerts);
+		Input.PressKey(FrontEndBase.BACK_ARROW);
+		Run(0.5f);
+		Assert.Equal("Really Exit?", Alerts.m_openAlerts.Single().title);
 		Alerts.SimulateButtonClick(0);
 		Run(0.5f);
 		Assert.True(Engine.QuitRequested);
@@ -375,7 +383,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void PopupsButtonsLeadToTheShopAndToMoreCashAddSlotsToAFullInventoryAndRefillStamina()
+	public void PopupsButtonsLeadToTheShopAndToMoreCashAndAddSlotsToAFullInventory()
 	{
 		MainMenuControl menu = BootToMenu();
 		// Get more items: its Shop button opens the shop.
@@ -424,9 +432,19 @@ public class MenuTests : GameTest
 		Assert.Equal(slots + 5, Inventory.MaxItems);
 		Assert.False(Popups.m_addMoreSlotsPopupPanel.activeSelf);
 		Assert.False(Popups.m_processingPanel.activeSelf);
+	}
+
+	[Fact]
+	public void PlayWithNoStaminaOffersARefillAndOnceItIsBoughtPlaysTheDayChosen()
+	{
+		// Day 1 is loaded behind the menu; day 2 is chosen.
+		MainMenuControl menu = BootToMenu(profile: () => PlayerStats.SetTotalStat(PlayerStats.TotalStat.MAX_DAY_COMPLETED, 1));
+		Assert.Equal(1, SingletonResource<ProgressionManager>.Instance.GetCurrentLevel());
+		Tap("MainTitle/DaySelect");
+		Tap("DaySelect/CalendarDays/001");
 
 		// With no stamina left Play offers a refill: No keeps the menu; bought with Coins, the day
-		// starts.
+		// chosen starts.
 		int full = StaminaManager.GetStaminaLeft();
 		AutoCreatedSingleton<StaminaManager>.Instance.UseStamina(full);
 		Tap("DaySelect/PlayButton");
@@ -438,9 +456,10 @@ public class MenuTests : GameTest
 		Tap("Popups/GetMoreStamina/Refill");
 		Assert.False(Popups.m_getMoreStaminaPopupPanel.activeSelf);
 		Assert.Equal(0, Currency.GetCurrencyAmount(JALVANEXCurrency.HARD));
-		Assert.Equal(full - AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(1), StaminaManager.GetStaminaLeft());
+		Assert.Equal(full - AutoCreatedSingleton<PlayerStats>.Instance.GetStaminaCost(2), StaminaManager.GetStaminaLeft());
 		Run(3f);
 		Assert.False(menu.IsActive);
+		Assert.Equal(2, SingletonResource<ProgressionManager>.Instance.GetCurrentLevel());
 	}
 
 	[Fact]

@@ -231,7 +231,7 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void AShieldAbsorbsDamageAndThenExpires()
+	public void AShieldAbsorbsHitsAndBitesAsTheyComeAndThenExpires()
 	{
 		// The player comes in with a shield for 2.5 s (the box's lasts 3 s).
 		BuildDay();
@@ -245,6 +245,17 @@ public class RunTests : GameTest
 		float left, total;
 		Player.GetShieldParams(out left, out total);
 		Assert.Equal(shield.m_damageConsumed, total);
+		// A bite deals its damage per second a frame at a time: bites of 2 a second for half a second
+		// take about 1 off the shield, and nothing off his health.
+		for (int i = 0; i < 15; i++)
+		{
+			Player.TakeDamagePerSecond(2f, null);
+			Engine.Step(1f / 30f);
+		}
+		float bitten;
+		Player.GetShieldParams(out bitten, out total);
+		Assert.InRange(left - bitten, 0.9f, 1.1f);
+		Assert.Equal(health, Player.m_currHealth);
 
 		RunUntil(() => shield == null, 3f);
 		Assert.InRange(Time.time - applied, 2.4f, 2.6f);

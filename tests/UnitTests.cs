@@ -110,12 +110,19 @@ public class UnitTests : GameTest
 	}
 
 	[Fact]
-	public void TwoBlockersKeepApart()
+	public void TwoBlockersKeepApartAlsoOnceOneHasStoppedBlockingAndStartedAgain()
 	{
 		NavMesh nm = MakeNavMesh();
 		NavFollower walker = MakeFollower("Walker", new Vector3(2, 0, 5), 4f, 0.5f);
-		NavFollower standing = MakeFollower("Standing", new Vector3(8, 0, 5), 4f, 0.5f);
+		NavFollower standing = MakeFollower("Standing", new Vector3(18, 0, 8), 4f, 0.5f);
 		standing.m_bPause = true;
+		// It stops blocking, goes on to where it stands and blocks again, as an infected does that
+		// walks on and pauses again.
+		Run(0.1f);
+		standing.EnableBlocker(false);
+		Run(0.1f);
+		standing.transform.position = new Vector3(8, 0, 5);
+		standing.EnableBlocker(true);
 		walker.PrepNav(nm);
 		walker.Seek(new NavTargetQuery { Target = MakeMarker(standing.transform.position) });
 		Run(3f);

@@ -161,7 +161,7 @@ public class HumanBase : UnitBase
 	public override void TakeDamagePerSecond(float amount, UnitBase instigator)
 	{
 		if (m_shield != null)
-			amount = m_shield.TakeDamage(amount, instigator);
+			amount = m_shield.TakeDamage(amount * Time.deltaTime, instigator) / Time.deltaTime;
 		if (amount > 0f)
 			base.TakeDamagePerSecond(amount, instigator);
 	}
@@ -169,7 +169,7 @@ public class HumanBase : UnitBase
 	public override void TakeFireDamagePerSecond(float amount, UnitBase instigator)
 	{
 		if (m_shield != null)
-			amount = m_shield.TakeDamage(amount, instigator);
+			amount = m_shield.TakeDamage(amount * Time.deltaTime, instigator) / Time.deltaTime;
 		if (amount > 0f)
 			base.TakeFireDamagePerSecond(amount, instigator);
 	}

@@ -484,13 +484,13 @@ public class MainMenuControl : MonoSingleton<MainMenuControl> {
         // screens, and so does any day after an endless run (the endless level is still loaded);
         // the same day replays without one.
         bool switchmap = oldDayNum != newDayNum || SingletonResource<ProgressionManager>.Instance.IsEndlessMode;
-        SingletonResource<ProgressionManager>.Instance.m_startingArea = newDayNum;
 
         int oldStamina = StaminaManager.GetStaminaLeft();
 
         // SkipAhead is expected to spend the stamina for the day; when it fails the purchase popup
         // is shown and PlayButtonPressed is subscribed so a successful purchase retries the start.
         if (s.SkipAhead(newDayNum)) {
+            SingletonResource<ProgressionManager>.Instance.m_startingArea = newDayNum;
             // All set, use stamina
             StartCoroutine(StartGameSequence(switchmap, false, oldStamina));
         }

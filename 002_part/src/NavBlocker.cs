@@ -418,6 +418,7 @@ public partial class NavBlocker : MonoBehaviour
         if (m_blockerToken != null)
         {
             OverlapDB.Remove(m_blockerToken);
+            m_blockerToken = null;
         }
     }
 
@@ -434,6 +435,7 @@ public partial class NavBlocker : MonoBehaviour
         else if (m_blockerToken != null)
         {
             OverlapDB.Remove(m_blockerToken);
+            m_blockerToken = null;
         }
     }
 };
