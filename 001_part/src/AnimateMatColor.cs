@@ -33,9 +33,9 @@ public class AnimateMatColor : MonoBehaviour {
 		// after 1 s.
 		m_currTime = m_animTime + m_delayTime;
 		if ( ! m_bApplyToChildren ) {
-			if(renderer.material.HasProperty("_Color"))
+			m_origColors = new Color[1];
+			if(renderer.material.HasProperty(m_colorChannel))
 			{
-				m_origColors = new Color[1];
 				m_origColors[0] = renderer.material.GetColor(m_colorChannel);
 			}
 			}
@@ -43,7 +43,7 @@ public class AnimateMatColor : MonoBehaviour {
 			m_renderers = GetComponentsInChildren<Renderer>();
 			m_origColors = new Color[m_renderers.Length];
 			for (int i = 0; i < m_renderers.Length; ++i) {
-				if(m_renderers[i].material.HasProperty("_Color"))
+				if(m_renderers[i].material.HasProperty(m_colorChannel))
 				{
 					m_origColors[i] = m_renderers[i].material.GetColor(m_colorChannel);
 				}
