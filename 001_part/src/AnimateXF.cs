@@ -62,12 +62,12 @@ public class AnimateXF : MonoBehaviour, JALVANEXNotifyReset {
 	if (null != m_rb) {
 		if ( m_translateSpeeds != Vector3.zero) {
 			var actualTranslate = m_translateSpace == Space.World ? m_translateSpeeds :
-					m_myTransform.worldToLocalMatrix.MultiplyVector(m_translateSpeeds);
+					m_myTransform.TransformDirection(m_translateSpeeds);
 			// Inside FixedUpdate, Time.deltaTime gives the fixed step, so speeds stay per second.
 			m_rb.MovePosition(m_myTransform.position + actualTranslate * Time.deltaTime);	
 		}
 		if ( m_rotationSpeed != 0.0f) {
-			var actualAxis = m_rotationSpace == Space.World ? m_rotationAxis : m_myTransform.worldToLocalMatrix.MultiplyVector(m_rotationAxis);
+			var actualAxis = m_rotationSpace == Space.Self ? m_rotationAxis : m_myTransform.InverseTransformDirection(m_rotationAxis);
 			var rot = Quaternion.AngleAxis(m_rotationSpeed * Time.deltaTime, actualAxis);			
 			m_rb.MoveRotation(m_myTransform.rotation * rot);
 		}
