@@ -230,9 +230,9 @@ public class JALVANEXAdManager : AutoCreatedSingleton<JALVANEXAdManager>
 		// Also runs when hiding, so units with a weight that are not yet preloaded get a preload
 		// request here too.
 		totalWeight = RecalcWeights(adtype);
-        // Hiding stops here as well when nothing has a weight, so hide actions are skipped and
-        // m_bShowing keeps its old value.
-        if (totalWeight == 0)
+        // Hiding goes on even when nothing has a weight, so hide actions still run and
+        // m_bShowing is cleared.
+        if (bShow && totalWeight == 0)
         {
             Debug.Log("AD: No weighted ads found for " + adtype, "AD");
             return;
