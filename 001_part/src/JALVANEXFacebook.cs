@@ -350,7 +350,7 @@ public class JALVANEXFacebook : AutoCreatedSingleton<JALVANEXFacebook>
 			dict["error"] = www.error;
 			#endif
 			
-			internalDelegate(false, dict, null);
+			internalDelegate(false, dict, userDelegate);
 		}
 
 	}
