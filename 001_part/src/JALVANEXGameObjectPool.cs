@@ -124,9 +124,8 @@ public class JALVANEXGameObjectPool : MonoBehaviour
             g = p.gameObject;
             g.transform.position = pos;
             g.transform.rotation = rot;
-            // Reused instances get unit scale whatever the prefab's scale. New ones keep the
-            // prefab's scale.
-            g.transform.localScale = Vector3.one;
+            // Reused instances get the prefab's scale, like new ones.
+            g.transform.localScale = m_prefab.transform.localScale;
             g.SetActive(true);
         }else {
             g = CreateNew(pos, rot);
