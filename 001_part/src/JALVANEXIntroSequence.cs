@@ -244,6 +244,10 @@ public class JALVANEXIntroSequence : MonoSingleton<JALVANEXIntroSequence>, JALVA
                     m_eventTimes[ind] += offset;
                     m_objTypes[ind] = IntroSequenceObjectType.SCENEOBJECT;
                     m_isLoopingTutorial[ind] = false;
+                    if (ind < m_curIndex)
+                    {
+                        --m_curIndex;
+                    }
                     Sort();
                 }
             }
