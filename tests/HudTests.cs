@@ -340,10 +340,10 @@ public class HudTests : GameTest
 		int score = PlayerStats.GetTotalStat(PlayerStats.TotalStat.SCORE);
 		Assert.Contains("SubmitScore EndlessLB " + score, AGSClient.Calls);
 		Assert.Equal(score, boards.GetMyHighscore("EndlessLB"));
-		// The neighbour shown is the last above the score among the three records that the board's
-		// window of three gives; and the board fetched once the submit was done, the player's own row
-		// in it, marked.
-		Assert.Equal("dan", Hud.EOGNextFriend.PlayerName);
+		// The neighbours shown are the records just above and just below the score; and the board
+		// fetched once the submit was done, the player's own row in it, marked.
+		Assert.Equal("eve", Hud.EOGNextFriend.PlayerName);
+		Assert.Equal("bob", Hud.EOGPrevFriend.PlayerName);
 		Assert.Equal(new[] { "ann", "cat", "dan", "eve", "me", "bob" }, Hud.LeaderboardList.Items.Select(i => i.PlayerName));
 		LeaderboardItem mine = Hud.LeaderboardList.Items.ElementAt(4);
 		Assert.Equal(5, mine.Rank);

@@ -171,12 +171,8 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                 Debug.LogError("ERR: leaderboard online activity is happening, you're trying to do too much shit at once. " + m_onlineUpdateCount);
 
                 // do NOT allow this so that gamecircle event handling gets screwed up!
-                if (!m_bAZGameCircle)
-                {
-                    // When GameCircle is on, the code falls through even while busy, so its
-                    // request is issued anyway.
-                    return;
-                }
+                // The request is refused while busy, whether or not GameCircle is on.
+                return;
             }
         }
         if (m_onlineUpdateCount < 0)
@@ -395,13 +391,8 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
 
         PlayerRec lastRec = null;
         string lb = m_lastLB;
-        // The cursor starts at the current head, so the first merged score is scanned from the
-        // top.
-        if (m_leaderboards.ContainsKey(lb))
-        {
-            lastRec = m_leaderboards[lb];
-        }
-        else
+        // The cursor starts empty, so the first merged score is scanned from the top.
+        if (!m_leaderboards.ContainsKey(lb))
         {
             m_leaderboards[lb] = null;
         }
@@ -429,9 +420,8 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                 AddHighScore(lb, pr.score);
             }
 
-            // lastRec is null only when the board had no head, so the first record becomes the
-            // head.
-            if (lastRec == null)
+            // Only when the board has no head does the record become the head.
+            if (m_leaderboards[lb] == null)
             {
                 lastRec = pr;
                 m_leaderboards[lb] = pr;
@@ -453,11 +443,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
         PlayerRec lastRec = null;
         string lb = m_lastLB;
 
-        if (m_leaderboards.ContainsKey(lb))
-        {
-            lastRec = m_leaderboards[lb];
-        }
-        else
+        if (!m_leaderboards.ContainsKey(lb))
         {
             m_leaderboards[lb] = null;
         }
@@ -480,7 +466,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                     AddHighScore(lb, pr.score);
                 }
 
-                if (lastRec == null)
+                if (m_leaderboards[lb] == null)
                 {
                     lastRec = pr;
                     m_leaderboards[lb] = pr;
@@ -707,11 +693,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
 
         PlayerRec lastRec = null;
         string lb = m_lastLB;
-        if (m_leaderboards.ContainsKey(lb))
-        {
-            lastRec = m_leaderboards[lb];
-        }
-        else
+        if (!m_leaderboards.ContainsKey(lb))
         {
             m_leaderboards[lb] = null;
         }
@@ -733,7 +715,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                 AddHighScore(lb, pr.score);
             }
 
-            if (lastRec == null)
+            if (m_leaderboards[lb] == null)
             {
                 lastRec = pr;
                 m_leaderboards[lb] = pr;
@@ -784,7 +766,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
     }
 
     /// <summary>
-    /// Steps back up to n records, then returns at most n records from there going forward. When
+    /// Steps back up to n / 2 records, then returns at most n records from there going forward. When
     /// dude is near the top, the window therefore holds more records below than above it.
     /// </summary>
     public List<PlayerRec> GetNAroundRecord(PlayerRec dude, int n)
@@ -797,7 +779,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
         List<PlayerRec> scores = new List<PlayerRec>();
 
         // get to the first one of the set
-        for (int ii = 0; ii < n; ++ii)
+        for (int ii = 0; ii < n / 2; ++ii)
         {
             if (dude.prev != null)
             {
