@@ -249,7 +249,7 @@ public class JALVANEXMetroBridge : AutoCreatedSingleton<JALVANEXMetroBridge>
 		{
 			DateTime lastTime;
 			// A missing or unparseable last date counts as due, so the first call can prompt.
-			if(lastDateS == string.Empty || !DateTime.TryParse(lastDateS, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out lastTime)
+			if(lastDateS == string.Empty || !DateTime.TryParse(lastDateS, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out lastTime)
 			|| (DateTime.Now-lastTime).TotalHours >= howOftenHours)
 			{
 				JALVANEXPlayer.Instance.PlayerData["revReqLast"].SetValue(DateTime.Now.ToString());
