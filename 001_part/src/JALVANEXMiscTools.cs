@@ -14,7 +14,7 @@ public class JALVANEXMiscTools
     /// </summary>
     public static string FNExtractBaseName( string path )
     {
-        int lastSlashIdx = path.LastIndexOf( '/' );
+        int lastSlashIdx = path.LastIndexOf( '/' ) + 1;
         
         if( lastSlashIdx < 0 )
         {
