@@ -39,7 +39,8 @@ public class JALVANEXPlatformHandler : MonoBehaviour
 	
 	/// <summary>
 	/// Checks run in this order: a destroy filter match, then keep filters (at least one must
-	/// match), then the QA-only flag, then the Amazon or Android flag.
+	/// match), then the QA-only flag, then the iOS or Desktop flag on those platforms,
+	/// otherwise the Amazon or Android flag.
 	/// </summary>
 	public void Awake() 
 	 {
@@ -81,6 +82,20 @@ public class JALVANEXPlatformHandler : MonoBehaviour
 		    }
 		    
 		  // if passed all the filters, check platform guards
+
+		  RuntimePlatform platform = Application.platform;
+		  if (platform == RuntimePlatform.IPhonePlayer)
+		  {
+			  if (!m_iOS)
+				  KillMe();
+			  return;
+		  }
+		  if (platform == RuntimePlatform.OSXPlayer || platform == RuntimePlatform.WindowsPlayer || platform == RuntimePlatform.LinuxPlayer)
+		  {
+			  if (!m_Desktop)
+				  KillMe();
+			  return;
+		  }
 		  
 		  // distinguish amazon devices from other android devices
 

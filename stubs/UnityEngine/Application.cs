@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { Android = 11 }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
