@@ -23,10 +23,10 @@ public class ProfileTests : GameTest
 		Assert.Equal("0", Player.PID);
 		Assert.Equal(7, Player.PlayerData["cash"].AsInt());
 
-		// LoadPlayer reads the backup: the save before the last one.
+		// LoadPlayer (a sign-in) reads the last save, not the backup.
 		Restart();
 		Player.LoadPlayer("0", null);
-		Assert.Equal(5, Player.PlayerData["cash"].AsInt());
+		Assert.Equal(7, Player.PlayerData["cash"].AsInt());
 	}
 
 	[Fact]

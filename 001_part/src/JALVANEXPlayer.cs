@@ -160,7 +160,7 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 
 	public void LoadPlayer(string id, System.Action OnLoadComplete)
 	{
-		LoadData (id, true, OnLoadComplete);
+		LoadData (id, false, OnLoadComplete);
 	}
 
 	public void LoadLastPlayer()
