@@ -13,6 +13,7 @@ public class JALVANEXPoolSafePtr
     /// is compared by reference alone.
     /// </summary>
     private int m_lifeStamp = 0;                            // our life stamp.
+    private int m_hashCode = 0;                             // Hash of the object at creation.
     public JALVANEXPoolSafePtr() { }
 
     /// Static helper to create this object. This is enforced by c# static rules.
@@ -29,6 +30,7 @@ public class JALVANEXPoolSafePtr
 		
         JALVANEXPoolSafePtr retVal = new JALVANEXPoolSafePtr();
         retVal.m_object = inObj;
+        retVal.m_hashCode = inObj.GetHashCode();
 		
         if (pMember == null)
         {
@@ -42,7 +44,7 @@ public class JALVANEXPoolSafePtr
     }
 
     /// Override and let the inserted objects just do what they do.
-    public override int GetHashCode() { return m_object.GetHashCode(); }
+    public override int GetHashCode() { return m_hashCode; }
 
     /// Override and let the inserted objects just do what they do, but make sure
     /// to still verify.
@@ -50,6 +52,11 @@ public class JALVANEXPoolSafePtr
     {
 	    MonoBehaviour other = null;
 		JALVANEXPoolSafePtr otherPointer = obj as JALVANEXPoolSafePtr;
+		
+		if (object.ReferenceEquals(otherPointer, this))
+		{
+			return true;
+		}
 		
 		if(otherPointer != null)
 		{
@@ -69,8 +76,8 @@ public class JALVANEXPoolSafePtr
             return false;
         }
 		
-        // If this pointer's own object is null, this call throws.
-        return m_object.Equals(other);
+        // If this pointer's own object is null, it equals nothing.
+        return m_object != null && m_object.Equals(other);
     }
     
     /// Typed cast back to value.
@@ -144,8 +151,8 @@ public class JALVANEXPoolSafePtr
             a.m_object = null;                          // THEY ARE DEAD!
         }
         
-        // Compares by reference, so once cleared the pointer equals only null.
-        return object.ReferenceEquals( a.m_object, b );
+        // Uses the engine's comparison, so a cleared or destroyed pointer equals null.
+        return a.m_object == b;
     }
 
     /// Another comparison operator that's new.
@@ -164,13 +171,13 @@ public class JALVANEXPoolSafePtr
             a.m_object = null;                          // THEY ARE DEAD!
         }
         
-        return !object.ReferenceEquals( a.m_object, b );
+        return a.m_object != b;
     } 
 
     /// Change back over to a ref.
     public static implicit operator MonoBehaviour(JALVANEXPoolSafePtr lPtr) 
     {
-        // A null pointer is dereferenced here without a check.
-        return lPtr.m_object;
+        // A null pointer converts to null.
+        return object.ReferenceEquals(lPtr, null) ? null : lPtr.m_object;
     }
 }
