@@ -153,6 +153,8 @@ public class ScaleInOut : MonoBehaviour
 			
 			if(bShow)
 			{
+				transform.localScale = new Vector3(0.01f,0.01f,0.01f);
+				
 				if(m_overrideRenderer != null)
 					m_overrideRenderer.enabled = true;
 				else
