@@ -11,7 +11,10 @@ public class SfxCameraPan : MonoBehaviour
 	{
         // Pans once at start. Only moving objects with an AudioSource stay enabled to follow the
         // screen position.
-        Update();
+        if(audio != null)
+        {
+            Update();
+        }
         
 		if(!m_bMoves || audio == null)
         {
