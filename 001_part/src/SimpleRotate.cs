@@ -7,11 +7,13 @@ public class SimpleRotate : MonoBehaviour
 	
 	
 	float m_timeStamp;
+	Vector3 m_eulerAngles;
 	
 	// Use this for initialization
 	void Start ()
 	{
 		m_timeStamp = Time.realtimeSinceStartup;
+		m_eulerAngles = transform.localRotation.eulerAngles;
 	}
 	
 	// Update is called once per frame
@@ -30,7 +32,8 @@ public class SimpleRotate : MonoBehaviour
 			delta = Time.deltaTime;
 		}
 		
-		// Rates are degrees per second per axis, added to the current Euler angles.
-		transform.localRotation = Quaternion.Euler(transform.localRotation.eulerAngles + m_rotateRates * delta);
+		// Rates are degrees per second per axis, added to the accumulated Euler angles.
+		m_eulerAngles += m_rotateRates * delta;
+		transform.localRotation = Quaternion.Euler(m_eulerAngles);
 	}
 }
