@@ -43,9 +43,9 @@ public struct Bounds2D
     public bool Inside(Vector2 pos)
     {
         Vector2 dist = pos - m_center;
-        // This compares against the full extent rather than half of it, so the area accepted is
-        // twice the width and height of Min to Max, and the edges themselves are excluded.
-        return Mathf.Abs(dist.x) < m_extent.x && Mathf.Abs(dist.y) < m_extent.y;
+        // This compares against half the extent, so the area accepted is that of Min to Max,
+        // and the edges themselves are excluded.
+        return Mathf.Abs(dist.x) < m_extent.x * 0.5f && Mathf.Abs(dist.y) < m_extent.y * 0.5f;
     }
 
     public bool Overlaps(Bounds2D other)
