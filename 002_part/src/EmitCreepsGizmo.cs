@@ -35,14 +35,15 @@ public class EmitCreepsGizmo : HumanBase
 		{
 			colorOptions.Add(i);
 		}
-		// The found list includes this object with its serialized id. With all six colours taken,
-		// colorOptions[0] throws.
+		// The found list includes this object with its serialized id. It is skipped, and its own
+		// id is kept when no other marker uses it.
 		EmitCreepsGizmo[] emitters = FindObjectsOfType(typeof(EmitCreepsGizmo)) as EmitCreepsGizmo[];
 		foreach( EmitCreepsGizmo emitter in emitters )
 		{
+			if( emitter == this ) continue;
 			colorOptions.Remove( emitter.m_colorId );
 		}
-		m_colorId = colorOptions[0];
+		m_colorId = colorOptions.Contains( m_colorId ) ? m_colorId : colorOptions[0];
 		m_color = Colors[m_colorId];
 	}
 	
