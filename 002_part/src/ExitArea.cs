@@ -53,6 +53,8 @@ public class ExitArea : IconedObjBase, JALVANEXNotifyReset
 		}
 
 		m_bPlayerEscaped = false;
+		m_exitingVIPs.Clear();
+		totalTime = 0f;
 	}
 
 	public void EnableExit()
