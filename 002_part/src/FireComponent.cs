@@ -141,7 +141,14 @@ public class FireComponent : MonoBehaviour
     {
         UnityEngine.Object.Destroy(base.collider);
         // Stops new particles but keeps existing ones so Update can wait for them to finish.
-        this.m_burningFXEmitter.particleEmitter.emit = false;
-        this.m_bWaitingFXDone = true;
+        if (this.m_burningFXEmitter != null)
+        {
+            this.m_burningFXEmitter.particleEmitter.emit = false;
+            this.m_bWaitingFXDone = true;
+        }
+        else
+        {
+            UnityEngine.Object.Destroy(base.gameObject);
+        }
     }
 }
