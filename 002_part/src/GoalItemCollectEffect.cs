@@ -80,9 +80,9 @@ public class GoalItemCollectEffect : MonoBehaviour
 			m_label.text = "+ " + m_countNum + " " + m_pickupName;
 		}
 		
-		// Reasserted every frame so the flag stays up while this popup is live; ScaleDownText and
+		// Reasserted every frame so the flag stays up while this popup is counting down; ScaleDownText and
 		// OnReset clear it.
-		if (m_release == false)
+		if (m_release == false && m_time > 0f)
 			inProgress = true;
 	}
 
