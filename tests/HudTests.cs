@@ -316,6 +316,29 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
+	public void AfterTheLastMissionOfHisLevelThePlayerHasNoneShownAndRestartsTheDay()
+	{
+		StartDay(1);
+		PastTheTutorial();
+		Engine.SceneLoader = Program.SceneFor;
+		// Level 1 has three missions: the other two were done before, the one in the slot is done now.
+		LANBEVO_AchievementsAndMissions.MissionDef mission = PlayerStats.Instance.m_currentMissions[0];
+		foreach (int id in new[] { 1, 2, 3 })
+			if (id != mission.Id)
+				JALVANEXPlayer.Instance.PlayerData["missions"][id.ToString()].SetValue(1);
+		PlayerStats.SetTotalStat(mission.Stat, mission.AdjustedTarget);
+		Die();
+		Run(5f);
+		Assert.Equal(1, PlayerStats.Instance.GetPlayerLevel());
+		Assert.Null(PlayerStats.Instance.m_currentMissions[0]);
+
+		UICamera.Click(InGameHUDControl.Instance.m_endOfGamePanel.GetComponent<EndOfGameController>().m_buttonRestart);
+		Run(3f);
+		Assert.True(LevelSetup.Instance.IsLevelLive);
+		Assert.Equal(0, Hud.UIMissionsInGame.Count);
+	}
+
+	[Fact]
 	public void AnEndlessRunSubmitsItsScoreAndListsTheNeighbouringScores()
 	{
 		// The board as the menu fetched it, the player signed in to the game service.

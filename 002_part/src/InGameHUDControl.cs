@@ -1241,7 +1241,7 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
             m_hudUI.UIMissionsInGame.Add(new UIMissionItem() { ShownToPlayer = false });
         }
 
-        if (missions.Count > 0)
+        if (m_hudUI.UIMissionsInGame.Count > 0)
             RefreshMissionItems();
     }
 
