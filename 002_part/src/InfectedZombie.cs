@@ -273,6 +273,7 @@ public class InfectedZombie : InfectedBase
     {
         this.m_attackingHuman = null;
         this.EnablePathing(true);
+        base.CancelInvoke("SelectWanderDir");
         this.SelectWanderDir();
     }
 
