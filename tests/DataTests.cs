@@ -101,6 +101,9 @@ public class DataTests : GameTest
 			Assert.True(inv.AddToInventory(InventoryItem.GenerateSpecific("Baseball Cap", i, "Common"), false));
 		Assert.False(inv.AddToInventory(InventoryItem.GenerateSpecific("Sneakers", 11, "Common"), false));
 		Assert.Equal(10, inv.NumItems);
+		// An item given to a full inventory goes past its slots.
+		Assert.True(inv.AddToInventory(InventoryItem.GenerateSpecific("Sneakers", 11, "Common"), true));
+		Assert.Equal(11, inv.NumItems);
 
 		Assert.False(inv.Equip(shirt, Inventory.Slot.HEAD));
 		Assert.True(inv.Equip(shirt, Inventory.Slot.TORSO));
@@ -116,11 +119,12 @@ public class DataTests : GameTest
 		Assert.True(inv.CombineItems(shirt, caps));
 		Assert.Equal(0, Currency.GetCurrencyAmount(0));
 		Assert.Equal(2, shirt.Level);
-		Assert.Equal(7, inv.NumItems);
+		Assert.Equal(8, inv.NumItems);
 
 		RestartGame();
 		inv = Stats.m_inventory;
-		Assert.Equal(7, inv.NumItems);
+		Assert.Equal(8, inv.NumItems);
+		Assert.Equal("Sneakers", inv.m_itemList[10].Name.m_string);
 		InventoryItem worn = inv.m_equippedItems[(int)Inventory.Slot.TORSO];
 		Assert.Equal("T-Shirt", worn.Name.m_string);
 		Assert.Equal(200, worn.Experience);

@@ -99,12 +99,12 @@ public class Inventory
 			
 			KapiNode itemlist = m_inventoryKapiNode[ITEM_LIST];
 			// Starts at the slot count so the list always covers every slot even when items are
-			// stored at higher indices. Indices at or above the highest key are not loaded.
+			// stored at higher indices. Every index up to and including the highest key is loaded.
 			int highestindex = maxitem;
 			foreach (KeyValuePair<string, KapiNode> kvp in itemlist.AsDictionary()) {
 				int id = int.Parse(kvp.Key);
-				if (id > highestindex) {
-					highestindex = id;
+				if (id >= highestindex) {
+					highestindex = id + 1;
 				}
 			}
 			m_nextFreeIndex = highestindex;
@@ -323,6 +323,10 @@ public class Inventory
 	public bool Equip(InventoryItem i, Slot s) {
 		if (CanEquip(i,s))
 		{
+			if (i.EquippedSlot != Slot.INVALID) {
+				UnEquip(i.EquippedSlot);
+			}
+			UnEquip(s);
 			m_equippedItems[(int)s] = i;
 			i.EquippedSlot = s;
 			m_inventoryKapiNode[ITEM_LIST][i.InventoryIndex.ToString()]["SLOT"].SetValue((int)s);
@@ -444,6 +448,15 @@ public class Inventory
 		}
 		// After compacting, the first free index equals the item count.
 		m_nextFreeIndex = NumItems;
+		KapiNode itemlist = m_inventoryKapiNode[ITEM_LIST];
+		for (int i = MaxItems; i < m_itemList.Count; i++) {
+			if (m_itemList[i] != null) {
+				itemlist[i.ToString()].SetValue(m_itemList[i].Serialize());
+			}
+			else {
+				itemlist.DeleteKey(i.ToString());
+			}
+		}
 		SaveInventory();
 	}
 	
