@@ -50,6 +50,8 @@ public class MainMenuViewModel : MonoSingleton<MainMenuViewModel>
 		if(AutoCreatedSingleton<JALVANEXPlayer>.Exists())
 			AutoCreatedSingleton<JALVANEXPlayer>.Instance.OnPlayerChanged -= PlayerChanged;
 		
+		JALVANEXFacebook.m_onChangedLoginEvent -= OnFBChanged;
+		
 		if(Singleton<JALVANEXCurrency>.Exists())
 		{
 			Singleton<JALVANEXCurrency>.Instance.RemoveChangeDelegate(0, DollarsChangedDelegate);
