@@ -51,9 +51,15 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
         // If music is playing, the new list starts only after the fade-out (bStop false).
         // Otherwise it starts at once.
         if (audio.isPlaying)
+        {
             FadeOut(false);
+            m_bStopped = false;
+        }
         else
+        {
+            m_bFadeRequested = false;
             PlayNextTrack();
+        }
     }
 
 	private void PlayClip( AudioClip clip )
@@ -90,6 +96,7 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
 
 	public void PlayLooping( AudioClip clip )
 	{
+		m_bFadeRequested = false;
 		PlayClip( clip );
 		audio.loop = true;
 		m_timer = 0;
@@ -120,10 +127,10 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
 			// refreshed at the end of every Update.
 			m_timer = Mathf.Max(0, m_timer - ( Time.realtimeSinceStartup - m_timeStamp ));
 			// Quadratic curve. Example: with m_fadeOutTime 2 and 1 second left, a is 0.5 and the
-			// volume is 0.25.
+			// volume is 0.25 of the default volume.
 			float a = m_timer / m_fadeOutTime;
 			a *= a;
-			audio.volume = a;
+			audio.volume = a * DefaultVolume;
 
 			if (  audio.volume <= 0 )
 			{
