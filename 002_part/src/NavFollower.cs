@@ -140,16 +140,16 @@ public class NavFollower : NavDeflector, JALVANEXNotifyReset {
                 // Non-humans with no destination use m_wanderSpeed, and rage mode does not apply
                 // to them.
                 if(m_targetQuery == null || !m_targetQuery.HasDest) {
-                    return m_wanderSpeed;
+                    return m_wanderSpeed * m_marchSpeedScale;
                 }
             }
                     
             if (MonoSingleton<LevelSetup>.Exists() &&
                 MonoSingleton<LevelSetup>.Instance.IsRaging) {
-                return MonoSingleton<LevelSetup>.Instance.RageSpeed * m_logicSpeedScale;
+                return MonoSingleton<LevelSetup>.Instance.RageSpeed * m_logicSpeedScale * m_marchSpeedScale;
             }
 
-            return m_speed * m_logicSpeedScale;
+            return m_speed * m_logicSpeedScale * m_marchSpeedScale;
         } }
     public Vector3  LastWallNormal { get; set; }
     public delegate Vector3 WanderFuncType();
