@@ -50,16 +50,17 @@ public class NavPath
         m_cachedStepTargetValid = false;
         m_dest = dest;
         m_projDest = m_nm.ToNav(m_dest);
-        // The poly lookup cache is static and shared by every NavPath, keyed only by the caller's
-        // current poly, and is dropped once the frame number changes.
+        // The poly lookup cache is static and shared by every NavPath, keyed by the caller's
+        // current poly together with the destination it was resolved for, and is dropped once
+        // the frame number changes.
         if (m_cachedFrameCount != Time.frameCount)
         {
             m_perfHack.Clear();
+            m_perfHackDest.Clear();
         }
         // Within one frame, a second path starting from the same poly reuses the first path's
-        // destination poly even if its own destination differs, so this only holds when the
-        // callers in a frame share a destination.
-        if (m_perfHack.ContainsKey(m_currentPolyIdx))
+        // destination poly only when its own destination is the same.
+        if (m_perfHack.ContainsKey(m_currentPolyIdx) && m_perfHackDest[m_currentPolyIdx] == m_projDest)
         {
             m_destPolyIdx = m_perfHack[m_currentPolyIdx];
         }
@@ -76,15 +77,17 @@ public class NavPath
                 }
             }
 
-            // A failed lookup stores -1 here too, so every later path from this poly in the same
-            // frame is left Pathless.
+            // A failed lookup stores -1 here too, so every later path from this poly to the same
+            // destination in the same frame is left Pathless.
             m_perfHack[m_currentPolyIdx] = m_destPolyIdx;
+            m_perfHackDest[m_currentPolyIdx] = m_projDest;
             m_cachedFrameCount = UnityEngine.Time.frameCount;
 
         }
     }
 
     private static Dictionary<int, int> m_perfHack = new Dictionary<int, int>();
+    private static Dictionary<int, Vector3> m_perfHackDest = new Dictionary<int, Vector3>();
     private static int m_cachedFrameCount = 0;
 
 	/// <summary>
