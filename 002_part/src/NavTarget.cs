@@ -160,11 +160,12 @@ public class NavTarget : MonoBehaviour
 
     void OnDisable()
     {
-        // The token is not cleared here, so after a disable and enable AddToOverlapDB skips
-        // re-adding the marker.
+        // The token is cleared here, so after a disable and enable AddToOverlapDB re-adds the
+        // marker.
         if (m_markerToken!=null)
         {
             OverlapDB.Remove(m_markerToken);
+            m_markerToken = null;
         }       
     }
 
