@@ -44,7 +44,10 @@ public class ObjectSpawner : MonoBehaviour, JALVANEXNotifyReset
             {
                 ++m_numSpawned;
                 if (m_numToSpawn == m_numSpawned)
+                {
                     this.enabled = false;
+                    break;
+                }
             }
         }
 
