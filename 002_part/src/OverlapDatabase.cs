@@ -33,6 +33,7 @@ public class OverlapDatabase<T> where T : OverlapDatabase<T>.OverlapDBQuery
                 if (m_overlaps == null)
                 {
                     m_overlaps = new IndexedDictionary<T, T>(_s_initNumOverlaps);
+                    m_frameCount = Time.frameCount;
                 }
                 else if (m_frameCount < Time.frameCount - m_prio)
                 {
@@ -151,14 +152,15 @@ public class OverlapDatabase<T> where T : OverlapDatabase<T>.OverlapDBQuery
                             {
                                 ODToken overlap = overlapRegion.m_item;
                                 IndexedDictionary<T, T> overlapOverlaps = overlap.Overlaps;
-                                // Each pair is recorded on both sides. The ContainsKey check stops
+                                // Each pair is recorded on both sides. The ContainsKey checks stop
                                 // a pair that was already added from the other token's pass being
                                 // added twice in the same frame.
-                                if (!overlapOverlaps.ContainsKey(token.m_item)
-                                    && overlapRegion.m_bounds.Overlaps(tokenRegion.m_bounds))
+                                if (overlapRegion.m_bounds.Overlaps(tokenRegion.m_bounds))
                                 {
-                                    tokenOverlaps.Add(overlap.m_item, overlap.m_item);
-                                    overlapOverlaps.Add(token.m_item, token.m_item);
+                                    if (!tokenOverlaps.ContainsKey(overlap.m_item))
+                                        tokenOverlaps.Add(overlap.m_item, overlap.m_item);
+                                    if (!overlapOverlaps.ContainsKey(token.m_item))
+                                        overlapOverlaps.Add(token.m_item, token.m_item);
                                 }
                             }
                         }
