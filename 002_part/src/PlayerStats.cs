@@ -182,15 +182,28 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		}
 	}
 	
+	// Cumulative XP needed to reach a level: sheet rows up to level 9, the GetPlayerLevel formula beyond.
+	private int LevelXPThreshold(int level)
+	{
+		if(level < 2)
+			return 0;
+		if(level <= 9)
+			return m_playerProgression[level-2]["Total XP Req"].AsInt();
+		int xp = m_playerProgression[7]["Total XP Req"].AsInt();
+		for(int l = 9; l < level; ++l)
+			xp += 900 + 300 * l;
+		return xp;
+	}
+	
 	public int XPThisLevel()
 	{
 		if(m_playerProgression == null)
 			return 0;
 		int playerXP = GetTotalStat(TotalStat.PLAYER_CURRENT_XP);
 		int curLevel = GetPlayerLevel();
-		// Row curLevel-2 is the cumulative XP needed to reach the current level. Level 1 starts
+		// This is the cumulative XP needed to reach the current level. Level 1 starts
 		// from 0 because it has no row.
-		int curLevelXP = (curLevel > 1 ? m_playerProgression[curLevel-2]["Total XP Req"].AsInt() : 0);
+		int curLevelXP = LevelXPThreshold(curLevel);
 		return playerXP - curLevelXP;
 	}
 	
@@ -198,10 +211,9 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 	{
 		if(m_playerProgression == null)
 			return 1;
-		// The level must have a sheet row at level-1, because only sheet rows are read here,
-		// unlike the formula in GetPlayerLevel.
-		int curLevelXP = (level > 1 ? m_playerProgression[level-2]["Total XP Req"].AsInt() : 0);
-		int nextLevelXP = m_playerProgression[level-1]["Total XP Req"].AsInt();
+		// Thresholds follow the sheet rows and then the formula in GetPlayerLevel.
+		int curLevelXP = LevelXPThreshold(level);
+		int nextLevelXP = LevelXPThreshold(level + 1);
 		return nextLevelXP - curLevelXP;
 	}
 	
@@ -301,7 +313,7 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 	public void GetLevelUpBonuses(int level, out List<KeyValuePair<LevelUpBonus, string>> bonuses)
 	{
 		bonuses = new List<KeyValuePair<LevelUpBonus, string>>();
-		if(level < 2)
+		if(level < 2 || level-2 >= m_playerProgression.Count)
 			return;
 		EvvolorNode levelInfo = m_playerProgression[level-2];
 		
@@ -346,7 +358,7 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 	/// </summary>
 	public void GiveLevelUpBonus(int oldLevel)
 	{
-		if(oldLevel < 1)
+		if(oldLevel < 1 || oldLevel-1 >= m_playerProgression.Count)
 			return;
 		EvvolorNode levelInfo = m_playerProgression[oldLevel-1];
 		
@@ -409,7 +421,7 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 	/// </summary>
 	public string BestLevelUnlock(int level)
 	{
-		if(level < 2)
+		if(level < 2 || level-2 >= m_playerProgression.Count)
 			return string.Empty;
 		EvvolorNode levelInfo = m_playerProgression[level-2];
 		string bonusStrings = levelInfo["Levelup Bonus"].AsString();
