@@ -89,7 +89,7 @@ public class RandomizeCategorySound : RandomizeSound
         }
 
         // An unknown name leaves the previous category current and plays nothing.
-        if(catStr == CurrentCategory)
+        if(m_catDict.ContainsKey(catStr))
         {
             audio.loop = loop;
             audio.clip = m_SoundSelection[Random.Range(cat.minIndex, cat.maxIndex)];
