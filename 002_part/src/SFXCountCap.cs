@@ -85,8 +85,9 @@ public class SFXCountCap : MonoBehaviour
 
                 if(go != null)
                 {
-                    // A reused instance keeps its old position and rotation; pos and rot apply
-                    // only to new instances.
+                    // A reused instance is moved to pos and rot before it is enabled again.
+                    go.transform.position = pos;
+                    go.transform.rotation = rot;
                     go.SetActive(true);
                     return go;
                 }
