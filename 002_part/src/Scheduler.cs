@@ -144,6 +144,7 @@ public class Scheduler<T>
     {
         // Moves the head entry to the tail.
         Token item = PopScheduleToken();
+        item.m_done = false;
         AddToken( item );
         return item;
     }
