@@ -31,9 +31,17 @@ public class StoreButton : MonoBehaviour
     public virtual void Start()
     {
         UpdateButton();
-        // Subscribed only after the first draw. OnDestroy in StoreButton_TierItem takes this
+        // Subscribed only after the first draw. OnDestroy takes this
         // handler off again.
         m_storeItem.m_changedDelegate += UpdateButton;
+    }
+
+    private void OnDestroy()
+    {
+        if (m_storeItem != null)
+        {
+            m_storeItem.m_changedDelegate -= UpdateButton;
+        }
     }
 
     public virtual void UpdateButton()
