@@ -30,9 +30,9 @@ public class TakeTimedTurnsScheduler
             m_Scheduler = sched;
         }
         /// <summary>
-        /// Only the current owner may spend time; other callers get false. Every call made at or
-        /// below zero adds the token to the pool again, so one token can appear in it more than
-        /// once.
+        /// Only the current owner may spend time; other callers get false. A call made at or
+        /// below zero adds the token to the pool if it is not already there, so one token appears
+        /// in it at most once.
         /// </summary>
         public bool ConsumeTime(float dt, object updater)
         {
@@ -40,7 +40,7 @@ public class TakeTimedTurnsScheduler
                 return false;
 
             m_timeLeft -= dt;
-            if (m_timeLeft <= 0)
+            if (m_timeLeft <= 0 && !m_Scheduler.m_available.Contains(this))
             {
                 // The owner keeps the token and can still spend from it until someone requests it
                 // again.
