@@ -18,6 +18,9 @@ public class TutorialCameraPan : TutorialWithPanel
 	//! There can only be one active camera pan at once.
 	protected static bool ms_bCameraPanOccupied = false;
 	
+	//! Whether this instance currently holds the camera pan lock.
+	private bool m_holdsPanLock = false;
+	
 	//! Enable
 	/*! Upon enable, we need to create the tutorial panel (if it isn't already there).
 	 	We then need to camera pan to the target (optionally add a cylinder marker over the civ).
@@ -34,6 +37,7 @@ public class TutorialCameraPan : TutorialWithPanel
 		goalEffectActive = false;
 					
 		ms_bCameraPanOccupied = true;
+		m_holdsPanLock = true;
 		
 		if (MonoSingleton<InGameHUDControl>.Exists()) {
 			// Records which HUD parts were showing so that OnPanelClosed restores only those.
@@ -84,6 +88,17 @@ public class TutorialCameraPan : TutorialWithPanel
 		
 		// The lock is released only after OnPanned has finished.
 		ms_bCameraPanOccupied = false;
+		m_holdsPanLock = false;
+	}
+	
+	public override void OnDisable()
+	{
+		base.OnDisable();
+		// A disabled object stops its coroutines, so the lock is released here.
+		if (m_holdsPanLock) {
+			ms_bCameraPanOccupied = false;
+			m_holdsPanLock = false;
+		}
 	}
 	
 	protected virtual IEnumerator OnPanned()
