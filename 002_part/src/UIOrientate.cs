@@ -19,6 +19,11 @@ public class UIOrientate : MonoBehaviour
 		OnChangeOrientation( AutoCreatedSingleton<MobileDeviceUtil>.Instance.IsPortrait );
     }
 
+    void OnDestroy()
+    {
+        AutoCreatedSingleton<MobileDeviceUtil>.Instance.m_SwitchOrientationEvent -= OnChangeOrientation;
+    }
+
     protected virtual void OnChangeOrientation(bool bPortrait)
     {
         int height = AutoCreatedSingleton<MobileDeviceUtil>.Instance.OrientedHeight;
