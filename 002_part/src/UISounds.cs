@@ -223,9 +223,9 @@ public class UISounds : SingletonResource<UISounds>
         source.volume = volume;
         source.Play();
 
-        // Recorded after Play; the returned stopper reads the current ticks of the slot, so it can
-        // also stop a later sound in the same slot.
-        m_sourceStartTimes[index] = DateTime.Now.Ticks;
+        // Recorded after Play; the returned stopper keeps these ticks, so it only stops this sound.
+        long startTicks = DateTime.Now.Ticks;
+        m_sourceStartTimes[index] = startTicks;
 
         if (!loop)
         {
@@ -234,7 +234,7 @@ public class UISounds : SingletonResource<UISounds>
             StartCoroutine(WaitForClip(index, clip.length, m_sourceStartTimes[index], expireCallback));
         }
 
-        return () => { StopSound(index, m_sourceStartTimes[index]); };
+        return () => { StopSound(index, startTicks); };
     }
 
     private void FindNextOpenSource()
