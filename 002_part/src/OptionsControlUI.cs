@@ -15,8 +15,7 @@ public class OptionsControlUI : MonoBehaviour
 	void Start()
 	{
 		// Subscribed before the checkboxes are set up; until then the handlers see null checkboxes
-		// and do nothing. No unsubscribe exists here, so the static events keep this object
-		// referenced after it is destroyed.
+		// and do nothing. OnDestroy unsubscribes.
 		OptionsHandler.sMusicSettingChanged += MusicChanged;
 		OptionsHandler.sSfxSettingChanged += SFXChanged;
 
@@ -31,6 +30,12 @@ public class OptionsControlUI : MonoBehaviour
 			m_soundCheckbox = m_soundButton.GetComponent<UICheckbox>();
 			m_soundCheckbox.isChecked = OptionsHandler.IsSFXOn;
 		}
+	}
+
+	void OnDestroy()
+	{
+		OptionsHandler.sMusicSettingChanged -= MusicChanged;
+		OptionsHandler.sSfxSettingChanged -= SFXChanged;
 	}
 
 	void SFXChanged()
