@@ -90,8 +90,8 @@ public class LocalizedString
    
    public static implicit operator string(LocalizedString lstring)
    {
-      // Throws on a null LocalizedString, since the field is read before any check.
-      if (lstring.m_string == null) return string.Empty;
+      // A null LocalizedString converts to an empty string.
+      if (object.ReferenceEquals(lstring, null) || lstring.m_string == null) return string.Empty;
       return lstring.ToString();
    }
 }
