@@ -76,7 +76,6 @@ public class MainMenuModel : MonoBehaviour
 			});
 		}
 		
-		// This handler is never removed in OnDestroy, unlike the two other subscriptions.
 		PlayerStats.PlayerProgressionLoaded+=RefreshStaminaUI;
 		StaminaManager.OnStaminaChange +=RefreshStaminaUI;
 		RefreshStaminaUI();
@@ -114,6 +113,7 @@ public class MainMenuModel : MonoBehaviour
 	{
 		PlayerStats.MissionsLoaded-= SetMissionData;
 		PlayerStats.PlayerProgressionLoaded-= SetPlayerData;
+		PlayerStats.PlayerProgressionLoaded-= RefreshStaminaUI;
 		StaminaManager.OnStaminaChange-=RefreshStaminaUI;
 	}
 
