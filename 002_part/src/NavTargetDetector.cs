@@ -37,8 +37,9 @@ public class NavTargetDetector : MonoBehaviour {
 
     void RemoveFromSchedule() {
         if (m_detectorToken != null) {
-            // The token is left set after removal, so a later AddToSchedule will not add it again.
+            // The token is cleared after removal, so a later AddToSchedule adds it again.
             DetectorSchedule.Remove(m_detectorToken);
+            m_detectorToken = null;
         }
     }
 
