@@ -88,8 +88,8 @@ public class Bomb : PowerupBase
 			float radius = m_explosionRadius * Mathf.Clamp01((m_timer - m_delayTilBlast) / m_explosionTime);
 
 			Vector3 pos = this.transform.position;
-			// Only layer 10 (mask 1024) is tested.
-			Collider[] collides = Physics.OverlapSphere(pos, radius, 1024);
+			// Only the infected layer is tested.
+			Collider[] collides = Physics.OverlapSphere(pos, radius, InfectedBase.INFECTED_LAYER);
 			foreach(Collider curCollider in collides)
 			{
 				// Each collider is damaged at most once per blast, even as the sphere keeps

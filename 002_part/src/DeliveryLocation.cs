@@ -75,7 +75,7 @@ public class DeliveryLocation : IconedObjBase, JALVANEXNotifyReset
 		{
 			// Converts radians to degrees so an offscreen icon points along its clamped screen
 			// direction.
-			angle = 57.29578f * Mathf.Atan2(m_HUDPos.y, m_HUDPos.x);
+			angle = Mathf.Rad2Deg * Mathf.Atan2(m_HUDPos.y, m_HUDPos.x);
 		}
 		else
 		{

@@ -99,7 +99,7 @@ public class ExitArea : IconedObjBase, JALVANEXNotifyReset
 		float angle;
 		if( m_bClampedOffscreen )
 		{
-			angle = 57.29578f * Mathf.Atan2(m_HUDPos.y, m_HUDPos.x);
+			angle = Mathf.Rad2Deg * Mathf.Atan2(m_HUDPos.y, m_HUDPos.x);
 		}
 		else
 		{

@@ -13,28 +13,27 @@ public class ExplosionHelper
         {
             UnityEngine.Object.Instantiate(fxPrefab, pos, Quaternion.identity);
         }
-        // The literal is a physics layer bitmask; only colliders on those layers are hit.
-        Collider[] array = Physics.OverlapSphere(pos, radius, 33792);
-        float num = radius * radius;
-        int num2 = 0;
-        Collider[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        // Only colliders on the infected and giant layers are hit.
+        Collider[] hits = Physics.OverlapSphere(pos, radius, InfectedBase.INFECTED_LAYER | InfectedBase.GIANT_LAYER);
+        float sqrRadius = radius * radius;
+        int killed = 0;
+        for (int i = 0; i < hits.Length; i++)
         {
-            Collider collider = array2[i];
-            UnitBase component = collider.GetComponent<UnitBase>();
-            if (component != null)
+            Collider collider = hits[i];
+            UnitBase unit = collider.GetComponent<UnitBase>();
+            if (unit != null)
             {
-                Vector3 vector = component.transform.position - pos;
-                float sqrMagnitude = vector.sqrMagnitude;
-                float a = Mathf.Min(1f, sqrMagnitude / num);
-                component.TakeDamage(damage * (1f - Mathf.Pow(a, 3f)), instigator);
+                Vector3 toUnit = unit.transform.position - pos;
+                float sqrMagnitude = toUnit.sqrMagnitude;
+                float a = Mathf.Min(1f, sqrMagnitude / sqrRadius);
+                unit.TakeDamage(damage * (1f - Mathf.Pow(a, 3f)), instigator);
                 // Counts only units left at zero health or below after the hit.
-                if (component == null || component.m_currHealth <= 0f)
+                if (unit == null || unit.m_currHealth <= 0f)
                 {
-                    num2++;
+                    killed++;
                 }
             }
         }
-        Debug.Log("explosion killed: " + num2);
+        Debug.Log("explosion killed: " + killed);
     }
 }

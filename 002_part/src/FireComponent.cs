@@ -116,11 +116,10 @@ public class FireComponent : MonoBehaviour
         rigidbody.isKinematic = true;
         // Units already inside the radius when the fire starts raise no trigger enter, so they are
         // lit here directly.
-        Collider[] array = Physics.OverlapSphere(base.transform.position, this.m_radius, 1024);
-        Collider[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        Collider[] hits = Physics.OverlapSphere(base.transform.position, this.m_radius, InfectedBase.INFECTED_LAYER);
+        for (int i = 0; i < hits.Length; i++)
         {
-            Collider collider = array2[i];
+            Collider collider = hits[i];
             UnitBase component = collider.GetComponent<UnitBase>();
             if (component != null)
             {

@@ -24,13 +24,13 @@ public class MoveArcToTarget : MonoBehaviour
     {
         this.m_accumTime += Time.deltaTime;
         // Progress from 0 to 1 at constant ground speed; a zero distance divides by zero.
-        float num = Mathf.Min(this.m_accumTime * this.m_speed / this.m_totalDist, 1f);
-        Vector3 vector = Vector3.Lerp(this.startingPos, this.toTarget, num);
+        float progress = Mathf.Min(this.m_accumTime * this.m_speed / this.m_totalDist, 1f);
+        Vector3 pos = Vector3.Lerp(this.startingPos, this.toTarget, progress);
         // Height replaces the lerped height, so the arc is measured from y = 0 rather than the
         // start or target height: at half way it peaks at m_arcHeight.
-        vector.y = this.m_arcHeight * Mathf.Sin(num * 3.14159274f);
-        base.transform.position = vector;
-        if (num >= 1f)
+        pos.y = this.m_arcHeight * Mathf.Sin(progress * Mathf.PI);
+        base.transform.position = pos;
+        if (progress >= 1f)
         {
             if (this.m_notifyScript != null)
             {

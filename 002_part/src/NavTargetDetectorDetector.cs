@@ -8,8 +8,7 @@ public class NavTargetDetectorDetector : MonoBehaviour {
     void Update() {
         // Any override radius at or below zero falls back to the zombie manager's notice radius.
         float rad = (this.m_overrideRadius > 0f) ? this.m_overrideRadius : MonoSingleton<LANBEVOZombieManager>.Instance.m_zombieNoticeRad;
-        // 1024 is the mask for layer 10 only.
-        foreach (Collider col in Physics.OverlapSphere(this.transform.position, rad, 1024)) {
+        foreach (Collider col in Physics.OverlapSphere(this.transform.position, rad, InfectedBase.INFECTED_LAYER)) {
             if (col != null) {
                 NavTargetDetector detector;
                 if ((detector = col.gameObject.GetComponent<NavTargetDetector>()) != null) {

@@ -13,7 +13,7 @@ public class Pistol : Shotgun
 	protected override void LateUpdate()
 	{
 		Vector3 pos = this.transform.position;
-		Collider[] collides = Physics.OverlapSphere(pos, m_myRadius, 1024);
+		Collider[] collides = Physics.OverlapSphere(pos, m_myRadius, InfectedBase.INFECTED_LAYER);
 		
 		float minDistance = float.MaxValue;
 		Collider targetCollider = null;
