@@ -217,9 +217,9 @@ public class HumanFirearm : HumanBaseAttacker
             var origin = this.m_pivotTransform.position;
             var target = this.m_pivotTransform.forward;
 
-            // Despite the name this holds the cosine of the half-angle. Example: a 30 degree cone
-            // gives about 0.866, so targets more than 30 degrees off forward are skipped.
-            var angleRadians = Mathf.Cos(Mathf.Deg2Rad*m_damageConeAngle);
+            // The cosine of the half-angle. Example: a 30 degree cone gives about 0.866, so
+            // targets more than 30 degrees off forward are skipped.
+            var cosConeAngle = Mathf.Cos(Mathf.Deg2Rad*m_damageConeAngle);
             if(this.m_attackArea != null && this.m_attackArea.GetInfectedList() != null)
             {
                 foreach(var infection in this.m_attackArea.GetInfectedList())
@@ -239,7 +239,7 @@ public class HumanFirearm : HumanBaseAttacker
                     }
 
                     var dot = Vector3.Dot(dir.normalized, target);
-                    if(dot < angleRadians)
+                    if(dot < cosConeAngle)
                     {
                         continue;
                     }

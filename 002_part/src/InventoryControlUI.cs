@@ -227,17 +227,17 @@ public class InventoryControlUI : MonoBehaviour
 	
 	public void SellEquippedButtonPressed()
 	{
-		int num = -1;
+		int slotIndex = -1;
 		for (int i = 0; i < m_menuUI.PlayerInventorySlots.Count; i++)
 		{
 			if (m_menuUI.PlayerInventoryItems.SelectedItem.ItemData.EquippedSlot ==
 				m_menuUI.PlayerInventorySlots.GetItem(i).SlotType)
 			{
-				num = i;
+				slotIndex = i;
 			}
 		}
 
-		UnEquipItem(num);
+		UnEquipItem(slotIndex);
 		SellSelectedItem();
 		MonoSingleton<PopupManager>.Instance.DismissReallySellItemPopupPanel();
 	}
@@ -498,18 +498,18 @@ public class InventoryControlUI : MonoBehaviour
 	public void SlotSelected(GameObject sender)
 	{
 		//Join The Selected Item with the slot that was pressed
-		int num = int.Parse(sender.gameObject.name.Substring(21));
-		StartCoroutine(ReplaceSelectedItem(num));
+		int slotIndex = int.Parse(sender.gameObject.name.Substring(21));
+		StartCoroutine(ReplaceSelectedItem(slotIndex));
 	}
 	
-	public IEnumerator ReplaceSelectedItem(int num)
+	public IEnumerator ReplaceSelectedItem(int slotIndex)
 	{
 		m_cancelButton.isEnabled = false;
-		UnEquipItem(num);
+		UnEquipItem(slotIndex);
 		// The short pauses let the unequip and equip show as separate visual steps. Cancel stays
 		// disabled until both are done.
 		yield return new WaitForSeconds(.15f);
-		EquipSelectedItem(num);
+		EquipSelectedItem(slotIndex);
 		
 		yield return new WaitForSeconds(.5f);
 		m_cancelButton.isEnabled = true;

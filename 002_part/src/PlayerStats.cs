@@ -825,7 +825,7 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		level--;
 		List<int> ret = new List<int>(3);
 		string rowName = "pizza1";
-		int num = 1;
+		int column = 1;
 		// This reads pizza1, pizza2 and so on until a column is missing, so any number of topping
 		// columns works without code changes.
 		while(m_levelInfo[level].ContainsKey(rowName))
@@ -834,8 +834,8 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 			if(val > 0) //allow for 0 as a stand-in for "empty"
 				ret.Add(val);
 			
-			num++;
-			rowName = "pizza" + num;
+			column++;
+			rowName = "pizza" + column;
 		}
 		return ret;
 	}

@@ -97,30 +97,30 @@ public class Shield : PowerupBase
     /// </summary>
     public static void ApplyShieldNow(GameObject target, float overridetime = -1)
     {
-        GameObject[] array = MonoSingleton<LANBEVOZombieManager>.Instance.m_pickupPrefabs;
-        for (int j = 0; j < array.Length; j++)
+        GameObject[] pickupPrefabs = MonoSingleton<LANBEVOZombieManager>.Instance.m_pickupPrefabs;
+        for (int j = 0; j < pickupPrefabs.Length; j++)
         {
-            GameObject gameObject = array[j];
-            if (gameObject != null)
+            GameObject prefab = pickupPrefabs[j];
+            if (prefab != null)
             {
-                MysteryBox component = gameObject.GetComponent<MysteryBox>();
-                if (component != null)
+                MysteryBox box = prefab.GetComponent<MysteryBox>();
+                if (box != null)
                 {
-                    for (int i = 0; i < component.m_allowedPowerups.Count; i++)
+                    for (int i = 0; i < box.m_allowedPowerups.Count; i++)
                     {
-                        if (component.m_allowedPowerups[i] != null)
+                        if (box.m_allowedPowerups[i] != null)
                         {
-                            Shield shield = component.m_allowedPowerups[i] as Shield;
+                            Shield shield = box.m_allowedPowerups[i] as Shield;
                             if (shield != null)
                             {
-                                PowerupBase pb = Object.Instantiate(component.m_allowedPowerups[i]) as PowerupBase;
-                                pb.Create(target.gameObject);
+                                PowerupBase pb = Object.Instantiate(box.m_allowedPowerups[i]) as PowerupBase;
+                                pb.Create(target);
                                 if (overridetime > 0.0f)
                                     ((Shield)pb).m_timeLeft = overridetime;
                                 PowerupBase.s_currentPowerup = pb;
                                 // Setting j past the end together with break leaves both loops
                                 // after the first match.
-                                j = array.Length;
+                                j = pickupPrefabs.Length;
                                 break;
                             }
                         }

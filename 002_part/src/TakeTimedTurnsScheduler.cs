@@ -66,13 +66,13 @@ public class TakeTimedTurnsScheduler
 
     public Token RequestToken(object owner)
     {
-        int num = m_available.Count;
-        if (num > 0)
+        int count = m_available.Count;
+        if (count > 0)
         {
             // Taken from the end, so the most recently returned token is reissued first. Returns
             // null when the pool is empty.
-            Token nextToken = m_available[num - 1];
-            m_available.RemoveAt(num - 1);
+            Token nextToken = m_available[count - 1];
+            m_available.RemoveAt(count - 1);
             nextToken.Reassign(m_timePer, owner, this);
             return nextToken;
         }
