@@ -180,8 +180,7 @@ public class JALVANEXMiscTools
             return "Editor";
 
         AndroidJavaClass hwId = new AndroidJavaClass("android.os.Build");
-        string brand = hwId.GetStatic<string>("MANUFACTURER");
-        return brand;
+        return hwId.GetStatic<string>("MANUFACTURER");
     }
 
     public String GetMacAddress()

@@ -103,8 +103,7 @@ public class AffectedStat
 	{
 		try
 		{
-			Stat s =(Stat) Enum.Parse(typeof(Stat), str, true);
-			return s;
+			return (Stat) Enum.Parse(typeof(Stat), str, true);
 		}
 		catch (ArgumentException)
 		{

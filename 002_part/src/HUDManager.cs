@@ -108,8 +108,7 @@ public class HUDManager : MonoBehaviour {
 		GameObject newIcon = Instantiate(m_friendFacePrefab) as GameObject;
 		newIcon.transform.parent = gameObject.transform;
 		newIcon.transform.localRotation = Quaternion.identity;
-    	SpriteRoot newIconRoot = newIcon.GetComponent<SpriteRoot>();
-		return newIconRoot;
+		return newIcon.GetComponent<SpriteRoot>();
 	}
 	
 	// return this and HUDManager will cache it

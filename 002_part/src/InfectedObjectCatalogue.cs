@@ -308,8 +308,7 @@ public class InfectedObjectCatalogue : SingletonResource<InfectedObjectCatalogue
 		public int GetUpgradedLevel(eUpgradeAttributes attribute)
 		{			
 			EvvolorNode extra = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerData["extra"];
-			int lvl = extra[unit.name + upgrade_tag + (int)attribute].AsInt();
-			return lvl;
+			return extra[unit.name + upgrade_tag + (int)attribute].AsInt();
 		}
 
 		// doesn't work for masked units
@@ -439,8 +438,7 @@ public class InfectedObjectCatalogue : SingletonResource<InfectedObjectCatalogue
 
 	public ObjectInfoBase GetInfo(string name)
 	{
-		UnitInfo info = GetUnitInfo(name);
-		return info;
+		return GetUnitInfo(name);
 	}
 
     public UnitInfo GetUnitInfo(HumanBase unit)

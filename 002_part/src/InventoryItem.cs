@@ -576,8 +576,7 @@ public class InventoryItem : IDisposable
         {
         }
 
-        var item = new InventoryItem(s_itemsByLevel[UnityEngine.Random.Range(0, levelindex)], seed, Attribute.GetRandomAttribute(r));
-        return item;
+        return new InventoryItem(s_itemsByLevel[UnityEngine.Random.Range(0, levelindex)], seed, Attribute.GetRandomAttribute(r));
     }
 
     public static void GenerateFromServer(int minRarity, bool bMatchPlayerLevel, Action<InventoryItem> receiveItem)

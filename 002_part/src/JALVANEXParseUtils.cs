@@ -234,8 +234,7 @@ public class DataDictionary
 	{
 		if (m_data.ContainsKey(key))
 		{
-			string result = (string) m_data[key];
-			return result;
+			return (string) m_data[key];
 		}
 		return string.Empty;
 	}

@@ -390,8 +390,6 @@ public class LANBEVOZombieManager : MonoSingleton<LANBEVOZombieManager>, JALVANE
 	public GameObject MakeAMysteryBox(Vector3 where)
 	{
 		int whichObstacle = UnityEngine.Random.Range(0, m_pickupPrefabs.Length);
-		GameObject obj = UnityEngine.Object.Instantiate(m_pickupPrefabs[whichObstacle], where, m_pickupPrefabs[whichObstacle].transform.rotation) as GameObject;
-
-		return obj;
+		return UnityEngine.Object.Instantiate(m_pickupPrefabs[whichObstacle], where, m_pickupPrefabs[whichObstacle].transform.rotation) as GameObject;
 	}
 }

@@ -350,8 +350,7 @@ public class LANBEVO_AchievementsAndMissions
 			int startVal = m.StartingValue;
 			// Example: start 100, target 50, val 130 gives (130-100)/50 = 0.6. The clamp keeps the
 			// result between 0 and 1.
-			float percentage = Mathf.Clamp01((val - startVal) / (float)m.Target);
-			return percentage;
+			return Mathf.Clamp01((val - startVal) / (float)m.Target);
 		}
 		return 0;
 	}

@@ -173,8 +173,7 @@ public class NavPath
         if (polyList.Count>0)
         {
             NavMesh.MeshPoly poly = m_nm.PolyList[polyList[Random.Range(0,polyList.Count)]];
-            Vector3 pos1 = poly.GetRandomPos();
-            return pos1;
+            return poly.GetRandomPos();
         }
         else
         {

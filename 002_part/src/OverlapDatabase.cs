@@ -264,8 +264,7 @@ public class HGrid2D<T>
             // Cells are numbered ring by ring, with ring l holding the 4*(l+1) cells where t0 + t1
             // == l, and r picks a quarter of the ring. For example (0,0) maps to 0, (-1,0) to 1,
             // (0,-1) to 3 and (-1,-1) to 2.
-            int n = (l+1)*l*2 + (l+1)*r + t1;
-            return n;
+            return (l+1)*l*2 + (l+1)*r + t1;
         }
 
         public void ExpandToContain(int index)

@@ -273,9 +273,7 @@ public class StaminaManager : AutoCreatedSingleton<StaminaManager>
 		
 		// Seconds to the next single point: with 2000 s until full at 900 s each, 2000 % 900 =
 		// 200.
-		int timer = Mathf.CeilToInt((float)timeLeft.TotalSeconds) % s_secondsPerStamina;
-
-		return timer;
+		return Mathf.CeilToInt((float)timeLeft.TotalSeconds) % s_secondsPerStamina;
 	}
 
 	public static void GetStamina(out int stamina, out DateTime timeFull)
