@@ -240,7 +240,7 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
                     // In the last 10 seconds the label scale pulses at twice the 30-second rate,
                     // 34 ± 5 on all three axes. The pulse stops once the area has ended, but the
                     // colour is still set.
-                    float set1 = (float)Mathf.Sin(ls.m_elapsedTime * 4f * 2f) * 5f + 34f;
+                    float set1 = Mathf.Sin(ls.m_elapsedTime * 4f * 2f) * 5f + 34f;
                     m_timerLabel.transform.localScale = new Vector3(set1, set1, set1);
                 }
                 m_hudUI.TimeColor = Color.red;
@@ -251,7 +251,7 @@ public class InGameHUDControl : MonoSingleton<InGameHUDControl>
                 {
                     // Same 34 ± 5 pulse at half the speed of the last 10 seconds, with z left at
                     // 1.
-                    float set2 = (float)Mathf.Sin(ls.m_elapsedTime * 4f) * 5f + 34f;
+                    float set2 = Mathf.Sin(ls.m_elapsedTime * 4f) * 5f + 34f;
                     m_timerLabel.transform.localScale = new Vector3(set2, set2, 1f);
                 }
                 m_hudUI.TimeColor = Color.yellow;

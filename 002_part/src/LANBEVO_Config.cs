@@ -69,7 +69,7 @@ public class LANBEVO_Config : SingletonResource<LANBEVO_Config>
 		}
 		
 		// The delay is in seconds, for example 168 h * 60 * 60 = 604800 s.
-		AutoCreatedSingleton<JALVANEXEtcetera>.Instance.ScheduleNotification((int) m_hoursToNotification*60*60, descriptionString, actionTitle, actionTitle, string.Empty );
+		AutoCreatedSingleton<JALVANEXEtcetera>.Instance.ScheduleNotification(m_hoursToNotification*60*60, descriptionString, actionTitle, actionTitle, string.Empty );
 		
 		// do it again with a second message, for fun
 		descriptionString = m_notifyTitle1;
@@ -88,7 +88,7 @@ public class LANBEVO_Config : SingletonResource<LANBEVO_Config>
 				actionTitle = description;
 			}
 		}
-		AutoCreatedSingleton<JALVANEXEtcetera>.Instance.ScheduleNotification((int)m_hoursToNotification1*60*60, descriptionString, actionTitle, actionTitle, string.Empty );
+		AutoCreatedSingleton<JALVANEXEtcetera>.Instance.ScheduleNotification(m_hoursToNotification1*60*60, descriptionString, actionTitle, actionTitle, string.Empty );
 	}
 	
 	private void ApplyGlobalSettings(JALVANEXConfig config)	{

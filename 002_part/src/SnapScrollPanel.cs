@@ -124,7 +124,7 @@ public class SnapScrollPanel : MonoBehaviour
         }
         // If itemSize is larger than pageSize, this comes out as 0, and SnapPage would then divide
         // by zero.
-        m_itemsPerPage = (int)Mathf.FloorToInt(pageSize / itemSize);
+        m_itemsPerPage = Mathf.FloorToInt(pageSize / itemSize);
         m_currentPage = 0;
     }
 	

@@ -65,8 +65,8 @@ public abstract class TutorialBase : MonoBehaviour
 		// granted once.
 		if( IsCompleted ()) {
 			JALVANEXAnalytics.LogEvent("Tut_Complete_" + gameObject.name, false, false);
-			JALVANEXAnalytics.LogGivenCurrency((int)PlayerStats.Resource.SCore,(int)m_SCawarded);
-			JALVANEXAnalytics.LogGivenCurrency((int)PlayerStats.Resource.HCore,(int)m_HCawarded);
+			JALVANEXAnalytics.LogGivenCurrency((int)PlayerStats.Resource.SCore,m_SCawarded);
+			JALVANEXAnalytics.LogGivenCurrency((int)PlayerStats.Resource.HCore,m_HCawarded);
 			
 			JALVANEXAnalytics.PushEvents();
 
