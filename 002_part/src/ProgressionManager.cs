@@ -204,7 +204,7 @@ public class ProgressionManager : SingletonResource<ProgressionManager>
 		int cash = Mathf.RoundToInt(GetStatThisArea(PlayerStats.TotalStat.COINS_COLLECTED) * PlayerTier.CoinsMultiplier);
 		if (cash > 0)
 		{
-			Singleton<JALVANEXCurrency>.Instance.AddCurrency(0, cash);
+			Singleton<JALVANEXCurrency>.Instance.AddCurrency(JALVANEXCurrency.SOFT, cash);
 		}
 		
 		int levels = m_statsThisArea[(int)PlayerStats.TotalStat.LEVELS] + (beatLevel ? 1 : 0);
