@@ -199,7 +199,7 @@ public class InventoryItem : IDisposable
     public Rarity PrimaryRarity {
         get
         {
-            return PrimaryAttribute == null ? Rarity.GetRarity(0) : PrimaryAttribute.MyRarity;
+            return PrimaryAttribute == null ? Rarity.GetRarity(RarityIndex.COMMON) : PrimaryAttribute.MyRarity;
         }
     }
 
@@ -623,7 +623,7 @@ public class InventoryItem : IDisposable
                             Rarity sentRarity = Rarity.GetRarity(rarity);
                             if (sentRarity == null)
                             {
-                                sentRarity = Rarity.GetRarity(0);
+                                sentRarity = Rarity.GetRarity(RarityIndex.COMMON);
                             }
 
                             int level = 0;
