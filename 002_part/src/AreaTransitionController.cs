@@ -206,9 +206,9 @@ public class AreaTransitionController : MonoBehaviour
 
                 m_hudViewModel.survivorGivenAmount = LANBEVO_GameInfo.HC_per_Saved_Amount;
                 m_hudViewModel.survivorGivenCurrency = "Coins";
-                JALVANEXAnalytics.LogGivenCurrency(1, LANBEVO_GameInfo.HC_per_Saved_Amount);
+                JALVANEXAnalytics.LogGivenCurrency(JALVANEXCurrency.HARD, LANBEVO_GameInfo.HC_per_Saved_Amount);
 
-                JALVANEXCurrency.Instance.AddCurrency(1, LANBEVO_GameInfo.HC_per_Saved_Amount);
+                JALVANEXCurrency.Instance.AddCurrency(JALVANEXCurrency.HARD, LANBEVO_GameInfo.HC_per_Saved_Amount);
                 
                 JALVANEXPlayer.Instance.SetDirty();
             }

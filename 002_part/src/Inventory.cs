@@ -360,8 +360,8 @@ public class Inventory
 	
 	public bool SellItem(InventoryItem i) {
 		if (DeleteItem(i)) {
-			JALVANEXAnalytics.LogGivenCurrency(0, i.TotalValue);
-			Singleton<JALVANEXCurrency>.Instance.AddCurrency(0, i.TotalValue);
+			JALVANEXAnalytics.LogGivenCurrency(JALVANEXCurrency.SOFT, i.TotalValue);
+			Singleton<JALVANEXCurrency>.Instance.AddCurrency(JALVANEXCurrency.SOFT, i.TotalValue);
 			
 			Dictionary<string, string> analData = new Dictionary<string, string>();
 			analData["rarity"] = i.PrimaryRarity.Id.ToString();
@@ -390,7 +390,7 @@ public class Inventory
 		}
 		
 		int cost = items.Count * targetLevel * 100;
-		if (Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0) < cost) {
+		if (Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.SOFT) < cost) {
 			Dictionary<string, string> analData = new Dictionary<string, string>();
 			analData["item"] = "itm_Combine";
 			analData["upgLevel"] = targetLevel.ToString();
@@ -415,7 +415,7 @@ public class Inventory
 			}
 		}
 		
-		Singleton<JALVANEXCurrency>.Instance.AddCurrency(0, -cost);
+		Singleton<JALVANEXCurrency>.Instance.AddCurrency(JALVANEXCurrency.SOFT, -cost);
 		m_inventoryKapiNode[ITEM_LIST][target.InventoryIndex.ToString()]["XP"].SetValue(target.Experience);
 		AutoCreatedSingleton<JALVANEXPlayer>.Instance.SetDirty();
 		if (target.Level == maxLevel)

@@ -66,8 +66,8 @@ public class MainMenuViewModel : MonoSingleton<MainMenuViewModel>
 
 	void PlayerChanged()
 	{
-		Context.PlayerCoins = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0);
-		Context.PlayerHC = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(1);
+		Context.PlayerCoins = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.SOFT);
+		Context.PlayerHC = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.HARD);
 		Context.PlayerTierValue = PlayerTier.CurrentTier.ToString();
 		Context.FBLoggedIn = AutoCreatedSingleton<JALVANEXFacebook>.Instance.IsLoggedIn();
 	}

@@ -372,15 +372,15 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 		tempVal = levelInfo["SC Awarded"].AsInt();
 		if(tempVal > 0)
 		{
-			JALVANEXAnalytics.LogGivenCurrency(0, tempVal);
-			Singleton<JALVANEXCurrency>.Instance.AddCurrency(0, tempVal);
+			JALVANEXAnalytics.LogGivenCurrency(JALVANEXCurrency.SOFT, tempVal);
+			Singleton<JALVANEXCurrency>.Instance.AddCurrency(JALVANEXCurrency.SOFT, tempVal);
 		}
 		
 		tempVal = levelInfo["HC Awarded"].AsInt();
 		if(tempVal > 0)
 		{
-			JALVANEXAnalytics.LogGivenCurrency(1, tempVal);
-			Singleton<JALVANEXCurrency>.Instance.AddCurrency(1, tempVal);
+			JALVANEXAnalytics.LogGivenCurrency(JALVANEXCurrency.HARD, tempVal);
+			Singleton<JALVANEXCurrency>.Instance.AddCurrency(JALVANEXCurrency.HARD, tempVal);
 		}
 		
 		string bonusStrings = levelInfo["Levelup Bonus"].AsString();
@@ -937,8 +937,8 @@ public class PlayerStats : AutoCreatedSingleton<PlayerStats>
 	public void UpdateAnalyticsUser()
 	{
 		Dictionary<string, string> userData = new Dictionary<string, string>();
-		userData["Cash"] = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0).ToString();
-		userData["Coins"] = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(1).ToString();
+		userData["Cash"] = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.SOFT).ToString();
+		userData["Coins"] = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.HARD).ToString();
 		userData["level"] = GetPlayerLevel().ToString();
 		userData["xp"] = GetTotalStat(TotalStat.PLAYER_CURRENT_XP).ToString();
 		
