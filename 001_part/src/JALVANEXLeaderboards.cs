@@ -420,16 +420,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                 AddHighScore(lb, pr.score);
             }
 
-            // Only when the board has no head does the record become the head.
-            if (m_leaderboards[lb] == null)
-            {
-                lastRec = pr;
-                m_leaderboards[lb] = pr;
-            }
-            else
-            {
-                InsertScore(lb, ref lastRec, pr);
-            }
+            InsertScore(lb, ref lastRec, pr);
         }
 
         if (m_onlineUpdateCount <= 0)
@@ -466,15 +457,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                     AddHighScore(lb, pr.score);
                 }
 
-                if (m_leaderboards[lb] == null)
-                {
-                    lastRec = pr;
-                    m_leaderboards[lb] = pr;
-                }
-                else
-                {
-                    InsertScore(lb, ref lastRec, pr);
-                }
+                InsertScore(lb, ref lastRec, pr);
             }
         }
            
@@ -715,15 +698,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
                 AddHighScore(lb, pr.score);
             }
 
-            if (m_leaderboards[lb] == null)
-            {
-                lastRec = pr;
-                m_leaderboards[lb] = pr;
-            }
-            else
-            {
-                InsertScore(lb, ref lastRec, pr);
-            }
+            InsertScore(lb, ref lastRec, pr);
         }
         if (m_onlineUpdateCount <= 0)
         {
