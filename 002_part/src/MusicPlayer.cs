@@ -56,10 +56,7 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
             m_bStopped = false;
         }
         else
-        {
-            m_bFadeRequested = false;
             PlayNextTrack();
-        }
     }
 
 	private void PlayClip( AudioClip clip )
@@ -74,7 +71,9 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
         
 		audio.Play();
 
+		// A clip started cancels any fade left pending for the one before.
 		m_bStopped = false;
+		m_bFadeRequested = false;
 	}
 
 
@@ -96,7 +95,6 @@ public class MusicPlayer : SingletonResource<MusicPlayer>
 
 	public void PlayLooping( AudioClip clip )
 	{
-		m_bFadeRequested = false;
 		PlayClip( clip );
 		audio.loop = true;
 		m_timer = 0;
