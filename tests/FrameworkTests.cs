@@ -1,6 +1,11 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -111,12 +116,16 @@ public class FrameworkTests : GameTest
 		AGSClient.SimulateSignIn("me");
 		Run(0.1f);
 
-		bool updated = false;
+		// A score submitted while the board is being fetched: each reports its own end.
+		bool updated = false, submitted = false;
 		boards.m_UpdatesDone += () => updated = true;
+		boards.m_SubmitsDone += () => submitted = true;
 		boards.CombineLeaderboards("EndlessLB", true);
+		boards.SubmitHighScore("EndlessLB", 600);
 		Run(0.1f);
 
 		Assert.True(updated);
+		Assert.True(submitted);
 		Assert.Equal(700, boards.GetMyHighscore("EndlessLB"));
 		Assert.Equal(new[] { 700, 600 }, boards.GetHighScoresHistory("EndlessLB").Take(2));
 		Assert.Equal(new[] { "ann", "me", "bob" }, boards.GetNAroundMe("EndlessLB", 3).Select(r => r.displayName));
@@ -172,7 +181,9 @@ public class FrameworkTests : GameTest
 	public void BannerRotatesTheImagesOfItsKeyValueConfigOnTime()
 	{
 		string path = Path.Combine(DataDir, "banner.txt");
-		File.WriteAllText(path, "banner_store.png=store\nbanner_like.png=https://example.com/like?src=banner\n");
+		File.WriteAllText(path, "banner_store.png=store\nbanner_like.png=https://example.com/like?src=banner\nbanner_duplex.png=adduplex\n");
+		bool duplex = false;
+		JALVANEXMetroBridge._ShowBannerAdDuplex = show => duplex = show;
 		JALVANEXBanner.ShowBanner(true);
 		JALVANEXBanner.Instance.DownloadSimpleCfg("file://" + path);
 
@@ -181,8 +192,49 @@ public class FrameworkTests : GameTest
 		Run(18f);
 		Assert.Single(BannerShown());
 		Run(2f);
-		Run(20f);
-		Assert.Equal(new[] { "store", "https://example.com/like?src=banner", "store" }, BannerShown());
+		// Hidden and shown again past its turn, it moves on to the duplex ad, shown in its place.
+		Run(16f);
+		JALVANEXBanner.ShowBanner(false);
+		JALVANEXBanner.ShowBanner(true);
+		Assert.True(duplex);
+		Assert.False(JALVANEXBanner.Instance.gameObject.activeSelf);
+		// Shown again, it takes the duplex ad's place and goes round to the first ad.
+		JALVANEXBanner.ShowBanner(true);
+		Assert.False(duplex);
+		Run(21f);
+		Assert.Equal(new[] { "store", "https://example.com/like?src=banner", "adduplex", "store" }, BannerShown());
+		JALVANEXMetroBridge._ShowBannerAdDuplex = null;
+	}
+
+	[Fact]
+	public void ABannerImageStillLoadingWhenTheNextIsDueGivesUpItsStream()
+	{
+		// A server on this machine that takes each request and never answers.
+		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		string host = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
+		ConcurrentQueue<TcpClient> open = new ConcurrentQueue<TcpClient>();
+		ConcurrentQueue<string> asked = new ConcurrentQueue<string>();
+		Task.Run(() =>
+		{
+			while (true)
+			{
+				TcpClient client = server.AcceptTcpClient();
+				open.Enqueue(client);
+				asked.Enqueue(new StreamReader(client.GetStream()).ReadLine().Split(' ')[1]);
+			}
+		});
+		string path = Path.Combine(DataDir, "banner.txt");
+		File.WriteAllText(path, host + "/a.png=store\n" + host + "/b.png=store\n" + host + "/c.png=store\n");
+		JALVANEXBanner.ShowBanner(true);
+		JALVANEXBanner.Instance.DownloadSimpleCfg("file://" + path);
+
+		// Two downloads run at once; a and b, each cut off by the next, leave room for c.
+		Run(41f);
+		for (int i = 0; i < 50 && !asked.Contains("/c.png"); i++)
+			Thread.Sleep(100);
+		Assert.Equal(new[] { "/a.png", "/b.png", "/c.png" }, asked.OrderBy(p => p));
+		server.Stop();
 	}
 
 	static IEnumerable<string> BannerShown()

@@ -31,11 +31,11 @@ public class JALVANEXBanner : SingletonResource<JALVANEXBanner>
         if ( !JALVANEXBanner.Exists() )
             JALVANEXBanner.CreateInstance();
 
-        // enable/disable it
-        JALVANEXBanner.Instance.gameObject.SetActive( bShow );
-        
         // turn off the duplex instance
         JALVANEXMetroBridge.Instance.ShowBannerAdDuplex( false );
+        
+        // enable/disable it
+        JALVANEXBanner.Instance.gameObject.SetActive( bShow );
 		
 		JALVANEXBanner.Instance.GetComponent<EZScreenPlacement>().PositionOnScreenRecursively();
     }

@@ -110,8 +110,9 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
     /// </summary>
     private void SetOnlineUpdateCount(string tag, int diff)
     {
-        // This counter tracks every outstanding request. Callbacks fire only once it drops to zero
-        // or below, so each increment needs exactly one matching decrement.
+        // This counter tracks every outstanding fetch (submits have m_submitCount). Callbacks fire
+        // only once it drops to zero or below, so each increment needs exactly one matching
+        // decrement.
         m_onlineUpdateCount += diff;
         if (diff > 0)
         {
@@ -583,7 +584,7 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
 
         if (AutoCreatedSingleton<JALVANEXFacebook>.Instance.IsLoggedIn())
         {
-            SetOnlineUpdateCount("FB report score", 1);
+            ++m_submitCount;
             // Facebook gets the best score for m_lastLB, not this score or this leaderboard.
             AutoCreatedSingleton<JALVANEXFacebook>.Instance.postScore(GetMyHighscore(), delegate(string errString)
             {
@@ -597,22 +598,22 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
 
         if (m_bAZGameCircle)
         {
-            SetOnlineUpdateCount("GameCirlce Submit score", 1);
+            ++m_submitCount;
             Debug.Log("GameCirlce Submit score: " + score + " / " + (long)score, "LB");
             AGSLeaderboardsClient.SubmitScore(leaderboard, score);
         }
 
         if (Application.isEditor)
         {
-            SetOnlineUpdateCount("Debug Submit score", 1);
+            ++m_submitCount;
             AutoCreatedSingleton<JALVANEXPlayer>.Instance.StartCoroutine(DebugSubmitScore(score, leaderboard));
         }
 
-        // If no online submit was started, the count is zero or below. SubmitDone then takes it
-        // one lower and still fires m_SubmitsDone, which the next Combine resets.
-        if (m_onlineUpdateCount <= 0)
+        // Submits are counted apart from fetches, so neither holds back the other's callback. If
+        // no online submit was started, m_SubmitsDone fires at once.
+        if (m_submitCount <= 0 && m_SubmitsDone != null)
         {
-            SubmitDone(leaderboard);
+            m_SubmitsDone();
         }
         return true;
     }
@@ -719,9 +720,9 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
 
     private void SubmitDone(string lb)
     {
-        SetOnlineUpdateCount("SubmitDone", -1);
-        Debug.Log("Submit done: " + lb + " count: " + m_onlineUpdateCount, "LB");
-        if (m_onlineUpdateCount <= 0 && m_SubmitsDone != null)
+        --m_submitCount;
+        Debug.Log("Submit done: " + lb + " count: " + m_submitCount, "LB");
+        if (m_submitCount <= 0 && m_SubmitsDone != null)
         {
             m_SubmitsDone();
         }
@@ -732,9 +733,9 @@ public class JALVANEXLeaderboards : Singleton<JALVANEXLeaderboards>
     }
     private void SubmitFailed(string err)
     {
-        SetOnlineUpdateCount("SubmitFailed", -1);
-        Debug.LogError("Submit FAILED: " + err + " count: " + m_onlineUpdateCount);
-        if (m_onlineUpdateCount <= 0 && m_SubmitsDone != null)
+        --m_submitCount;
+        Debug.LogError("Submit FAILED: " + err + " count: " + m_submitCount);
+        if (m_submitCount <= 0 && m_SubmitsDone != null)
         {
             m_SubmitsDone();
         }

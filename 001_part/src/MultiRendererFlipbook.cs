@@ -24,7 +24,7 @@ public class MultiRendererFlipbook : MonoBehaviour
 	float m_timer;
 	
 	/// <summary>
-	/// ClearRenderers does not empty this, so a renderer added once is never added again.
+	/// The renderers added since the last ClearRenderers, so none is added twice.
 	/// </summary>
 	Dictionary<Renderer,bool> m_registeredRenderers = new Dictionary<Renderer,bool>();
 	
@@ -39,6 +39,7 @@ public class MultiRendererFlipbook : MonoBehaviour
 	public void ClearRenderers()
 	{
 		m_numRenderers = 0;
+		m_registeredRenderers.Clear();
 	}
 	
 	public void AddRenderer(Renderer r)

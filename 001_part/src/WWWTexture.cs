@@ -47,11 +47,26 @@ public class WWWTexture : MonoBehaviour
 		if(m_bIsDownloading)
 		{
 			// A different URL cancels the running coroutine so the new one can start; the same URL
-			// is left running.
+			// is left running. The cancelled request gives back its stream slot and its URL, and
+			// the instances waiting on that URL fetch it themselves.
 			if(url != m_serverPath)
 			{
 				StopAllCoroutines();
 				m_bIsDownloading = false;
+				ReleaseStream();
+				if(ms_WWWTexCache.ContainsKey(m_serverPath) && ms_WWWTexCache[m_serverPath] == this)
+				{
+					ms_WWWTexCache.Remove(m_serverPath);
+				}
+				Action<Texture2D> waiters = m_onNewTextureEvent;
+				m_onNewTextureEvent = null;
+				if(waiters != null)
+				{
+					foreach(Action<Texture2D> waiter in waiters.GetInvocationList())
+					{
+						((WWWTexture)waiter.Target).Download();
+					}
+				}
 			}
 			else // url is the same!  get outta here!
 			{
@@ -79,6 +94,7 @@ public class WWWTexture : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		ReleaseStream();
 		// Unsubscribe so the downloader does not call back into a destroyed object.
 		if(m_bWaitingForTex && ms_WWWTexCache.ContainsKey(m_serverPath))
 		{
@@ -133,6 +149,19 @@ public class WWWTexture : MonoBehaviour
 	bool m_bNeedsDownloadOnEnable = false;
 	bool m_bIsDownloading = false;
 	bool m_bWaitingForTex = false;
+	bool m_bHoldsStream = false;
+	
+	/// <summary>
+	/// Gives back the stream slot that this instance's request holds, if any.
+	/// </summary>
+	void ReleaseStream()
+	{
+		if(m_bHoldsStream)
+		{
+			m_bHoldsStream = false;
+			--ms_numActive;
+		}
+	}
 	
 	void OnEnable()
 	{
@@ -161,16 +190,17 @@ public class WWWTexture : MonoBehaviour
 		m_bIsDownloading = true;
 		
 		string url = m_finalURL;
-		// The slot count is shared and static, so it only balances if every increment is followed
-		// by a decrement after the request finishes.
+		// The slot count is shared and static, so every increment is followed by a decrement once
+		// the request finishes, is cancelled or its object is destroyed.
 		while(ms_numActive >= kMaxActiveStreams)
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
 		++ms_numActive;
+		m_bHoldsStream = true;
 		WWW www = new WWW(url);
 		yield return www;
-		--ms_numActive;
+		ReleaseStream();
 		
 		m_bIsDownloading = false;
 		// Only the registered downloader removes the entry, so a newer instance that took over the
