@@ -18,12 +18,13 @@ public class UnitTests : GameTest
 
 	/// <summary>The mesh as the scene's NavMesh holds it: clockwise polygons, walls with no poly on
 	/// one side, and the first-move table (the edge to take from a poly toward another).</summary>
-	static NavMesh MakeNavMesh()
+	static NavMesh MakeNavMesh(float x = 0f)
 	{
 		NavMesh nm = null;
 		Engine.BuildScene(() =>
 		{
 			nm = new GameObject("NavMesh").AddComponent<NavMesh>();
+			nm.transform.position = new Vector3(x, 0, 0);
 			nm.m_meshVerts = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(0, 0, 10), new Vector3(10, 0, 10), new Vector3(10, 0, 0),
 				new Vector3(20, 0, 0), new Vector3(20, 0, 10), new Vector3(10, 0, 20), new Vector3(20, 0, 20) };
 			nm.m_meshEdges = new List<NavMesh.MeshEdge> { Edge(0, 1, 0, -1), Edge(1, 2, 0, -1), Edge(2, 3, 0, 1), Edge(3, 0, 0, -1),
@@ -54,6 +55,19 @@ public class UnitTests : GameTest
 
 		Assert.True(nm.LosIntersect(new Vector3(5, 0, 8), new Vector3(15, 0, 18)));
 		Assert.False(nm.LosIntersect(new Vector3(5, 0, 2), new Vector3(15, 0, 15)));
+		// A point on the edge squares 0 and 1 share.
+		Assert.False(nm.LosIntersect(new Vector3(5, 0, 5), new Vector3(10, 0, 5)));
+	}
+
+	[Fact]
+	public void AMovedNavMeshMapsTheWorldOntoItsPolygons()
+	{
+		NavMesh nm = MakeNavMesh(100f);
+
+		Assert.True(nm.OnMeshPoly(new Vector3(105, 0, 5)));
+		Assert.False(nm.OnMeshPoly(new Vector3(5, 0, 5)));
+		Vector3 snapped = nm.ClosestOnMesh(new Vector3(103, 0, 14));
+		Assert.True((snapped - new Vector3(103, 0, 10)).magnitude < 0.01f, "snapped " + snapped);
 	}
 
 	/// <summary>A follower; with a radius it also blocks others as a circle.</summary>
@@ -130,6 +144,12 @@ public class UnitTests : GameTest
 		// The two circles of radius 0.5 touch and stop there.
 		float gap = (walker.transform.position - standing.transform.position).magnitude;
 		Assert.True(gap > 0.9f && gap < 1.3f, "gap " + gap);
+
+		// Once it stops blocking, the walker goes on to where it stands.
+		standing.EnableBlocker(false);
+		Run(2f);
+		gap = (walker.transform.position - standing.transform.position).magnitude;
+		Assert.True(gap < 0.6f, "gap " + gap);
 	}
 
 	GameObject m_prefabs;

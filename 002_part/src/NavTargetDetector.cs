@@ -55,12 +55,12 @@ public class NavTargetDetector : MonoBehaviour {
                     // 18, and 5 units with weight 0.5 scores 12.5, so the second target wins.
                     float originalScore = (orinalNav.transform.position - pos).sqrMagnitude * orinalNav.m_priorityDistanceWeight;
                     float newScore = (target.transform.position - pos).sqrMagnitude * target.m_priorityDistanceWeight;
-                    // A tie replaces the current target. A null target is not checked here, so the
-                    // assignment below would throw on it.
+                    // A tie replaces the current target. A null target is not compared, and
+                    // clears the current target below.
                     if (newScore > originalScore) { return; }
                 }
             }
-            this.Query.Target = target.gameObject;
+            this.Query.Target = (target != null) ? target.gameObject : null;
         }
     }
 

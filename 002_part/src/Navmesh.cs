@@ -238,12 +238,12 @@ public class NavMesh : MonoSingleton<NavMesh>
 
     public Vector3 ToWorld(Vector3 a)
     {
-        return m_toNav.MultiplyPoint3x4(a);
+        return m_toWorld.MultiplyPoint3x4(a);
     }
 
     public Vector3 ToNav(Vector3 a)
     {
-        return m_toWorld.MultiplyPoint3x4(a);
+        return m_toNav.MultiplyPoint3x4(a);
     }
 
     public Vector2 ToTree(Vector3 a)
@@ -807,8 +807,9 @@ public class NavMesh : MonoSingleton<NavMesh>
         Vector3 halfEx = collider.size/2.0f;
         
         Vector3 worldPos = collider.transform.TransformPoint(collider.center);
+        Vector3 proj = ToNav(worldPos);
         
-        int polyIdx = FindMeshPoly(worldPos);
+        int polyIdx = FindMeshPoly(proj);
         
         if(polyIdx < 0)
         {
@@ -818,7 +819,7 @@ public class NavMesh : MonoSingleton<NavMesh>
         float dist = UnityEngine.Mathf.Sqrt(halfEx.x*halfEx.x + halfEx.z*halfEx.z);
         
         _m_findPolyList.Clear();
-        PolyTree.Find(_m_findPolyList, new Vector2(worldPos.x, worldPos.z), dist);
+        PolyTree.Find(_m_findPolyList, ToTree(proj), dist);
         
         foreach(var find in _m_findPolyList)
         {
@@ -831,8 +832,8 @@ public class NavMesh : MonoSingleton<NavMesh>
             {
                 if(edge.Wall)
                 {
-                    Vector3 walldir = collider.transform.InverseTransformDirection(edge.m_edgeDir);
-                    Vector3 midPoint = collider.transform.InverseTransformPoint(edge.m_mid);
+                    Vector3 walldir = collider.transform.InverseTransformDirection(m_toWorld.MultiplyVector(edge.m_edgeDir));
+                    Vector3 midPoint = collider.transform.InverseTransformPoint(ToWorld(edge.m_mid));
                     Vector3 v = midPoint - collider.center; 
             
                     float pdx = edge.m_len/2.0f * Math.Abs(walldir.x);
@@ -1033,8 +1034,9 @@ public class NavMesh : MonoSingleton<NavMesh>
             Vector3 p = polyVerts[iPrev].m_pos, c = polyVerts[iCurr].m_pos;
             Vector3 edgePlane = new Vector3(c.z - p.z, 0, p.x - c.x);
             
-            // Only edges whose outer side holds the target are exit candidates.
-            if(Vector3.Dot(edgePlane, desiredProj - p) < 0)
+            // Only edges whose outer side holds the target are exit candidates (edgePlane points
+            // inward, as in IsPosInside); a target on the edge is still in this polygon.
+            if(Vector3.Dot(edgePlane, desiredProj - p) >= 0)
             {
                 continue;    
             }
@@ -1126,9 +1128,10 @@ public class NavMesh : MonoSingleton<NavMesh>
                 
                 Vector3 edgeNormal = new Vector3(currPos.z - prevPos.z, 0, prevPos.x - currPos.x);
                 
-                // Same outer-side test as WalkNavMesh, built from stored edge endpoints;
-                // near-parallel edges are dropped by the tolerance below.
-                if(Vector3.Dot(-edgeNormal, projDest - prevPos) < 0)
+                // Same outer-side test as WalkNavMesh, built from stored edge endpoints: a
+                // destination on the edge is in this polygon, so a shared edge is not crossed back
+                // and forth. Near-parallel edges are dropped by the tolerance below.
+                if(Vector3.Dot(-edgeNormal, projDest - prevPos) <= 0)
                 {
                     continue;
                 }

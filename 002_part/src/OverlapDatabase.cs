@@ -134,8 +134,9 @@ public class OverlapDatabase<T> where T : OverlapDatabase<T>.OverlapDBQuery
                 ODToken token = m_set.GetPairAtIndex(i).Key;
                 Region<ODToken> tokenRegion = token.m_region;
 
-                // parse overlaps if it wasn't done this frame yet.
-                if (token.m_frameCount < Time.frameCount - token.m_prio)
+                // parse overlaps if it wasn't done this frame yet; removed tokens (null in
+                // m_set) take no part.
+                if (m_set.GetPairAtIndex(i).Value != null && token.m_frameCount < Time.frameCount - token.m_prio)
                 {
                     _m_gridReturn.Clear();
                     // The search starts at this token's own grid level. A pair with smaller
