@@ -458,6 +458,24 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
+	public void ASoundGroupPlaysUpToItsCapAtOnceAndAgainOnceItsSoundsHavePlayed()
+	{
+		BuildDay();
+		AudioClip vo = AudioClip.Create("VO", 44100, 1, 44100, false, false);
+		for (int i = 0; i < 3; i++)
+			Assert.True(SFXCountCap.PlayOneShot(SFXCountCap.eCapGroups.VO, Player.gameObject, vo));
+		Assert.False(SFXCountCap.PlayOneShot(SFXCountCap.eCapGroups.VO, Player.gameObject, vo));
+		Run(1.1f);
+		Assert.True(SFXCountCap.PlayOneShot(SFXCountCap.eCapGroups.VO, Player.gameObject, vo));
+
+		// A clip of no length frees its slot at the next frame.
+		AudioClip blank = AudioClip.Create("Blank", 0, 1, 44100, false, false);
+		Assert.True(SFXCountCap.PlayOneShot(SFXCountCap.eCapGroups.SPAWN, Player.gameObject, blank));
+		Run(0.1f);
+		Assert.True(SFXCountCap.PlayOneShot(SFXCountCap.eCapGroups.SPAWN, Player.gameObject, blank));
+	}
+
+	[Fact]
 	public void ACivilianSpawnedInTheDayIsBittenAndRisesAsAZombie()
 	{
 		BuildDay();

@@ -547,7 +547,7 @@ public class AreaTransitionController : MonoBehaviour
 				m_itemHighlights[i].SetActive(true);
 				hilite = m_itemHighlights[i];
 			}
-			else if (m_itemHighlights[i] != null)
+			else if (i < m_itemHighlights.Length && m_itemHighlights[i] != null)
 				m_itemHighlights[i].SetActive(false);
 		}
 

@@ -87,9 +87,9 @@ public class InfectedSpewer : InfectedZombie
 		firedProjectile.GetComponent<WeaponSpew>().m_instigator = this;
 		firedProjectile.GetComponent<WeaponSpew>().Target = m_attackingHuman;
 		// Shot damage equals the damage one shot interval would deal, for example 5 dps × 2 s ×
-		// multiplier.
+		// multiplier. The unit's own rate was scaled at Start, so only the manager's is scaled here.
 		firedProjectile.GetComponent<WeaponSpew>().m_damage = DamagePerSecond
-			* m_shotCooldown * InfectedEndlessStats.ScaleDps;
+			* m_shotCooldown * (MonoSingleton<LANBEVOZombieManager>.Exists() ? InfectedEndlessStats.ScaleDps : 1f);
 		
 		// Relative
 		firedProjectile.GetComponent<MoveArcToTarget>().toTarget = pos + dirVec;

@@ -152,6 +152,7 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
 		m_removedBunches = new List<ToppingBunch>();
 		m_goalItemTypes.AddRange(m_chosenItems);
 		m_chosenItems.Clear();
+		m_items.Clear();
 		foreach (ToppingBunch c in m_toppingBunches)
 		{
 			if (c != null)
@@ -176,8 +177,8 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
 			m_remainingLocations[i].enabled = false;
 		}
 
-        // Counts are zeroed after spawning, so SpawnBunches reads the previous counts into the HUD
-        // rows.
+        // The goals' entries were cleared above with the types chosen for them, so SpawnBunches
+        // makes them again with counts of 0.
         if (!ProgressionManager.Instance.IsTutorialLevel && !ProgressionManager.Instance.ResetIsGoingToNewLevel)
             SpawnBunches();
         foreach (var d in m_items)

@@ -152,11 +152,15 @@ public class SFXCountCap : MonoBehaviour
         if(clip == null)
             return false;
 
-        // Slots claimed here have no instance to disable, so nothing shown here frees them again.
+        // Slots claimed here have no instance to disable, so a timer frees them once the clip has
+        // played.
         if(ClaimSlot(capgroup, clip) == false)
             return false;
 
         go.audio.PlayOneShot(clip);
+        // The counts of this claim, which a cleanup may since have replaced.
+        int[] playingCount = SFXCountCapMgr.ms_playingCount;
+        Timer.CreateTimer(() => --playingCount[(int)capgroup], clip.length);
         return true;
     }
 

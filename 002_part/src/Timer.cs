@@ -37,18 +37,15 @@ public class Timer : MonoBehaviour
 	// Update - on Update, check the timer, and nuke ourselves after that occurs
 	void Update () 
 	{
-		// A start time of zero or less never fires or self-destructs.
-		if(m_timer > 0)
+		// A start time of zero or less fires on the first update.
+		m_timer -= Time.deltaTime;
+		
+		// timer hit, destroy, do our delegate
+		if(m_timer <= 0)
 		{
-			m_timer -= Time.deltaTime;
+			m_delegate();
 			
-			// timer hit, destroy, do our delegate
-			if(m_timer <= 0)
-			{
-				m_delegate();
-				
-				Destroy(this.gameObject);	// actually nuke ourseves...
-			}
+			Destroy(this.gameObject);	// actually nuke ourseves...
 		}
 	}
 }
