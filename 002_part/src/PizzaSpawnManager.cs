@@ -181,10 +181,6 @@ public class PizzaSpawnManager : MonoSingleton<PizzaSpawnManager>, JALVANEXNotif
         // makes them again with counts of 0.
         if (!ProgressionManager.Instance.IsTutorialLevel && !ProgressionManager.Instance.ResetIsGoingToNewLevel)
             SpawnBunches();
-        foreach (var d in m_items)
-        {
-            d.Value.count = 0;
-        }
 	}
 	
 	protected override void Awake()
