@@ -213,7 +213,7 @@ public class FrameworkTests : GameTest
 		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
 		server.Start();
 		string host = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
-		ConcurrentQueue<TcpClient> open = new ConcurrentQueue<TcpClient>();
+		ConcurrentQueue<TcpClient> open = new ConcurrentQueue<TcpClient>(); // kept, so no request is closed
 		ConcurrentQueue<string> asked = new ConcurrentQueue<string>();
 		Task.Run(() =>
 		{
